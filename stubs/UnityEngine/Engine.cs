@@ -40,6 +40,7 @@ namespace UnityEngine
 			SceneManagement.SceneManager.Reset();
 			PlayerPrefs.Reset();
 			Steamworks.SteamHost.Reset();
+			Input.Reset();
 			Random.InitState(0);
 		}
 
