@@ -1,5 +1,6 @@
-// Stand-in for UnityEngine.Texture and Texture2D (not Unity's code): textures keep their pixels, and
-// EncodeToPNG writes a real PNG (RGBA, 8 bits, zlib-compressed with System.IO.Compression).
+// Stand-in for UnityEngine.Texture, Texture2D and RenderTexture (not Unity's code): textures keep their pixels,
+// ReadPixels copies from the active render texture, and EncodeToPNG writes a real PNG (RGBA, 8 bits,
+// zlib-compressed with System.IO.Compression).
 using System;
 using System.IO;
 using System.IO.Compression;
@@ -39,6 +40,16 @@ namespace UnityEngine
 			Array.Copy(colors, pixels, colors.Length);
 		}
 		public void Apply() { }
+		/// <summary>Copies a rectangle of RenderTexture.active; nothing is read when none is active (no screen here).</summary>
+		public void ReadPixels(Rect source, int destX, int destY)
+		{
+			var rt = RenderTexture.active;
+			if (rt == null) return;
+			int sx = (int)source.x, sy = (int)source.y;
+			for (int y = 0; y < (int)source.height; y++)
+				for (int x = 0; x < (int)source.width; x++)
+					if (sx + x >= 0 && sy + y >= 0 && sx + x < rt.width && sy + y < rt.height) SetPixel(destX + x, destY + y, rt.Pixels[(sy + y) * rt.width + sx + x]);
+		}
 		internal override Object CloneObject() { var t = (Texture2D)base.CloneObject(); t.pixels = (Color[])pixels.Clone(); return t; }
 
 		/// <summary>Rows go top first in a PNG; Unity's y runs up from the bottom.</summary>
@@ -87,5 +98,13 @@ namespace UnityEngine
 			}
 			return c ^ 0xFFFFFFFF;
 		}
+	}
+
+	public class RenderTexture : Texture
+	{
+		Color[] pixels;
+		public static RenderTexture active;
+		public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; }
+		internal Color[] Pixels => pixels != null && pixels.Length == width * height ? pixels : pixels = new Color[width * height];
 	}
 }
