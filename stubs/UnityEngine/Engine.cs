@@ -41,6 +41,7 @@ namespace UnityEngine
 			PlayerPrefs.Reset();
 			Steamworks.SteamHost.Reset();
 			Input.Reset();
+			RenderSettings.Reset();
 			Random.InitState(0);
 		}
 
