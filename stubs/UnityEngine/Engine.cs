@@ -23,7 +23,7 @@ namespace UnityEngine
 		static readonly Dictionary<string, Object> resources = new Dictionary<string, Object>();
 		static readonly Dictionary<int, (string name, Action build)> scenes = new Dictionary<int, (string, Action)>();
 		internal static (int index, AsyncOperation op)? pendingScene;
-		static bool inFrame;
+		internal static bool inFrame;
 
 		/// <summary>Every line Debug printed, and the exceptions the scripts threw (logged, as Unity does).</summary>
 		public static readonly List<string> Logs = new List<string>();
@@ -39,6 +39,7 @@ namespace UnityEngine
 			Time.Reset();
 			SceneManagement.SceneManager.Reset();
 			PlayerPrefs.Reset();
+			InputSystem.Keyboard.current = new InputSystem.Keyboard();
 			Random.InitState(0);
 		}
 
