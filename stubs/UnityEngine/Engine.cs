@@ -39,6 +39,7 @@ namespace UnityEngine
 			Time.Reset();
 			SceneManagement.SceneManager.Reset();
 			PlayerPrefs.Reset();
+			Networking.NetworkServer.Reset();
 			Random.InitState(0);
 		}
 
