@@ -43,6 +43,7 @@ namespace UnityEngine
 			Input.Reset();
 			RenderSettings.Reset();
 			InputSystem.Keyboard.current = new InputSystem.Keyboard();
+			Networking.NetworkServer.Reset();
 			Random.InitState(0);
 		}
 
