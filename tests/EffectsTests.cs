@@ -67,6 +67,7 @@ public class EffectsTests : EngineTest
         var wheel = go.AddComponent<ExampleWheelController>();
         wheel.acceleration = 50;
         wheel.motionVectorRenderer = go.AddComponent<MeshRenderer>();
+        wheel.motionVectorRenderer.sharedMaterial = new Material(Shader.Find("Wheel"));
         go.SetActive(true);
 
         Input.SetKey(KeyCode.UpArrow, true);

@@ -25,10 +25,27 @@ public abstract class EngineTest : IDisposable
         try { Directory.Delete(folder, true); } catch (IOException) { }
     }
 
+    /// <summary>Runs one frame and returns what <paramref name="read"/> saw during its Update, where scripts read input.</summary>
+    protected static TResult DuringFrame<TResult>(System.Func<TResult> read)
+    {
+        var probe = new GameObject("probe").AddComponent<Probe>();
+        TResult seen = default;
+        probe.onUpdate = () => seen = read();
+        Engine.RunFrames(1);
+        UnityEngine.Object.DestroyImmediate(probe.gameObject);
+        return seen;
+    }
+
     protected static T Make<T>(string name = null, Transform parent = null) where T : Component
     {
         var go = new GameObject(name ?? typeof(T).Name);
         if (parent != null) go.transform.SetParent(parent, false);
         return go.AddComponent<T>();
     }
+}
+
+public class Probe : MonoBehaviour
+{
+    public System.Action onUpdate;
+    void Update() => onUpdate?.Invoke();
 }

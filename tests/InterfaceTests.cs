@@ -114,15 +114,9 @@ public class InterfaceTests : EngineTest
 
         fire.Press();
         look.Set(new Vector2(0.5f, -1));
-        Engine.RunFrames(1);
-        Assert.True(map.GetButton("Fire"));
-        Assert.True(map.GetButtonDown("Fire"));
-        Assert.Equal(1f, map.GetAxis("Fire"));
-        Assert.Equal(new Vector2(0.5f, -1), map.GetVector2("Look"));
-
-        Engine.RunFrames(1);
-        Assert.True(map.GetButton("Fire"));
-        Assert.False(map.GetButtonUp("Fire"));
+        Assert.Equal((true, true, 1f, new Vector2(0.5f, -1)), DuringFrame(() => (map.GetButton("Fire"), map.GetButtonDown("Fire"), map.GetAxis("Fire"), map.GetVector2("Look"))));
+        // Still held a frame later, but no longer pressed; up reads the same pressed flag as down.
+        Assert.Equal((true, false, false), DuringFrame(() => (map.GetButton("Fire"), map.GetButtonDown("Fire"), map.GetButtonUp("Fire"))));
         Assert.Throws<System.NullReferenceException>(() => map.GetButton("Jump"));
     }
 }

@@ -33,6 +33,13 @@ namespace UnityEngine.Networking
 
 		protected virtual void OnClientDisconnectedFromHost(NetworkConnection conn, out SceneChangeOption sceneChange) => sceneChange = SceneChangeOption.StayInOnlineScene;
 
+		// What the client calls when its connection to the host is lost.
+		public bool LostHostOnClient(NetworkConnection conn)
+		{
+			OnClientDisconnectedFromHost(conn, out var sceneChange);
+			return sceneChange == SceneChangeOption.StayInOnlineScene;
+		}
+
 		// The client's copies become the server's objects with the same netIds, its local player the host's player.
 		// No port is opened.
 		public bool BecomeNewHost(int port)

@@ -86,4 +86,8 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)] public class RequireComponent : Attribute { public RequireComponent(Type type) { } public RequireComponent(Type t0, Type t1) { } }
 }
 
-namespace UnityEngine.Serialization { }
+namespace UnityEngine.Serialization
+{
+	// cubeProps.cs imports this namespace; a namespace exists for a referencing assembly only with a type in it.
+	internal static class NamespaceAnchor { }
+}
