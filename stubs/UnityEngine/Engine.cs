@@ -400,7 +400,7 @@ namespace UnityEngine
 		{
 			for (Type t = type; t != null && t != typeof(Object); t = t.BaseType)
 				foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-					if (Serialized(f)) f.SetValue(to, CopyValue(f.GetValue(from), map, 0));
+					if (Serialized(f)) f.SetValue(to, CopyValue(f.GetValue(from), f.FieldType, map, 0));
 		}
 		static bool Serialized(FieldInfo f)
 		{
@@ -415,8 +415,16 @@ namespace UnityEngine
 				|| t.Assembly == engineAssembly && !typeof(Delegate).IsAssignableFrom(t) && !t.IsInterface
 				|| t.IsDefined(typeof(SerializableAttribute), false) && !t.IsAbstract && !t.IsGenericType && !typeof(Delegate).IsAssignableFrom(t);
 		}
-		static object CopyValue(object v, Dictionary<object, object> map, int depth)
+		// Unity's serializer never leaves an array, list or serializable class null, so neither does a copy.
+		static object CopyValue(object v, Type declared, Dictionary<object, object> map, int depth)
 		{
+			if (v == null && depth <= 7 && SerializableType(declared))
+			{
+				if (declared.IsArray) v = Array.CreateInstance(declared.GetElementType(), 0);
+				else if (declared.IsGenericType && declared.GetGenericTypeDefinition() == typeof(List<>)) v = Activator.CreateInstance(declared);
+				else if (declared.IsClass && declared.IsDefined(typeof(SerializableAttribute), false) && !typeof(Object).IsAssignableFrom(declared))
+					v = declared.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null ? Activator.CreateInstance(declared, true) : RuntimeHelpers.GetUninitializedObject(declared);
+			}
 			if (v == null || v is string || v.GetType().IsPrimitive || v.GetType().IsEnum) return v;
 			if (v is Object o) return map.TryGetValue(o, out var m) ? m : o;
 			if (depth > 10 || v is Delegate) return v;
@@ -424,13 +432,13 @@ namespace UnityEngine
 			if (v is Array a)
 			{
 				var na = Array.CreateInstance(t.GetElementType(), a.Length);
-				for (int i = 0; i < a.Length; i++) na.SetValue(CopyValue(a.GetValue(i), map, depth + 1), i);
+				for (int i = 0; i < a.Length; i++) na.SetValue(CopyValue(a.GetValue(i), t.GetElementType(), map, depth + 1), i);
 				return na;
 			}
 			if (v is IList list && t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
 			{
 				var nl = (IList)Activator.CreateInstance(t);
-				foreach (var e in list) nl.Add(CopyValue(e, map, depth + 1));
+				foreach (var e in list) nl.Add(CopyValue(e, t.GetGenericArguments()[0], map, depth + 1));
 				return nl;
 			}
 			if (t.IsValueType && t.Assembly == engineAssembly) return v;
