@@ -98,7 +98,7 @@ public class AutoRepair : MonoBehaviour
         if (didRepairs) { return; }// done repairs already
         if (depth > repairRange) { return; }// hit max range
 
-        List<int> neighbors = s.props.neighbors;
+        int[] neighbors = s.props.neighbors;
 
         foreach (int i in neighbors)
         {

@@ -1,7 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Contracts;
+using static Contracts;
 using UnityStandardAssets.Water;
 
 public class CellManager : MonoBehaviour

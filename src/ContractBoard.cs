@@ -1,5 +1,4 @@
 using UnityEngine;
-using MiniMap;
 
 /// <summary>
 /// Board of contract displays for one map cell. Each display gets a fresh random contract stamped

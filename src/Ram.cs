@@ -65,11 +65,11 @@ public class Ram : MonoBehaviour
 		{
 			if (sm.isAI)
 			{
-				playercontrol.localPC.cmds.auxiliaryCommands.DamagePartWithProjectile(target, damage, p, flag: true);
+				playercontrol.localPC.cmds.auxiliaryCommands.DamagePartWithProjectile(target, damage, p, increasesGriefScore: true);
 			}
 			else
 			{
-				playercontrol.localPC.cmds.DamagePartWithProjectile(target, damage, p, flag: true);
+				playercontrol.localPC.cmds.DamagePartWithProjectile(target, damage, p, increasesGriefScore: true);
 			}
 		}
 		else

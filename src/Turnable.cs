@@ -600,7 +600,7 @@ public class Turnable : Activatable
 	{
 		if (canFireGroup && !Cursor.visible && sm.GetWeaponGroupOwner(sp.groupNum) == playercontrol.localPC.gameObject && UniversalInput.currentInput.GetButton(UniversalControl.leftClick))
 		{
-			fixedCannon[] fixedCannons = sm.sProps.fixedCannons;
+			List<fixedCannon> fixedCannons = sm.sProps.fixedCannons;
 			foreach (fixedCannon fixedCannon in fixedCannons)
 			{
 				if (fixedCannon.sp.groupNum == sp.groupNum)

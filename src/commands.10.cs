@@ -1,4 +1,3 @@
-using Objects;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Networking;

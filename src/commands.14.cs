@@ -27,7 +27,7 @@ public partial class commands : NetworkBehaviour
         networkWriter.Write((short)2);
         // This packed hash of the RPC name is how receivers choose which handler to invoke. It
         // must match the hash registered for RpcSendPlayerDamage, or the call is dropped.
-        networkWriter.WritePackedUInt32((uint)this.kRpcRpcSendPlayerDamage);
+        networkWriter.WritePackedUInt32((uint)kRpcRpcSendPlayerDamage);
         // The netId tells each receiver which instance of this behaviour should run the RPC. This
         // object must therefore be spawned on the network.
         networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
@@ -51,7 +51,7 @@ public partial class commands : NetworkBehaviour
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
         networkWriter.Write((short)2);
-        networkWriter.WritePackedUInt32((uint)this.kRpcRpcOrbitYourShip);
+        networkWriter.WritePackedUInt32((uint)kRpcRpcOrbitYourShip);
         networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
         base.SendRPCInternal(networkWriter, 0, "RpcOrbitYourShip");
     }
@@ -70,7 +70,7 @@ public partial class commands : NetworkBehaviour
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
         networkWriter.Write((short)2);
-        networkWriter.WritePackedUInt32((uint)this.kRpcRpcBuildAirship);
+        networkWriter.WritePackedUInt32((uint)kRpcRpcBuildAirship);
         networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
         // This is the target object that receivers resolve before the transform and save data are
         // applied.
@@ -98,7 +98,7 @@ public partial class commands : NetworkBehaviour
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
         networkWriter.Write((short)2);
-        networkWriter.WritePackedUInt32((uint)this.kRpcRpcFirstSetShipTeam);
+        networkWriter.WritePackedUInt32((uint)kRpcRpcFirstSetShipTeam);
         networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
         networkWriter.Write(targ);
         networkWriter.WritePackedUInt32((uint)team);
@@ -119,7 +119,7 @@ public partial class commands : NetworkBehaviour
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
         networkWriter.Write((short)2);
-        networkWriter.WritePackedUInt32((uint)this.kRpcRpcSendChatMessage);
+        networkWriter.WritePackedUInt32((uint)kRpcRpcSendChatMessage);
         networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
         // UNET's string writer refuses very long strings, so callers must keep chat messages
         // short.
@@ -146,7 +146,7 @@ public partial class commands : NetworkBehaviour
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
         networkWriter.Write((short)2);
-        networkWriter.WritePackedUInt32((uint)this.kRpcRpcStartEarlyEnd);
+        networkWriter.WritePackedUInt32((uint)kRpcRpcStartEarlyEnd);
         networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
         networkWriter.WritePackedUInt32((uint)w);
         base.SendRPCInternal(networkWriter, 0, "RpcStartEarlyEnd");
@@ -162,7 +162,7 @@ public partial class commands : NetworkBehaviour
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
         networkWriter.Write((short)2);
-        networkWriter.WritePackedUInt32((uint)this.kRpcRpcEndEarlyEnd);
+        networkWriter.WritePackedUInt32((uint)kRpcRpcEndEarlyEnd);
         networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
         base.SendRPCInternal(networkWriter, 0, "RpcEndEarlyEnd");
     }
@@ -181,7 +181,7 @@ public partial class commands : NetworkBehaviour
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
         networkWriter.Write((short)2);
-        networkWriter.WritePackedUInt32((uint)this.kRpcRpcSyncVictoryPoints);
+        networkWriter.WritePackedUInt32((uint)kRpcRpcSyncVictoryPoints);
         networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
         networkWriter.WritePackedUInt32((uint)vp);
         base.SendRPCInternal(networkWriter, 0, "RpcSyncVictoryPoints");
@@ -201,7 +201,7 @@ public partial class commands : NetworkBehaviour
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
         networkWriter.Write((short)2);
-        networkWriter.WritePackedUInt32((uint)this.kRpcRpcSendDropable);
+        networkWriter.WritePackedUInt32((uint)kRpcRpcSendDropable);
         networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
         networkWriter.Write(dropable);
         networkWriter.Write(ship);
@@ -223,7 +223,7 @@ public partial class commands : NetworkBehaviour
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
         networkWriter.Write((short)2);
-        networkWriter.WritePackedUInt32((uint)this.kRpcRpcMeleeHitEffect);
+        networkWriter.WritePackedUInt32((uint)kRpcRpcMeleeHitEffect);
         networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
         base.SendRPCInternal(networkWriter, 0, "RpcMeleeHitEffect");
     }
@@ -238,7 +238,7 @@ public partial class commands : NetworkBehaviour
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
         networkWriter.Write((short)2);
-        networkWriter.WritePackedUInt32((uint)this.kRpcRpcSecMeleeHitEffect);
+        networkWriter.WritePackedUInt32((uint)kRpcRpcSecMeleeHitEffect);
         networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
         base.SendRPCInternal(networkWriter, 0, "RpcSecMeleeHitEffect");
     }
@@ -253,7 +253,7 @@ public partial class commands : NetworkBehaviour
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
         networkWriter.Write((short)2);
-        networkWriter.WritePackedUInt32((uint)this.kRpcRpcEarlyReload);
+        networkWriter.WritePackedUInt32((uint)kRpcRpcEarlyReload);
         networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
         networkWriter.Write(ship);
         networkWriter.WritePackedUInt32((uint)p);
@@ -273,7 +273,7 @@ public partial class commands : NetworkBehaviour
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
         networkWriter.Write((short)2);
-        networkWriter.WritePackedUInt32((uint)this.kRpcRpcSetSailTrim);
+        networkWriter.WritePackedUInt32((uint)kRpcRpcSetSailTrim);
         networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
         networkWriter.Write(ship);
         networkWriter.WritePackedUInt32((uint)p);
@@ -292,7 +292,7 @@ public partial class commands : NetworkBehaviour
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
         networkWriter.Write((short)2);
-        networkWriter.WritePackedUInt32((uint)this.kRpcRpcSetTurnable);
+        networkWriter.WritePackedUInt32((uint)kRpcRpcSetTurnable);
         networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
         networkWriter.Write(ship);
         networkWriter.WritePackedUInt32((uint)p);
@@ -316,7 +316,7 @@ public partial class commands : NetworkBehaviour
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
         networkWriter.Write((short)2);
-        networkWriter.WritePackedUInt32((uint)this.kRpcRpcSetTurnableBatch);
+        networkWriter.WritePackedUInt32((uint)kRpcRpcSetTurnableBatch);
         networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
         networkWriter.Write(ship);
         networkWriter.WritePackedUInt32((uint)p);
@@ -336,7 +336,7 @@ public partial class commands : NetworkBehaviour
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
         networkWriter.Write((short)2);
-        networkWriter.WritePackedUInt32((uint)this.kRpcRpcSpookyTeleporterUsed);
+        networkWriter.WritePackedUInt32((uint)kRpcRpcSpookyTeleporterUsed);
         networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
         networkWriter.Write(ship);
         networkWriter.WritePackedUInt32((uint)p);
@@ -353,7 +353,7 @@ public partial class commands : NetworkBehaviour
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
         networkWriter.Write((short)2);
-        networkWriter.WritePackedUInt32((uint)this.kRpcRpcEarlyReloadOne);
+        networkWriter.WritePackedUInt32((uint)kRpcRpcEarlyReloadOne);
         networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
         networkWriter.Write(ship);
         networkWriter.WritePackedUInt32((uint)p);
@@ -370,7 +370,7 @@ public partial class commands : NetworkBehaviour
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
         networkWriter.Write((short)2);
-        networkWriter.WritePackedUInt32((uint)this.kRpcRpcEquipEquipment);
+        networkWriter.WritePackedUInt32((uint)kRpcRpcEquipEquipment);
         networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
         networkWriter.WritePackedUInt32((uint)tool);
         networkWriter.Write(equip);
@@ -387,7 +387,7 @@ public partial class commands : NetworkBehaviour
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
         networkWriter.Write((short)2);
-        networkWriter.WritePackedUInt32((uint)this.kRpcRpcFireGrappling);
+        networkWriter.WritePackedUInt32((uint)kRpcRpcFireGrappling);
         networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
         base.SendRPCInternal(networkWriter, 0, "RpcFireGrappling");
     }
@@ -405,7 +405,7 @@ public partial class commands : NetworkBehaviour
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
         networkWriter.Write((short)2);
-        networkWriter.WritePackedUInt32((uint)this.kRpcRpcSyncWeather);
+        networkWriter.WritePackedUInt32((uint)kRpcRpcSyncWeather);
         networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
         networkWriter.WritePackedUInt32((uint)w);
         base.SendRPCInternal(networkWriter, 0, "RpcSyncWeather");
@@ -424,7 +424,7 @@ public partial class commands : NetworkBehaviour
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
         networkWriter.Write((short)2);
-        networkWriter.WritePackedUInt32((uint)this.kRpcRpcSetCell);
+        networkWriter.WritePackedUInt32((uint)kRpcRpcSetCell);
         networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
         networkWriter.WritePackedUInt32((uint)x);
         networkWriter.WritePackedUInt32((uint)y);
@@ -444,7 +444,7 @@ public partial class commands : NetworkBehaviour
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
         networkWriter.Write((short)2);
-        networkWriter.WritePackedUInt32((uint)this.kRpcRpcLaunchHookGrappling);
+        networkWriter.WritePackedUInt32((uint)kRpcRpcLaunchHookGrappling);
         networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
         networkWriter.Write(pos);
         networkWriter.Write(dir);
@@ -461,7 +461,7 @@ public partial class commands : NetworkBehaviour
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
         networkWriter.Write((short)2);
-        networkWriter.WritePackedUInt32((uint)this.kRpcRpcFinishSmelt);
+        networkWriter.WritePackedUInt32((uint)kRpcRpcFinishSmelt);
         networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
         networkWriter.Write(ship);
         networkWriter.WritePackedUInt32((uint)p);
@@ -478,7 +478,7 @@ public partial class commands : NetworkBehaviour
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
         networkWriter.Write((short)2);
-        networkWriter.WritePackedUInt32((uint)this.kRpcRpcGiveRefineryParcel);
+        networkWriter.WritePackedUInt32((uint)kRpcRpcGiveRefineryParcel);
         networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
         networkWriter.Write(ship);
         networkWriter.WritePackedUInt32((uint)p);
@@ -495,7 +495,7 @@ public partial class commands : NetworkBehaviour
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
         networkWriter.Write((short)2);
-        networkWriter.WritePackedUInt32((uint)this.kRpcRpcAddRefineryParcel);
+        networkWriter.WritePackedUInt32((uint)kRpcRpcAddRefineryParcel);
         networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
         networkWriter.Write(ship);
         networkWriter.WritePackedUInt32((uint)p);
@@ -512,7 +512,7 @@ public partial class commands : NetworkBehaviour
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
         networkWriter.Write((short)2);
-        networkWriter.WritePackedUInt32((uint)this.kRpcRpcPing);
+        networkWriter.WritePackedUInt32((uint)kRpcRpcPing);
         networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
         networkWriter.Write(t);
         // RpcPing also uses channel 1. The float is written raw, so all four bytes go out
@@ -534,7 +534,7 @@ public partial class commands : NetworkBehaviour
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
         networkWriter.Write((short)2);
-        networkWriter.WritePackedUInt32((uint)this.kRpcRpcSetToolCount);
+        networkWriter.WritePackedUInt32((uint)kRpcRpcSetToolCount);
         networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
         networkWriter.Write(ship);
         networkWriter.WritePackedUInt32((uint)p);
@@ -555,7 +555,7 @@ public partial class commands : NetworkBehaviour
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
         networkWriter.Write((short)2);
-        networkWriter.WritePackedUInt32((uint)this.kRpcRpcDecrementToolCount);
+        networkWriter.WritePackedUInt32((uint)kRpcRpcDecrementToolCount);
         networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
         networkWriter.Write(ship);
         networkWriter.WritePackedUInt32((uint)p);
@@ -572,7 +572,7 @@ public partial class commands : NetworkBehaviour
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
         networkWriter.Write((short)2);
-        networkWriter.WritePackedUInt32((uint)this.kRpcRpcIncrementToolCount);
+        networkWriter.WritePackedUInt32((uint)kRpcRpcIncrementToolCount);
         networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
         networkWriter.Write(ship);
         networkWriter.WritePackedUInt32((uint)p);
@@ -592,7 +592,7 @@ public partial class commands : NetworkBehaviour
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
         networkWriter.Write((short)2);
-        networkWriter.WritePackedUInt32((uint)this.kRpcRpcDecrementScrap);
+        networkWriter.WritePackedUInt32((uint)kRpcRpcDecrementScrap);
         networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
         networkWriter.Write(ship);
         networkWriter.WritePackedUInt32((uint)p);
@@ -610,7 +610,7 @@ public partial class commands : NetworkBehaviour
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
         networkWriter.Write((short)2);
-        networkWriter.WritePackedUInt32((uint)this.kRpcRpcSendDoorState);
+        networkWriter.WritePackedUInt32((uint)kRpcRpcSendDoorState);
         networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
         networkWriter.Write(ship);
         networkWriter.WritePackedUInt32((uint)p);
@@ -628,7 +628,7 @@ public partial class commands : NetworkBehaviour
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
         networkWriter.Write((short)2);
-        networkWriter.WritePackedUInt32((uint)this.kRpcRpcSendLightState);
+        networkWriter.WritePackedUInt32((uint)kRpcRpcSendLightState);
         networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
         networkWriter.Write(ship);
         networkWriter.WritePackedUInt32((uint)p);
@@ -646,7 +646,7 @@ public partial class commands : NetworkBehaviour
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
         networkWriter.Write((short)2);
-        networkWriter.WritePackedUInt32((uint)this.kRpcRpcShareZoneSequence);
+        networkWriter.WritePackedUInt32((uint)kRpcRpcShareZoneSequence);
         networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
         // X and Y are written as two separate arrays. The receiver pairs them by index, so callers
         // must pass arrays of equal length for every zone to have both coordinates.
@@ -669,7 +669,7 @@ public partial class commands : NetworkBehaviour
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
         networkWriter.Write((short)2);
-        networkWriter.WritePackedUInt32((uint)this.kRpcRpcMoveParcel);
+        networkWriter.WritePackedUInt32((uint)kRpcRpcMoveParcel);
         networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
         networkWriter.WritePackedUInt32((uint)parcelId);
         networkWriter.Write(position);
@@ -686,7 +686,7 @@ public partial class commands : NetworkBehaviour
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
         networkWriter.Write((short)2);
-        networkWriter.WritePackedUInt32((uint)this.kRpcRpcDamageTree);
+        networkWriter.WritePackedUInt32((uint)kRpcRpcDamageTree);
         networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
         networkWriter.WritePackedUInt32((uint)t);
         // The short coordinates are widened to int and then cast to uint, so a negative short
@@ -707,7 +707,7 @@ public partial class commands : NetworkBehaviour
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
         networkWriter.Write((short)2);
-        networkWriter.WritePackedUInt32((uint)this.kRpcRpcSyncTree);
+        networkWriter.WritePackedUInt32((uint)kRpcRpcSyncTree);
         networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
         networkWriter.WritePackedUInt32((uint)t);
         // These coordinates follow the same sign-extension rule as RpcDamageTree. The hp that
@@ -732,7 +732,7 @@ public partial class commands : NetworkBehaviour
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
         networkWriter.Write((short)2);
-        networkWriter.WritePackedUInt32((uint)this.kRpcRpcSetContractProgress);
+        networkWriter.WritePackedUInt32((uint)kRpcRpcSetContractProgress);
         networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
         networkWriter.WritePackedUInt32((uint)objective);
         networkWriter.WritePackedUInt32((uint)progress);
@@ -754,7 +754,7 @@ public partial class commands : NetworkBehaviour
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
         networkWriter.Write((short)2);
-        networkWriter.WritePackedUInt32((uint)this.kRpcRpcWarnOfContract);
+        networkWriter.WritePackedUInt32((uint)kRpcRpcWarnOfContract);
         networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
         networkWriter.WritePackedUInt32((uint)sx);
         networkWriter.WritePackedUInt32((uint)sy);
@@ -776,7 +776,7 @@ public partial class commands : NetworkBehaviour
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
         networkWriter.Write((short)2);
-        networkWriter.WritePackedUInt32((uint)this.kRpcRpcSendContractReward);
+        networkWriter.WritePackedUInt32((uint)kRpcRpcSendContractReward);
         networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
         networkWriter.WritePackedUInt32((uint)resource);
         networkWriter.WritePackedUInt32((uint)amount);
@@ -797,7 +797,7 @@ public partial class commands : NetworkBehaviour
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
         networkWriter.Write((short)2);
-        networkWriter.WritePackedUInt32((uint)this.kRpcRpcSendSiegeReward);
+        networkWriter.WritePackedUInt32((uint)kRpcRpcSendSiegeReward);
         networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
         networkWriter.WritePackedUInt32((uint)resource);
         networkWriter.WritePackedUInt32((uint)amount);
@@ -818,7 +818,7 @@ public partial class commands : NetworkBehaviour
         NetworkWriter networkWriter = new NetworkWriter();
         networkWriter.Write((short)0);
         networkWriter.Write((short)2);
-        networkWriter.WritePackedUInt32((uint)this.kRpcRpcAddCargoToPad);
+        networkWriter.WritePackedUInt32((uint)kRpcRpcAddCargoToPad);
         networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
         networkWriter.Write(ship);
         networkWriter.WritePackedUInt32((uint)p);

@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.Networking;
 using Random = UnityEngine.Random;
 using TMPro;
-using GMData;
+using static GMData;
 
 public partial class commands : NetworkBehaviour
 {

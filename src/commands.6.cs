@@ -293,7 +293,7 @@ public partial class commands : NetworkBehaviour
     #region Player Resync
     public void ResyncPlayer(NetworkConnection conn, GameObject gamePlayer, GameObject lobbyPlayer)
     {
-        StartCoroutine(ResyncPlayerAsync(conn, gamePlayer, lobbyPlayer));
+        StartCoroutine(SyncToLobbyPlayer(conn, lobbyPlayer));
     }
 
     [ClientRpc]
@@ -531,7 +531,7 @@ public partial class commands : NetworkBehaviour
 
             yield return SpawnCaptainsShip((ShipBuildingResults returnValue) => { sbr = returnValue; });
             shipManager sm = sbr.ship;
-            yield return ChargeCaptainForShips(false, sm);
+            yield return ChargeCaptainForShips(false, sm, null);
             CallRpcReleaseAllPlayers(GMData.GMDataScript.matchTime);
             CallRpcFinishResync(sm.gameObject);
             pc.cmds.positionSync.ignorePositionData = false;

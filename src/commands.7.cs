@@ -563,7 +563,7 @@ public partial class commands : NetworkBehaviour {
         if(baseContract.contractType == 1 && baseContract.difficulty == 4 &&
             pc.hpModule.clanId > 0 && GMData.GMDataScript.GetClanData(pc.hpModule.clanId).activeAttacks > 0)
         {
-            onlyThisUser.CallRpcSendChatMessage("Your faction already has an active attack.", null);
+            onlyThisUser.CallRpcSendChatMessage("Your faction already has an active attack.", null, -1);
             return;
         }
 
@@ -576,7 +576,7 @@ public partial class commands : NetworkBehaviour {
                 {
                     if (cp.RemoveContract(baseContract) == false)
                     {
-                        onlyThisUser.CallRpcSendChatMessage("Contract no longer available.", null);
+                        onlyThisUser.CallRpcSendChatMessage("Contract no longer available.", null, -1);
                         return;
                     }
                 }

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Runtime.Versioning;
 using UnityEngine;
 using UnityEngine.Networking;
-using GMData;
+using static GMData;
 
 public class shipPart : MonoBehaviour
 {
@@ -106,6 +106,8 @@ public class shipPart : MonoBehaviour
         // 1.
         get { return Mathf.Clamp01((2.0f*hp) / props.maxHp); }
     }
+
+    public enum SyncIdentifier { droneStartPosX = 25, droneStartPosY, droneStartPosZ, droneStartNorX, droneStartNorY, droneStartNorZ, droneTargetNetId, droneSubTargetPartNum }
 
     public class BuildableSyncMessage
     {
