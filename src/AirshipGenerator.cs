@@ -93,7 +93,8 @@ public static class AirshipGenerator
         shipPart[] parts = sm.sProps.parts = new shipPart[save.objID.Length];
         for (int i = 0; i < parts.Length; i++)
         {
-            if (i % partsPerFrame == partsPerFrame - 1)
+            // The first parts wait a frame, so the ship is spawned on the network first.
+            if (i % partsPerFrame == 0)
             {
                 yield return null;
             }
