@@ -1,0 +1,36 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// A tool's model (held or shown): its id, hit sounds and the cosmetic variants of its model.
+/// </summary>
+public class toolBase : MonoBehaviour
+{
+    [System.Serializable]
+    public class CosmeticModel
+    {
+        public QuestManager.Cosmetic cosmetic;
+        public GameObject model;
+    }
+
+    public int toolID;
+    public AudioSource primaryHitAudioSource;
+    public AudioSource secondaryHitAudioSource;
+    public GameObject defaultModel;
+    public CosmeticModel[] cosmeticModels;
+
+    /// <summary>
+    /// Shows the first variant whose cosmetic is in the loadout, else the default model.
+    /// </summary>
+    public void ApplyCosmeticChanges(HashSet<QuestManager.Cosmetic> loadout)
+    {
+        bool swapped = false;
+        foreach (CosmeticModel cm in cosmeticModels)
+        {
+            bool on = !swapped && loadout.Contains(cm.cosmetic);
+            cm.model.SetActive(on);
+            swapped |= on;
+        }
+        defaultModel.SetActive(!swapped);
+    }
+}
