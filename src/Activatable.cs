@@ -5,8 +5,9 @@ using UnityEngine.Events;
 /// <summary>
 /// Base of everything a player uses with the activate key. The player's brain calls TryActivate on a
 /// press: a plain one activates at once, a channelled one (hold to use) starts a channel that runs
-/// BeingChanneled every frame until channelTime has passed (then Activate) or the brain ends it with
-/// StopChannel (ActivateAbortion). Other machines get activations through ForceActivate.
+/// BeingChanneled every frame until channelTime has passed (then Activate) or it is ended early
+/// (ActivateAbortion): by letting go of the activate key, or by the brain. Other machines get
+/// activations through ForceActivate.
 /// </summary>
 public class Activatable : MonoBehaviour
 {
@@ -23,7 +24,7 @@ public class Activatable : MonoBehaviour
     [System.NonSerialized] public float channelProgress;
     protected playercontrol channeller;
 
-    // The channel the local player holds; the brain ends it when the key is let go.
+    // The channel the local player holds (one at a time).
     public static Activatable localChannel;
 
     public virtual void Awake()
@@ -50,14 +51,21 @@ public class Activatable : MonoBehaviour
         channelling = true;
         channelProgress = 0f;
         StartChannel();
-        StartCoroutine(Channel());
+        StartCoroutine(Channel(UniversalInput.currentInput.GetButton(UniversalControl.activate)));
         return true;
     }
 
-    IEnumerator Channel()
+    // A channel begun with the activate key held ends when the key is let go; others (a station's
+    // right click) are ended by whoever began them.
+    IEnumerator Channel(bool byActivateKey)
     {
         while (channelling)
         {
+            if (byActivateKey && !UniversalInput.currentInput.GetButton(UniversalControl.activate))
+            {
+                StopChannel();
+                yield break;
+            }
             BeingChanneled();
             yield return null;
         }
@@ -74,9 +82,12 @@ public class Activatable : MonoBehaviour
 
     public void StopChannel()
     {
-        playercontrol pc = channeller;
+        if (channelling)
+        {
+            ActivateAbortion(channeller);
+        }
+        // Also for overrides that do not call the base.
         EndChannel();
-        ActivateAbortion(pc);
     }
 
     protected virtual void StartChannel()
@@ -98,6 +109,7 @@ public class Activatable : MonoBehaviour
 
     public virtual void ActivateAbortion(playercontrol activator)
     {
+        EndChannel();
     }
 
     public virtual bool Activate(playercontrol activator)
@@ -121,7 +133,7 @@ public class Activatable : MonoBehaviour
 
     public virtual void Deactivate(playercontrol activator)
     {
-        if (channelling && channeller == activator)
+        if (channeller == activator)
         {
             StopChannel();
         }

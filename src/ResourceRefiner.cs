@@ -50,8 +50,11 @@ public class ResourceRefiner : Activatable
         {
             return false;
         }
+        // The parcel goes into the refinery and the cargo tool leaves the player's hands.
         activator.cmds.CallCmdDestroyParcel(held.cargoParcel.id);
         activator.cmds.CallCmdRequestAddRefineryParcel(sm.gameObject, sp.partNum);
+        activator.inventory.setActiveTool(-1);
+        Destroy(held.gameObject);
         return true;
     }
 

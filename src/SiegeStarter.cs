@@ -58,7 +58,7 @@ public class SiegeStarter : Activatable
         attackersLeft = 0;
         foreach (Transform point in set.spawnPoints)
         {
-            SaveData3 save = CellData.ShipSpawn.RollOnSpawnSet(set.shipSpawns, out int bounty);
+            SaveData3 save = CellData.ShipSpawn.RollOnSpawnSet(set.shipSpawns, out _);
             if (save != null)
             {
                 GameObject ship = AirshipGenerator.AsyncFileToShip(save, point.position, point.rotation, commands.cmds, 7, team, true);

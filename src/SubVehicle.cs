@@ -70,6 +70,10 @@ public class SubVehicle : MonoBehaviour
     void Update()
     {
         shipManager sm = sp.sm;
+        if (!sm)
+        {
+            return;
+        }
         if (sm.pilot)
         {
             lastUser = sm.pilot.GetComponent<commands>();

@@ -18,6 +18,21 @@ public class toolBase : MonoBehaviour
     public AudioSource secondaryHitAudioSource;
     public GameObject defaultModel;
     public CosmeticModel[] cosmeticModels;
+    // Quest credit for what is done with the tool in hand.
+    public QuestManager.Challenge damageChallenge = QuestManager.Challenge.none;
+    public QuestManager.Challenge partsDestroyedChallenge = QuestManager.Challenge.none;
+
+    public void RegisterPartDamage(shipPart part, int damage, bool destroyed)
+    {
+        if (damageChallenge != QuestManager.Challenge.none)
+        {
+            QuestManager.qm.AdvanceChallenge(damageChallenge, damage);
+        }
+        if (destroyed && partsDestroyedChallenge != QuestManager.Challenge.none)
+        {
+            QuestManager.qm.AdvanceChallenge(partsDestroyedChallenge, 1);
+        }
+    }
 
     /// <summary>
     /// Shows the first variant whose cosmetic is in the loadout, else the default model.

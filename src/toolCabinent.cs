@@ -1,6 +1,6 @@
 /// <summary>
-/// A ship's tool locker: a player takes one of its tools while any are left (refilled by the ship's
-/// tool resupply).
+/// A ship's tool locker: a player takes one of its tools while any are left, or puts the one in
+/// hand back (refilled by the ship's tool resupply).
 /// </summary>
 public class toolCabinent : Activatable
 {
@@ -21,11 +21,22 @@ public class toolCabinent : Activatable
 
     public override bool Activate(playercontrol activator)
     {
+        // The server counts its own copy and the other players follow its RPC; a client counts here.
+        if (activator.activeTool && activator.activeTool.toolID == toolID)
+        {
+            Destroy(activator.activeTool.gameObject);
+            activator.inventory.setActiveTool(-1);
+            if (!sm.isServer)
+            {
+                toolCount++;
+            }
+            activator.cmds.CallCmdIncrementToolCount(sm.gameObject, sp.partNum);
+            return true;
+        }
         if (toolCount <= 0 || !activator.inventory.CanPickUpTool(toolID) || !activator.inventory.pickUpTool((Tool)toolID))
         {
             return false;
         }
-        // The server counts its own copy and the other players follow its RPC; a client counts here.
         if (!sm.isServer)
         {
             toolCount--;
