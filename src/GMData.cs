@@ -156,7 +156,7 @@ public class GMData : MonoBehaviour
 
     public RaceManager raceManager;
     public EscortArtifact escortArtifact;
-    public Synthesizer activeSynthesizer;
+    public CaptureSynthesizer activeSynthesizer;
     public GameObject activeSiege;
     public CellData installationCell;
     bool installationSpawned;
@@ -247,13 +247,15 @@ public class GMData : MonoBehaviour
         }
     }
 
-    // The ships and players in play, and each team's players that are still here.
+    // Ships enter and leave the list themselves; players are found here, each given a scoreboard row.
     void RefreshLists()
     {
-        allAirships.Clear();
-        allAirships.AddRange(FindObjectsOfType<shipManager>());
-        allPlayers.Clear();
-        allPlayers.AddRange(FindObjectsOfType<playerHP>());
+        allAirships.RemoveAll(s => !s);
+        allPlayers.RemoveAll(p => !p);
+        foreach (playerHP p in FindObjectsOfType<playerHP>())
+            if (!allPlayers.Contains(p)) allPlayers.Add(p);
+        foreach (playerHP p in allPlayers)
+            if (p.pc && p.pc.cmds && !p.pc.cmds.scp) p.pc.cmds.scp = AddPlayerToScoreboard(p);
         foreach (GameTeamData t in teamData) t.livingPlayers.RemoveAll(p => !p);
     }
 
@@ -482,13 +484,14 @@ public class GMData : MonoBehaviour
     // location is reserved for the user. Returns its position on the map.
     public Vector3 GetSafeSpawnCell(commands user, out ExpeditionMapData.ShipSpawnLocation ssl, int team, out Vector2Int cell, bool airship, bool waterCraft, bool landship)
     {
-        var regions = md.regionalSpawnLocations;
-        var candidates = (user.requestedRedeployRegion > -1 && user.requestedRedeployRegion < regions.Length
-                ? regions[user.requestedRedeployRegion].redployLocations : regions.SelectMany(r => r.redployLocations))
+        IEnumerable<ExpeditionMapData.SpawnRegion> regions = md.regionalSpawnLocations;
+        int r = user.requestedRedeployRegion;
+        IEnumerable<ExpeditionMapData.ShipSpawnLocation> all = regions.SelectMany(x => x.redployLocations);
+        List<ExpeditionMapData.ShipSpawnLocation> candidates = (r > -1 && r < regions.Count() ? regions.ElementAt(r).redployLocations : all)
             .Where(l => !l.user && ((airship && l.safeForAir) || (landship && l.safeForLand) || (waterCraft && l.safeForBoats))).ToList();
         List<ExpeditionMapData.ShipSpawnLocation> quiet = candidates.Where(l => CellManager.cellManager.GetCellData(l.cell).GetNearbyAirships() == 0).ToList();
         if (quiet.Count > 0) candidates = quiet;
-        if (candidates.Count == 0) candidates = regions.SelectMany(r => r.redployLocations).ToList();
+        if (candidates.Count == 0) candidates = all.ToList();
         ssl = candidates[UnityEngine.Random.Range(0, candidates.Count)];
         ssl.user = user;
         cell = ssl.cell;

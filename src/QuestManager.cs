@@ -38,7 +38,7 @@ public class QuestManager : MonoBehaviour
     public class MapToExplore
     {
         public bool mapDiscovered;
-        public CargoParcel.CargoItem[] resourcesToDiscover = new CargoParcel.CargoItem[0];
+        public int[] resourcesToDiscover = new int[0];
         public bool[] resourceDiscorvered = new bool[0];
 
         // True only the first time.
