@@ -17,6 +17,13 @@ namespace UnityEngine.Networking
 			if (singleton == null) singleton = this;
 		}
 		public void StopClient() => (NetworkServer.active ? NetworkServer.localConnection : NetworkClient.connection)?.Disconnect();
+
+		// Starting opens no socket: a host is server and client here, a client's far end is its connection's outbox.
+		public string networkAddress = "localhost";
+		public void StartHost() => NetworkServer.StartHost();
+		public void StartClient() => NetworkClient.StartClient();
+		public void StopHost() => NetworkServer.Reset();
+		public void ServerChangeScene(string newSceneName) => SceneManagement.SceneManager.LoadScene(newSceneName);
 	}
 
 	public class NetworkLobbyManager : NetworkManager

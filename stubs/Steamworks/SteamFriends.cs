@@ -1,10 +1,15 @@
-// Stand-in for Steamworks.NET's SteamFriends, SteamNetworking and SteamUserStats (not the real Steamworks.NET):
+// Stand-in for Steamworks.NET's SteamFriends, SteamUser, SteamNetworking and SteamUserStats (not the real Steamworks.NET):
 // names, sent packets, opened store pages and stats kept in memory (SteamHost).
 using System;
 using System.Collections.Generic;
 
 namespace Steamworks
 {
+	public static class SteamUser
+	{
+		public static CSteamID GetSteamID() => SteamHost.localUser;
+	}
+
 	public static class SteamFriends
 	{
 		public static string GetPersonaName() => SteamHost.personaName;
