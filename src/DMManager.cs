@@ -2,7 +2,8 @@ using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.SceneManagement;
 
-// The multiplayer lobby's menu: joining a server, launching the match, and leaving for the hangar.
+// The multiplayer lobby's menu: joining a server, launching the match, and leaving for the hangar. It stays
+// through the network session, hidden in battle and shown again back in the lobby.
 public class DMManager : MonoBehaviour
 {
     public static DMManager mainMenu;
@@ -13,7 +14,30 @@ public class DMManager : MonoBehaviour
 
     void Awake()
     {
+        if (mainMenu && mainMenu != this)
+        {
+            Destroy(gameObject);
+            return;
+        }
         mainMenu = this;
+        DontDestroyOnLoad(gameObject);
+        SceneManager.activeSceneChanged += SceneChanged;
+    }
+
+    void OnDestroy()
+    {
+        if (mainMenu != this) return;
+        mainMenu = null;
+        SceneManager.activeSceneChanged -= SceneChanged;
+    }
+
+    void SceneChanged(Scene from, Scene to)
+    {
+        if (DMTeamManager.DMTM && to.name == DMTeamManager.DMTM.lobbyScene)
+        {
+            gameObject.SetActive(true);
+            allUIObjects.SetActive(true);
+        }
     }
 
     public void submitIP(string ip)
@@ -36,18 +60,22 @@ public class DMManager : MonoBehaviour
             NetworkManager.singleton.ServerChangeScene(DMTeamManager.DMTM.battleScene);
     }
 
+    // Ends the session: the network stops, and the lobby's menu and players go with it.
     public void toHangar()
     {
         if (NetworkServer.active)
             NetworkManager.singleton.StopHost();
         else
             NetworkManager.singleton.StopClient();
+        if (DMTeamManager.DMTM) Destroy(DMTeamManager.DMTM.gameObject);
+        Destroy(gameObject);
         SceneManager.LoadScene(hangarScene);
     }
 
-    // The lobby menu hides once the local player is in the battle.
+    // Once the local player is in the battle the lobby menu is put away.
     public void configureForBattle()
     {
         allUIObjects.SetActive(false);
+        gameObject.SetActive(false);
     }
 }

@@ -162,7 +162,7 @@ public class GMData : MonoBehaviour
     bool installationSpawned;
     public shipManager pirateKing;
     public int pirateKingBounty = 50;
-    public float bonusActivity = -1f;
+    public int bonusActivity = -1;
     public bool orbitBuildingShips = true;
 
     public GameObject dashedMapLine, enemyPositionMarker, extractionBeaconPrefab;
@@ -193,9 +193,9 @@ public class GMData : MonoBehaviour
     void Start()
     {
         MapData map = DMTeamManager.DMTM ? DMTeamManager.DMTM.GetMapData() : null;
+        if (DMTeamManager.DMTM) GameMode = DMTeamManager.DMTM.gameMode;
         if (map)
         {
-            GameMode = DMTeamManager.DMTM.gameMode;
             map = Instantiate(map);
             map.BuildMap();
             if (map.GetComponent<ExpeditionMapData>()) md = map.GetComponent<ExpeditionMapData>();

@@ -32,8 +32,10 @@ public class lobbyPlayerManager : NetworkBehaviour
     public HashSet<QuestManager.Cosmetic> cosmeticLoadout = new HashSet<QuestManager.Cosmetic>();
     public PlayerBlock block;
 
+    // Lobby players stay from the lobby into the battle, until the network session ends.
     void Start()
     {
+        DontDestroyOnLoad(gameObject);
         if (DMTeamManager.DMTM && !DMTeamManager.DMTM.lobbyPlayerManagers.Contains(this))
             DMTeamManager.DMTM.lobbyPlayerManagers.Add(this);
         if (!isLocalPlayer) return;
@@ -46,10 +48,17 @@ public class lobbyPlayerManager : NetworkBehaviour
         SendProfile();
     }
 
+    void Update()
+    {
+        if (!NetworkServer.active && !NetworkClient.active) Destroy(gameObject);
+    }
+
     void OnDestroy()
     {
         if (DMTeamManager.DMTM) DMTeamManager.DMTM.lobbyPlayerManagers.Remove(this);
-        if (localLobbyPM == this) localLobbyPM = null;
+        if (localLobbyPM != this) return;
+        localLobbyPM = null;
+        localLobbyPlayer = null;
     }
 
     public bool IsCaptain() => playerTeamNum > -1 && captain;
