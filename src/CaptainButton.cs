@@ -1,0 +1,6 @@
+using UnityEngine;
+
+// The captain marker on a lobby PlayerBlock.
+public class CaptainButton : MonoBehaviour
+{
+}

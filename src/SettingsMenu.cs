@@ -1,0 +1,6 @@
+using UnityEngine;
+
+// The settings panel of the hangar menu.
+public class SettingsMenu : MonoBehaviour
+{
+}

@@ -1,0 +1,213 @@
+using UnityEngine;
+using UnityEngine.Networking;
+
+// The player object's controller. It links the player's modules, walks the local player and carries
+// it along with the platform (ship, station) it is on, uses what the player looks at, and on the
+// server keeps the cells around the player's cell told that the player is near.
+public class playercontrol : NetworkBehaviour
+{
+    // Uses the part the player looks at when activate is pressed, and keeps the part in use.
+    public class Brain : MonoBehaviour
+    {
+        public GameObject activePart;
+        public float reach = 3f;
+        public int useMask = -1;
+        playercontrol pc;
+
+        void Awake()
+        {
+            pc = GetComponent<playercontrol>();
+        }
+
+        void Update()
+        {
+            if (!pc.isLocalPlayer || pc.movementOverride || pc.hpModule.dead || !UniversalInput.currentInput.GetButtonDown(UniversalControl.activate))
+                return;
+            Transform eye = pc.camCon.transform;
+            if (Physics.Raycast(new Ray(eye.position, eye.forward), out RaycastHit hit, reach, useMask))
+            {
+                Activatable part = hit.collider.GetComponent<Activatable>();
+                if (part)
+                    part.TryActivate(pc);
+            }
+        }
+
+        // Stops the channel the local player holds on a part.
+        public void EndChannel()
+        {
+            foreach (Activatable part in FindObjectsOfType<Activatable>())
+            {
+                if (part.channelling)
+                    part.ActivateAbortion(pc);
+            }
+        }
+    }
+
+    // The first-person arms.
+    public class FirstPersonArms : MonoBehaviour
+    {
+        public Animator a;
+    }
+
+    public static playercontrol localPC;
+
+    public commands cmds;
+    public playerHP hpModule;
+    public playerInventory inventory;
+    public Brain brain;
+    public FirstPersonArms fpam;
+    public thirdPersonAnimationManager tpam;
+    public cameraControl camCon;
+    public Camera cam;
+    public toolBase unarmedStrike;
+    public toolBase activeTool;
+
+    public shipManager homeShip;
+    public shipManager originalHomeShip;
+    public Transform activePlatform;
+    public bool movementOverride;
+    public bool ridingEnabled = true;
+    public bool spectating;
+    public bool stabilizeCamera;
+    public bool freeLookOnControlStations;
+    public float walkSpeed = 5f;
+
+    Vector3 platformPosition;
+    Quaternion platformRotation = Quaternion.identity;
+    Vector2Int nearCell;
+    bool nearCellsSet;
+
+    static int kCmdCmdGiveOwnership = -394734857;
+
+    static playercontrol()
+    {
+        NetworkBehaviour.RegisterCommandDelegate(typeof(playercontrol), kCmdCmdGiveOwnership, InvokeCmdCmdGiveOwnership);
+    }
+
+    public Vector2Int currentCell => cmds.cell;
+
+    void Awake()
+    {
+        cmds = GetComponent<commands>();
+        hpModule = GetComponent<playerHP>();
+        inventory = GetComponent<playerInventory>();
+        brain = GetComponent<Brain>();
+        cmds.pc = this;
+    }
+
+    void Start()
+    {
+        if (isLocalPlayer)
+        {
+            localPC = this;
+            if (CellManager.cellManager)
+                CellManager.cellManager.SetPlayer(camCon.transform);
+        }
+    }
+
+    void Update()
+    {
+        if (isServer && CellManager.cellManager && (!nearCellsSet || nearCell != currentCell))
+        {
+            if (nearCellsSet)
+                SetNearCells(nearCell, false);
+            nearCell = currentCell;
+            nearCellsSet = true;
+            SetNearCells(nearCell, true);
+        }
+        if (!isLocalPlayer)
+            return;
+        RelocateOnPlatform(true);
+        if (!movementOverride && !hpModule.dead)
+        {
+            Vector3 move = new Vector3(UniversalInput.currentInput.GetAxisRaw(UniversalControl.moveHorizontal), 0f, UniversalInput.currentInput.GetAxisRaw(UniversalControl.moveForward));
+            transform.position += transform.rotation * Vector3.ClampMagnitude(move, 1f) * walkSpeed * Time.deltaTime;
+        }
+        GetPlatformRelativePosition();
+    }
+
+    void OnDestroy()
+    {
+        if (nearCellsSet && CellManager.cellManager)
+            SetNearCells(nearCell, false);
+    }
+
+    void SetNearCells(Vector2Int cell, bool near)
+    {
+        for (int x = -1; x <= 1; x++)
+        {
+            for (int y = -1; y <= 1; y++)
+            {
+                if (near)
+                    CellManager.cellManager.RegisterPlayerNearbyCell(this, cell + new Vector2Int(x, y));
+                else
+                    CellManager.cellManager.UnregisterPlayerNearbyCell(this, cell + new Vector2Int(x, y));
+            }
+        }
+    }
+
+    // Remembers where the player is on its platform, so that RelocateOnPlatform puts it back there.
+    public void GetPlatformRelativePosition()
+    {
+        if (!activePlatform)
+            return;
+        platformPosition = activePlatform.InverseTransformPoint(transform.position);
+        platformRotation = Quaternion.Inverse(activePlatform.rotation) * transform.rotation;
+    }
+
+    public void RelocateOnPlatform(bool turnWithPlatform)
+    {
+        if (!activePlatform)
+            return;
+        transform.position = activePlatform.TransformPoint(platformPosition);
+        if (turnWithPlatform)
+            transform.rotation = activePlatform.rotation * platformRotation;
+    }
+
+    public void SnapToPosition(Vector3 position, Transform platform)
+    {
+        transform.position = position;
+        activePlatform = platform;
+        GetPlatformRelativePosition();
+    }
+
+    // The server gives this player's client authority over the ship it took the helm of.
+    [Command]
+    void CmdGiveOwnership(GameObject ship)
+    {
+        NetworkIdentity shipId = ship.GetComponent<NetworkIdentity>();
+        if (shipId.clientAuthorityOwner != null)
+            shipId.RemoveClientAuthority(shipId.clientAuthorityOwner);
+        if (shipId.localPlayerAuthority)
+            shipId.AssignClientAuthority(connectionToClient);
+    }
+
+    public void CallCmdGiveOwnership(GameObject ship)
+    {
+        if (!NetworkClient.active)
+        {
+            Debug.LogError((object)"Command function CmdGiveOwnership called on server.");
+            return;
+        }
+        if (base.isServer)
+        {
+            CmdGiveOwnership(ship);
+            return;
+        }
+        NetworkWriter writer = new NetworkWriter();
+        writer.Write((short)0);
+        writer.Write((short)5);
+        writer.WritePackedUInt32((uint)kCmdCmdGiveOwnership);
+        writer.Write(GetComponent<NetworkIdentity>().netId);
+        writer.Write(ship);
+        SendCommandInternal(writer, 0, "CmdGiveOwnership");
+    }
+
+    protected static void InvokeCmdCmdGiveOwnership(NetworkBehaviour obj, NetworkReader reader)
+    {
+        if (!NetworkServer.active)
+            Debug.LogError((object)"Command CmdGiveOwnership called on client.");
+        else
+            ((playercontrol)obj).CmdGiveOwnership(reader.ReadGameObject());
+    }
+}
