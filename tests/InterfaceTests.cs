@@ -1,0 +1,122 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.InputSystem;
+using UnityEngine.UI;
+using Xunit;
+
+public class InterfaceTests : EngineTest
+{
+    static GameObject Extent(string name, float x)
+    {
+        var go = new GameObject(name, typeof(RectTransform));
+        go.transform.localPosition = new Vector3(x, 50, 0);
+        return go;
+    }
+
+    /// <summary>A panel as the scene holds it: fields set before Awake, which measures the open and closed places.</summary>
+    static T Panel<T>() where T : MonoBehaviour
+    {
+        var go = new GameObject(typeof(T).Name, typeof(RectTransform));
+        go.SetActive(false);
+        go.transform.localPosition = new Vector3(100, 50, 0);
+        var panel = go.AddComponent<T>();
+        Engine.Set(panel, "leftExtent", Extent("left", -1000));
+        Engine.Set(panel, "rightExtent", Extent("right", 1000));
+        go.SetActive(true);
+        return panel;
+    }
+
+    [Fact]
+    public void OptionsPanelSlidesRightToCloseAndBackToOpen()
+    {
+        var panel = Panel<optionsMenuManager>();
+
+        panel.toggleMenu(false);
+        Engine.RunFrames(10);
+        float halfway = panel.transform.localPosition.x;
+        Engine.RunFrames(20);
+        Assert.InRange(halfway, 101, 2099);
+        Assert.Equal(new Vector3(2100, 50, 0), panel.transform.localPosition);
+
+        panel.toggleMenu(true);
+        Engine.RunFrames(30);
+        Assert.Equal(new Vector3(100, 50, 0), panel.transform.localPosition);
+    }
+
+    [Fact]
+    public void PartsPanelSlidesLeftAndSnaps()
+    {
+        var panel = Panel<partMenuManager>();
+
+        panel.toggleMenu(false);
+        Engine.RunFrames(15);
+        Assert.Equal(new Vector3(-1900, 50, 0), panel.transform.localPosition);
+
+        panel.moveToOpen();
+        Assert.Equal(new Vector3(100, 50, 0), panel.transform.localPosition);
+        panel.moveToClosed();
+        Engine.RunFrames(5);
+        Assert.Equal(new Vector3(-1900, 50, 0), panel.transform.localPosition);
+    }
+
+    NotificationCenter Center(int max, int maxQueued)
+    {
+        var prefab = Engine.Prefab("popup");
+        prefab.AddComponent<NotificationPopup>().text = prefab.AddComponent<Text>();
+        var go = new GameObject("notifications");
+        go.SetActive(false);
+        var center = go.AddComponent<NotificationCenter>();
+        Engine.Set(center, "popupPrefab", prefab);
+        Engine.Set(center, "popupParent", go.transform);
+        Engine.Set(center, "maxNotifications", max);
+        Engine.Set(center, "maxQueuedNotifications", maxQueued);
+        go.SetActive(true);
+        return center;
+    }
+
+    static string[] Shown(NotificationCenter center) =>
+        center.GetComponentsInChildren<NotificationPopup>().Select(p => p.text.text).ToArray();
+
+    [Fact]
+    public void NotificationsShowUpToTheCapAndQueueTheRest()
+    {
+        var center = Center(2, 2);
+        foreach (var text in new[] { "A", "B", "C", "D" }) NotificationCenter.Notify(text);
+        Engine.RunFrames(1);
+        Assert.Equal(new[] { "A", "B" }, Shown(center));
+
+        // The end of a pop-up's animation lets the first queued one in.
+        center.GetComponentsInChildren<NotificationPopup>()[0].DoneDisplaying();
+        Engine.RunFrames(1);
+        Assert.Equal(new[] { "B", "C" }, Shown(center));
+    }
+
+    [Fact]
+    public void AFullQueueShowsTheNewOneAndDropsTheOldest()
+    {
+        var center = Center(2, 1);
+        foreach (var text in new[] { "A", "B", "C", "D" }) NotificationCenter.Notify(text);
+        Engine.RunFrames(1);
+        Assert.Equal(new[] { "B", "D" }, Shown(center));
+
+        center.KillLatestNotification();
+        Engine.RunFrames(1);
+        Assert.Equal(new[] { "D", "C" }, Shown(center));
+    }
+
+    [Fact]
+    public void InputMapAnswersHeldPressedAndAxisQueries()
+    {
+        var map = new InputActionMap("player");
+        var fire = map.AddAction("Fire");
+        var look = map.AddAction("Look");
+        map.Enable();
+
+        fire.Press();
+        look.Set(new Vector2(0.5f, -1));
+        Assert.Equal((true, true, 1f, new Vector2(0.5f, -1)), DuringFrame(() => (map.GetButton("Fire"), map.GetButtonDown("Fire"), map.GetAxis("Fire"), map.GetVector2("Look"))));
+        // Still held a frame later, but no longer pressed; up reads the same pressed flag as down.
+        Assert.Equal((true, false, false), DuringFrame(() => (map.GetButton("Fire"), map.GetButtonDown("Fire"), map.GetButtonUp("Fire"))));
+        Assert.Throws<System.NullReferenceException>(() => map.GetButton("Jump"));
+    }
+}
