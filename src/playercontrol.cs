@@ -1,9 +1,9 @@
 using UnityEngine;
 using UnityEngine.Networking;
 
-// The player object's controller. It links the player's modules, walks the local player and carries
-// it along with the platform (ship, station) it is on, uses what the player looks at, and on the
-// server keeps the cells around the player's cell told that the player is near.
+// The player object's controller. It links the player's modules, carries the local player along
+// with the platform (ship, station) it is on, uses what the player looks at, and on the server
+// keeps the cells around the player's cell told that the player is near.
 public class playercontrol : NetworkBehaviour
 {
     // Uses the part the player looks at when activate is pressed, and keeps the part in use.
@@ -32,9 +32,11 @@ public class playercontrol : NetworkBehaviour
             }
         }
 
-        // Stops the channel the local player holds on a part.
+        // Stops the channel the player holds on a part; only a local player's channels run here.
         public void EndChannel()
         {
+            if (!pc.isLocalPlayer)
+                return;
             foreach (Activatable part in FindObjectsOfType<Activatable>())
             {
                 if (part.channelling)
@@ -70,7 +72,6 @@ public class playercontrol : NetworkBehaviour
     public bool spectating;
     public bool stabilizeCamera;
     public bool freeLookOnControlStations;
-    public float walkSpeed = 5f;
 
     Vector3 platformPosition;
     Quaternion platformRotation = Quaternion.identity;
@@ -115,15 +116,8 @@ public class playercontrol : NetworkBehaviour
             nearCellsSet = true;
             SetNearCells(nearCell, true);
         }
-        if (!isLocalPlayer)
-            return;
-        RelocateOnPlatform(true);
-        if (!movementOverride && !hpModule.dead)
-        {
-            Vector3 move = new Vector3(UniversalInput.currentInput.GetAxisRaw(UniversalControl.moveHorizontal), 0f, UniversalInput.currentInput.GetAxisRaw(UniversalControl.moveForward));
-            transform.position += transform.rotation * Vector3.ClampMagnitude(move, 1f) * walkSpeed * Time.deltaTime;
-        }
-        GetPlatformRelativePosition();
+        if (isLocalPlayer)
+            RelocateOnPlatform(true);
     }
 
     void OnDestroy()
