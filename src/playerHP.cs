@@ -42,11 +42,10 @@ public class playerHP : NetworkBehaviour
             deaths++;
             pc.inventory.dropAll();
             pc.cmds.ToggleVisibility(false);
-            shipManager home = pc.homeShip ? pc.homeShip : pc.originalHomeShip;
             if (!orbitNextDeath)
                 InitiateRespawn();
-            else if (home)
-                pc.camCon.OrbitTarget(home.transform, 50f, 1f);
+            else if (pc.originalHomeShip)
+                pc.camCon.OrbitTarget(pc.originalHomeShip.transform, 50f, 1f);
         }
     }
 
@@ -88,7 +87,10 @@ public class playerHP : NetworkBehaviour
             foreach (reconPod r in home.sProps.reconPods)
             {
                 if (!r.busy)
+                {
                     pod = r;
+                    break;
+                }
             }
         }
         if (pod)
