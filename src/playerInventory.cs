@@ -38,6 +38,11 @@ public class playerInventory : MonoBehaviour
         return id >= 0 && id < toolPrefabs.Length && !tools.Exists(t => t.toolID == id);
     }
 
+    public GameObject pickUpTool(Tool tool)
+    {
+        return pickUpTool((int)tool);
+    }
+
     public GameObject pickUpTool(int id)
     {
         if (!CanPickUpTool(id))

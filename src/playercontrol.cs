@@ -6,13 +6,15 @@ using UnityEngine.Networking;
 // keeps the cells around the player's cell told that the player is near.
 public class playercontrol : NetworkBehaviour
 {
-    // Uses the part the player looks at when activate is pressed, and keeps the part in use.
+    // Uses the part the player looks at when activate is pressed; a channel started so lasts while
+    // the key is held. activePart is the part in use (a station mounted).
     public class Brain : MonoBehaviour
     {
         public GameObject activePart;
         public float reach = 3f;
         public int useMask = -1;
         playercontrol pc;
+        Activatable held;
 
         void Awake()
         {
@@ -21,27 +23,27 @@ public class playercontrol : NetworkBehaviour
 
         void Update()
         {
-            if (!pc.isLocalPlayer || pc.movementOverride || pc.hpModule.dead || !UniversalInput.currentInput.GetButtonDown(UniversalControl.activate))
+            if (!pc.isLocalPlayer)
+                return;
+            if (held && held.channelling && !UniversalInput.currentInput.GetButton(UniversalControl.activate))
+                EndChannel();
+            if (pc.movementOverride || pc.hpModule.dead || !UniversalInput.currentInput.GetButtonDown(UniversalControl.activate))
                 return;
             Transform eye = pc.camCon.transform;
             if (Physics.Raycast(new Ray(eye.position, eye.forward), out RaycastHit hit, reach, useMask))
             {
                 Activatable part = hit.collider.GetComponent<Activatable>();
-                if (part)
-                    part.TryActivate(pc);
+                if (part && part.TryActivate(pc) && part.channelling)
+                    held = part;
             }
         }
 
         // Stops the channel the player holds on a part; only a local player's channels run here.
         public void EndChannel()
         {
-            if (!pc.isLocalPlayer)
-                return;
-            foreach (Activatable part in FindObjectsOfType<Activatable>())
-            {
-                if (part.channelling)
-                    part.ActivateAbortion(pc);
-            }
+            held = null;
+            if (pc.isLocalPlayer && Activatable.localChannel)
+                Activatable.localChannel.StopChannel();
         }
     }
 
