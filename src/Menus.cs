@@ -1,0 +1,2 @@
+// The expedition menus DMTeamManager.EMShowMenu opens.
+public enum Menus { PivotalGear }
