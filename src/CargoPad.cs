@@ -93,7 +93,8 @@ public class CargoPad : Activatable
 
     private void HoldInSlot(int i)
     {
-        Cargo[i].transform.SetPositionAndRotation(slots[i].position, slots[i].rotation);
+        Cargo[i].transform.position = slots[i].position;
+        Cargo[i].transform.rotation = slots[i].rotation;
     }
 
     private void LateUpdate()

@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Networking;
@@ -72,7 +73,6 @@ public class Contracts
         public Contract contract;
         public int goal = 1;
         protected int progress;
-        private CellData watched;
 
         public int GetProgress()
         {
@@ -117,18 +117,23 @@ public class Contracts
         /// <summary>Server: the encounter starts when a crew ship is in (or enters) the cell.</summary>
         protected void WatchCell(Vector2Int cell)
         {
-            if (!NetworkServer.active)
-                return;
-            watched = CellManager.cellManager.GetCellData(cell);
-            foreach (shipManager sm in watched.shipsInCell)
+            if (NetworkServer.active)
+                CellManager.cellManager.StartCoroutine(Watch(CellManager.cellManager.GetCellData(cell)));
+        }
+
+        private IEnumerator Watch(CellData cd)
+        {
+            // A frame later the contract is in the crew's inventories, so progress can reach them.
+            yield return null;
+            foreach (shipManager sm in cd.shipsInCell)
             {
                 if (sm.team == contract.team.teamNumber)
                 {
                     Arrived(sm);
-                    return;
+                    yield break;
                 }
             }
-            watched.shipEnteredCellEvent += Entered;
+            cd.shipEnteredCellEvent += Entered;
         }
 
         private void Entered(CellData cd, shipManager sm)
