@@ -11,6 +11,18 @@ public class CargoPad : Activatable
 
     private CargoParcel[] Cargo => cargo ?? (cargo = new CargoParcel[slots.Length]);
 
+    private void Start()
+    {
+        // A ship snapshot lists each stored parcel (entry 8), so joining players fill the pad.
+        GetComponent<shipPart>().syncState += SyncState;
+    }
+
+    private void SyncState(shipPart.BuildableSyncMessage syncMessage)
+    {
+        foreach (CargoParcel p in Cargo)
+            if (p) syncMessage.AddEntry(sp.partNum, 8, (uint)p.id);
+    }
+
     public int GetCapacity()
     {
         return slots.Length;
