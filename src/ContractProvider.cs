@@ -65,10 +65,8 @@ public class ContractProvider : MonoBehaviour
             Contracts.QuickContract q = ac.contractData;
             if (ac.IsAvailable() && q.seed == taken.seed && q.contractType == taken.contractType && q.difficulty == taken.difficulty)
             {
-                if (ac.hideOnSelect)
-                    q.contractType = -1;
-                else
-                    ac.contractData = Contracts.NextContract(q);
+                // The taken contract itself is left as it was: on a host it is the one being built.
+                ac.contractData = ac.hideOnSelect ? new Contracts.QuickContract { contractType = -1 } : Contracts.NextContract(q);
                 return true;
             }
         }
