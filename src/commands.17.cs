@@ -3417,4 +3417,251 @@ public partial class commands : NetworkBehaviour
         else
             ((commands)obj).RpcMountRideable(reader.ReadGameObject(), (ushort)reader.ReadPackedUInt32());
     }
+
+    public void CallRpcSetSynthesizerController(GameObject ship)
+    {
+        if (!NetworkServer.active)
+        {
+            Debug.LogError("RPC Function RpcSetSynthesizerController called on client.");
+            return;
+        }
+        NetworkWriter writer = new NetworkWriter();
+        writer.Write((short)0);
+        writer.Write((short)2);
+        writer.WritePackedUInt32((uint)kRpcRpcSetSynthesizerController);
+        writer.Write(GetComponent<NetworkIdentity>().netId);
+        writer.Write(ship);
+        SendRPCInternal(writer, 0, "RpcSetSynthesizerController");
+    }
+
+    public void CallRpcSetActiveSynthesizer(int x, int y, float t)
+    {
+        if (!NetworkServer.active)
+        {
+            Debug.LogError("RPC Function RpcSetActiveSynthesizer called on client.");
+            return;
+        }
+        NetworkWriter writer = new NetworkWriter();
+        writer.Write((short)0);
+        writer.Write((short)2);
+        writer.WritePackedUInt32((uint)kRpcRpcSetActiveSynthesizer);
+        writer.Write(GetComponent<NetworkIdentity>().netId);
+        writer.WritePackedUInt32((uint)x);
+        writer.WritePackedUInt32((uint)y);
+        writer.Write(t);
+        SendRPCInternal(writer, 0, "RpcSetActiveSynthesizer");
+    }
+
+    public void CallRpcStartSiege(int x, int y, int startedByTeam, int wave, GameObject fort, ushort p)
+    {
+        if (!NetworkServer.active)
+        {
+            Debug.LogError("RPC Function RpcStartSiege called on client.");
+            return;
+        }
+        NetworkWriter writer = new NetworkWriter();
+        writer.Write((short)0);
+        writer.Write((short)2);
+        writer.WritePackedUInt32((uint)kRpcRpcStartSiege);
+        writer.Write(GetComponent<NetworkIdentity>().netId);
+        writer.WritePackedUInt32((uint)x);
+        writer.WritePackedUInt32((uint)y);
+        writer.WritePackedUInt32((uint)startedByTeam);
+        writer.WritePackedUInt32((uint)wave);
+        writer.Write(fort);
+        writer.WritePackedUInt32((uint)p);
+        SendRPCInternal(writer, 0, "RpcStartSiege");
+    }
+
+    public void CallRpcShipDestroyedReward(int bounty, GameObject sm, int special)
+    {
+        if (!NetworkServer.active)
+        {
+            Debug.LogError("RPC Function RpcShipDestroyedReward called on client.");
+            return;
+        }
+        NetworkWriter writer = new NetworkWriter();
+        writer.Write((short)0);
+        writer.Write((short)2);
+        writer.WritePackedUInt32((uint)kRpcRpcShipDestroyedReward);
+        writer.Write(GetComponent<NetworkIdentity>().netId);
+        writer.WritePackedUInt32((uint)bounty);
+        writer.Write(sm);
+        writer.WritePackedUInt32((uint)special);
+        SendRPCInternal(writer, 0, "RpcShipDestroyedReward");
+    }
+
+    public void CallRpcSetPlayerTeam(GameObject player, GameObject lobbyPlayer, int team, int crew, bool captain, bool mod, int[] cosmetics, string alias, ulong clanID)
+    {
+        if (!NetworkServer.active)
+        {
+            Debug.LogError("RPC Function RpcSetPlayerTeam called on client.");
+            return;
+        }
+        NetworkWriter writer = new NetworkWriter();
+        writer.Write((short)0);
+        writer.Write((short)2);
+        writer.WritePackedUInt32((uint)kRpcRpcSetPlayerTeam);
+        writer.Write(GetComponent<NetworkIdentity>().netId);
+        writer.Write(player);
+        writer.Write(lobbyPlayer);
+        writer.WritePackedUInt32((uint)team);
+        writer.WritePackedUInt32((uint)crew);
+        writer.Write(captain);
+        writer.Write(mod);
+        GeneratedNetworkCode._WriteArrayInt32_None(writer, cosmetics);
+        writer.Write(alias);
+        writer.WritePackedUInt64(clanID);
+        SendRPCInternal(writer, 0, "RpcSetPlayerTeam");
+    }
+
+    public void CallRpcSendRivalLocationPing(Vector3 p)
+    {
+        if (!NetworkServer.active)
+        {
+            Debug.LogError("RPC Function RpcSendRivalLocationPing called on client.");
+            return;
+        }
+        NetworkWriter writer = new NetworkWriter();
+        writer.Write((short)0);
+        writer.Write((short)2);
+        writer.WritePackedUInt32((uint)kRpcRpcSendRivalLocationPing);
+        writer.Write(GetComponent<NetworkIdentity>().netId);
+        writer.Write(p);
+        SendRPCInternal(writer, 0, "RpcSendRivalLocationPing");
+    }
+
+    public void CallRpcMountRideable(GameObject ship, ushort p)
+    {
+        if (!NetworkServer.active)
+        {
+            Debug.LogError("RPC Function RpcMountRideable called on client.");
+            return;
+        }
+        NetworkWriter writer = new NetworkWriter();
+        writer.Write((short)0);
+        writer.Write((short)2);
+        writer.WritePackedUInt32((uint)kRpcRpcMountRideable);
+        writer.Write(GetComponent<NetworkIdentity>().netId);
+        writer.Write(ship);
+        writer.WritePackedUInt32((uint)p);
+        SendRPCInternal(writer, 0, "RpcMountRideable");
+    }
+
+    public void CallRpcFinishSiegeWave(GameObject fort, ushort p, int waveCompleted)
+    {
+        if (!NetworkServer.active)
+        {
+            Debug.LogError("RPC Function RpcFinishSiegeWave called on client.");
+            return;
+        }
+        NetworkWriter writer = new NetworkWriter();
+        writer.Write((short)0);
+        writer.Write((short)2);
+        writer.WritePackedUInt32((uint)kRpcRpcFinishSiegeWave);
+        writer.Write(GetComponent<NetworkIdentity>().netId);
+        writer.Write(fort);
+        writer.WritePackedUInt32((uint)p);
+        writer.WritePackedUInt32((uint)waveCompleted);
+        SendRPCInternal(writer, 0, "RpcFinishSiegeWave");
+    }
+
+    public void CallRpcEndRace(int winner)
+    {
+        if (!NetworkServer.active)
+        {
+            Debug.LogError("RPC Function RpcEndRace called on client.");
+            return;
+        }
+        NetworkWriter writer = new NetworkWriter();
+        writer.Write((short)0);
+        writer.Write((short)2);
+        writer.WritePackedUInt32((uint)kRpcRpcEndRace);
+        writer.Write(GetComponent<NetworkIdentity>().netId);
+        writer.WritePackedUInt32((uint)winner);
+        SendRPCInternal(writer, 0, "RpcEndRace");
+    }
+
+    public void CallRpcDeactivateSynthesizer(int x, int y)
+    {
+        if (!NetworkServer.active)
+        {
+            Debug.LogError("RPC Function RpcDeactivateSynthesizer called on client.");
+            return;
+        }
+        NetworkWriter writer = new NetworkWriter();
+        writer.Write((short)0);
+        writer.Write((short)2);
+        writer.WritePackedUInt32((uint)kRpcRpcDeactivateSynthesizer);
+        writer.Write(GetComponent<NetworkIdentity>().netId);
+        writer.WritePackedUInt32((uint)x);
+        writer.WritePackedUInt32((uint)y);
+        SendRPCInternal(writer, 0, "RpcDeactivateSynthesizer");
+    }
+
+    public void CallCmdSendLockRequest(bool s)
+    {
+        if (!NetworkClient.active)
+        {
+            Debug.LogError("Command function CmdSendLockRequest called on server.");
+            return;
+        }
+        if (isServer)
+        {
+            CmdSendLockRequest(s);
+            return;
+        }
+        NetworkWriter writer = new NetworkWriter();
+        writer.Write((short)0);
+        writer.Write((short)5);
+        writer.WritePackedUInt32((uint)kCmdCmdSendLockRequest);
+        writer.Write(GetComponent<NetworkIdentity>().netId);
+        writer.Write(s);
+        SendCommandInternal(writer, 0, "CmdSendLockRequest");
+    }
+
+    public void CallCmdRequestRedeploy(int region)
+    {
+        if (!NetworkClient.active)
+        {
+            Debug.LogError("Command function CmdRequestRedeploy called on server.");
+            return;
+        }
+        if (isServer)
+        {
+            CmdRequestRedeploy(region);
+            return;
+        }
+        NetworkWriter writer = new NetworkWriter();
+        writer.Write((short)0);
+        writer.Write((short)5);
+        writer.WritePackedUInt32((uint)kCmdCmdRequestRedeploy);
+        writer.Write(GetComponent<NetworkIdentity>().netId);
+        writer.WritePackedUInt32((uint)region);
+        SendCommandInternal(writer, 0, "CmdRequestRedeploy");
+    }
+
+    public void CallCmdRequestContract(Contracts.QuickContract baseContract, GameObject ship)
+    {
+        if (!NetworkClient.active)
+        {
+            Debug.LogError("Command function CmdRequestContract called on server.");
+            return;
+        }
+        if (isServer)
+        {
+            CmdRequestContract(baseContract, ship);
+            return;
+        }
+        NetworkWriter writer = new NetworkWriter();
+        writer.Write((short)0);
+        writer.Write((short)5);
+        writer.WritePackedUInt32((uint)kCmdCmdRequestContract);
+        writer.Write(GetComponent<NetworkIdentity>().netId);
+        GeneratedNetworkCode._WriteQuickContract_Contracts(writer, baseContract);
+        writer.Write(ship);
+        SendCommandInternal(writer, 0, "CmdRequestContract");
+    }
+
+    public void CallRpcSyncBuff(GameObject ship, float damageMult, syncEffects.ShipBuffEffects effect, float hpMult) => CallRpcSyncBuff(ship, damageMult, (int)effect, hpMult);
 }

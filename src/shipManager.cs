@@ -107,7 +107,7 @@ public class shipManager : NetworkBehaviour
 
     [NonSerialized] public float dmgBuff = 1f;
     [NonSerialized] public float hpBuff = 1f;
-    [NonSerialized] public int buffEffect;
+    [NonSerialized] public syncEffects.ShipBuffEffects buffEffect;
     private float appliedHpBuff = 1f;
     public float accuracyMultiplier = 1f;
     [NonSerialized] public int firepower;
@@ -870,7 +870,7 @@ public class shipManager : NetworkBehaviour
     public void ApplyBuffClient(float damageMult, int effect, float hpMult)
     {
         dmgBuff = damageMult;
-        buffEffect = effect;
+        buffEffect = (syncEffects.ShipBuffEffects)effect;
         hpBuff = hpMult;
         if (done)
         {

@@ -33,4 +33,4 @@ namespace Unity.Jobs
 	public struct JobHandle { }
 }
 
-namespace UnityEngine.Jobs { }
+namespace UnityEngine.Jobs { internal static class NamespaceAnchor { } }

@@ -260,4 +260,4 @@ namespace UnityEngine.Rendering
 	public enum ShadowCastingMode { Off, On, TwoSided, ShadowsOnly }
 }
 
-namespace UnityEngine.Experimental.Rendering { }
+namespace UnityEngine.Experimental.Rendering { internal static class NamespaceAnchor { } }
