@@ -90,6 +90,10 @@ public static class AirshipGenerator
     private static IEnumerator Build(shipManager sm, SaveData3 save)
     {
         Transform t = sm.transform;
+        // The parts wait in an inactive holder, so that none runs before the ship initializes them all.
+        Transform holder = new GameObject("Parts").transform;
+        holder.gameObject.SetActive(false);
+        holder.SetParent(t, false);
         shipPart[] parts = sm.sProps.parts = new shipPart[save.objID.Length];
         for (int i = 0; i < parts.Length; i++)
         {
@@ -100,7 +104,7 @@ public static class AirshipGenerator
             }
             GameObject buildPart = buildPrefabs.bpf.prefabs[save.objID[i]];
             cubeProps cp = buildPart.GetComponent<cubeProps>();
-            shipPart sp = Object.Instantiate(cp.battlePF, t.TransformPoint(save.position[i]), t.rotation * save.rotation[i], t).GetComponent<shipPart>();
+            shipPart sp = Object.Instantiate(cp.battlePF, t.TransformPoint(save.position[i]), t.rotation * save.rotation[i], holder).GetComponent<shipPart>();
             sp.sm = sm;
             sp.partNum = (ushort)i;
             sp.groupNum = save.groupNum[i];
@@ -113,7 +117,9 @@ public static class AirshipGenerator
         for (int i = 0; i < parts.Length; i++)
         {
             parts[i].props.neighbors = Neighbors(save, i).ToArray();
+            parts[i].transform.SetParent(t, true);
         }
+        Object.Destroy(holder.gameObject);
         sm.FinishBuild();
     }
 

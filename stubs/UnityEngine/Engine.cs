@@ -158,13 +158,16 @@ namespace UnityEngine
 		internal static void Register(GameObject go) { if (!go.isAsset) objects.Add(go); }
 		internal static IEnumerable<Object> Find(Type type, bool includeInactive)
 		{
-			foreach (var go in objects.ToArray())
+			// The matches are taken before any is handed out; the active test only for objects that have one.
+			var found = new List<Object>();
+			foreach (var go in objects)
 			{
-				if (go.destroyed || go.isAsset || (!includeInactive && !go.activeInHierarchy)) continue;
-				if (type == typeof(GameObject)) { yield return go; continue; }
-				foreach (var c in go.components.ToArray())
-					if (type.IsInstanceOfType(c) && !c.destroyed) yield return c;
+				if (go.destroyed || go.isAsset) continue;
+				if (type == typeof(GameObject)) { if (includeInactive || go.activeInHierarchy) found.Add(go); continue; }
+				foreach (var c in go.components)
+					if (type.IsInstanceOfType(c) && !c.destroyed && (includeInactive || go.activeInHierarchy)) found.Add(c);
 			}
+			return found;
 		}
 		internal static void Added(Component c)
 		{
@@ -415,12 +418,13 @@ namespace UnityEngine
 				|| t.Assembly == engineAssembly && !typeof(Delegate).IsAssignableFrom(t) && !t.IsInterface
 				|| t.IsDefined(typeof(SerializableAttribute), false) && !t.IsAbstract && !t.IsGenericType && !typeof(Delegate).IsAssignableFrom(t);
 		}
-		// Unity's serializer never leaves an array, list or serializable class null, so neither does a copy.
+		// Unity's serializer never leaves a string, array, list or serializable class null, so neither does a copy.
 		static object CopyValue(object v, Type declared, Dictionary<object, object> map, int depth)
 		{
 			if (v == null && depth <= 7 && SerializableType(declared))
 			{
-				if (declared.IsArray) v = Array.CreateInstance(declared.GetElementType(), 0);
+				if (declared == typeof(string)) v = "";
+				else if (declared.IsArray) v = Array.CreateInstance(declared.GetElementType(), 0);
 				else if (declared.IsGenericType && declared.GetGenericTypeDefinition() == typeof(List<>)) v = Activator.CreateInstance(declared);
 				else if (declared.IsClass && declared.IsDefined(typeof(SerializableAttribute), false) && !typeof(Object).IsAssignableFrom(declared))
 					v = declared.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null ? Activator.CreateInstance(declared, true) : RuntimeHelpers.GetUninitializedObject(declared);

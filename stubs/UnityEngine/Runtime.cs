@@ -161,10 +161,13 @@ namespace UnityEngine.SceneManagement
 			return op;
 		}
 		internal static void Activate(int index) { previous = active; active = new Scene { index = index }; }
+		// A handler that throws is logged, as Unity does, and the others still run.
 		internal static void RaiseLoaded()
 		{
-			activeSceneChanged?.Invoke(previous, active);
-			sceneLoaded?.Invoke(active, LoadSceneMode.Single);
+			foreach (var h in activeSceneChanged?.GetInvocationList() ?? new Delegate[0])
+				try { ((Action<Scene, Scene>)h)(previous, active); } catch (Exception ex) { Engine.LogException(ex); }
+			foreach (var h in sceneLoaded?.GetInvocationList() ?? new Delegate[0])
+				try { ((Action<Scene, LoadSceneMode>)h)(active, LoadSceneMode.Single); } catch (Exception ex) { Engine.LogException(ex); }
 		}
 		internal static void Reset() { active = new Scene { index = -1 }; activeSceneChanged = null; sceneLoaded = null; }
 	}

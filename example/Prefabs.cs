@@ -1,0 +1,308 @@
+using UnityEngine;
+using UnityEngine.Networking;
+
+// The assets the game's code loads or instantiates, as the editor would have made them: the ship
+// parts (build part with its cubeProps, battle prefab with its part scripts), the ship root
+// "ShipBase", the players, the cargo table, the map and its cells.
+public static class Prefabs
+{
+    // Part ids: the index in buildPrefabs.prefabs and SaveData3.objID.
+    public const int Helm = 0, Hull = 1, Balloon = 2, Ballast = 3, Propellor = 4, EngineBlock = 5, Capacitor = 6, Cannon = 7, Mount = 8, Door = 9;
+    public const string Map = "Maps/Test Expedition";
+    public const int MapSize = 12;
+    public static readonly Vector2Int[] Islands = { new Vector2Int(0, 0), new Vector2Int(1, 0), new Vector2Int(0, 1), new Vector2Int(1, 1) };
+
+    static GameObject[] parts;
+
+    // Registers what Resources.Load finds (ship root, cargo table, the map and its cells); call
+    // once after Engine.Reset.
+    public static void Register()
+    {
+        parts = null;
+        Engine.RegisterResource(AirshipGenerator.shipBase, ShipBase());
+        Engine.RegisterResource("CargoDatas", CargoDatas());
+        Engine.RegisterResource(Map, ExpeditionMap());
+    }
+
+    // The hangar's and the battle's part table (a scene object, as buildPrefabs is in each scene).
+    public static buildPrefabs BuildPrefabs()
+    {
+        GameObject go = new GameObject("Build Prefabs");
+        go.SetActive(false);
+        buildPrefabs bpf = go.AddComponent<buildPrefabs>();
+        bpf.prefabs = Parts();
+        Engine.Set(bpf, "resourceStockpileCaps", new[] { 9999, 9999, 9999, 9999, 9999 });
+        Engine.Set(bpf, "resourceCostDeductions", new int[0]);
+        Engine.Set(bpf, "deliverableCargo", new[] { CargoParcel.CargoItem.wood, CargoParcel.CargoItem.food });
+        Engine.Set(bpf, "rewardCargo", new[] { CargoParcel.CargoItem.gold });
+        Engine.Set(bpf, "cargoShipCargo", new[] { CargoParcel.CargoItem.supplies, CargoParcel.CargoItem.wood });
+        Engine.Set(bpf, "smugglingCargo", new[] { CargoParcel.CargoItem.driedapples });
+        go.SetActive(true);
+        return bpf;
+    }
+
+    public static GameObject[] Parts()
+    {
+        if (parts != null)
+            return parts;
+        parts = new GameObject[10];
+        cubeProps cp = Part(Helm, "Helm", 200, 0.5f, typeof(controlStation));
+        cp.controlStation = true;
+        controlStation helm = cp.battlePF.GetComponent<controlStation>();
+        helm.wheel = Child(helm.gameObject, "Wheel", Vector3.zero);
+        Engine.Set(helm, "windDirectionIndicator", Child(helm.gameObject, "Wind Arrow", Vector3.zero));
+        helm.a = helm.gameObject.AddComponent<Animator>();
+        Engine.Set(helm, "wheelAnim", helm.wheel.gameObject.AddComponent<Animator>());
+        Part(Hull, "Hull Block", 300, 1f);
+
+        cp = Part(Balloon, "Balloon", 150, 0.3f, typeof(balloon));
+        cp.isBalloon = true;
+        balloon bl = cp.battlePF.GetComponent<balloon>();
+        bl.partData = bl.GetComponent<shipPart>();
+        bl.lift = 8;
+        bl.centerOfLift = Vector3.up;
+        Engine.Set(bl, "dragCoefficient", 1000f);
+
+        Part(Ballast, "Ballast", 150, 0.5f, typeof(ballast)).battlePF.GetComponent<ballast>().lift = 2;
+
+        cp = Part(Propellor, "Propellor", 100, 0.4f, typeof(propellor));
+        cp.pressureDraw = 10;
+        propellor p = cp.battlePF.GetComponent<propellor>();
+        p.partData = p.GetComponent<shipPart>();
+        p.thrustDirection = Vector3.forward;
+        Engine.Set(p, "propBladeTransform", Child(p.gameObject, "Blades", Vector3.zero));
+        Engine.Set(p, "thrustForce", 5);
+        Engine.Set(p, "pressureDraw", 10);
+
+        cp = Part(EngineBlock, "Engine", 250, 1.5f, typeof(engine));
+        cp.pressure = 40;
+        engine e = cp.battlePF.GetComponent<engine>();
+        e.partData = e.GetComponent<shipPart>();
+        Engine.Set(e, "exhaustPoint", Child(e.gameObject, "Exhaust", Vector3.zero));
+
+        cp = Part(Capacitor, "Capacitor", 150, 0.5f, typeof(Capacitor));
+        Capacitor c = cp.battlePF.GetComponent<Capacitor>();
+        c.partData = c.GetComponent<shipPart>();
+        c.pressureMax = 100;
+
+        cp = Part(Cannon, "Fixed Cannon", 200, 0.8f, typeof(fixedCannon));
+        cp.firepower = 100;
+        fixedCannon fc = cp.battlePF.GetComponent<fixedCannon>();
+        fc.sp = fc.GetComponent<shipPart>();
+        fc.barrel = Child(fc.gameObject, "Barrel", Vector3.zero).gameObject;
+        fc.projSpawnPosition = Child(fc.barrel, "Muzzle", Vector3.zero);
+        fc.pArray = new[] { Child(fc.gameObject, "Shell", Vector3.zero).gameObject.AddComponent<projectile>() };
+        Engine.Set(fc, "a", fc.gameObject.AddComponent<Animator>());
+        var reload = new RuntimeAnimatorController();
+        reload.behaviours.Add(ScriptableObject.CreateInstance<SMReload>());
+        reload.behaviours.Add(ScriptableObject.CreateInstance<SMDrainMag>());
+        fc.GetComponent<Animator>().runtimeAnimatorController = reload;
+
+        cp = Part(Mount, "Turnable Mount", 200, 0.8f, typeof(Turnable));
+        Turnable t = cp.battlePF.GetComponent<Turnable>();
+        t.channelled = true;
+        Transform turn = Child(t.gameObject, "Turn", Vector3.zero), tilt = Child(turn.gameObject, "Tilt", Vector3.zero);
+        Engine.Set(t, "turnTransform", turn);
+        Engine.Set(t, "turnTransform0", Child(t.gameObject, "Turn Left", new Vector3(0f, -90f, 0f)));
+        Engine.Set(t, "turnTransform1", Child(t.gameObject, "Turn Right", new Vector3(0f, 90f, 0f)));
+        Engine.Set(t, "tiltTransform", tilt);
+        Engine.Set(t, "tiltTransform0", Child(turn.gameObject, "Tilt Down", new Vector3(10f, 0f, 0f)));
+        Engine.Set(t, "tiltTransform1", Child(turn.gameObject, "Tilt Up", new Vector3(-30f, 0f, 0f)));
+
+        Door door = Part(Door, "Door", 100, 0.2f, typeof(Door)).battlePF.GetComponent<Door>();
+        door.a = door.gameObject.AddComponent<Animator>();
+        return parts;
+    }
+
+    // A build part and its battle prefab: shipPart plus the part's own script.
+    static cubeProps Part(int id, string name, float hp, float mass, System.Type script = null)
+    {
+        GameObject battle = Engine.Prefab(name, typeof(BoxCollider), typeof(shipPart));
+        if (script != null)
+            battle.AddComponent(script);
+        cubeProps cp = Engine.Prefab(name, typeof(cubeProps)).GetComponent<cubeProps>();
+        cp.cubeName = name;
+        cp.objID = id;
+        cp.maxHp = hp;
+        cp.mass = mass;
+        cp.battlePF = battle;
+        cp.allowed = new allowForPart();
+        cp.partCost = new cubeProps.PartCost(CargoParcel.CargoItem.wood, (int)(mass * 10));
+        parts[id] = cp.gameObject;
+        return cp;
+    }
+
+    static Transform Child(GameObject parent, string name, Vector3 euler)
+    {
+        Transform t = Engine.Prefab(name).transform;
+        t.SetParent(parent.transform, false);
+        t.localEulerAngles = euler;
+        return t;
+    }
+
+    // The ship root AirshipGenerator instantiates for every ship.
+    static GameObject ShipBase()
+    {
+        GameObject ship = Engine.Prefab("ShipBase", typeof(Rigidbody), typeof(NetworkIdentity), typeof(CellTransform), typeof(shipProps), typeof(syncPos), typeof(shipManager));
+        ship.GetComponent<NetworkIdentity>().localPlayerAuthority = true;
+        shipManager sm = ship.GetComponent<shipManager>();
+        sm.propSpin = ship.AddComponent<AudioSource>();
+        sm.autoRepairSound = ship.AddComponent<AudioSource>();
+        sm.engineDestroyedSound = ship.AddComponent<AudioSource>();
+        sm.universalPartMaterial = new Material(Shader.Find("Standard"));
+        return ship;
+    }
+
+    // A small airship: helm on a hull deck with balloons, ballast, propellors, an engine, a
+    // capacitor, a cannon each side, a turnable mount and a door.
+    public static SaveData3 SmallShip()
+    {
+        var ids = new System.Collections.Generic.List<int>();
+        var pos = new System.Collections.Generic.List<Vector3>();
+        void Add(int id, float x, float y, float z) { ids.Add(id); pos.Add(new Vector3(x, y, z)); }
+        for (int x = -1; x <= 1; x++)
+            for (int z = -2; z <= 2; z++)
+                Add(Hull, x, 0, z);
+        Add(Helm, 0, 1, -2);
+        Add(Balloon, -1, 1, 0); Add(Balloon, 1, 1, 0); Add(Balloon, 0, 1, 1);
+        Add(Ballast, 0, 1, 0);
+        Add(Propellor, -1, 1, -2); Add(Propellor, 1, 1, -2);
+        Add(EngineBlock, 0, 1, -1);
+        Add(Capacitor, -1, 1, -1);
+        Add(Cannon, -2, 0, 0); Add(Cannon, 2, 0, 0);
+        Add(Mount, 0, 1, 2);
+        Add(Door, 1, 1, -1);
+        return new SaveData3
+        {
+            objID = ids.ToArray(),
+            position = pos.ToArray(),
+            rotation = pos.ConvertAll(_ => Quaternion.identity).ToArray(),
+            groupNum = ids.ConvertAll(id => id == Cannon ? 0 : -1).ToArray()
+        };
+    }
+
+    // The player's game object, as the lobby manager's game player prefab: commands with its
+    // private and auxiliary channel prefabs, control, hp, inventory, position sync and brain, a
+    // camera and a third-person model.
+    public static GameObject Player()
+    {
+        GameObject player = Engine.Prefab("Player", typeof(NetworkIdentity), typeof(CellTransform), typeof(commands), typeof(playerHP),
+            typeof(playerInventory), typeof(syncPlayerPos), typeof(playercontrol), typeof(playercontrol.Brain), typeof(playercontrol.FirstPersonArms));
+        player.tag = "Player";
+        player.GetComponent<NetworkIdentity>().localPlayerAuthority = true;
+        commands c = player.GetComponent<commands>();
+        c.onlyThisUserPrefab = Engine.Prefab("Solo Commands", typeof(NetworkIdentity), typeof(commands), typeof(NetworkIdentitySolo));
+        c.auxiliaryCommandsPrefab = Engine.Prefab("Auxiliary Commands", typeof(NetworkIdentity), typeof(commands));
+        c.auxiliaryCommandsPrefab.GetComponent<commands>().auxiliary = true;
+        c.positionSync = player.GetComponent<syncPlayerPos>();
+        playercontrol pc = player.GetComponent<playercontrol>();
+        pc.fpam = player.GetComponent<playercontrol.FirstPersonArms>();
+
+        GameObject eye = Engine.Prefab("Camera", typeof(Camera), typeof(cameraControl));
+        eye.transform.SetParent(player.transform, false);
+        pc.camCon = eye.GetComponent<cameraControl>();
+        pc.camCon.pc = pc;
+        pc.cam = eye.GetComponent<Camera>();
+
+        GameObject model = Engine.Prefab("Model", typeof(Animator), typeof(thirdPersonAnimationManager));
+        model.transform.SetParent(player.transform, false);
+        pc.tpam = model.GetComponent<thirdPersonAnimationManager>();
+        pc.tpam.anim = model.GetComponent<Animator>();
+        pc.tpam.model = model;
+
+        GameObject hand = Engine.Prefab("Hand");
+        hand.transform.SetParent(player.transform, false);
+        player.GetComponent<playerInventory>().hand = hand.transform;
+        return player;
+    }
+
+    // A player in the lobby, as the lobby manager's lobby player prefab.
+    public static NetworkLobbyPlayer LobbyPlayer()
+    {
+        GameObject lp = Engine.Prefab("Lobby Player", typeof(NetworkIdentity), typeof(NetworkLobbyPlayer), typeof(lobbyPlayerManager));
+        lp.tag = "Player";
+        lp.GetComponent<NetworkIdentity>().localPlayerAuthority = true;
+        return lp.GetComponent<NetworkLobbyPlayer>();
+    }
+
+    // One parcel prefab per cargo item; the first five are the stockpile's resources.
+    static CargoParcel.CargoDatabase CargoDatas()
+    {
+        var db = ScriptableObject.CreateInstance<CargoParcel.CargoDatabase>();
+        string[] names = System.Enum.GetNames(typeof(CargoParcel.CargoItem));
+        db.cargoDatas = new CargoParcel.CargoData[names.Length];
+        for (int i = 0; i < names.Length; i++)
+            db.cargoDatas[i] = new CargoParcel.CargoData
+            {
+                cargoName = names[i],
+                prefab = Engine.Prefab("Parcel " + names[i], typeof(BoxCollider), typeof(CargoParcel)),
+                givesResource = (CargoParcel.CargoItem)(i < 5 ? i : 0),
+                capacity = 10,
+                goldValue = 5 + i
+            };
+        db.acquireableCargoCount = 5;
+        return db;
+    }
+
+    // The expedition map on the cell grid (12 cells a side, as CellManager.CellOnMap counts it): four
+    // islands under "Cells/<name>" near the corner, one spawn region per island row.
+    static GameObject ExpeditionMap()
+    {
+        ExpeditionMapData md = Engine.Prefab("Test Expedition", typeof(ExpeditionMapData)).GetComponent<ExpeditionMapData>();
+        md.metersAcross = MapSize * 1024f;
+        md.allowEdgeExtraction = true;
+        md.cellManager = CellManagerPrefab();
+        md.regionalSpawnLocations = new ExpeditionMapData.SpawnRegion[2];
+        for (int y = 0; y < 2; y++)
+            md.regionalSpawnLocations[y] = new ExpeditionMapData.SpawnRegion
+            {
+                regionName = "Row " + y,
+                redployLocations = new[] { new ExpeditionMapData.ShipSpawnLocation { cell = new Vector2Int(0, y), subLocation = new Vector3(100f, 150f, 100f) } }
+            };
+        md.fortSpawnLocations = new[] { new ExpeditionMapData.ShipSpawnLocation { cell = new Vector2Int(1, 1), subLocation = new Vector3(0f, 50f, 0f), safeForLand = true } };
+        return md.gameObject;
+    }
+
+    static GameObject CellManagerPrefab()
+    {
+        CellManager cm = Engine.Prefab("Cell Manager", typeof(CellManager)).GetComponent<CellManager>();
+        cm.cellSize = 1024f;
+        cm.mapSize = MapSize;
+        cm.cellsOnMap = new CellData[Islands.Length];
+        cm.cellAddresses = new string[Islands.Length];
+        cm.influenceMapDisplayPrefab = InfluenceDisplay();
+        cm.mapMarkerPrefab = Engine.Prefab("Map Marker", typeof(SpriteRenderer), typeof(Note));
+        for (int i = 0; i < Islands.Length; i++)
+        {
+            CellData cd = Engine.Prefab("Island " + Islands[i], typeof(CellTransform), typeof(CellData)).GetComponent<CellData>();
+            cd.location = Islands[i];
+            cd.cellName = "Island " + Islands[i].x + " " + Islands[i].y;
+            cd.seed = i + 1;
+            cd.lc = Child(cd.gameObject, "Terrain", Vector3.zero).gameObject.AddComponent<LayerCake>();
+            cm.cellAddresses[i] = "Cells/" + cd.cellName;
+            Engine.RegisterResource(cm.cellAddresses[i], cd.gameObject);
+        }
+        return cm.gameObject;
+    }
+
+    // A cell's influence borders: four sides and four corners, the corners with their meshes.
+    static GameObject InfluenceDisplay()
+    {
+        InfluenceMapDisplay d = Engine.Prefab("Influence Display", typeof(InfluenceMapDisplay)).GetComponent<InfluenceMapDisplay>();
+        MeshRenderer Border(string name) => Child(d.gameObject, name, Vector3.zero).gameObject.AddComponent<MeshRenderer>();
+        d.northBorder = Border("North");
+        d.southBorder = Border("South");
+        d.eastBorder = Border("East");
+        d.westBorder = Border("West");
+        d.northEastBorder = Border("North East");
+        d.southEastBorder = Border("South East");
+        d.northWestBorder = Border("North West");
+        d.southWestBorder = Border("South West");
+        d.northEastBorderMesh = d.northEastBorder.gameObject.AddComponent<MeshFilter>();
+        d.southEastBorderMesh = d.southEastBorder.gameObject.AddComponent<MeshFilter>();
+        d.northWestBorderMesh = d.northWestBorder.gameObject.AddComponent<MeshFilter>();
+        d.southWestBorderMesh = d.southWestBorder.gameObject.AddComponent<MeshFilter>();
+        d.cornerMeshes = new[] { new Mesh(), new Mesh(), new Mesh(), new Mesh() };
+        return d.gameObject;
+    }
+}
