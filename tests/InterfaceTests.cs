@@ -1,6 +1,7 @@
 using System.Linq;
 using UnityEngine;
 using UnityEngine.InputSystem;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -118,5 +119,44 @@ public class InterfaceTests : EngineTest
         // Still held a frame later, but no longer pressed; up reads the same pressed flag as down.
         Assert.Equal((true, false, false), DuringFrame(() => (map.GetButton("Fire"), map.GetButtonDown("Fire"), map.GetButtonUp("Fire"))));
         Assert.Throws<System.NullReferenceException>(() => map.GetButton("Jump"));
+    }
+
+    [Fact]
+    public void UniversalInputFillsTheControlSlotsFromTheSceneActions()
+    {
+        MenuScene.AddInput();
+        var input = UniversalInput.currentInput;
+        Assert.Equal("Horizontal Vertical Lmb chat TeamChat Rmb 1 2 3 4 activate spect dismount shipf shipr shiptr shiptl shipa shipd shipBrake wheel SwapChan crewOrders MousePosition",
+            string.Join(" ", System.Enum.GetValues<UniversalControl>().Select(c => input.inputCallbacks[(int)c].name)));
+
+        input.iam.FindAction("shipf").Press();
+        input.iam.FindAction("Vertical").Set(0.5f);
+        input.iam.FindAction("MousePosition").Set(new Vector2(640, 360));
+        Assert.Equal((true, true, 0.5f, 0.01f, new Vector2(640, 360)), DuringFrame(() => (input.GetButton(UniversalControl.pilotForward),
+            input.GetButtonDown(UniversalControl.pilotForward), input.GetAxisRaw(UniversalControl.moveForward), input.GetAxis(UniversalControl.moveForward), input.GetVector2(UniversalControl.mousePosition))));
+        // Held a frame later but no longer pressed; a reset lets go of everything.
+        Assert.Equal((true, false), DuringFrame(() => (input.GetButton(UniversalControl.pilotForward), input.GetButtonDown(UniversalControl.pilotForward))));
+        input.ResetInput();
+        Assert.Equal((false, 0f), DuringFrame(() => (input.GetButton(UniversalControl.pilotForward), input.GetAxisRaw(UniversalControl.moveForward))));
+    }
+
+    [Fact]
+    public void TheChatActionOpensTheChatWhileBuildingButNotOnTheMainMenu()
+    {
+        Scenes.Register();
+        SceneManager.LoadScene("build");
+        Engine.RunFrames(2);
+        var chat = ChatManager.chatManager;
+        var open = UniversalInput.currentInput.iam.FindAction("chat");
+        open.Press();
+        Engine.RunFrames(1);
+        Assert.False(chat.chatting); // the main menu with global chat leaves the table unread
+
+        open.Release();
+        Object.FindObjectOfType<menu>().SetMenuMode((int)menu.MenuMode.building);
+        open.Press();
+        Engine.RunFrames(1);
+        Assert.True(chat.chatting && chat.ipf.isFocused);
+        Assert.Empty(Engine.Exceptions);
     }
 }

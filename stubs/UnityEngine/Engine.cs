@@ -1,5 +1,5 @@
 // Not part of Unity's API: the host side of the engine stand-in. It keeps the scene's objects, sends the
-// messages in Unity's order (Awake, OnEnable, Start, FixedUpdate, Update, LateUpdate, OnDisable, OnDestroy),
+// messages in Unity's order (Awake, OnEnable, Start, FixedUpdate, Update, LateUpdate, OnGUI, OnDisable, OnDestroy),
 // runs coroutines and invokes, destroys at the end of the frame, copies objects for Instantiate and loads scenes.
 // A host (the example or a test) builds the objects a scene would hold, then runs frames.
 using System;
@@ -98,6 +98,7 @@ namespace UnityEngine
 			Resume(0);
 			RunInvokes();
 			Broadcast("LateUpdate");
+			Broadcast("OnGUI");
 			Resume(2);
 			foreach (var d in timedDestroys.Where(d => d.at <= Time.time).ToList()) { timedDestroys.Remove(d); DestroyAtEndOfFrame(d.obj); }
 			FlushDestroys();
@@ -415,12 +416,13 @@ namespace UnityEngine
 				|| t.Assembly == engineAssembly && !typeof(Delegate).IsAssignableFrom(t) && !t.IsInterface
 				|| t.IsDefined(typeof(SerializableAttribute), false) && !t.IsAbstract && !t.IsGenericType && !typeof(Delegate).IsAssignableFrom(t);
 		}
-		// Unity's serializer never leaves an array, list or serializable class null, so neither does a copy.
+		// Unity's serializer never leaves a string, array, list or serializable class null, so neither does a copy.
 		static object CopyValue(object v, Type declared, Dictionary<object, object> map, int depth)
 		{
 			if (v == null && depth <= 7 && SerializableType(declared))
 			{
-				if (declared.IsArray) v = Array.CreateInstance(declared.GetElementType(), 0);
+				if (declared == typeof(string)) v = "";
+				else if (declared.IsArray) v = Array.CreateInstance(declared.GetElementType(), 0);
 				else if (declared.IsGenericType && declared.GetGenericTypeDefinition() == typeof(List<>)) v = Activator.CreateInstance(declared);
 				else if (declared.IsClass && declared.IsDefined(typeof(SerializableAttribute), false) && !typeof(Object).IsAssignableFrom(declared))
 					v = declared.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null ? Activator.CreateInstance(declared, true) : RuntimeHelpers.GetUninitializedObject(declared);

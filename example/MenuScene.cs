@@ -1,0 +1,254 @@
+using System.Linq;
+using Steamworks;
+using TMPro;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+using UnityEngine.InputSystem;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+// The hangar's main-menu scene ("build", index 0) as the editor set it up: each object is made inactive, its
+// fields are set, then its root is activated, so every Awake sees what a loaded scene would hold.
+public static class MenuScene
+{
+	// The actions of the input asset in the order UniversalInput's slots expect them (its On<Action> callbacks).
+	public const string InputActions = "Horizontal Vertical Lmb chat TeamChat Submit Rmb pickcube 1 2 3 4 cycle rotPart activate spect undoZ SendChat redoY " +
+		"dismount reload shiftD shiftU shiftB shiftF shiftR shiftL tab ascDesc mouseX rightStickX mouseY rightStickY crouch cancel shipf shipr " +
+		"shiptr shiptl shipa shipd shipBrake wheel uneq eq1 eq2 eq3 Ladder Place Delete SpawnEAI SpawnFCopy SpawnECopy SpawnShip SwapChan DropItem TertiaryAtk crewOrders zoomAdjust jump MousePosition";
+
+	// The demo build's hangar holds a DemoManager as well.
+	public static void Build(bool demo)
+	{
+		GameObject steam = Root("SteamManager"), demoRoot = Root("DemoManager");
+		steam.AddComponent<SteamManager>();
+		if (demo) demoRoot.AddComponent<DemoManager>();
+		AddInput();
+
+		// The progress menus sit under the quest manager, which outlives the scene.
+		GameObject qmRoot = Root("QuestManager", true);
+		var qm = qmRoot.AddComponent<QuestManager>();
+		qm.researchMenu = Panel("Research", qmRoot.transform, false);
+		qm.challengeMenu = Panel("Challenges", qmRoot.transform, false);
+		qm.cosmeticMenu = Panel("Cosmetics", qmRoot.transform, false);
+		qm.stockpileMenu = Panel("Stockpile", qmRoot.transform, false);
+		qm.cargoHaulMenu = Panel("Cargo haul", qmRoot.transform, false);
+		qm.tutorialMenu = Panel("Tutorials", qmRoot.transform, false);
+		qm.questMenu = Panel("Quests", qmRoot.transform, false).transform;
+		qm.challengePopupText = Label(Panel("Challenge popup", qmRoot.transform, false).transform, "");
+		qm.quests = new[] { new QuestManager.Quest { title = "First flight", goals = new[] { 1 } } };
+		foreach (var back in new[] { qm.researchMenu, qm.challengeMenu, qm.cosmeticMenu, qm.stockpileMenu, qm.tutorialMenu, qm.questMenu.gameObject })
+			Button(back.transform, "Back", () => Object.FindObjectOfType<menu>().SetMenuMode((int)menu.MenuMode.splashMenu));
+
+		var bpf = PartTable();
+
+		// The hangar: the ship on display, its camera, the sandbox maps and the doors out.
+		GameObject hangar = Root("Hangar", false);
+		var fc = hangar.AddComponent<focus>();
+		fc.ghostCube = Node("GhostCube", hangar.transform, false).AddComponent<focus.GhostCube>();
+		fc.mbm = Node("MultiBuild", hangar.transform, false).AddComponent<focus.MultiBuildManager>();
+		var g = hangar.AddComponent<garage>();
+		g.fc = fc;
+		g.shipCamera = Node("ShipCamera", hangar.transform, false).AddComponent<Camera>();
+		GameObject ship = Node("Ship", hangar.transform, false);
+		int[] design = { 0, 1, 2, 1 };
+		for (int i = 0; i < design.Length; i++)
+		{
+			var part = Object.Instantiate(bpf.prefabs[design[i]], new Vector3(0, i, 0), Quaternion.identity, ship.transform).GetComponent<cubeProps>();
+			g.partsThatExist.Add(part);
+		}
+		var bottle = Engine.Prefab("localPlayer", typeof(localPlayer)).GetComponent<localPlayer>();
+		g.battleMTB = Node("BattleDoor", hangar.transform, false).AddComponent<garage.MenuToBattle>();
+		g.sandboxMTB = Node("SandboxDoor", hangar.transform, false).AddComponent<garage.MenuToBattle>();
+		g.battleMTB.bottle = g.sandboxMTB.bottle = bottle;
+		GameObject[] maps = Enumerable.Range(0, 3).Select(i => Node("Sandbox map " + i, hangar.transform, false)).ToArray();
+
+		// The menu canvas and its screens.
+		GameObject canvas = Root("Menu", true);
+		var m = canvas.AddComponent<menu>();
+		g.menus = m;
+		m.mainScript = hangar;
+		GameObject splash = Panel("Main menu", canvas.transform, true);
+		Button(splash.transform, "Build", () => m.SetMenuMode((int)menu.MenuMode.building));
+		Button(splash.transform, "Parts", () => m.SetMenuMode((int)menu.MenuMode.partsMenu));
+		Button(splash.transform, "Play online", () => m.EnterServerBrowser(false));
+		Button(splash.transform, "Expedition", () => m.EnterServerBrowser(true));
+		foreach (var mode in new[] { menu.MenuMode.settings, menu.MenuMode.research, menu.MenuMode.challenges, menu.MenuMode.cosmetics, menu.MenuMode.quests, menu.MenuMode.stockpile, menu.MenuMode.tutorials })
+			Button(splash.transform, mode.ToString(), () => m.SetMenuMode((int)mode));
+		GameObject welcome = Panel("Welcome", canvas.transform, false);
+		Label(welcome.transform, "Welcome to the hangar!");
+		Button(welcome.transform, "OK", () => welcome.SetActive(false));
+		GameObject claimable = Panel("Claimable quests", canvas.transform, false);
+		Label(claimable.transform, "A quest reward is ready to claim.");
+
+		GameObject partMenus = Panel("Part menus", canvas.transform, false);
+		GameObject partsMenu = Slider<partMenuManager>("Parts", partMenus.transform);
+		var depot = partsMenu.AddComponent<cubeDepot>();
+		depot.searchBar = Node("Search", partsMenu.transform).AddComponent<TMP_InputField>();
+		depot.foldoutMenu = Panel("Categories", partsMenu.transform, true);
+		GameObject clerical = Slider<optionsMenuManager>("Clerical buttons", partMenus.transform);
+		Button(clerical.transform, "Challenges", m.ToggleChallengeMenu);
+		Button(clerical.transform, "Cosmetics", m.ToggleCosmeticMenu);
+		Button(clerical.transform, "Research", m.ToggleResearchMenu);
+		Button(clerical.transform, "Main menu", () => m.SetMenuMode((int)menu.MenuMode.splashMenu));
+		m.partsMenu = partsMenu;
+		m.clericalButtons = clerical;
+		m.tileSelector = Panel("Tile selector", partMenus.transform, false);
+		m.undoSlider = Panel("Undo", partMenus.transform, true);
+		g.saveTileSelector = Panel("Save tiles", partMenus.transform, false);
+		GameObject buildHUD = Panel("Build HUD", canvas.transform, false);
+		Label(buildHUD.transform, "Mass and cost on the chalkboard");
+		g.chalkBoards = new TMP_Text[] { Node("Chalkboard", buildHUD.transform).AddComponent<TextMeshProUGUI>() };
+
+		GameObject options = Panel("Settings", canvas.transform, false);
+		m.settingsMenu = options.AddComponent<SettingsMenu>();
+		var alias = Node("Alias", options.transform).AddComponent<TMP_InputField>();
+		alias.onEndEdit.AddListener(m.setAlias);
+		var mapChoice = Node("Sandbox map", options.transform).AddComponent<Dropdown>();
+		mapChoice.onValueChanged.AddListener(m.SetSandboxMap);
+		Button(options.transform, "Back", m.OpenLastMenu);
+		m.demoMenu = Panel("Demo", canvas.transform, false);
+		Label(m.demoMenu.transform, "Thanks for playing the demo!");
+		Button(m.demoMenu.transform, "Close", m.CloseDemoIntro);
+
+		Engine.Set(m, "splashMenus", splash);
+		Engine.Set(m, "partMenus", partMenus);
+		Engine.Set(m, "optionsMenu", options);
+		Engine.Set(m, "buildHUD", buildHUD);
+		Engine.Set(m, "foc", fc);
+		Engine.Set(m, "sandboxMapDropDown", mapChoice);
+		Engine.Set(m, "welcomeMessage", welcome);
+		Engine.Set(m, "claimableQuestPopup", claimable);
+		Engine.Set(m, "depot", depot);
+		Engine.Set(m, "KeyBinders", new GameObject[0]); // the rebind script that answers CheckToApplySavedRebind is not in src/
+		Engine.Set(m, "bottle", bottle.gameObject);
+		Engine.Set(m, "sandboxMaps", maps);
+
+		// The chat panel has a canvas of its own: it stays from scene to scene.
+		GameObject chatRoot = Root("Chat", true);
+		((RectTransform)chatRoot.transform).sizeDelta = new Vector2(1920, 1080);
+		GameObject panel = Node("Chat panel", chatRoot.transform);
+		var chat = panel.AddComponent<ChatManager>();
+		chat.canvas = chatRoot.AddComponent<Canvas>();
+		chat.chatContainer = Node("Container", panel.transform);
+		chat.lg = chat.chatContainer.AddComponent<VerticalLayoutGroup>();
+		chat.messagesAnchor = (RectTransform)chat.chatContainer.transform;
+		chat.chatRects = Enumerable.Range(0, 8).Select(i => (RectTransform)Node("Row " + i, chat.chatContainer.transform).transform).ToArray();
+		chat.chatMessages = chat.chatRects.Select(r => r.gameObject.AddComponent<TextMeshProUGUI>()).ToArray();
+		chat.ipf = Node("Input", chat.chatContainer.transform).AddComponent<TMP_InputField>();
+		chat.ipf.onEndEdit.AddListener(chat.SendChatMessage);
+		Engine.Set(chat, "chatTypeText", Node("Channel", chat.chatContainer.transform).AddComponent<TextMeshProUGUI>());
+
+		foreach (var root in new[] { steam, demoRoot, qmRoot, bpf.gameObject, hangar, canvas, chatRoot }) root.SetActive(true);
+	}
+
+	// The player's input, which each scene holds: the UI's event system, a PlayerInput with the game's action
+	// asset and the UniversalInput that reads it.
+	public static UniversalInput AddInput()
+	{
+		Root("EventSystem").AddComponent<EventSystem>().gameObject.SetActive(true);
+		GameObject go = Root("Input");
+		var actions = new InputActionAsset { name = "Controls" };
+		InputActionMap map = actions.AddActionMap("Player");
+		foreach (string a in InputActions.Split(' ')) map.AddAction(a);
+		var pi = go.AddComponent<PlayerInput>();
+		pi.actions = actions;
+		pi.defaultActionMap = "Player";
+		var ui = go.AddComponent<UniversalInput>();
+		Engine.Set(ui, "pi", pi);
+		go.SetActive(true);
+		return ui;
+	}
+
+	// The part table and the cargo table the chalkboards price the ship with.
+	static buildPrefabs PartTable()
+	{
+		var cargo = ScriptableObject.CreateInstance<CargoParcel.CargoDatabase>();
+		cargo.cargoDatas = System.Enum.GetNames(typeof(CargoParcel.CargoItem)).Select(n => new CargoParcel.CargoData { cargoName = n }).ToArray();
+		cargo.acquireableCargoCount = 3;
+		Engine.RegisterResource("CargoDatas", cargo);
+		GameObject go = Root("Build prefabs", false);
+		var bpf = go.AddComponent<buildPrefabs>();
+		Engine.Set(bpf, "resourceStockpileCaps", new[] { 100000, 5000, 5000 });
+		Engine.Set(bpf, "resourceCostDeductions", new int[0]);
+		bpf.prefabs = new[] { ("Hull", 40f, 10), ("Balloon", 5f, 25), ("Propeller", 12f, 30) }.Select((p, i) =>
+		{
+			var cp = Engine.Prefab(p.Item1).AddComponent<cubeProps>();
+			cp.cubeName = p.Item1;
+			cp.objID = i;
+			cp.mass = p.Item2;
+			cp.partCost = new cubeProps.PartCost(new[] { new cubeProps.ResourceCost(CargoParcel.CargoItem.wood, p.Item3) });
+			return cp.gameObject;
+		}).ToArray();
+		return bpf;
+	}
+
+	/// <summary>The screens and texts on show, and the chat's lines, as the player would see them.</summary>
+	public static string Shown()
+	{
+		var shown = new Component[] { Object.FindObjectOfType<menu>(), QuestManager.qm }.Where(r => r)
+			.SelectMany(r => r.transform.Cast<Transform>()).Where(t => t.gameObject.activeInHierarchy)
+			.Select(t => t.name + Describe(t));
+		var chat = Object.FindObjectsOfType<ChatManager>().SelectMany(c => c.chatContainer.transform.Cast<Transform>().Where(t => c.chatRects.Contains(t)))
+			.Select(t => t.GetComponent<TextMeshProUGUI>().text).Where(t => t != "");
+		string overlay = SteamHost.storePagesOpened.Count > 0 ? "\nSteam overlay: the store page of app " + SteamHost.storePagesOpened.Last() : "";
+		return "scene " + SceneManager.GetActiveScene().name + ": " + string.Join("; ", shown) + "\nchat: " + string.Join(" | ", chat) + overlay;
+	}
+
+	static string Describe(Transform panel)
+	{
+		var parts = panel.GetComponentsInChildren<Graphic>().Where(t => !t.transform.parent.GetComponent<Button>())
+			.Select(t => t is Text x ? x.text : t is TMP_Text y ? y.text : "").Where(t => t != "").Select(t => "\"" + t.Replace("\n", ", ") + "\"")
+			.Concat(panel.GetComponentsInChildren<Button>().Where(b => b.isActiveAndEnabled).Select(b => "[" + b.name + "]"));
+		return parts.Any() ? " " + string.Join(" ", parts) : "";
+	}
+
+	static GameObject Root(string name, bool ui = false)
+	{
+		var go = ui ? new GameObject(name, typeof(RectTransform)) : new GameObject(name);
+		go.SetActive(false);
+		return go;
+	}
+
+	static GameObject Node(string name, Transform parent, bool ui = true)
+	{
+		var go = ui ? new GameObject(name, typeof(RectTransform)) : new GameObject(name);
+		go.transform.SetParent(parent, false);
+		return go;
+	}
+
+	static GameObject Panel(string name, Transform parent, bool active)
+	{
+		GameObject go = Node(name, parent);
+		go.SetActive(active);
+		return go;
+	}
+
+	static Text Label(Transform parent, string text)
+	{
+		var t = Node("Text", parent).AddComponent<Text>();
+		t.text = text;
+		return t;
+	}
+
+	static Button Button(Transform parent, string name, UnityAction onClick)
+	{
+		var b = Node(name, parent).AddComponent<Button>();
+		b.onClick.AddListener(onClick);
+		Label(b.transform, name);
+		return b;
+	}
+
+	// A sliding panel with the off-screen places it measures in Awake.
+	static GameObject Slider<T>(string name, Transform parent) where T : MonoBehaviour
+	{
+		GameObject go = Node(name, parent), left = Node(name + " left", parent), right = Node(name + " right", parent);
+		go.transform.localPosition = new Vector3(100, 50, 0);
+		left.transform.localPosition = new Vector3(-1000, 50, 0);
+		right.transform.localPosition = new Vector3(1000, 50, 0);
+		T panel = go.AddComponent<T>();
+		Engine.Set(panel, "leftExtent", left);
+		Engine.Set(panel, "rightExtent", right);
+		return go;
+	}
+}

@@ -1,0 +1,41 @@
+// The start: it does the engine's part. It points the data folders at a folder of its own, registers the scenes
+// the game loads, loads the hangar's main menu, runs its frames and prints what is shown.
+// Arguments: "demo" starts the demo build; any other is the name of a button on show to click, in turn.
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+string folder = Path.Combine(Path.GetTempPath(), "airship-game");
+Application.dataPath = Path.Combine(folder, "data");
+Application.persistentDataPath = Path.Combine(folder, "persistent");
+Directory.CreateDirectory(Application.dataPath);
+Directory.CreateDirectory(Application.persistentDataPath);
+
+Scenes.Register(args.Contains("demo"));
+SceneManager.LoadScene("build");
+Engine.RunFrames(50);
+Console.WriteLine(MenuScene.Shown());
+foreach (string name in args.Where(a => a != "demo"))
+{
+	Button button = UnityEngine.Object.FindObjectsOfType<Button>().FirstOrDefault(b => b.name == name);
+	Console.WriteLine("> click " + name + (button ? "" : ": no such button on show"));
+	if (button) button.Click();
+	Engine.RunFrames(50);
+	Console.WriteLine(MenuScene.Shown());
+}
+
+public static class Scenes
+{
+	// The build indices the code reads: the hangar is 0 (ChatManager's scene 0), the sandbox "battle" 1, the
+	// lobby 2 and the match 3 (ChatManager and fuckingKillYourself keep to 2 and 3).
+	public static void Register(bool demo = false)
+	{
+		Engine.RegisterScene(0, "build", () => MenuScene.Build(demo));
+		Engine.RegisterScene(1, "battle", () => MenuScene.AddInput());
+		Engine.RegisterScene(2, "multiplayerLobby", () => MenuScene.AddInput());
+		Engine.RegisterScene(3, "deathmatch", () => MenuScene.AddInput());
+	}
+}
