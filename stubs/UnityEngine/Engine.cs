@@ -1,5 +1,5 @@
 // Not part of Unity's API: the host side of the engine stand-in. It keeps the scene's objects, sends the
-// messages in Unity's order (Awake, OnEnable, Start, FixedUpdate, Update, LateUpdate, OnDisable, OnDestroy),
+// messages in Unity's order (Awake, OnEnable, Start, FixedUpdate, Update, LateUpdate, OnGUI, OnDisable, OnDestroy),
 // runs coroutines and invokes, destroys at the end of the frame, copies objects for Instantiate and loads scenes.
 // A host (the example or a test) builds the objects a scene would hold, then runs frames.
 using System;
@@ -98,6 +98,7 @@ namespace UnityEngine
 			Resume(0);
 			RunInvokes();
 			Broadcast("LateUpdate");
+			Broadcast("OnGUI");
 			Resume(2);
 			foreach (var d in timedDestroys.Where(d => d.at <= Time.time).ToList()) { timedDestroys.Remove(d); DestroyAtEndOfFrame(d.obj); }
 			FlushDestroys();
