@@ -1,9 +1,7 @@
 using System.Linq;
 using TMPro;
 using UnityEngine;
-using UnityEngine.InputSystem;
 using UnityEngine.Networking;
-using UnityEngine.UI;
 
 // The multiplayer scenes as the game loads them: the lobby ("multiplayerLobby", build index 2) with the
 // network manager, the lobby's menu and team manager, and the battle ("deathmatch", 3) with the match's
@@ -19,19 +17,19 @@ public static class MatchScene
         public commands host, second;
         public lobbyPlayerManager hostLobby, secondLobby;
         public NetworkConnection secondConnection;
-        public int secondRead;
+        public int secondRead; // how far SecondClient has read the second connection's outbox
         public shipManager HostShip => host.pc.homeShip;
     }
 
     // A host match: the host (captain of team 0, its ship from the hangar's bottle) and a second player on
     // a remote connection (crew of the host, or captain of team 1) join the lobby, the host launches the
-    // match, and frames run until both players are in and the host's ship is built.
+    // match, and frames run (SecondClient answering for the second player) until both are loaded in.
     public static Match Host(bool secondIsCaptain = false, SaveData3 ship = null, int maxFrames = 3000)
     {
         ship = ship ?? Prefabs.SmallShip();
         // What the hangar leaves: its chat, progress and the bottle with the ship; its input and events go with it.
-        Input();
-        if (!ChatManager.chatManager) Chat();
+        MenuScene.AddInput();
+        if (!ChatManager.chatManager) MenuScene.Chat().SetActive(true);
         if (!QuestManager.qm) Quests();
         if (!localPlayer.localBottle) new GameObject("Bottle").AddComponent<localPlayer>().shipFile = ship;
         Engine.RunFrames(1);
@@ -151,7 +149,7 @@ public static class MatchScene
         tm.maps = new MapCollection { mapNames = new[] { Prefabs.Map } };
         tm.crewsPerTeam = 2;
         teams.SetActive(true);
-        Input();
+        MenuScene.AddInput();
     }
 
     // The battle: the match's data (two player teams and the AI's), the server's commands object, the
@@ -182,31 +180,7 @@ public static class MatchScene
 
         Prefabs.BuildPrefabs();
         Hud();
-        Input();
-    }
-
-    // The chat the menu leaves running: its canvas stays through the scenes.
-    public static ChatManager Chat()
-    {
-        GameObject canvas = new GameObject("Chat Canvas", typeof(RectTransform), typeof(Canvas));
-        GameObject chatObj = new GameObject("Chat", typeof(RectTransform));
-        chatObj.transform.SetParent(canvas.transform, false);
-        chatObj.SetActive(false);
-        ChatManager chat = chatObj.AddComponent<ChatManager>();
-        chat.canvas = canvas.GetComponent<Canvas>();
-        chat.chatContainer = Panel(chatObj, "Messages");
-        chat.lg = chat.chatContainer.AddComponent<VerticalLayoutGroup>();
-        chat.messagesAnchor = chat.chatContainer.GetComponent<RectTransform>();
-        chat.chatRects = Enumerable.Range(0, 8).Select(i => Text(chat.chatContainer, "Message " + i).GetComponent<RectTransform>()).ToArray();
-        chat.chatMessages = new TextMeshProUGUI[8];
-        chat.ipf = new GameObject("Input", typeof(RectTransform), typeof(TMP_InputField)).GetComponent<TMP_InputField>();
-        chat.ipf.transform.SetParent(chatObj.transform, false);
-        Engine.Set(chat, "chatTypeText", Text(chatObj, "Channel"));
-        chatObj.SetActive(true);
-        UIAudiomanager sounds = new GameObject("UI Audio", typeof(AudioSource), typeof(UIAudiomanager)).GetComponent<UIAudiomanager>();
-        sounds.transform.SetParent(canvas.transform);
-        sounds.mouseover = sounds.takeParcel = sounds.GetComponent<AudioSource>();
-        return chat;
+        MenuScene.AddInput();
     }
 
     // The player's progress the menu keeps: one explored-map entry per cell of the map.
@@ -250,20 +224,5 @@ public static class MatchScene
         GameObject go = new GameObject(name, typeof(RectTransform), typeof(TextMeshProUGUI));
         go.transform.SetParent(parent.transform, false);
         return go.GetComponent<TextMeshProUGUI>();
-    }
-
-    // The player's input (one action per UniversalControl slot, in slot order) and the UI's events.
-    static void Input()
-    {
-        new GameObject("Event System", typeof(UnityEngine.EventSystems.EventSystem));
-        var asset = new InputActionAsset();
-        InputActionMap map = asset.AddActionMap("Player");
-        for (int i = 0; i < 66; i++)
-            map.AddAction(System.Enum.IsDefined(typeof(UniversalControl), i) ? ((UniversalControl)i).ToString() : "slot" + i);
-        GameObject go = new GameObject("Universal Input");
-        go.SetActive(false);
-        go.AddComponent<PlayerInput>().actions = asset;
-        Engine.Set(go.AddComponent<UniversalInput>(), "pi", go.GetComponent<PlayerInput>());
-        go.SetActive(true);
     }
 }

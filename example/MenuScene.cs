@@ -37,10 +37,12 @@ public static class MenuScene
 		qm.questMenu = Panel("Quests", qmRoot.transform, false).transform;
 		qm.challengePopupText = Label(Panel("Challenge popup", qmRoot.transform, false).transform, "");
 		qm.quests = new[] { new QuestManager.Quest { title = "First flight", goals = new[] { 1 } } };
+		qm.explorationProgress.mapsToExplore = Prefabs.Islands.Select(_ => new QuestManager.MapToExplore()).ToArray();
+		qm.resourceStockpile.resources = new int[5];
 		foreach (var back in new[] { qm.researchMenu, qm.challengeMenu, qm.cosmeticMenu, qm.stockpileMenu, qm.tutorialMenu, qm.questMenu.gameObject })
 			Button(back.transform, "Back", () => Object.FindObjectOfType<menu>().SetMenuMode((int)menu.MenuMode.splashMenu));
 
-		var bpf = PartTable();
+		var bpf = Prefabs.BuildPrefabs();
 
 		// The hangar: the ship on display, its camera, the sandbox maps and the doors out.
 		GameObject hangar = Root("Hangar", false);
@@ -124,7 +126,15 @@ public static class MenuScene
 		Engine.Set(m, "bottle", bottle.gameObject);
 		Engine.Set(m, "sandboxMaps", maps);
 
-		// The chat panel has a canvas of its own: it stays from scene to scene.
+		GameObject chatRoot = Chat();
+
+		foreach (var root in new[] { steam, demoRoot, qmRoot, hangar, canvas, chatRoot }) root.SetActive(true);
+	}
+
+	// The chat panel has a canvas of its own (with the interface sounds): it stays from scene to scene. Its root
+	// is left inactive.
+	public static GameObject Chat()
+	{
 		GameObject chatRoot = Root("Chat", true);
 		((RectTransform)chatRoot.transform).sizeDelta = new Vector2(1920, 1080);
 		GameObject panel = Node("Chat panel", chatRoot.transform);
@@ -138,8 +148,9 @@ public static class MenuScene
 		chat.ipf = Node("Input", chat.chatContainer.transform).AddComponent<TMP_InputField>();
 		chat.ipf.onEndEdit.AddListener(chat.SendChatMessage);
 		Engine.Set(chat, "chatTypeText", Node("Channel", chat.chatContainer.transform).AddComponent<TextMeshProUGUI>());
-
-		foreach (var root in new[] { steam, demoRoot, qmRoot, bpf.gameObject, hangar, canvas, chatRoot }) root.SetActive(true);
+		var sounds = Node("Interface sounds", chatRoot.transform, false).AddComponent<UIAudiomanager>();
+		sounds.mouseover = sounds.takeParcel = sounds.gameObject.AddComponent<AudioSource>();
+		return chatRoot;
 	}
 
 	// The player's input, which each scene holds: the UI's event system, a PlayerInput with the game's action
@@ -158,29 +169,6 @@ public static class MenuScene
 		Engine.Set(ui, "pi", pi);
 		go.SetActive(true);
 		return ui;
-	}
-
-	// The part table and the cargo table the chalkboards price the ship with.
-	static buildPrefabs PartTable()
-	{
-		var cargo = ScriptableObject.CreateInstance<CargoParcel.CargoDatabase>();
-		cargo.cargoDatas = System.Enum.GetNames(typeof(CargoParcel.CargoItem)).Select(n => new CargoParcel.CargoData { cargoName = n }).ToArray();
-		cargo.acquireableCargoCount = 3;
-		Engine.RegisterResource("CargoDatas", cargo);
-		GameObject go = Root("Build prefabs", false);
-		var bpf = go.AddComponent<buildPrefabs>();
-		Engine.Set(bpf, "resourceStockpileCaps", new[] { 100000, 5000, 5000 });
-		Engine.Set(bpf, "resourceCostDeductions", new int[0]);
-		bpf.prefabs = new[] { ("Hull", 40f, 10), ("Balloon", 5f, 25), ("Propeller", 12f, 30) }.Select((p, i) =>
-		{
-			var cp = Engine.Prefab(p.Item1).AddComponent<cubeProps>();
-			cp.cubeName = p.Item1;
-			cp.objID = i;
-			cp.mass = p.Item2;
-			cp.partCost = new cubeProps.PartCost(new[] { new cubeProps.ResourceCost(CargoParcel.CargoItem.wood, p.Item3) });
-			return cp.gameObject;
-		}).ToArray();
-		return bpf;
 	}
 
 	/// <summary>The screens and texts on show, and the chat's lines, as the player would see them.</summary>

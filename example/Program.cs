@@ -35,7 +35,6 @@ public static class Scenes
 	{
 		Engine.RegisterScene(0, "build", () => MenuScene.Build(demo));
 		Engine.RegisterScene(1, "battle", () => MenuScene.AddInput());
-		Engine.RegisterScene(2, "multiplayerLobby", () => MenuScene.AddInput());
-		Engine.RegisterScene(3, "deathmatch", () => MenuScene.AddInput());
+		MatchScene.Register();
 	}
 }
