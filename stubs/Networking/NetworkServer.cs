@@ -2,6 +2,7 @@
 // Unity's code). One process is the host (server and local client at once), a dedicated server, or a client of a
 // server elsewhere. Connections are objects, not sockets: what is sent to the host's own client runs here, what is
 // sent to a far end that is not in this process is kept in that connection's outbox, and Receive hands a message in.
+using System.Buffers.Binary;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -59,6 +60,7 @@ namespace UnityEngine.Networking
 			NetworkClient.connection = localConnection = null;
 			connectionList.Clear(); objects.Clear(); ClientScene.objects.Clear();
 			lastNetId = 0;
+			NetworkConnection.localRpcs.Clear();
 		}
 
 		// ---- Unity's calls ----
@@ -152,10 +154,20 @@ namespace UnityEngine.Networking
 			NetworkServer.Remove(this);
 		}
 
+		// The host's own client gets RPCs with its next network update, at the start of the next frame, as UNet's
+		// local client queues them; commands to the host's own server run at once.
+		internal static readonly List<byte[]> localRpcs = new List<byte[]>();
 		internal void Send(byte[] bytes, int channelId)
 		{
-			if (local) Receive(bytes);
-			else outbox.Add((channelId, bytes));
+			if (!local) outbox.Add((channelId, bytes));
+			else if (BinaryPrimitives.ReadInt16LittleEndian(bytes.AsSpan(2)) == MsgType.Rpc) localRpcs.Add(bytes);
+			else Receive(bytes);
+		}
+		internal static void DeliverLocal()
+		{
+			var due = localRpcs.ToArray();
+			localRpcs.Clear();
+			foreach (var bytes in due) if (NetworkServer.localConnection != null) NetworkServer.localConnection.Receive(bytes);
 		}
 		/// <summary>Host call (not Unity's API): a message arrives on this connection: a command from its client (on
 		/// the server, run only when this connection owns the object) or an RPC from the server (on a client).</summary>

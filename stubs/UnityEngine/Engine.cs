@@ -88,6 +88,7 @@ namespace UnityEngine
 		{
 			inFrame = true;
 			Time.BeginFrame();
+			Networking.NetworkConnection.DeliverLocal();
 			RunStarts();
 			Time.fixedTime += Time.fixedDeltaTime;
 			Broadcast("FixedUpdate");
