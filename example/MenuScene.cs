@@ -48,6 +48,9 @@ public static class MenuScene
 		GameObject hangar = Root("Hangar", false);
 		var fc = hangar.AddComponent<focus>();
 		fc.ghostCube = Node("GhostCube", hangar.transform, false).AddComponent<focus.GhostCube>();
+		fc.ghostCube.gameObject.AddComponent<BoxCollider>().isTrigger = true;
+		fc.invalidMaterial = new Material(Shader.Find("Standard")) { name = "Invalid" };
+		fc.coveredByAutoHammerMaterial = new Material(Shader.Find("Standard")) { name = "Auto-hammered" };
 		fc.mbm = Node("MultiBuild", hangar.transform, false).AddComponent<focus.MultiBuildManager>();
 		var g = hangar.AddComponent<garage>();
 		g.fc = fc;

@@ -8,6 +8,7 @@ public static class Prefabs
 {
     // Part ids: the index in buildPrefabs.prefabs and SaveData3.objID.
     public const int Helm = 0, Hull = 1, Balloon = 2, Ballast = 3, Propellor = 4, EngineBlock = 5, Capacitor = 6, Cannon = 7, Mount = 8, Door = 9;
+    public const int AltitudeHold = 10, Manometer = 11, AutoRepairer = 12, MagDrive = 13, Repulsor = 14, RamBow = 15, Crate = 16, Armour = 17, Flag = 18, Lookout = 19;
     public const string Map = "Maps/Test Expedition";
     public const int MapSize = 12;
     public static readonly Vector2Int[] Islands = { new Vector2Int(0, 0), new Vector2Int(1, 0), new Vector2Int(0, 1), new Vector2Int(1, 1) };
@@ -45,7 +46,7 @@ public static class Prefabs
     {
         if (parts != null)
             return parts;
-        parts = new GameObject[10];
+        parts = new GameObject[20];
         cubeProps cp = Part(Helm, "Helm", 200, 0.5f, typeof(controlStation));
         cp.controlStation = true;
         controlStation helm = cp.battlePF.GetComponent<controlStation>();
@@ -79,6 +80,8 @@ public static class Prefabs
         engine e = cp.battlePF.GetComponent<engine>();
         e.partData = e.GetComponent<shipPart>();
         Engine.Set(e, "exhaustPoint", Child(e.gameObject, "Exhaust", Vector3.zero));
+        e.ps = Child(e.gameObject, "Smoke", Vector3.zero).gameObject.AddComponent<ParticleSystem>();
+        Engine.Set(e, "smokeScreenPrefab", Engine.Prefab("Smoke Screen", typeof(ParticleSystem)));
 
         cp = Part(Capacitor, "Capacitor", 150, 0.5f, typeof(Capacitor));
         Capacitor c = cp.battlePF.GetComponent<Capacitor>();
@@ -111,7 +114,73 @@ public static class Prefabs
 
         Door door = Part(Door, "Door", 100, 0.2f, typeof(Door)).battlePF.GetComponent<Door>();
         door.a = door.gameObject.AddComponent<Animator>();
+        ShipJobParts();
         return parts;
+    }
+
+    // Parts that hold altitude, show pressure, repair, launch, repulse, ram, spill cargo, armour a
+    // broadside, fly a flag and carry a crow's nest that falls with its mast.
+    static void ShipJobParts()
+    {
+        Engine.Call(Part(AltitudeHold, "Altitude Holder", 100, 0.3f, typeof(AltitudeMaintainer)).battlePF.GetComponent<AltitudeMaintainer>(), "Reset");
+
+        manometer gauge = Part(Manometer, "Manometer", 100, 0.2f, typeof(manometer)).battlePF.GetComponent<manometer>();
+        gauge.controller = gauge.gameObject.AddComponent<Animator>();
+
+        AutoRepair ar = Part(AutoRepairer, "Auto Repair", 150, 0.5f, typeof(AutoRepair)).battlePF.GetComponent<AutoRepair>();
+        ar.sp = ar.GetComponent<shipPart>();
+        Engine.Set(ar, "pressureCost", 40);
+        scrapBox sb = ar.gameObject.AddComponent<scrapBox>();
+        sb.scrapCount = 3;
+        Engine.Set(ar, "sb", sb);
+        Engine.Set(ar, "a", ar.gameObject.AddComponent<Animation>());
+
+        MagneticDrive md = Part(MagDrive, "Magnetic Drive", 200, 1f, typeof(MagneticDrive)).battlePF.GetComponent<MagneticDrive>();
+        Engine.Set(md, "sp", md.GetComponent<shipPart>());
+        Engine.Set(md, "a", md.gameObject.AddComponent<Animator>());
+        Engine.Set(md, "pressureToCharge", 20);
+        Engine.Set(md.gameObject.AddComponent<ForceWeaponGroup>(), "group", 2);
+
+        MagneticShipRepulsor msr = Part(Repulsor, "Repulsor", 200, 1f, typeof(MagneticShipRepulsor)).battlePF.GetComponent<MagneticShipRepulsor>();
+        Engine.Call(msr, "Reset");
+        Engine.Set(msr, "particlePrefab", Engine.Prefab("Repulsor Field", typeof(ParticleSystem)));
+        Engine.Set(msr, "droneAudioPrefab", Engine.Prefab("Repulsor Hum", typeof(AudioSource)));
+        Engine.Set(msr, "activateAudPrefab", Engine.Prefab("Repulsor Click", typeof(AudioSource)));
+        Engine.Set(msr, "massWorthOfForce", 50f);
+
+        Ram ram = Part(RamBow, "Ram", 400, 2f, typeof(Ram)).battlePF.GetComponent<Ram>();
+        ram.GetComponent<BoxCollider>().isTrigger = true;
+        ram.aud = ram.gameObject.AddComponent<AudioSource>();
+        Transform shell = Child(ram.gameObject, "Ram Shell", Vector3.zero);
+        shell.gameObject.SetActive(false);
+        Engine.Set(ram, "p", shell.gameObject.AddComponent<projectile>());
+        Engine.Set(ram, "noDamageDirection", Vector3.right);
+        Engine.Set(ram, "damageProfiles", new[] { new Ram.RamDamageProfile { freeDamage = 50, velocityThreshhold = 2f, momentumMultiplier = 10f, ramDirection = Vector3.forward } });
+
+        DropParcelWhenDamaged drop = Part(Crate, "Cargo Crate", 400, 0.5f, typeof(DropParcelWhenDamaged)).battlePF.GetComponent<DropParcelWhenDamaged>();
+        Engine.Set(drop, "sp", drop.GetComponent<shipPart>());
+        Engine.Set(drop, "resource", CargoParcel.CargoItem.wood);
+        Engine.Set(drop, "dropPoint", Child(drop.gameObject, "Spill", Vector3.zero));
+        DebrisDropPoint splinters = Child(drop.gameObject, "Splinters", Vector3.zero).gameObject.AddComponent<DebrisDropPoint>();
+        Engine.Set(splinters, "sp", drop.GetComponent<shipPart>());
+        Engine.Set(splinters, "debris", Engine.Prefab("Crate Splinters"));
+
+        Part(Armour, "Broadside Armour", 300, 2f, typeof(BroadsideBuff)).battlePF.GetComponent<shipPart>().debris = Engine.Prefab("Armour Debris");
+
+        PirateFlag flag = Part(Flag, "Pirate Flag", 50, 0.1f, typeof(PirateFlag)).battlePF.GetComponent<PirateFlag>();
+        Engine.Set(flag, "cloth", Child(flag.gameObject, "Cloth", Vector3.zero).gameObject.AddComponent<Cloth>());
+        GameObject pole = Child(flag.gameObject, "Pole", Vector3.zero).gameObject;
+        pole.AddComponent<MeshRenderer>();
+        pole.AddComponent<GrabShipMaterial>();
+
+        shipPart mast = Part(Lookout, "Lookout Mast", 150, 0.4f).battlePF.GetComponent<shipPart>();
+        GameObject nest = Engine.Prefab("Crow's Nest", typeof(shipPart), typeof(DestructionChain));
+        nest.transform.SetParent(mast.transform, false);
+        nest.transform.localPosition = Vector3.up;
+        nest.GetComponent<shipPart>().props = new partProps { maxHp = 50, mass = 0.1f };
+        Engine.Set(nest.GetComponent<DestructionChain>(), "parentPart", mast);
+        mast.hasSlaves = true;
+        mast.slaves = new[] { nest.GetComponent<shipPart>() };
     }
 
     // A build part and its battle prefab: shipPart plus the part's own script.
@@ -120,8 +189,10 @@ public static class Prefabs
         GameObject battle = Engine.Prefab(name, typeof(BoxCollider), typeof(shipPart));
         if (script != null)
             battle.AddComponent(script);
-        cubeProps cp = Engine.Prefab(name, typeof(cubeProps)).GetComponent<cubeProps>();
+        cubeProps cp = Engine.Prefab(name, typeof(MeshRenderer), typeof(cubeProps)).GetComponent<cubeProps>();
+        cp.GetComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard")) { name = name };
         cp.cubeName = name;
+        cp.handScale = 0.2f;
         cp.objID = id;
         cp.maxHp = hp;
         cp.mass = mass;
@@ -138,6 +209,22 @@ public static class Prefabs
         t.SetParent(parent.transform, false);
         t.localEulerAngles = euler;
         return t;
+    }
+
+    // The editor's icon studio: a camera drawing into a square texture, and the build parts to shoot.
+    public static pictureTaker PictureTaker(int size)
+    {
+        GameObject studio = new GameObject("Picture Taker");
+        studio.SetActive(false);
+        pictureTaker pt = studio.AddComponent<pictureTaker>();
+        Camera cam = new GameObject("Icon Camera", typeof(Camera)).GetComponent<Camera>();
+        cam.targetTexture = new RenderTexture(size, size, 24);
+        Engine.Set(pt, "cam", cam);
+        pt.imageSize = size;
+        pt.camOffset = new Vector3(0f, 0f, -4f);
+        pt.parts = Parts();
+        studio.SetActive(true);
+        return pt;
     }
 
     // The ship root AirshipGenerator instantiates for every ship.
@@ -203,6 +290,7 @@ public static class Prefabs
         pc.camCon = eye.GetComponent<cameraControl>();
         pc.camCon.pc = pc;
         pc.cam = eye.GetComponent<Camera>();
+        eye.tag = "MainCamera";
 
         GameObject model = Engine.Prefab("Model", typeof(Animator), typeof(thirdPersonAnimationManager));
         model.transform.SetParent(player.transform, false);

@@ -102,7 +102,7 @@ public class AutoRepair : MonoBehaviour
 
         foreach (int i in neighbors)
         {
-            if (i != s.partNum)// don't check own part
+            if (i != s.partNum && !didRepairs)// don't check own part
             {
                 shipPart neighbor = sm.sProps.parts[i];
                 // A part repaired less than 1.5 s of wave time ago is skipped, so overlapping

@@ -87,7 +87,7 @@ public class engine : MonoBehaviour
                 {
                     // Emission is 8 times the demand ratio clamped to 0..1.5, plus 1.5. For
                     // example, a ratio of 0.5 gives 5.5 and a ratio of 2 gives 13.5.
-                    psEmits.rateOverTimeMultiplier = 8f * Mathf.Clamp(ship.pressureReq / ship.pressureMax, 0f, 1.5f) + 1.5f;
+                    psEmits.rateOverTimeMultiplier = 8f * Mathf.Clamp((float)ship.pressureReq / ship.pressureMax, 0f, 1.5f) + 1.5f;
                 }
                 else
                 {

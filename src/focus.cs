@@ -27,6 +27,26 @@ public class focus : MonoBehaviour
 
     readonly Dictionary<Renderer, Material> originals = new Dictionary<Renderer, Material>();
 
+    void Start()
+    {
+        foreach (cubeProps part in garage.garageObj.partsThatExist)
+            part.partCollidedCallback += GhostTouched;
+    }
+
+    // A part the ghost cube's trigger enters shades as colliding until the ghost moves on.
+    void GhostTouched(cubeProps part, Collider col)
+    {
+        if (col.GetComponent<GhostCube>())
+            part.SetGhostCubeColliding(true, this);
+    }
+
+    public void MoveGhost(Vector3 position)
+    {
+        ghostCube.transform.position = position;
+        foreach (cubeProps part in garage.garageObj.partsThatExist)
+            part.ResetGhostCubeColliding(this);
+    }
+
     public void setMats(GameObject part, Material shade)
     {
         foreach (Renderer r in part.GetComponentsInChildren<Renderer>())
