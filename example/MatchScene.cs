@@ -10,6 +10,9 @@ public static class MatchScene
 {
     public const int LobbyIndex = 2, BattleIndex = 3;
     public const string LobbyName = "multiplayerLobby", BattleName = "deathmatch";
+    // The game servers Steam lists (address, players, ping in ms, version); they all run on this machine.
+    public static readonly (string ip, int players, int ping, string version)[] Servers =
+        { ("127.0.0.2", 1, 10, "1.0"), ("127.0.0.3", 8, 20, "0.9"), ("127.0.0.1", 7, 30, "1.0"), ("127.0.0.4", 8, 200, "1.0") };
 
     // What a test gets from Host(): the two players, their lobby players and the second one's connection.
     public class Match
@@ -87,7 +90,7 @@ public static class MatchScene
         return true;
     }
 
-    static NetworkWriter Command(commands to, int id)
+    public static NetworkWriter Command(commands to, int id)
     {
         NetworkWriter w = new NetworkWriter();
         w.Write((short)0);
@@ -149,6 +152,10 @@ public static class MatchScene
         tm.maps = new MapCollection { mapNames = new[] { Prefabs.Map } };
         tm.crewsPerTeam = 2;
         teams.SetActive(true);
+
+        ServerBrowser sb = new GameObject("Server Browser").AddComponent<ServerBrowser>();
+        foreach (var (ip, players, ping, version) in Servers)
+            sb.steamServers.Add(new ServerBrowser.steamServer { ip = ip, version = version, server = new Steamworks.gameserveritem_t { m_nPlayers = players, m_nPing = ping } });
         MenuScene.AddInput();
     }
 

@@ -148,6 +148,8 @@ public static class MenuScene
 		chat.ipf = Node("Input", chat.chatContainer.transform).AddComponent<TMP_InputField>();
 		chat.ipf.onEndEdit.AddListener(chat.SendChatMessage);
 		Engine.Set(chat, "chatTypeText", Node("Channel", chat.chatContainer.transform).AddComponent<TextMeshProUGUI>());
+		Engine.Set(chat, "teamChatColorBlue", new Color(0.4f, 0.6f, 1f));
+		Engine.Set(chat, "teamChatColorRed", new Color(1f, 0.4f, 0.4f));
 		var sounds = Node("Interface sounds", chatRoot.transform, false).AddComponent<UIAudiomanager>();
 		sounds.mouseover = sounds.takeParcel = sounds.gameObject.AddComponent<AudioSource>();
 		return chatRoot;
@@ -180,6 +182,8 @@ public static class MenuScene
 		var chat = Object.FindObjectsOfType<ChatManager>().SelectMany(c => c.chatContainer.transform.Cast<Transform>().Where(t => c.chatRects.Contains(t)))
 			.Select(t => t.GetComponent<TextMeshProUGUI>().text).Where(t => t != "");
 		string overlay = SteamHost.storePagesOpened.Count > 0 ? "\nSteam overlay: the store page of app " + SteamHost.storePagesOpened.Last() : "";
+		var net = UnityEngine.Networking.NetworkManager.singleton;
+		if (net && net.isNetworkActive) overlay += "\nnetwork: " + (UnityEngine.Networking.NetworkServer.active ? "host" : "client of " + net.networkAddress);
 		return "scene " + SceneManager.GetActiveScene().name + ": " + string.Join("; ", shown) + "\nchat: " + string.Join(" | ", chat) + overlay;
 	}
 

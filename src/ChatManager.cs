@@ -180,7 +180,7 @@ public class ChatManager : MonoBehaviour {
             }
             else
             {
-                AddMessage("Friend is not in hangar " + SteamFriends.GetFriendPersonaName(req.m_steamIDLobby));
+                AddMessage("Friend is not in hangar " + SteamFriends.GetFriendPersonaName(req.m_steamIDFriend));
             }
         }
         m_LobbyDataUpdate.Unregister();
@@ -1336,7 +1336,7 @@ public class ChatManager : MonoBehaviour {
                     print(val1);
                     return true;
                 case "getstatfloat":
-                    long val2 = 0;
+                    double val2 = 0;
                     SteamUserStats.GetGlobalStat(args[1], out val2);
                     print(val2);
                     return true;

@@ -104,6 +104,7 @@ public class lobbyPlayerManager : NetworkBehaviour
     [ClientRpc(channel = 1)]
     void RpcSendChatMessage(string m, GameObject sender, int team)
     {
+        if (sender && sender == localLobbyPlayer) return; // the sender's chat showed it when sending
         ChatManager.chatManager.ClientReceiveChat(m, sender, team);
     }
 
