@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using TMPro;
 using UnityEngine;
@@ -26,14 +27,31 @@ public static class MatchScene
     // match, and frames run (SecondClient answering for the second player) until both are loaded in.
     public static Match Host(bool secondIsCaptain = false, SaveData3 ship = null, int maxFrames = 3000)
     {
+        Match m = JoinLobby(ship);
+        DMTeamManager.DMTM.SmartRegisterCaptain(0, m.hostLobby, m.hostLobby.playerShip);
+        if (secondIsCaptain)
+            DMTeamManager.DMTM.SmartRegisterCaptain(1, m.secondLobby, m.secondLobby.playerShip);
+        else
+            DMTeamManager.DMTM.ServerJoinCrew(m.secondLobby, 0, 0);
+        Launch(m, maxFrames);
+        return m;
+    }
+
+    // The host and the second player in the lobby, in no crew yet: the host's lobby as the hangar's
+    // "Play online" left it, or made here.
+    public static Match JoinLobby(SaveData3 ship = null)
+    {
         ship = ship ?? Prefabs.SmallShip();
-        // What the hangar leaves: its chat, progress and the bottle with the ship; its input and events go with it.
-        MenuScene.AddInput();
-        if (!ChatManager.chatManager) MenuScene.Chat().SetActive(true);
-        if (!QuestManager.qm) Quests();
-        if (!localPlayer.localBottle) new GameObject("Bottle").AddComponent<localPlayer>().shipFile = ship;
-        Engine.RunFrames(1);
-        UnityEngine.SceneManagement.SceneManager.LoadScene(LobbyName);
+        if (UnityEngine.SceneManagement.SceneManager.GetActiveScene().name != LobbyName)
+        {
+            // What the hangar leaves: its chat, progress and the bottle with the ship; its input and events go with it.
+            MenuScene.AddInput();
+            if (!ChatManager.chatManager) MenuScene.Chat().SetActive(true);
+            if (!QuestManager.qm) Quests();
+            if (!localPlayer.localBottle) new GameObject("Bottle").AddComponent<localPlayer>().shipFile = ship;
+            Engine.RunFrames(1);
+            UnityEngine.SceneManagement.SceneManager.LoadScene(LobbyName);
+        }
         DMManager.mainMenu.connect2IP(true);
         Match m = new Match { secondConnection = NetworkServer.AddRemoteConnection() };
         NetworkManager.singleton.OnServerAddPlayer(m.secondConnection, 0);
@@ -44,14 +62,14 @@ public static class MatchScene
         m.secondLobby.alias = "Second";
         m.secondLobby.steamID = 2;
         m.secondLobby.playerShip = ship;
-        DMTeamManager.DMTM.SmartRegisterCaptain(0, m.hostLobby, m.hostLobby.playerShip);
-        if (secondIsCaptain)
-            DMTeamManager.DMTM.SmartRegisterCaptain(1, m.secondLobby, m.secondLobby.playerShip);
-        else
-            DMTeamManager.DMTM.ServerJoinCrew(m.secondLobby, 0, 0);
+        return m;
+    }
+
+    // The host launches the match from the lobby; frames run until both players are loaded in.
+    public static void Launch(Match m, int maxFrames = 3000)
+    {
         DMManager.mainMenu.launchDM();
         Engine.RunUntil(() => playercontrol.localPC && FindPlayer(m) && SecondClient(m) && HostPicksSpawn(m, 0) && m.host.completelyLoadedIn && m.second.completelyLoadedIn, maxFrames);
-        return m;
     }
 
     // A ship the server spawns for the world (as its debug spawn does), run until it is built.
@@ -68,7 +86,6 @@ public static class MatchScene
     // spawns (RpcAskForPreferedSpawn) with CmdRequestInitialSpawn(1).
     public static bool SecondClient(Match m)
     {
-        int Id(string k) => (int)Engine.Get(m.second, k);
         for (; m.secondRead < m.secondConnection.outbox.Count; m.secondRead++)
         {
             NetworkReader r = new NetworkReader(m.secondConnection.outbox[m.secondRead].bytes);
@@ -76,25 +93,44 @@ public static class MatchScene
             if (r.ReadInt16() != 2) continue;
             int rpc = (int)r.ReadPackedUInt32();
             if (rpc == Id("kRpcRpcGenericConfirmation") || rpc == Id("kRpcRpcRequestAirshipCompleteConfirmation"))
-                m.secondConnection.Receive(Command(m.second, Id("kCmdCmdReconnectCheckIn")).ToArray());
+                Send(m, "CmdReconnectCheckIn");
             else if (rpc == Id("kRpcRpcAskForPreferedSpawn"))
-            {
-                NetworkWriter w = Command(m.second, Id("kCmdCmdRequestInitialSpawn"));
-                w.WritePackedUInt32(1);
-                m.secondConnection.Receive(w.ToArray());
-            }
+                Send(m, "CmdRequestInitialSpawn", w => w.WritePackedUInt32(1));
         }
         return true;
     }
 
-    static NetworkWriter Command(commands to, int id)
+    // A command's or RPC's id, of the players' commands or their lobby players.
+    static int Id(string k) => (int)(typeof(commands).GetField(k, Flags) ?? typeof(lobbyPlayerManager).GetField(k, Flags)).GetValue(null);
+    const System.Reflection.BindingFlags Flags = System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic;
+
+    // A command from the second player's client, as its CallCmd writes it (the arguments by args),
+    // arriving on its connection: for its commands, or another of its objects (to).
+    public static void Send(Match m, string cmd, System.Action<NetworkWriter> args = null, NetworkBehaviour to = null)
     {
+        to = to ?? m.second;
         NetworkWriter w = new NetworkWriter();
         w.Write((short)0);
         w.Write((short)5);
-        w.WritePackedUInt32((uint)id);
+        w.WritePackedUInt32((uint)Id("kCmd" + cmd));
         w.Write(to.GetComponent<NetworkIdentity>().netId);
-        return w;
+        args?.Invoke(w);
+        m.secondConnection.Receive(w.ToArray());
+    }
+
+    // What the server sent the second player's client: each RPC of that name, read up to its
+    // arguments, with the object it is for.
+    public static List<(GameObject to, NetworkReader args)> Sent(Match m, string rpc)
+    {
+        var sent = new List<(GameObject, NetworkReader)>();
+        foreach (var message in m.secondConnection.outbox)
+        {
+            NetworkReader r = new NetworkReader(message.bytes);
+            r.ReadInt16();
+            if (r.ReadInt16() == 2 && (int)r.ReadPackedUInt32() == Id("kRpc" + rpc))
+                sent.Add((NetworkServer.FindLocalObject(r.ReadNetworkId()), r));
+        }
+        return sent;
     }
 
     // The host's captain picks the spawn region once the HUD offers the choice.
@@ -208,7 +244,29 @@ public static class MatchScene
         hud.popupText = Text(hud.popup, "Text");
         hud.popupSubText = Text(hud.popup, "Sub Text");
         hud.ordersMenu = Panel(canvas, "Orders");
+        Map(hud.statePanels[(int)UI_HUDManager.HudState.map]);
         canvas.SetActive(true);
+    }
+
+    // The map screen: an 800 px square in the middle of the screen showing what the map camera,
+    // square and looking straight down, sees.
+    static void Map(GameObject panel)
+    {
+        GameObject go = new GameObject("Map", typeof(RectTransform));
+        go.SetActive(false);
+        go.transform.SetParent(panel.transform, false);
+        RectTransform rect = (RectTransform)go.transform;
+        rect.sizeDelta = new Vector2(800f, 800f);
+        rect.localPosition = new Vector3(960f, 540f, 0f);
+        Camera cam = new GameObject("Map Camera", typeof(Camera)).GetComponent<Camera>();
+        cam.orthographic = true;
+        cam.aspect = 1f;
+        cam.transform.rotation = Quaternion.Euler(90f, 0f, 0f);
+        MapCasting map = go.AddComponent<MapCasting>();
+        Engine.Set(map, "mapRect", rect);
+        Engine.Set(map, "outputText", Text(go, "Hover Info"));
+        Engine.Set(map, "mapCamera", cam);
+        go.SetActive(true);
     }
 
     static GameObject Panel(GameObject parent, string name)

@@ -7,7 +7,7 @@ using UnityEngine.Networking;
 public static class Prefabs
 {
     // Part ids: the index in buildPrefabs.prefabs and SaveData3.objID.
-    public const int Helm = 0, Hull = 1, Balloon = 2, Ballast = 3, Propellor = 4, EngineBlock = 5, Capacitor = 6, Cannon = 7, Mount = 8, Door = 9;
+    public const int Helm = 0, Hull = 1, Balloon = 2, Ballast = 3, Propellor = 4, EngineBlock = 5, Capacitor = 6, Cannon = 7, Mount = 8, Door = 9, SiegeConsole = 10;
     public const string Map = "Maps/Test Expedition";
     public const int MapSize = 12;
     public static readonly Vector2Int[] Islands = { new Vector2Int(0, 0), new Vector2Int(1, 0), new Vector2Int(0, 1), new Vector2Int(1, 1) };
@@ -45,7 +45,7 @@ public static class Prefabs
     {
         if (parts != null)
             return parts;
-        parts = new GameObject[10];
+        parts = new GameObject[11];
         cubeProps cp = Part(Helm, "Helm", 200, 0.5f, typeof(controlStation));
         cp.controlStation = true;
         controlStation helm = cp.battlePF.GetComponent<controlStation>();
@@ -111,6 +111,9 @@ public static class Prefabs
 
         Door door = Part(Door, "Door", 100, 0.2f, typeof(Door)).battlePF.GetComponent<Door>();
         door.a = door.gameObject.AddComponent<Animator>();
+
+        // A siege fort's console: using it starts the next wave of its island's siege.
+        Part(SiegeConsole, "Siege Console", 300, 1f, typeof(SiegeStarter));
         return parts;
     }
 
@@ -279,6 +282,9 @@ public static class Prefabs
             cd.cellName = "Island " + Islands[i].x + " " + Islands[i].y;
             cd.seed = i + 1;
             cd.lc = Child(cd.gameObject, "Terrain", Vector3.zero).gameObject.AddComponent<LayerCake>();
+            // The last island holds a siege; its first wave sends no ships.
+            if (i == Islands.Length - 1)
+                cd.expeditionSieges = new[] { new CellData.ExpeditionSiege { waveSpawns = new[] { new CellData.SpawnSet { shipSpawns = new CellData.ShipSpawn[0], spawnPoints = new Transform[0] } } } };
             cm.cellAddresses[i] = "Cells/" + cd.cellName;
             Engine.RegisterResource(cm.cellAddresses[i], cd.gameObject);
         }

@@ -405,7 +405,7 @@ public partial class commands : NetworkBehaviour
 			onlyThisUser.cell.x = x;
 			onlyThisUser.cell.y = y;
 		}
-		RpcSetCell(x, y);
+		CallRpcSetCell(x, y);
 
 		if(completelyLoadedIn)
 		{
@@ -426,7 +426,7 @@ public partial class commands : NetworkBehaviour
 			{
 				if (s.IsDone())
 				{
-					if (!s.pilot || ((!s.captainSpawningIn && s.gameObject != pc.originalHomeShip && (s.transform.position - s.pilot.transform.position).magnitude > 1500f)))
+					if (!s.pilot || ((!s.captainSpawningIn && s != pc.originalHomeShip && (s.transform.position - s.pilot.transform.position).magnitude > 1500f)))
 					{
 						AirshipGenerator.FindNewAirshipOwner(s);
 					}

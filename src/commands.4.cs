@@ -86,7 +86,7 @@ public partial class commands : NetworkBehaviour
         if (special == (int)syncEffects.DestroyedShipSpecials.meatTainted)
         {
             questManager.AdvanceChallenge(QuestManager.Challenge.beatAnyMeat, 1);
-            questManager.AdvanceChallenge(QuestManager.Challenge.defeatVanillaMeat, 1);
+            questManager.AdvanceChallenge(QuestManager.Challenge.defeatTaintedMeat, 1);
             if (questManager.IsChallengeComplete(QuestManager.Challenge.defeatTaintedMeat) && questManager.IsChallengeComplete(QuestManager.Challenge.defeatUnstableMeat) && questManager.IsChallengeComplete(QuestManager.Challenge.defeatVanillaMeat))
             {
                 questManager.AdvanceChallenge(QuestManager.Challenge.allMeatBeat, 1);
@@ -104,7 +104,7 @@ public partial class commands : NetworkBehaviour
         else if (special == (int)syncEffects.DestroyedShipSpecials.meatVanilla)
         {
             questManager.AdvanceChallenge(QuestManager.Challenge.beatAnyMeat, 1);
-            questManager.AdvanceChallenge(QuestManager.Challenge.defeatTaintedMeat, 1);
+            questManager.AdvanceChallenge(QuestManager.Challenge.defeatVanillaMeat, 1);
             if (questManager.IsChallengeComplete(QuestManager.Challenge.defeatTaintedMeat) && questManager.IsChallengeComplete(QuestManager.Challenge.defeatUnstableMeat) && questManager.IsChallengeComplete(QuestManager.Challenge.defeatVanillaMeat))
             {
                 questManager.AdvanceChallenge(QuestManager.Challenge.allMeatBeat, 1);

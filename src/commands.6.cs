@@ -738,7 +738,7 @@ public partial class commands : NetworkBehaviour
         if(reason == (int)CargoParcel.CargoDestroyType.bountyClaimed)
         {
             UI_HUDManager.HUDCanvas.QuestCompletePopup("Skull Bounty Claimed", "Half Bounty Build Cost", "Added to Stockpile");
-            if (GMData.GMDataScript.pirateKing && GMData.GMDataScript.pirateKing.gameObject == playercontrol.localPC.originalHomeShip)
+            if (GMData.GMDataScript.pirateKing && GMData.GMDataScript.pirateKing == playercontrol.localPC.originalHomeShip)
                 QuestManager.qm.AdvanceChallenge(QuestManager.Challenge.skullBountiesClaimedAsKing, 1);
         }
         if(reason == (int)CargoParcel.CargoDestroyType.cacheClaimed)

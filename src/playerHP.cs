@@ -101,9 +101,11 @@ public class playerHP : NetworkBehaviour
             pod.FinishRespawn();
             pc.SnapToPosition(pod.transform.TransformPoint(pod.respawnPosition), home.transform);
         }
-        // The heal goes through the server like damage, so every copy gets the full hp.
-        pc.cmds.CallCmdSendPlayerDamage(hp - hpMax, gameObject);
+        // The heal goes through the server like damage, so every copy gets the full hp; it is taken
+        // here first, as the host's server sends on this copy's hp.
+        int heal = hp - hpMax;
         hp = hpMax;
+        pc.cmds.CallCmdSendPlayerDamage(heal, gameObject);
         dead = false;
         pc.camCon.EndOrbit();
         pc.cmds.ToggleVisibility(true);

@@ -43,6 +43,14 @@ public class MatchTests : EngineTest
         Assert.Equal(buildPrefabs.bpf.GetMassFromSave(design), ship.rb.mass, 3);
         Assert.Equal(24, ship.totalLift);
 
+        // The private channel answers its own player only: "/bounce" comes back to the host's chat,
+        // the second's to its client alone.
+        ChatManager.chatManager.ParseLocalCommand("bounce");
+        MatchScene.Send(m, "CmdBounceTest");
+        Engine.RunFrames(1);
+        Assert.Single(ChatManager.chatManager.chatMessages, t => t.text == "Bounce");
+        Assert.Equal(m.second.onlyThisUser.gameObject, MatchScene.Sent(m, "RpcBounceTest").Single().to);
+
         commands solo = m.second.onlyThisUser, aux = m.second.auxiliaryCommands;
         m.secondConnection.Disconnect();
         Engine.RunFrames(1);
@@ -50,5 +58,45 @@ public class MatchTests : EngineTest
         Assert.False(solo);
         Assert.False(aux);
         Assert.True(m.host.onlyThisUser && m.host.auxiliaryCommands);
+    }
+
+    // J18: each player's private channel brings it up to date from its lobby player: the overlay, the
+    // check-in, the ships, the players, the cells, then its place on the captain's ship and "Sync
+    // complete!" (the host's in its chat, the second's sent to its client).
+    [Fact]
+    public void AJoiningPlayerIsBroughtUpToDate()
+    {
+        MatchScene.Register();
+        MatchScene.Match m = MatchScene.Host();
+
+        GameObject solo = m.second.onlyThisUser.gameObject;
+        string[] progress = MatchScene.Sent(m, "RpcSetSyncProgress").Where(s => s.to == solo).Select(s => s.args.ReadString()).Where(t => t != "").Distinct().ToArray();
+        Assert.Equal(new[] { "Building Ships", "Syncing Players", "Syncing  Map State", "Joining Crew" }, progress);
+        foreach (string rpc in new[] { "RpcStartResync", "RpcGenericConfirmation", "RpcSyncAllies", "RpcSyncWeather", "RpcSyncIslandOwners" })
+            Assert.Contains(MatchScene.Sent(m, rpc), s => s.to == solo);
+        var finish = MatchScene.Sent(m, "RpcFinishResync").Single(s => s.to == solo);
+        Assert.Equal(m.HostShip.gameObject, finish.args.ReadGameObject());
+        Assert.Equal(new[] { m.host.connectionToClient, m.secondConnection }, NetworkManager.singleton.GetComponent<lobbyOverrides>().connectionsReadyForBattle);
+        Assert.True(m.hostLobby.launched && m.secondLobby.launched && m.host.reconnectCompleted && m.second.reconnectCompleted);
+        Assert.False(UI_HUDManager.HUDCanvas.reconnectOverlay.activeSelf);
+        Assert.Contains(ChatManager.chatManager.chatMessages, t => t.text == "Sync complete!");
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    // J18: a crew member whose captain is gone from the lobby is told so and sent home.
+    [Fact]
+    public void APlayerWithoutACaptainIsSentHome()
+    {
+        MatchScene.Register();
+        MatchScene.Match m = MatchScene.JoinLobby();
+        DMTeamManager.DMTM.SmartRegisterCaptain(0, m.hostLobby, m.hostLobby.playerShip);
+        MatchScene.Launch(m, 600);
+
+        Assert.Contains("Captain lost", Engine.Logs);
+        Assert.Equal(1u, MatchScene.Sent(m, "RpcSelfKick").Single().args.ReadPackedUInt32());
+        Assert.False(m.second);
+        Assert.False(m.secondConnection.isReady);
+        Assert.True(m.host.completelyLoadedIn);
+        Assert.Empty(Engine.Exceptions);
     }
 }
