@@ -11,6 +11,9 @@ public static class MatchScene
 {
     public const int LobbyIndex = 2, BattleIndex = 3;
     public const string LobbyName = "multiplayerLobby", BattleName = "deathmatch";
+    // The game servers Steam lists (address, players, ping in ms, version); they all run on this machine.
+    public static readonly (string ip, int players, int ping, string version)[] Servers =
+        { ("127.0.0.2", 1, 10, "1.0"), ("127.0.0.3", 8, 20, "0.9"), ("127.0.0.1", 7, 30, "1.0"), ("127.0.0.4", 8, 200, "1.0") };
 
     // What a test gets from Host(): the two players, their lobby players and the second one's connection.
     public class Match
@@ -108,14 +111,20 @@ public static class MatchScene
     // arriving on its connection: for its commands, or another of its objects (to).
     public static void Send(Match m, string cmd, System.Action<NetworkWriter> args = null, NetworkBehaviour to = null)
     {
-        to = to ?? m.second;
+        NetworkWriter w = Command(to ?? m.second, Id("kCmd" + cmd));
+        args?.Invoke(w);
+        m.secondConnection.Receive(w.ToArray());
+    }
+
+    // The start of a command message for the object, up to its arguments.
+    public static NetworkWriter Command(NetworkBehaviour to, int id)
+    {
         NetworkWriter w = new NetworkWriter();
         w.Write((short)0);
         w.Write((short)5);
-        w.WritePackedUInt32((uint)Id("kCmd" + cmd));
+        w.WritePackedUInt32((uint)id);
         w.Write(to.GetComponent<NetworkIdentity>().netId);
-        args?.Invoke(w);
-        m.secondConnection.Receive(w.ToArray());
+        return w;
     }
 
     // What the server sent the second player's client: each RPC of that name, read up to its
@@ -185,6 +194,10 @@ public static class MatchScene
         tm.maps = new MapCollection { mapNames = new[] { Prefabs.Map } };
         tm.crewsPerTeam = 2;
         teams.SetActive(true);
+
+        ServerBrowser sb = new GameObject("Server Browser").AddComponent<ServerBrowser>();
+        foreach (var (ip, players, ping, version) in Servers)
+            sb.steamServers.Add(new ServerBrowser.steamServer { ip = ip, version = version, server = new Steamworks.gameserveritem_t { m_nPlayers = players, m_nPing = ping } });
         MenuScene.AddInput();
     }
 
