@@ -9,6 +9,7 @@ public static class Prefabs
     // Part ids: the index in buildPrefabs.prefabs and SaveData3.objID.
     public const int Helm = 0, Hull = 1, Balloon = 2, Ballast = 3, Propellor = 4, EngineBlock = 5, Capacitor = 6, Cannon = 7, Mount = 8, Door = 9;
     public const int AltitudeHold = 10, Manometer = 11, AutoRepairer = 12, MagDrive = 13, Repulsor = 14, RamBow = 15, Crate = 16, Armour = 17, Flag = 18, Lookout = 19;
+    public const int SiegeConsole = 20;
     public const string Map = "Maps/Test Expedition";
     public const int MapSize = 12;
     public static readonly Vector2Int[] Islands = { new Vector2Int(0, 0), new Vector2Int(1, 0), new Vector2Int(0, 1), new Vector2Int(1, 1) };
@@ -46,7 +47,7 @@ public static class Prefabs
     {
         if (parts != null)
             return parts;
-        parts = new GameObject[20];
+        parts = new GameObject[21];
         cubeProps cp = Part(Helm, "Helm", 200, 0.5f, typeof(controlStation));
         cp.controlStation = true;
         controlStation helm = cp.battlePF.GetComponent<controlStation>();
@@ -115,6 +116,9 @@ public static class Prefabs
         Door door = Part(Door, "Door", 100, 0.2f, typeof(Door)).battlePF.GetComponent<Door>();
         door.a = door.gameObject.AddComponent<Animator>();
         ShipJobParts();
+
+        // A siege fort's console: using it starts the next wave of its island's siege.
+        Part(SiegeConsole, "Siege Console", 300, 1f, typeof(SiegeStarter));
         return parts;
     }
 
@@ -367,6 +371,9 @@ public static class Prefabs
             cd.cellName = "Island " + Islands[i].x + " " + Islands[i].y;
             cd.seed = i + 1;
             cd.lc = Child(cd.gameObject, "Terrain", Vector3.zero).gameObject.AddComponent<LayerCake>();
+            // The last island holds a siege; its first wave sends no ships.
+            if (i == Islands.Length - 1)
+                cd.expeditionSieges = new[] { new CellData.ExpeditionSiege { waveSpawns = new[] { new CellData.SpawnSet { shipSpawns = new CellData.ShipSpawn[0], spawnPoints = new Transform[0] } } } };
             cm.cellAddresses[i] = "Cells/" + cd.cellName;
             Engine.RegisterResource(cm.cellAddresses[i], cd.gameObject);
         }
