@@ -2,6 +2,7 @@ using System.Linq;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Networking;
+using UnityEngine.UI;
 
 // The multiplayer scenes as the game loads them: the lobby ("multiplayerLobby", build index 2) with the
 // network manager, the lobby's menu and team manager, and the battle ("deathmatch", 3) with the match's
@@ -183,14 +184,17 @@ public static class MatchScene
         MenuScene.AddInput();
     }
 
-    // The player's progress the menu keeps: one explored-map entry per cell of the map.
-    static void Quests()
+    // The player's progress the menu keeps: one explored-map entry per cell of the map; the palette and
+    // its colour swaps (cosmetic 4 paints palette place (8, 12) red).
+    public static void Quests()
     {
         GameObject go = new GameObject("Quest Manager");
         go.SetActive(false);
         QuestManager qm = go.AddComponent<QuestManager>();
         qm.explorationProgress.mapsToExplore = Enumerable.Range(0, Prefabs.Islands.Length).Select(_ => new QuestManager.MapToExplore()).ToArray();
         qm.resourceStockpile.resources = new int[5];
+        qm.shipColorPaletteBase = new Texture2D(4, 4);
+        qm.colorSwapOptions = new[] { new QuestManager.ColorSwap { requiredCosmetic = (QuestManager.Cosmetic)4, palleteLocation = new Vector2Int(8, 12), newColor = Color.red } };
         go.SetActive(true);
     }
 
@@ -208,7 +212,69 @@ public static class MatchScene
         hud.popupText = Text(hud.popup, "Text");
         hud.popupSubText = Text(hud.popup, "Sub Text");
         hud.ordersMenu = Panel(canvas, "Orders");
+        hud.contractContainer = ContractMenu(hud.statePanels[(int)UI_HUDManager.HudState.contracts]);
         canvas.SetActive(true);
+    }
+
+    // The outpost menu on the contracts screen: its row prototypes (a contract card whose select button
+    // takes it, a region row), the service buttons and the header texts.
+    static HUDContractSelector ContractMenu(GameObject screen)
+    {
+        GameObject menuObj = Panel(screen, "Outpost Menu");
+        HUDContractSelector menu = menuObj.AddComponent<HUDContractSelector>();
+        GameObject list = Panel(menuObj, "List");
+        list.SetActive(true);
+        Engine.Set(menu, "scrollRect", list.AddComponent<ScrollRect>());
+        Engine.Set(menu, "headerText", Label(menuObj, "Header"));
+        Engine.Set(menu, "explanationText", Label(menuObj, "Explanation"));
+
+        ContractSelector card = Panel(list, "Contract").AddComponent<ContractSelector>();
+        foreach (string field in new[] { "Name", "Difficulty", "Requirements", "Rewards", "Destination", "Description" })
+            Engine.Set(card, "contract" + field, Label(card.gameObject, field));
+        Button select = UIButton(card.gameObject, "Select");
+        select.onClick.AddPersistentListener(card, "SelectContract");
+        Engine.Set(card, "selectButton", select.gameObject);
+        Engine.Set(menu, "contractDisplayProto", card.gameObject);
+
+        RedeploySelector region = Panel(list, "Region").AddComponent<RedeploySelector>();
+        region.button = UIButton(region.gameObject, "Deploy");
+        region.regionNameText = Label(region.gameObject, "Name");
+        region.regionThreatText = Label(region.gameObject, "Threat");
+        region.regionAccommodationsText = Label(region.gameObject, "Accommodations");
+        region.regionDescriptionText = Label(region.gameObject, "Description");
+        Engine.Set(menu, "redployDisplayProto", region.gameObject);
+
+        var services = new (string field, UnityEngine.Events.UnityAction click)[]
+        {
+            ("extractionButton", menu.ExtractHere), ("scrapRefillButton", menu.RefillScrapHere), ("repairButton", menu.RepairHere),
+            ("toolRefillButton", menu.RefillToolsHere), ("extractCargoButton", menu.ExtractCargoHere), ("changeShipButton", menu.ChangeHangarShip),
+            ("abandonShipButton", menu.AbandonShip), ("abandonContractsButton", menu.AbandonContracts), ("enemyIntelButton", menu.RequestEnemyIntel),
+            ("refreshButton", menu.Refresh)
+        };
+        foreach (var s in services)
+        {
+            Button b = UIButton(menuObj, s.field.Replace("Button", ""));
+            b.onClick.AddListener(s.click);
+            Engine.Set(menu, s.field, b.gameObject);
+        }
+        Button close = UIButton(menuObj, "Close");
+        close.onClick.AddListener(menu.CloseMenu);
+        menuObj.SetActive(true);
+        return menu;
+    }
+
+    static Text Label(GameObject parent, string name)
+    {
+        GameObject go = new GameObject(name, typeof(RectTransform), typeof(Text));
+        go.transform.SetParent(parent.transform, false);
+        return go.GetComponent<Text>();
+    }
+
+    static Button UIButton(GameObject parent, string name)
+    {
+        GameObject go = new GameObject(name, typeof(RectTransform), typeof(Button));
+        go.transform.SetParent(parent.transform, false);
+        return go.GetComponent<Button>();
     }
 
     static GameObject Panel(GameObject parent, string name)

@@ -1,13 +1,16 @@
+using System.Linq;
 using UnityEngine;
 using UnityEngine.Networking;
+using UnityEngine.UI;
+using Kind = Contracts.Contract.ContractType;
 
 // The assets the game's code loads or instantiates, as the editor would have made them: the ship
 // parts (build part with its cubeProps, battle prefab with its part scripts), the ship root
-// "ShipBase", the players, the cargo table, the map and its cells.
+// "ShipBase", the players, the cargo table, the map and its cells with their contract sites.
 public static class Prefabs
 {
     // Part ids: the index in buildPrefabs.prefabs and SaveData3.objID.
-    public const int Helm = 0, Hull = 1, Balloon = 2, Ballast = 3, Propellor = 4, EngineBlock = 5, Capacitor = 6, Cannon = 7, Mount = 8, Door = 9;
+    public const int Helm = 0, Hull = 1, Balloon = 2, Ballast = 3, Propellor = 4, EngineBlock = 5, Capacitor = 6, Cannon = 7, Mount = 8, Door = 9, Pad = 10;
     public const string Map = "Maps/Test Expedition";
     public const int MapSize = 12;
     public static readonly Vector2Int[] Islands = { new Vector2Int(0, 0), new Vector2Int(1, 0), new Vector2Int(0, 1), new Vector2Int(1, 1) };
@@ -45,7 +48,7 @@ public static class Prefabs
     {
         if (parts != null)
             return parts;
-        parts = new GameObject[10];
+        parts = new GameObject[11];
         cubeProps cp = Part(Helm, "Helm", 200, 0.5f, typeof(controlStation));
         cp.controlStation = true;
         controlStation helm = cp.battlePF.GetComponent<controlStation>();
@@ -111,6 +114,9 @@ public static class Prefabs
 
         Door door = Part(Door, "Door", 100, 0.2f, typeof(Door)).battlePF.GetComponent<Door>();
         door.a = door.gameObject.AddComponent<Animator>();
+
+        CargoPad pad = Part(Pad, "Cargo Pad", 150, 0.5f, typeof(CargoPad)).battlePF.GetComponent<CargoPad>();
+        Engine.Set(pad, "slots", new[] { Child(pad.gameObject, "Slot 0", Vector3.zero), Child(pad.gameObject, "Slot 1", Vector3.zero) });
         return parts;
     }
 
@@ -181,6 +187,17 @@ public static class Prefabs
         };
     }
 
+    // The small airship with two cargo pads (two parcels each) at the bow.
+    public static SaveData3 CargoShip()
+    {
+        SaveData3 s = SmallShip();
+        s.objID = s.objID.Concat(new[] { Pad, Pad }).ToArray();
+        s.position = s.position.Concat(new[] { new Vector3(-1, 1, 2), new Vector3(1, 1, 2) }).ToArray();
+        s.rotation = s.rotation.Concat(new[] { Quaternion.identity, Quaternion.identity }).ToArray();
+        s.groupNum = s.groupNum.Concat(new[] { -1, -1 }).ToArray();
+        return s;
+    }
+
     // The player's game object, as the lobby manager's game player prefab: commands with its
     // private and auxiliary channel prefabs, control, hp, inventory, position sync and brain, a
     // camera and a third-person model.
@@ -222,7 +239,52 @@ public static class Prefabs
         GameObject lp = Engine.Prefab("Lobby Player", typeof(NetworkIdentity), typeof(NetworkLobbyPlayer), typeof(lobbyPlayerManager));
         lp.tag = "Player";
         lp.GetComponent<NetworkIdentity>().localPlayerAuthority = true;
+        Avatar().transform.SetParent(lp.transform, false);
         return lp.GetComponent<NetworkLobbyPlayer>();
+    }
+
+    // The lobby player's avatar: a body in its team's colour, a right foot, a head and a back to hang
+    // cosmetics on, and the cosmetics it can wear: 1 a hat in team colours, 2 a cape with its clasp, 3 a
+    // peg leg (the foot goes), 4 red paint (a colour swap of the palette, QuestManager's colorSwapOptions).
+    static PlayerDummy Avatar()
+    {
+        PlayerDummy d = Engine.Prefab("Avatar", typeof(PlayerDummy)).GetComponent<PlayerDummy>();
+        d.origin = d;
+        Material Paint(string name, Color c) => new Material(Shader.Find("Standard")) { name = name, color = c };
+        Engine.Set(d, "teamMaterials", new[] { Paint("Team -2", Color.gray), Paint("Team -1", Color.white), Paint("Team 0", Color.blue), Paint("Team 1", Color.red) });
+        TeamColoredRender body = Child(d.gameObject, "Body", Vector3.zero).gameObject.AddComponent<TeamColoredRender>();
+        body.gameObject.AddComponent<MeshRenderer>();
+        d.teamColoredRends = new[] { body };
+        d.rightFoot = Child(d.gameObject, "Right Foot", Vector3.zero).gameObject;
+        d.cosmeticParents = new[] { Child(d.gameObject, "Head", Vector3.zero), Child(d.gameObject, "Back", Vector3.zero) };
+        PlayerCosmeticAnchor Cosmetic(int id, string name, int parent)
+        {
+            PlayerCosmeticAnchor a = Engine.Prefab(name, typeof(MeshRenderer), typeof(PlayerCosmeticAnchor)).GetComponent<PlayerCosmeticAnchor>();
+            a.parentIndex = parent;
+            a.cosmeticInformation = new PlayerDummy.CosmeticPart { id = (QuestManager.Cosmetic)id, cosmetic = a.gameObject, renderersInCosmetic = new Renderer[] { a.GetComponent<MeshRenderer>() }, takeMeWithYous = new PlayerCosmeticAnchor[0] };
+            return a;
+        }
+        PlayerCosmeticAnchor hat = Cosmetic(1, "Hat", 0), cape = Cosmetic(2, "Cape", 1), peg = Cosmetic(3, "Peg Leg", 1), paint = Cosmetic(4, "Red Paint", 0);
+        hat.gameObject.AddComponent<TeamColoredRender>();
+        cape.cosmeticInformation.takeMeWithYous = new[] { Cosmetic(5, "Clasp", 0) };
+        peg.cosmeticInformation.hideFoot = true;
+        paint.cosmeticInformation.cosmetic = null;
+        paint.cosmeticInformation.colorSwap = true;
+        d.cosmeticAnchors = new[] { hat, cape, peg, paint };
+        // The palette materials (slot 1 becomes the universal one on the first swap).
+        System.Type gen = typeof(PlayerDummy).GetNestedType("GeneratableMaterial", System.Reflection.BindingFlags.NonPublic);
+        System.Array generated = System.Array.CreateInstance(gen, 2);
+        for (int i = 0; i < 2; i++)
+        {
+            object g = System.Activator.CreateInstance(gen);
+            Engine.Set(g, "material", Paint("Palette " + i, Color.white));
+            Engine.Set(g, "palletteX", 8 * i);
+            Engine.Set(g, "palletteY", 12 * i);
+            generated.SetValue(g, i);
+        }
+        Engine.Set(d, "generatedMaterials", generated);
+        Engine.Set(d, "universalMaterial", Paint("Universal", Color.white));
+        return d;
     }
 
     // One parcel prefab per cargo item; the first five are the stockpile's resources.
@@ -272,17 +334,65 @@ public static class Prefabs
         cm.cellAddresses = new string[Islands.Length];
         cm.influenceMapDisplayPrefab = InfluenceDisplay();
         cm.mapMarkerPrefab = Engine.Prefab("Map Marker", typeof(SpriteRenderer), typeof(Note));
+        // Hunt and rescue quarries of each difficulty: the small airship.
+        var quarry = new CellData.ShipSpawn { airship = new TextAsset(System.Text.Encoding.UTF8.GetBytes(JsonUtility.ToJson(SmallShip()))), spawnOdds = 1 };
+        cm.airshipSpawnsByDifficulty = Enumerable.Range(0, 5).Select(_ => new CellData.SpawnSet { shipSpawns = new[] { quarry } }).ToArray();
+        cm.airshipSpawnsByRescueDifficulty = cm.airshipSpawnsByDifficulty;
         for (int i = 0; i < Islands.Length; i++)
         {
             CellData cd = Engine.Prefab("Island " + Islands[i], typeof(CellTransform), typeof(CellData)).GetComponent<CellData>();
             cd.location = Islands[i];
             cd.cellName = "Island " + Islands[i].x + " " + Islands[i].y;
             cd.seed = i + 1;
-            cd.lc = Child(cd.gameObject, "Terrain", Vector3.zero).gameObject.AddComponent<LayerCake>();
+            cd.lc = cd.gameObject.AddComponent<LayerCake>(); // on the root: a cell seen again comes back with it
+            ContractSites(cd);
             cm.cellAddresses[i] = "Cells/" + cd.cellName;
             Engine.RegisterResource(cm.cellAddresses[i], cd.gameObject);
         }
         return cm.gameObject;
+    }
+
+    // An island's contract sites, beside where row 0's ships spawn: an outpost offering a slot of each
+    // kind (the rescue is withdrawn once taken), a board showing one of each kind it rolls, side by side (a
+    // display the player activates takes its contract) and a delivery point. Its quarries and caches are at the island itself.
+    static void ContractSites(CellData cd)
+    {
+        cd.contractDestinations = new[] { cd.location };
+        ContractProvider cp = Site<ContractProvider>(cd, "Outpost", new Vector3(130f, 150f, 100f));
+        cp.serverManagedContracts = true;
+        var offers = new[] { (Kind.delivery, 0), (Kind.hunt, 1), (Kind.smuggling, 0), (Kind.rescue, 0), (Kind.capture, 2), (Kind.harvest, 1), (Kind.refining, 0) };
+        cp.availableContracts = offers.Select(o => new ContractProvider.AvailableContract
+        {
+            contractData = new Contracts.QuickContract { contractType = (int)o.Item1, difficulty = o.Item2 },
+            hideOnSelect = o.Item1 == Kind.rescue
+        }).ToArray();
+
+        ContractBoard board = Site<ContractBoard>(cd, "Contract Board", new Vector3(100f, 150f, 130f));
+        board.cell = cd.location;
+        GameObject canvas = Child(board.gameObject, "Canvas", Vector3.zero).gameObject;
+        Engine.Set(board, "canvas", canvas);
+        Engine.Set(board, "contractDisplays", new[] { Kind.delivery, Kind.harvest, Kind.hunt, Kind.smuggling, Kind.capture }.Select((k, i) =>
+        {
+            ContractWorldDisplay d = Child(canvas, k.ToString(), Vector3.zero).gameObject.AddComponent<ContractWorldDisplay>();
+            d.transform.localPosition = new Vector3(2f * i, 0f, 0f);
+            d.gameObject.AddComponent<BoxCollider>();
+            d.contractType = k;
+            d.difficulty = i % 2;
+            d.texts = Enumerable.Range(0, 5).Select(t => Child(d.gameObject, "Text " + t, Vector3.zero).gameObject.AddComponent<Text>()).ToArray();
+            d.onActivate.AddPersistentListener(board, "TakeContract", d);
+            return d;
+        }).ToArray());
+
+        CFDeliveryPoint point = Site<CFDeliveryPoint>(cd, "Delivery Point", new Vector3(70f, 150f, 100f));
+        point.landshipAccessible = cd.location.x == 0;
+        point.watercraftAccessible = true;
+    }
+
+    static T Site<T>(CellData cd, string name, Vector3 position) where T : Component
+    {
+        Transform t = Child(cd.gameObject, name, Vector3.zero);
+        t.localPosition = position;
+        return t.gameObject.AddComponent<T>();
     }
 
     // A cell's influence borders: four sides and four corners, the corners with their meshes.

@@ -11,6 +11,13 @@ public class CargoPad : Activatable
 
     private CargoParcel[] Cargo => cargo ?? (cargo = new CargoParcel[slots.Length]);
 
+    public override void Awake()
+    {
+        base.Awake();
+        // The ship counts the room on its pads (contracts, deliveries, extraction).
+        sp.initialize += () => sm.sProps.cargoPads.Add(this);
+    }
+
     private void Start()
     {
         // A ship snapshot lists each stored parcel (entry 8), so joining players fill the pad.

@@ -92,7 +92,7 @@ public class ContractSelector : MonoBehaviour {
 					if (i < deliveries - 1)
 						contractDestination.text += "\n";
 
-					contractDescription.text += "Deliver " + delivery.cargoDeliveries[0].deliverySize.ToString() + " " + CargoParcel.GetCargoName(delivery.cargoDeliveries[i].deliveryResource) + " parcels to " +
+					contractDescription.text += "Deliver " + delivery.cargoDeliveries[i].deliverySize.ToString() + " " + CargoParcel.GetCargoName(delivery.cargoDeliveries[i].deliveryResource) + " parcels to " +
 						CellManager.cellManager.GetCellData(delivery.cargoDeliveries[i].destination).cellName + ". ";
 
 					// A transport mode is listed only if every delivery point allows it.

@@ -390,7 +390,10 @@ public class Contracts
         }
     }
 
-    /// <summary>The quarry is found in a rolled cell and brought back to the destination, the giver's cell.</summary>
+    /// <summary>
+    /// The quarry is found in a rolled cell and brought back to the destination, the giver's cell.
+    /// Rolled and paid as a hunt is, since a board shows rescues and captures as hunts.
+    /// </summary>
     public class RescueContractData : ContractData
     {
         public Vector2Int destination;
@@ -403,7 +406,7 @@ public class Contracts
             quarryCell = RollCell();
             destination = Giver;
             contractCost = q.difficulty;
-            rewardAmount = Reward(1000 * (q.difficulty + 1), 6);
+            rewardAmount = Reward(1000 * (q.difficulty + 1), 5);
         }
 
         protected override void AddObjectives(Contract c)

@@ -826,7 +826,7 @@ public partial class commands : NetworkBehaviour
 		{
 			if (ph && ph.gameObject != gameObject)
 			{
-				ph.pc.cmds.onlyThisUser.RpcSetContractProgress(objective, c.objectives[objective].GetProgress(), contractSlot, ship);
+				ph.pc.cmds.onlyThisUser.CallRpcSetContractProgress(objective, c.objectives[objective].GetProgress(), contractSlot, ship);
 			}
 		}
 	}
@@ -847,7 +847,7 @@ public partial class commands : NetworkBehaviour
 		{
 			if (ph && ph.gameObject != gameObject)
 			{
-				ph.pc.cmds.onlyThisUser.RpcSetContractProgress(objective, c.objectives[objective].GetProgress(), contractSlot, ship);
+				ph.pc.cmds.onlyThisUser.CallRpcSetContractProgress(objective, c.objectives[objective].GetProgress(), contractSlot, ship);
 			}
 		}
 

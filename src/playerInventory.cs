@@ -97,10 +97,10 @@ public class playerInventory : MonoBehaviour
         return slot;
     }
 
-    // A crewmate's contract, shared into the same slot.
+    // A crewmate's contract, shared into the same slot (-1, when the taker had none free, as AssignContract).
     public void AddToContract(Contracts.Contract contract, int slot)
     {
-        contracts[slot] = contract;
+        AssignContract(contract, slot);
     }
 
     // Empties this player's slots and the same contracts from the crew's slots.
