@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using TMPro;
 using UnityEngine;
@@ -26,6 +27,19 @@ public static class MatchScene
     // match, and frames run (SecondClient answering for the second player) until both are loaded in.
     public static Match Host(bool secondIsCaptain = false, SaveData3 ship = null, int maxFrames = 3000)
     {
+        Match m = JoinLobby(ship);
+        DMTeamManager.DMTM.SmartRegisterCaptain(0, m.hostLobby, m.hostLobby.playerShip);
+        if (secondIsCaptain)
+            DMTeamManager.DMTM.SmartRegisterCaptain(1, m.secondLobby, m.secondLobby.playerShip);
+        else
+            DMTeamManager.DMTM.ServerJoinCrew(m.secondLobby, 0, 0);
+        Launch(m, maxFrames);
+        return m;
+    }
+
+    // The host and the second player in the lobby, in no crew yet.
+    public static Match JoinLobby(SaveData3 ship = null)
+    {
         ship = ship ?? Prefabs.SmallShip();
         // What the hangar leaves: its chat, progress and the bottle with the ship; its input and events go with it.
         MenuScene.AddInput();
@@ -44,14 +58,14 @@ public static class MatchScene
         m.secondLobby.alias = "Second";
         m.secondLobby.steamID = 2;
         m.secondLobby.playerShip = ship;
-        DMTeamManager.DMTM.SmartRegisterCaptain(0, m.hostLobby, m.hostLobby.playerShip);
-        if (secondIsCaptain)
-            DMTeamManager.DMTM.SmartRegisterCaptain(1, m.secondLobby, m.secondLobby.playerShip);
-        else
-            DMTeamManager.DMTM.ServerJoinCrew(m.secondLobby, 0, 0);
+        return m;
+    }
+
+    // The host launches the match from the lobby; frames run until both players are loaded in.
+    public static void Launch(Match m, int maxFrames = 3000)
+    {
         DMManager.mainMenu.launchDM();
         Engine.RunUntil(() => playercontrol.localPC && FindPlayer(m) && SecondClient(m) && HostPicksSpawn(m, 0) && m.host.completelyLoadedIn && m.second.completelyLoadedIn, maxFrames);
-        return m;
     }
 
     // A ship the server spawns for the world (as its debug spawn does), run until it is built.
@@ -68,33 +82,49 @@ public static class MatchScene
     // spawns (RpcAskForPreferedSpawn) with CmdRequestInitialSpawn(1).
     public static bool SecondClient(Match m)
     {
-        int Id(string k) => (int)Engine.Get(m.second, k);
         for (; m.secondRead < m.secondConnection.outbox.Count; m.secondRead++)
         {
             NetworkReader r = new NetworkReader(m.secondConnection.outbox[m.secondRead].bytes);
             r.ReadInt16();
             if (r.ReadInt16() != 2) continue;
             int rpc = (int)r.ReadPackedUInt32();
-            if (rpc == Id("kRpcRpcGenericConfirmation") || rpc == Id("kRpcRpcRequestAirshipCompleteConfirmation"))
-                m.secondConnection.Receive(Command(m.second, Id("kCmdCmdReconnectCheckIn")).ToArray());
-            else if (rpc == Id("kRpcRpcAskForPreferedSpawn"))
-            {
-                NetworkWriter w = Command(m.second, Id("kCmdCmdRequestInitialSpawn"));
-                w.WritePackedUInt32(1);
-                m.secondConnection.Receive(w.ToArray());
-            }
+            if (rpc == Id(m, "kRpcRpcGenericConfirmation") || rpc == Id(m, "kRpcRpcRequestAirshipCompleteConfirmation"))
+                Send(m, "CmdReconnectCheckIn");
+            else if (rpc == Id(m, "kRpcRpcAskForPreferedSpawn"))
+                Send(m, "CmdRequestInitialSpawn", w => w.WritePackedUInt32(1));
         }
         return true;
     }
 
-    static NetworkWriter Command(commands to, int id)
+    static int Id(Match m, string k) => (int)Engine.Get(m.second, k);
+
+    // A command from the second player's client, as its CallCmd writes it (the arguments by args),
+    // arriving on its connection: for its commands, or another of its objects (to).
+    public static void Send(Match m, string cmd, System.Action<NetworkWriter> args = null, NetworkBehaviour to = null)
     {
+        to = to ?? m.second;
         NetworkWriter w = new NetworkWriter();
         w.Write((short)0);
         w.Write((short)5);
-        w.WritePackedUInt32((uint)id);
+        w.WritePackedUInt32((uint)(int)Engine.Get(to, "kCmd" + cmd));
         w.Write(to.GetComponent<NetworkIdentity>().netId);
-        return w;
+        args?.Invoke(w);
+        m.secondConnection.Receive(w.ToArray());
+    }
+
+    // What the server sent the second player's client: each RPC of that name, read up to its
+    // arguments, with the object it is for.
+    public static List<(GameObject to, NetworkReader args)> Sent(Match m, string rpc)
+    {
+        var sent = new List<(GameObject, NetworkReader)>();
+        foreach (var message in m.secondConnection.outbox)
+        {
+            NetworkReader r = new NetworkReader(message.bytes);
+            r.ReadInt16();
+            if (r.ReadInt16() == 2 && (int)r.ReadPackedUInt32() == Id(m, "kRpc" + rpc))
+                sent.Add((NetworkServer.FindLocalObject(r.ReadNetworkId()), r));
+        }
+        return sent;
     }
 
     // The host's captain picks the spawn region once the HUD offers the choice.
@@ -208,7 +238,28 @@ public static class MatchScene
         hud.popupText = Text(hud.popup, "Text");
         hud.popupSubText = Text(hud.popup, "Sub Text");
         hud.ordersMenu = Panel(canvas, "Orders");
+        Crosshair(canvas);
         canvas.SetActive(true);
+    }
+
+    // The crosshair (the note of what is looked at, tool tips, the dot, hit markers) and the controls
+    // help that a station swaps while it is used.
+    static void Crosshair(GameObject canvas)
+    {
+        GameObject go = Panel(canvas, "Crosshair");
+        CrosshairManager ch = go.AddComponent<CrosshairManager>();
+        ch.actText = Panel(go, "Note").AddComponent<UnityEngine.UI.Text>();
+        ch.toolTip = Panel(go, "Tool Tip").AddComponent<UnityEngine.UI.Text>();
+        ch.dot = Panel(go, "Dot");
+        ch.hitMarker = Panel(go, "Hit Marker");
+        ch.playerHitMarker = Panel(go, "Player Hit Marker");
+        ch.bloom = Panel(go, "Bloom").transform;
+        go.SetActive(true);
+        Activatable.menus help = Panel(canvas, "Controls Help").AddComponent<Activatable.menus>();
+        help.defaultControlsPilot = Panel(help.gameObject, "Pilot");
+        help.defaultControlsMan = Panel(help.gameObject, "Crew");
+        help.defaultControlsMan.SetActive(true);
+        help.gameObject.SetActive(true);
     }
 
     static GameObject Panel(GameObject parent, string name)

@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using UnityEngine.Networking;
 
@@ -8,6 +9,7 @@ public static class Prefabs
 {
     // Part ids: the index in buildPrefabs.prefabs and SaveData3.objID.
     public const int Helm = 0, Hull = 1, Balloon = 2, Ballast = 3, Propellor = 4, EngineBlock = 5, Capacitor = 6, Cannon = 7, Mount = 8, Door = 9;
+    public const int Ladder = 10, ReconPod = 11, Pad = 12, Bailer = 13, Hopper = 14, Teleporter = 15;
     public const string Map = "Maps/Test Expedition";
     public const int MapSize = 12;
     public static readonly Vector2Int[] Islands = { new Vector2Int(0, 0), new Vector2Int(1, 0), new Vector2Int(0, 1), new Vector2Int(1, 1) };
@@ -45,7 +47,7 @@ public static class Prefabs
     {
         if (parts != null)
             return parts;
-        parts = new GameObject[10];
+        parts = new GameObject[16];
         cubeProps cp = Part(Helm, "Helm", 200, 0.5f, typeof(controlStation));
         cp.controlStation = true;
         controlStation helm = cp.battlePF.GetComponent<controlStation>();
@@ -101,6 +103,7 @@ public static class Prefabs
         cp = Part(Mount, "Turnable Mount", 200, 0.8f, typeof(Turnable));
         Turnable t = cp.battlePF.GetComponent<Turnable>();
         t.channelled = true;
+        Engine.Set(t, "connect", true);
         Transform turn = Child(t.gameObject, "Turn", Vector3.zero), tilt = Child(turn.gameObject, "Tilt", Vector3.zero);
         Engine.Set(t, "turnTransform", turn);
         Engine.Set(t, "turnTransform0", Child(t.gameObject, "Turn Left", new Vector3(0f, -90f, 0f)));
@@ -111,7 +114,73 @@ public static class Prefabs
 
         Door door = Part(Door, "Door", 100, 0.2f, typeof(Door)).battlePF.GetComponent<Door>();
         door.a = door.gameObject.AddComponent<Animator>();
+        StationParts();
         return parts;
+    }
+
+    // What else a crew uses: a ladder, a recon pod (hold to make it home), a cargo pad whose slots hand
+    // out parcels (hold to take), a bailer and a hopper joined to the pads they touch, a fort's teleporter
+    // with its console.
+    static void StationParts()
+    {
+        deployableLadder ladder = Part(Ladder, "Ladder", 100, 0.2f, typeof(deployableLadder)).battlePF.GetComponent<deployableLadder>();
+        ladder.rungs = new[] { Child(ladder.gameObject, "Rung 0", Vector3.zero).gameObject, Child(ladder.gameObject, "Rung 1", Vector3.zero).gameObject };
+        foreach (GameObject rung in ladder.rungs)
+            rung.transform.localPosition = new Vector3(0f, ladder.upPos, 0f);
+        Engine.Set(ladder, "raycastPoint", ladder.rungs[1].transform);
+
+        cubeProps cp = Part(ReconPod, "Recon Pod", 150, 0.3f, typeof(reconPod));
+        cp.pressureDraw = 5;
+        reconPod pod = cp.battlePF.GetComponent<reconPod>();
+        pod.channelled = true;
+        pod.channelTime = 1f;
+        pod.fb = Child(pod.gameObject, "Button", Vector3.zero).gameObject.AddComponent<FloatingButton>();
+        pod.podDoor = Child(pod.gameObject, "Door", Vector3.zero).gameObject;
+        pod.respawnPosition = new Vector3(0f, 0.5f, 0f);
+
+        CargoPad pad = Part(Pad, "Cargo Pad", 150, 0.2f, typeof(CargoPad)).battlePF.GetComponent<CargoPad>();
+        Transform[] slots = { Child(pad.gameObject, "Slot 0", Vector3.zero), Child(pad.gameObject, "Slot 1", Vector3.zero) };
+        Engine.Set(pad, "slots", slots);
+        for (int i = 0; i < slots.Length; i++)
+        {
+            slots[i].localPosition = new Vector3(i * 0.6f - 0.3f, 0.8f, 0f);
+            slots[i].gameObject.AddComponent<BoxCollider>().size = Vector3.one * 0.6f;
+            CargoOnPad take = slots[i].gameObject.AddComponent<CargoOnPad>();
+            take.channelled = true;
+            take.channelTime = 0.5f;
+            Engine.Set(take, "pad", pad);
+            Engine.Set(take, "slot", i);
+        }
+
+        foreach (var (id, name, script, chute) in new[] { (Bailer, "Cargo Bailer", typeof(CargoBailer), new Vector3(-2f, 0f, 0f)), (Hopper, "Cargo Hopper", typeof(CargoHopper), Vector3.zero) })
+        {
+            GameObject go = Part(id, name, 100, 0.1f, script).battlePF;
+            CargoTube tube = go.AddComponent<CargoTube>();
+            Engine.Set(tube, "sp", go.GetComponent<shipPart>());
+            Component c = go.GetComponent(script);
+            Engine.Set(c, "sp", go.GetComponent<shipPart>());
+            Engine.Set(c, "cargoTube", tube);
+            Transform dump = Child(go, "Chute", Vector3.zero);
+            dump.localPosition = chute;
+            Engine.Set(c, "dumpLocation", dump);
+        }
+        Engine.Set(parts[Bailer].GetComponent<cubeProps>().battlePF.GetComponent<CargoBailer>(), "timeBetweenDumps", 1.5f);
+        parts[Hopper].GetComponent<cubeProps>().battlePF.GetComponent<BoxCollider>().isTrigger = true;
+
+        CastleTeleporter ct = Part(Teleporter, "Castle Teleporter", 300, 2f, typeof(CastleTeleporter)).battlePF.GetComponent<CastleTeleporter>();
+        Engine.Set(ct, "sp", ct.GetComponent<shipPart>());
+        Engine.Set(ct, "a", ct.gameObject.AddComponent<Animator>());
+        Engine.Set(ct, "arrivingPS", Child(ct.gameObject, "Arriving", Vector3.zero).gameObject.AddComponent<ParticleSystem>());
+        Engine.Set(ct, "departingPS", Child(ct.gameObject, "Departing", Vector3.zero).gameObject.AddComponent<ParticleSystem>());
+        Engine.Set(ct, "arrivingAS", ct.gameObject.AddComponent<AudioSource>());
+        Engine.Set(ct, "departingAS", ct.gameObject.AddComponent<AudioSource>());
+        Engine.Set(ct, "mapMarker", Child(ct.gameObject, "Map Marker", Vector3.zero));
+        Transform console = Child(ct.gameObject, "Console", Vector3.zero);
+        console.localPosition = new Vector3(0f, 1f, 0f);
+        console.gameObject.AddComponent<BoxCollider>();
+        Activatable extract = console.gameObject.AddComponent<Activatable>();
+        extract.activateText = "E: Extract Fort";
+        extract.onActivate.AddPersistentListener(ct, "RequestExtraction");
     }
 
     // A build part and its battle prefab: shipPart plus the part's own script.
@@ -181,6 +250,33 @@ public static class Prefabs
         };
     }
 
+    // The small airship fitted out for its crew: a second mount beside the first (one group), a ladder,
+    // a recon pod, a cargo pad with a hopper and a bailer (aft group) beside it.
+    public static SaveData3 StationShip()
+    {
+        SaveData3 s = SmallShip();
+        var extra = new[] { (Mount, new Vector3(1, 1, 2), -1), (Ladder, new Vector3(-2, 0, -2), -1), (ReconPod, new Vector3(1, 1, 1), -1),
+            (Pad, new Vector3(-1, 1, 1), -1), (Hopper, new Vector3(-2, 1, 1), -1), (Bailer, new Vector3(-1, 1, 2), 3) };
+        s.objID = s.objID.Concat(extra.Select(e => e.Item1)).ToArray();
+        s.position = s.position.Concat(extra.Select(e => e.Item2)).ToArray();
+        s.rotation = s.rotation.Concat(extra.Select(_ => Quaternion.identity)).ToArray();
+        s.groupNum = s.groupNum.Concat(extra.Select(e => e.Item3)).ToArray();
+        return s;
+    }
+
+    // A fort: a helm and the teleporter on a hull floor.
+    public static SaveData3 Fort()
+    {
+        Vector3[] floor = { new Vector3(-1, 0, 0), new Vector3(0, 0, 0), new Vector3(1, 0, 0) };
+        return new SaveData3
+        {
+            objID = new[] { Hull, Hull, Hull, Helm, Teleporter },
+            position = floor.Concat(new[] { new Vector3(-1, 1, 0), new Vector3(0, 1, 0) }).ToArray(),
+            rotation = Enumerable.Repeat(Quaternion.identity, 5).ToArray(),
+            groupNum = Enumerable.Repeat(-1, 5).ToArray()
+        };
+    }
+
     // The player's game object, as the lobby manager's game player prefab: commands with its
     // private and auxiliary channel prefabs, control, hp, inventory, position sync and brain, a
     // camera and a third-person model.
@@ -197,6 +293,7 @@ public static class Prefabs
         c.positionSync = player.GetComponent<syncPlayerPos>();
         playercontrol pc = player.GetComponent<playercontrol>();
         pc.fpam = player.GetComponent<playercontrol.FirstPersonArms>();
+        pc.fpam.a = Child(player, "Arms", Vector3.zero).gameObject.AddComponent<Animator>();
 
         GameObject eye = Engine.Prefab("Camera", typeof(Camera), typeof(cameraControl));
         eye.transform.SetParent(player.transform, false);
@@ -213,6 +310,10 @@ public static class Prefabs
         GameObject hand = Engine.Prefab("Hand");
         hand.transform.SetParent(player.transform, false);
         player.GetComponent<playerInventory>().hand = hand.transform;
+        toolBase cargo = Engine.Prefab("Cargo", typeof(toolBase), typeof(InventoryCargo)).GetComponent<toolBase>();
+        cargo.toolID = (int)Tool.cargo;
+        player.GetComponent<playerInventory>().toolPrefabs = new toolBase[(int)Tool.cargo + 1];
+        player.GetComponent<playerInventory>().toolPrefabs[(int)Tool.cargo] = cargo;
         return player;
     }
 
@@ -235,13 +336,22 @@ public static class Prefabs
             db.cargoDatas[i] = new CargoParcel.CargoData
             {
                 cargoName = names[i],
-                prefab = Engine.Prefab("Parcel " + names[i], typeof(BoxCollider), typeof(CargoParcel)),
+                prefab = Parcel(names[i]),
                 givesResource = (CargoParcel.CargoItem)(i < 5 ? i : 0),
                 capacity = 10,
                 goldValue = 5 + i
             };
         db.acquireableCargoCount = 5;
         return db;
+    }
+
+    // Parcels lie on their own layer (9), which the bailer keeps its chute clear of.
+    static GameObject Parcel(string name)
+    {
+        GameObject parcel = Engine.Prefab("Parcel " + name, typeof(BoxCollider), typeof(CargoParcel));
+        parcel.layer = 9;
+        parcel.GetComponent<BoxCollider>().size = Vector3.one * 0.5f;
+        return parcel;
     }
 
     // The expedition map on the cell grid (12 cells a side, as CellManager.CellOnMap counts it): four

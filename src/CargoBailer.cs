@@ -33,8 +33,7 @@ public class CargoBailer : MonoBehaviour
         {
             if (!sm.GetWeaponGroup(weaponGroup)) { return; }
             dumpTimer += Time.deltaTime;
-            // A fixed 3 is used here, not timeBetweenDumps.
-            if (dumpTimer > 3f)
+            if (dumpTimer > timeBetweenDumps)
             {
                 dumpTimer = 0f;
 

@@ -127,6 +127,13 @@ public class CargoPad : Activatable
         return true;
     }
 
+    /// <summary>A tap on a slot (its hold to take let go early) stores the parcel carried.</summary>
+    public override void ActivateAbortion(playercontrol activator)
+    {
+        base.ActivateAbortion(activator);
+        Activate(activator);
+    }
+
     public override string GetNote()
     {
         if (!CanAcceptMoreCargo())

@@ -683,6 +683,75 @@ public partial class commands : NetworkBehaviour
         SendRPCInternal(writer, 0, "RpcRequestParcel");
     }
 
+    public void CallRpcAddCargoFailed(int parcelId)
+    {
+        if (!NetworkServer.active)
+        {
+            Debug.LogError("RPC Function RpcAddCargoFailed called on client.");
+            return;
+        }
+        NetworkWriter writer = new NetworkWriter();
+        writer.Write((short)0);
+        writer.Write((short)2);
+        writer.WritePackedUInt32((uint)kRpcRpcAddCargoFailed);
+        writer.Write(GetComponent<NetworkIdentity>().netId);
+        writer.WritePackedUInt32((uint)parcelId);
+        SendRPCInternal(writer, 0, "RpcAddCargoFailed");
+    }
+
+    public void CallRpcTakeCargoFromPad(GameObject ship, ushort p, int parcelId)
+    {
+        if (!NetworkServer.active)
+        {
+            Debug.LogError("RPC Function RpcTakeCargoFromPad called on client.");
+            return;
+        }
+        NetworkWriter writer = new NetworkWriter();
+        writer.Write((short)0);
+        writer.Write((short)2);
+        writer.WritePackedUInt32((uint)kRpcRpcTakeCargoFromPad);
+        writer.Write(GetComponent<NetworkIdentity>().netId);
+        writer.Write(ship);
+        writer.WritePackedUInt32((uint)p);
+        writer.WritePackedUInt32((uint)parcelId);
+        SendRPCInternal(writer, 0, "RpcTakeCargoFromPad");
+    }
+
+    public void CallRpcPropagateActiveState(GameObject ship, ushort p, bool state)
+    {
+        if (!NetworkServer.active)
+        {
+            Debug.LogError("RPC Function RpcPropagateActiveState called on client.");
+            return;
+        }
+        NetworkWriter writer = new NetworkWriter();
+        writer.Write((short)0);
+        writer.Write((short)2);
+        writer.WritePackedUInt32((uint)kRpcRpcPropagateActiveState);
+        writer.Write(GetComponent<NetworkIdentity>().netId);
+        writer.Write(ship);
+        writer.WritePackedUInt32((uint)p);
+        writer.Write(state);
+        SendRPCInternal(writer, 0, "RpcPropagateActiveState");
+    }
+
+    public void CallRpcDismountTurnable(GameObject ship, ushort p)
+    {
+        if (!NetworkServer.active)
+        {
+            Debug.LogError("RPC Function RpcDismountTurnable called on client.");
+            return;
+        }
+        NetworkWriter writer = new NetworkWriter();
+        writer.Write((short)0);
+        writer.Write((short)2);
+        writer.WritePackedUInt32((uint)kRpcRpcDismountTurnable);
+        writer.Write(GetComponent<NetworkIdentity>().netId);
+        writer.Write(ship);
+        writer.WritePackedUInt32((uint)p);
+        SendRPCInternal(writer, 0, "RpcDismountTurnable");
+    }
+
     public void CallRpcRequestParcelPickup(int parcelId)
     {
         if (!NetworkServer.active)
@@ -731,6 +800,41 @@ public partial class commands : NetworkBehaviour
         writer.WritePackedUInt32((uint)p);
         writer.Write(player);
         SendRPCInternal(writer, 0, "RpcDismountWheel");
+    }
+
+    public void CallRpcForceDismountWheel(GameObject ship, ushort p, GameObject player)
+    {
+        if (!NetworkServer.active)
+        {
+            Debug.LogError("RPC Function RpcForceDismountWheel called on client.");
+            return;
+        }
+        NetworkWriter writer = new NetworkWriter();
+        writer.Write((short)0);
+        writer.Write((short)2);
+        writer.WritePackedUInt32((uint)kRpcRpcForceDismountWheel);
+        writer.Write(GetComponent<NetworkIdentity>().netId);
+        writer.Write(ship);
+        writer.WritePackedUInt32((uint)p);
+        writer.Write(player);
+        SendRPCInternal(writer, 0, "RpcForceDismountWheel");
+    }
+
+    public void CallRpcMountWheel(GameObject ship, ushort p)
+    {
+        if (!NetworkServer.active)
+        {
+            Debug.LogError("RPC Function RpcMountWheel called on client.");
+            return;
+        }
+        NetworkWriter writer = new NetworkWriter();
+        writer.Write((short)0);
+        writer.Write((short)2);
+        writer.WritePackedUInt32((uint)kRpcRpcMountWheel);
+        writer.Write(GetComponent<NetworkIdentity>().netId);
+        writer.Write(ship);
+        writer.WritePackedUInt32((uint)p);
+        SendRPCInternal(writer, 0, "RpcMountWheel");
     }
 
     public void CallRpcEndMagDriveCharge(GameObject ship, ushort pnum)

@@ -276,7 +276,7 @@ public partial class commands : NetworkBehaviour
 			}
 			t.ReceiveTurnableBatch(tp);
 		}
-		RpcSetTurnableBatch(ship, p, tp);
+		CallRpcSetTurnableBatch(ship, p, tp);
 	}
 
 	[ClientRpc]
@@ -666,7 +666,7 @@ public partial class commands : NetworkBehaviour
 	public void CmdSendDoorState(GameObject ship, ushort p, bool s)
 	{
 		GetPartFromShip(ship, p).GetComponent<Door>().isActive = s;
-		RpcSendDoorState(ship, p, s);
+		CallRpcSendDoorState(ship, p, s);
 	}
 
 	[ClientRpc]
@@ -744,7 +744,7 @@ public partial class commands : NetworkBehaviour
 		parc.RegisterToCell();
 		parc.EvaulateIfHidden();
 		parc.transform.rotation = Quaternion.identity;
-		RpcMoveParcel(parcelId, position);
+		CallRpcMoveParcel(parcelId, position);
 
 	}
 

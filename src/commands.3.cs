@@ -9,10 +9,10 @@ public partial class commands : NetworkBehaviour {
     public void CmdAddCargoToPad(GameObject ship, ushort p, int parcelId) {
         CargoPad cp = GetPartFromShip(ship, p).GetComponent<CargoPad>();
         if (cp.AddCargo(CargoParcel.GetParcel(parcelId))) {
-            RpcAddCargoToPad(ship, p, parcelId);
+            CallRpcAddCargoToPad(ship, p, parcelId);
         }
         else {
-            onlyThisUser.RpcAddCargoFailed(parcelId);
+            onlyThisUser.CallRpcAddCargoFailed(parcelId);
         }
     }
 
@@ -105,7 +105,7 @@ public partial class commands : NetworkBehaviour {
             return;
         }
         if (cp.HasParcel(parcelId)) {
-            RpcTakeCargoFromPad(ship, p, parcelId);
+            CallRpcTakeCargoFromPad(ship, p, parcelId);
             if (isLocalPlayer) {
                 GameObject newTool = pc.inventory.pickUpTool(Tool.cargo);
                 if (newTool) {
@@ -188,7 +188,7 @@ public partial class commands : NetworkBehaviour {
     public void CmdRequestParcel(Vector3 position, int cargoType) {
         int id = CargoParcel.SpawnParcel((CargoParcel.CargoItem)cargoType, ApplyCellShift(position));
         if (id > -1) {
-            RpcRequestParcel(id, position, cargoType);
+            CallRpcRequestParcel(id, position, cargoType);
         }
     }
 
@@ -255,7 +255,7 @@ public partial class commands : NetworkBehaviour {
 	public void CmdSendActiveState(GameObject ship, ushort p, bool state){
 		deployableLadder dl = GetPartFromShip(ship, p).GetComponent<deployableLadder>();
 		dl.isActive = state;
-		RpcPropagateActiveState(ship, p, state);
+		CallRpcPropagateActiveState(ship, p, state);
 	}
 
 	[ClientRpc]
@@ -561,7 +561,7 @@ public partial class commands : NetworkBehaviour {
     [Command]
     public void CmdMountTurnable(GameObject ship, ushort p) {
         if (!GetPartFromShip(ship, p).GetComponent<Turnable>().SetUser(pc.hpModule)) {
-            onlyThisUser.RpcDismountTurnable(ship, p);
+            onlyThisUser.CallRpcDismountTurnable(ship, p);
         }
     }
 
@@ -691,7 +691,7 @@ public partial class commands : NetworkBehaviour {
                     return;
                 }
                 else {
-                    RpcForceDismountWheel(ship, vs.sp.partNum, vs.user ? vs.user.gameObject : null);
+                    CallRpcForceDismountWheel(ship, vs.sp.partNum, vs.user ? vs.user.gameObject : null);
                     vs.RemoteDismount(vs.user);
                 }
             }
@@ -708,7 +708,7 @@ public partial class commands : NetworkBehaviour {
             GMData.GMDataScript.AddScoreboardEntry(gameObject, scp, null, 3, -5000f);
         }
 
-        RpcMountWheel(ship, p);
+        CallRpcMountWheel(ship, p);
     }
 
     [Command]
@@ -716,7 +716,7 @@ public partial class commands : NetworkBehaviour {
         controlStation cs = GetPartFromShip(ship, p).GetComponent<controlStation>();
         playercontrol pc = player ? player.GetComponent<playercontrol>() : null;
         cs.RemoteDismount(pc);
-        RpcDismountWheel(ship, p, player);
+        CallRpcDismountWheel(ship, p, player);
     }
 
     [ClientRpc]

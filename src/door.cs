@@ -46,9 +46,9 @@ public class Door : Activatable
     }
     public override string GetNote()
     {
-        // The door is locked only if the player matches neither the current team nor the spawning
-        // team. This check is equality, whereas Activate uses the alliance check.
-        if (sm.team != playercontrol.localPC.hpModule.team && sm.spawnedOnTeam != playercontrol.localPC.hpModule.team)
+        // Locked unless the player is allied with the current or the spawning team, the same test
+        // Activate uses.
+        if (!GMData.GMDataScript.AreTeamsAllied(sm.team, playercontrol.localPC.hpModule.team) && !GMData.GMDataScript.AreTeamsAllied(sm.spawnedOnTeam, playercontrol.localPC.hpModule.team))
         {
             return "Locked";
         }

@@ -536,7 +536,11 @@ public class shipManager : NetworkBehaviour
 
     public void SetWeaponGroupOwner(int group, GameObject owner)
     {
-        weaponGroupOwners[group] = owner;
+        // A part in no group (-1) has nothing to own.
+        if (group >= 0 && group < 4)
+        {
+            weaponGroupOwners[group] = owner;
+        }
     }
 
     /// <summary>

@@ -1,6 +1,8 @@
 // Stand-in for UnityEngine.Events and the EventSystem of UnityEngine.EventSystems (not Unity's code): events that
 // call the listeners added at run time, in order, and the one selected UI object. What the editor would wire into
-// an event the host adds with AddListener. Listeners are not copied by Instantiate.
+// an event the host adds with AddListener; run-time listeners are not copied by Instantiate. An event of a prefab the
+// host wires with AddPersistentListener (an object's method, with an optional object argument): Instantiate points
+// the copy's calls at the copy's own objects, and they run before the run-time listeners.
 using System;
 using System.Collections.Generic;
 using UnityEngine.UI;
@@ -10,13 +12,29 @@ namespace UnityEngine.Events
 	public delegate void UnityAction();
 	public delegate void UnityAction<T0>(T0 arg0);
 
+	public class PersistentCall
+	{
+		public Object target;
+		public string methodName;
+		public Object argument;
+	}
+
 	public class UnityEvent
 	{
 		[NonSerialized] List<UnityAction> calls;
+		List<PersistentCall> persistentCalls;
 		public void AddListener(UnityAction call) => (calls ??= new List<UnityAction>()).Add(call);
+		public void AddPersistentListener(Object target, string methodName, Object argument = null) =>
+			(persistentCalls ??= new List<PersistentCall>()).Add(new PersistentCall { target = target, methodName = methodName, argument = argument });
 		public void RemoveListener(UnityAction call) => calls?.Remove(call);
 		public void RemoveAllListeners() => calls?.Clear();
-		public void Invoke() { if (calls != null) foreach (var call in calls.ToArray()) call(); }
+		public void Invoke()
+		{
+			if (persistentCalls != null)
+				foreach (var p in persistentCalls.ToArray())
+					if (p.target) Engine.Call(p.target, p.methodName, p.argument ? new object[] { p.argument } : new object[0]);
+			if (calls != null) foreach (var call in calls.ToArray()) call();
+		}
 	}
 
 	public class UnityEvent<T0>
