@@ -11,6 +11,9 @@ public static class MatchScene
 {
     public const int LobbyIndex = 2, BattleIndex = 3;
     public const string LobbyName = "multiplayerLobby", BattleName = "deathmatch";
+    // The game servers Steam lists (address, players, ping in ms, version); they all run on this machine.
+    public static readonly (string ip, int players, int ping, string version)[] Servers =
+        { ("127.0.0.2", 1, 10, "1.0"), ("127.0.0.3", 8, 20, "0.9"), ("127.0.0.1", 7, 30, "1.0"), ("127.0.0.4", 8, 200, "1.0") };
 
     // What a test gets from Host(): the two players, their lobby players and the second one's connection.
     public class Match
@@ -37,17 +40,21 @@ public static class MatchScene
         return m;
     }
 
-    // The host and the second player in the lobby, in no crew yet.
+    // The host and the second player in the lobby, in no crew yet: the host's lobby as the hangar's
+    // "Play online" left it, or made here.
     public static Match JoinLobby(SaveData3 ship = null)
     {
         ship = ship ?? Prefabs.SmallShip();
-        // What the hangar leaves: its chat, progress and the bottle with the ship; its input and events go with it.
-        MenuScene.AddInput();
-        if (!ChatManager.chatManager) MenuScene.Chat().SetActive(true);
-        if (!QuestManager.qm) Quests();
-        if (!localPlayer.localBottle) new GameObject("Bottle").AddComponent<localPlayer>().shipFile = ship;
-        Engine.RunFrames(1);
-        UnityEngine.SceneManagement.SceneManager.LoadScene(LobbyName);
+        if (UnityEngine.SceneManagement.SceneManager.GetActiveScene().name != LobbyName)
+        {
+            // What the hangar leaves: its chat, progress and the bottle with the ship; its input and events go with it.
+            MenuScene.AddInput();
+            if (!ChatManager.chatManager) MenuScene.Chat().SetActive(true);
+            if (!QuestManager.qm) Quests();
+            if (!localPlayer.localBottle) new GameObject("Bottle").AddComponent<localPlayer>().shipFile = ship;
+            Engine.RunFrames(1);
+            UnityEngine.SceneManagement.SceneManager.LoadScene(LobbyName);
+        }
         DMManager.mainMenu.connect2IP(true);
         Match m = new Match { secondConnection = NetworkServer.AddRemoteConnection() };
         NetworkManager.singleton.OnServerAddPlayer(m.secondConnection, 0);
@@ -88,28 +95,36 @@ public static class MatchScene
             r.ReadInt16();
             if (r.ReadInt16() != 2) continue;
             int rpc = (int)r.ReadPackedUInt32();
-            if (rpc == Id(m, "kRpcRpcGenericConfirmation") || rpc == Id(m, "kRpcRpcRequestAirshipCompleteConfirmation"))
+            if (rpc == Id("kRpcRpcGenericConfirmation") || rpc == Id("kRpcRpcRequestAirshipCompleteConfirmation"))
                 Send(m, "CmdReconnectCheckIn");
-            else if (rpc == Id(m, "kRpcRpcAskForPreferedSpawn"))
+            else if (rpc == Id("kRpcRpcAskForPreferedSpawn"))
                 Send(m, "CmdRequestInitialSpawn", w => w.WritePackedUInt32(1));
         }
         return true;
     }
 
-    static int Id(Match m, string k) => (int)Engine.Get(m.second, k);
+    // A command's or RPC's id, of the players' commands or their lobby players.
+    static int Id(string k) => (int)(typeof(commands).GetField(k, Flags) ?? typeof(lobbyPlayerManager).GetField(k, Flags)).GetValue(null);
+    const System.Reflection.BindingFlags Flags = System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic;
 
     // A command from the second player's client, as its CallCmd writes it (the arguments by args),
     // arriving on its connection: for its commands, or another of its objects (to).
     public static void Send(Match m, string cmd, System.Action<NetworkWriter> args = null, NetworkBehaviour to = null)
     {
-        to = to ?? m.second;
+        NetworkWriter w = Command(to ?? m.second, Id("kCmd" + cmd));
+        args?.Invoke(w);
+        m.secondConnection.Receive(w.ToArray());
+    }
+
+    // The start of a command message for the object, up to its arguments.
+    public static NetworkWriter Command(NetworkBehaviour to, int id)
+    {
         NetworkWriter w = new NetworkWriter();
         w.Write((short)0);
         w.Write((short)5);
-        w.WritePackedUInt32((uint)(int)Engine.Get(to, "kCmd" + cmd));
+        w.WritePackedUInt32((uint)id);
         w.Write(to.GetComponent<NetworkIdentity>().netId);
-        args?.Invoke(w);
-        m.secondConnection.Receive(w.ToArray());
+        return w;
     }
 
     // What the server sent the second player's client: each RPC of that name, read up to its
@@ -121,7 +136,7 @@ public static class MatchScene
         {
             NetworkReader r = new NetworkReader(message.bytes);
             r.ReadInt16();
-            if (r.ReadInt16() == 2 && (int)r.ReadPackedUInt32() == Id(m, "kRpc" + rpc))
+            if (r.ReadInt16() == 2 && (int)r.ReadPackedUInt32() == Id("kRpc" + rpc))
                 sent.Add((NetworkServer.FindLocalObject(r.ReadNetworkId()), r));
         }
         return sent;
@@ -179,6 +194,10 @@ public static class MatchScene
         tm.maps = new MapCollection { mapNames = new[] { Prefabs.Map } };
         tm.crewsPerTeam = 2;
         teams.SetActive(true);
+
+        ServerBrowser sb = new GameObject("Server Browser").AddComponent<ServerBrowser>();
+        foreach (var (ip, players, ping, version) in Servers)
+            sb.steamServers.Add(new ServerBrowser.steamServer { ip = ip, version = version, server = new Steamworks.gameserveritem_t { m_nPlayers = players, m_nPing = ping } });
         MenuScene.AddInput();
     }
 
@@ -238,6 +257,7 @@ public static class MatchScene
         hud.popupText = Text(hud.popup, "Text");
         hud.popupSubText = Text(hud.popup, "Sub Text");
         hud.ordersMenu = Panel(canvas, "Orders");
+        Map(hud.statePanels[(int)UI_HUDManager.HudState.map]);
         Crosshair(canvas);
         canvas.SetActive(true);
     }
@@ -260,6 +280,27 @@ public static class MatchScene
         help.defaultControlsMan = Panel(help.gameObject, "Crew");
         help.defaultControlsMan.SetActive(true);
         help.gameObject.SetActive(true);
+    }
+
+    // The map screen: an 800 px square in the middle of the screen showing what the map camera,
+    // square and looking straight down, sees.
+    static void Map(GameObject panel)
+    {
+        GameObject go = new GameObject("Map", typeof(RectTransform));
+        go.SetActive(false);
+        go.transform.SetParent(panel.transform, false);
+        RectTransform rect = (RectTransform)go.transform;
+        rect.sizeDelta = new Vector2(800f, 800f);
+        rect.localPosition = new Vector3(960f, 540f, 0f);
+        Camera cam = new GameObject("Map Camera", typeof(Camera)).GetComponent<Camera>();
+        cam.orthographic = true;
+        cam.aspect = 1f;
+        cam.transform.rotation = Quaternion.Euler(90f, 0f, 0f);
+        MapCasting map = go.AddComponent<MapCasting>();
+        Engine.Set(map, "mapRect", rect);
+        Engine.Set(map, "outputText", Text(go, "Hover Info"));
+        Engine.Set(map, "mapCamera", cam);
+        go.SetActive(true);
     }
 
     static GameObject Panel(GameObject parent, string name)
