@@ -263,7 +263,28 @@ public static class MatchScene
         hud.ordersMenu = Panel(canvas, "Orders");
         Map(hud.statePanels[(int)UI_HUDManager.HudState.map]);
         hud.contractContainer = ContractMenu(hud.statePanels[(int)UI_HUDManager.HudState.contracts]);
+        Crosshair(canvas);
         canvas.SetActive(true);
+    }
+
+    // The crosshair (the note of what is looked at, tool tips, the dot, hit markers) and the controls
+    // help that a station swaps while it is used.
+    static void Crosshair(GameObject canvas)
+    {
+        GameObject go = Panel(canvas, "Crosshair");
+        CrosshairManager ch = go.AddComponent<CrosshairManager>();
+        ch.actText = Panel(go, "Note").AddComponent<UnityEngine.UI.Text>();
+        ch.toolTip = Panel(go, "Tool Tip").AddComponent<UnityEngine.UI.Text>();
+        ch.dot = Panel(go, "Dot");
+        ch.hitMarker = Panel(go, "Hit Marker");
+        ch.playerHitMarker = Panel(go, "Player Hit Marker");
+        ch.bloom = Panel(go, "Bloom").transform;
+        go.SetActive(true);
+        Activatable.menus help = Panel(canvas, "Controls Help").AddComponent<Activatable.menus>();
+        help.defaultControlsPilot = Panel(help.gameObject, "Pilot");
+        help.defaultControlsMan = Panel(help.gameObject, "Crew");
+        help.defaultControlsMan.SetActive(true);
+        help.gameObject.SetActive(true);
     }
 
     // The map screen: an 800 px square in the middle of the screen showing what the map camera,
