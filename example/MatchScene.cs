@@ -87,7 +87,7 @@ public static class MatchScene
         return true;
     }
 
-    static NetworkWriter Command(commands to, int id)
+    public static NetworkWriter Command(commands to, int id)
     {
         NetworkWriter w = new NetworkWriter();
         w.Write((short)0);
@@ -134,6 +134,7 @@ public static class MatchScene
         lm.lobbyPlayerPrefab = Prefabs.LobbyPlayer();
         lm.gamePlayerPrefab = Prefabs.Player();
         lm.playScene = BattleName;
+        lm.spawnPrefabs.Add(Prefabs.ArmedCharge());
         net.SetActive(true);
 
         GameObject menuObj = new GameObject("Lobby Menu");
@@ -208,6 +209,16 @@ public static class MatchScene
         hud.popupText = Text(hud.popup, "Text");
         hud.popupSubText = Text(hud.popup, "Sub Text");
         hud.ordersMenu = Panel(canvas, "Orders");
+        // The crosshair: the note and tool tip, the dot, the hit markers and the bloom ring.
+        GameObject cross = new GameObject("Crosshair", typeof(RectTransform));
+        cross.transform.SetParent(canvas.transform, false);
+        CrosshairManager ch = cross.AddComponent<CrosshairManager>();
+        ch.actText = cross.AddComponent<UnityEngine.UI.Text>();
+        ch.toolTip = Panel(cross, "Tool Tip").AddComponent<UnityEngine.UI.Text>();
+        ch.dot = Panel(cross, "Dot");
+        ch.hitMarker = Panel(cross, "Hit Marker");
+        ch.playerHitMarker = Panel(cross, "Player Hit Marker");
+        ch.bloom = Panel(cross, "Bloom").transform;
         canvas.SetActive(true);
     }
 

@@ -7,7 +7,8 @@ using UnityEngine.Networking;
 public static class Prefabs
 {
     // Part ids: the index in buildPrefabs.prefabs and SaveData3.objID.
-    public const int Helm = 0, Hull = 1, Balloon = 2, Ballast = 3, Propellor = 4, EngineBlock = 5, Capacitor = 6, Cannon = 7, Mount = 8, Door = 9;
+    public const int Helm = 0, Hull = 1, Balloon = 2, Ballast = 3, Propellor = 4, EngineBlock = 5, Capacitor = 6, Cannon = 7, Mount = 8, Door = 9,
+        RailGun = 10, MissileLauncher = 11, Harpoon = 12, DroneSwarm = 13;
     public const string Map = "Maps/Test Expedition";
     public const int MapSize = 12;
     public static readonly Vector2Int[] Islands = { new Vector2Int(0, 0), new Vector2Int(1, 0), new Vector2Int(0, 1), new Vector2Int(1, 1) };
@@ -45,7 +46,7 @@ public static class Prefabs
     {
         if (parts != null)
             return parts;
-        parts = new GameObject[10];
+        parts = new GameObject[14];
         cubeProps cp = Part(Helm, "Helm", 200, 0.5f, typeof(controlStation));
         cp.controlStation = true;
         controlStation helm = cp.battlePF.GetComponent<controlStation>();
@@ -91,12 +92,11 @@ public static class Prefabs
         fc.sp = fc.GetComponent<shipPart>();
         fc.barrel = Child(fc.gameObject, "Barrel", Vector3.zero).gameObject;
         fc.projSpawnPosition = Child(fc.barrel, "Muzzle", Vector3.zero);
-        fc.pArray = new[] { Child(fc.gameObject, "Shell", Vector3.zero).gameObject.AddComponent<projectile>() };
-        Engine.Set(fc, "a", fc.gameObject.AddComponent<Animator>());
-        var reload = new RuntimeAnimatorController();
-        reload.behaviours.Add(ScriptableObject.CreateInstance<SMReload>());
-        reload.behaviours.Add(ScriptableObject.CreateInstance<SMDrainMag>());
-        fc.GetComponent<Animator>().runtimeAnimatorController = reload;
+        fc.pArray = new[] { Shell<projectile>(fc, 0, 150f, 2f, 60), Shell<projectile>(fc, 1, 150f, 2f, 60) };
+        Engine.Set(fc, "pCount", 2u);
+        Engine.Set(fc, "tempGain", 2f);
+        fc.baseAccuracy = 1f;
+        Reloads(fc);
 
         cp = Part(Mount, "Turnable Mount", 200, 0.8f, typeof(Turnable));
         Turnable t = cp.battlePF.GetComponent<Turnable>();
@@ -108,10 +108,171 @@ public static class Prefabs
         Engine.Set(t, "tiltTransform", tilt);
         Engine.Set(t, "tiltTransform0", Child(turn.gameObject, "Tilt Down", new Vector3(10f, 0f, 0f)));
         Engine.Set(t, "tiltTransform1", Child(turn.gameObject, "Tilt Up", new Vector3(-30f, 0f, 0f)));
+        Engine.Set(t, "canFireGroup", true);
 
         Door door = Part(Door, "Door", 100, 0.2f, typeof(Door)).battlePF.GetComponent<Door>();
         door.a = door.gameObject.AddComponent<Animator>();
+
+        railGun rg = Weapon<railGun>(RailGun, "Rail Gun");
+        rg.range = 60f;
+        rg.blastRadius = 0.4f;
+        rg.armorPenetration = 10;
+        Engine.Set(rg, "damagePerTick", 40);
+        Engine.Set(rg, "pCount", 0u);
+        Engine.Set(rg, "trailPS", Child(rg.gameObject, "Beam", Vector3.zero).gameObject.AddComponent<ParticleSystem>());
+        Engine.Set(rg, "chargingPS", Child(rg.gameObject, "Charge", Vector3.zero).gameObject.AddComponent<ParticleSystem>());
+        rg.lExhaustEmitter = Child(rg.gameObject, "Exhaust", Vector3.zero).gameObject.AddComponent<ParticleSystem>();
+        // The beam's hits are matched to a stand-in shell for the quests; the animator starts idle.
+        rg.p = Child(rg.gameObject, "Beam Damage", Vector3.zero).gameObject.AddComponent<projectile>();
+        rg.p.c = rg;
+        rg.p.gameObject.SetActive(false);
+        rg.GetComponent<Animator>().runtimeAnimatorController.stateTags["Idle"] = "idle";
+
+        fixedCannon ml = Weapon<fixedCannon>(MissileLauncher, "Missile Launcher");
+        ml.pArray = new projectile[] { Shell<Missile>(ml, 0, 0f, 8f, 80), Shell<Missile>(ml, 1, 0f, 8f, 80) };
+        Engine.Set(ml, "pCount", 2u);
+        foreach (Missile mi in ml.pArray)
+        {
+            Engine.Set(mi, "speedOverLifeTime", new AnimationCurve(new Keyframe(0f, 0.5f), new Keyframe(1f, 1f)));
+            Engine.Set(mi, "primeTime", 0.5f);
+            Engine.Set(mi, "turnSpeed", 2f);
+            Engine.Set(mi, "maxTurn", 45f);
+            Engine.Set(mi, "blastRadius", 2f);
+            Engine.Set(mi, "sphereDetection", true);
+            Engine.Set(mi, "col", mi.gameObject.AddComponent<BoxCollider>());
+            Engine.Set(mi, "col2", mi.gameObject.AddComponent<SphereCollider>());
+        }
+
+        fixedCannon hc = Weapon<fixedCannon>(Harpoon, "Harpoon");
+        AttachingProjectile poon = Shell<AttachingProjectile>(hc, 0, 100f, 2f, 30);
+        poon.choke = Child(poon.gameObject, "Choke", Vector3.zero);
+        poon.choke.localPosition = new Vector3(0f, 0f, 0.5f);
+        poon.doHits = true;
+        poon.hitsChallenge = QuestManager.Challenge.achPirateHunter;
+        Engine.Set(poon, "drop", 0f);
+        hc.pArray = new projectile[] { poon };
+
+        DroneSwarm ds = Part(DroneSwarm, "Drone Swarm", 150, 0.6f, typeof(DroneSwarm)).battlePF.GetComponent<DroneSwarm>();
+        ds.sp = ds.GetComponent<shipPart>();
+        ds.deployPoint = Child(ds.gameObject, "Deploy Point", Vector3.zero);
+        ds.deployPoint.localPosition = new Vector3(0f, 0f, 2f);
+        Engine.Set(ds, "deployPS", ds.deployPoint.gameObject.AddComponent<ParticleSystem>());
+        Engine.Set(ds, "timeBetweenDeploys", 1f);
+        Engine.Set(ds, "droneCount", 2);
+        ds.drones = new[] { Drone(ds, 0), Drone(ds, 1) };
         return parts;
+    }
+
+    // A bow weapon part with its barrel turned about (shots leave along -barrel.forward, the part's forward), its
+    // muzzle in front and its reload animator.
+    static T Weapon<T>(int id, string name) where T : fixedCannon
+    {
+        cubeProps cp = Part(id, name, 200, 0.8f, typeof(T));
+        cp.firepower = 100;
+        T fc = cp.battlePF.GetComponent<T>();
+        fc.sp = fc.GetComponent<shipPart>();
+        fc.barrel = Child(fc.gameObject, "Barrel", new Vector3(0f, 180f, 0f)).gameObject;
+        fc.projSpawnPosition = Child(fc.barrel, "Muzzle", Vector3.zero);
+        fc.projSpawnPosition.localPosition = new Vector3(0f, 0f, -0.8f);
+        Reloads(fc);
+        return fc;
+    }
+
+    // The animator whose reload states (SMReload, SMDrainMag) the engine runs after each shot.
+    static void Reloads(fixedCannon fc)
+    {
+        Engine.Set(fc, "a", fc.gameObject.AddComponent<Animator>());
+        var reload = new RuntimeAnimatorController();
+        reload.behaviours.Add(ScriptableObject.CreateInstance<SMReload>());
+        reload.behaviours.Add(ScriptableObject.CreateInstance<SMDrainMag>());
+        fc.GetComponent<Animator>().runtimeAnimatorController = reload;
+    }
+
+    // A pooled shell of the weapon (slot index), with its hit effect and sound; full damage over its flight.
+    // Shells that can be hit or cut (missiles, harpoons) are standalone parts of the ship, slaves of the weapon.
+    static T Shell<T>(fixedCannon fc, ushort index, float speed, float lifeTime, int damage) where T : projectile
+    {
+        GameObject go = Child(fc.gameObject, "Shell " + index, Vector3.zero).gameObject;
+        if (typeof(T) != typeof(projectile))
+            Slave(fc.sp, go, 20);
+        T p = go.AddComponent<T>();
+        p.c = fc;
+        p.index = index;
+        p.speed = speed;
+        p.lifeTime = lifeTime;
+        if (p is AttachingProjectile ap)
+            Engine.Set(ap, "sp", go.GetComponent<shipPart>());
+        Engine.Set(p, "damage", damage);
+        Engine.Set(p, "armorPenetration", 10);
+        Engine.Set(p, "damageFalloff", new AnimationCurve(new Keyframe(0f, 1f), new Keyframe(1f, 1f)));
+        Engine.Set(p, "doPartsDestroyed", true);
+        Engine.Set(p, "partsDestroyedChallenge", QuestManager.Challenge.dutchmanDestroyer);
+        p.hitPuff = Child(go, "Hit Puff", Vector3.zero).gameObject.AddComponent<ProjectileExplosion>();
+        Engine.Set(p.hitPuff, "ps", p.hitPuff.gameObject.AddComponent<ParticleSystem>());
+        AudioSource sound = Child(go, "Hit Sound", Vector3.zero).gameObject.AddComponent<AudioSource>();
+        sound.clip = AudioClip.Create("Hit", 44100, 1, 44100, false);
+        Engine.Set(p, "audSrc", sound);
+        return p;
+    }
+
+    // A standalone part riding on a part (a shell, a drone): one of its slaves, numbered with the ship's parts.
+    static shipPart Slave(shipPart master, GameObject go, int hp)
+    {
+        shipPart sp = go.AddComponent<shipPart>();
+        sp.standalone = true;
+        sp.props = new partProps { maxHp = hp };
+        master.hasSlaves = true;
+        master.slaves = new System.Collections.Generic.List<shipPart>(master.slaves ?? new shipPart[0]) { sp }.ToArray();
+        return sp;
+    }
+
+    // A drone of the swarm: a standalone part that orbits the swarm's target and fires its beam, tracked by aim
+    // assist (DeployableTarget); it sits on layer 17, which its own obstacle checks do not see.
+    static Drone Drone(DroneSwarm ds, int index)
+    {
+        GameObject go = Child(ds.gameObject, "Drone " + index, Vector3.zero).gameObject;
+        go.layer = 17;
+        go.AddComponent<SphereCollider>();
+        shipPart sp = Slave(ds.sp, go, 30);
+        DeployableTarget dt = go.AddComponent<DeployableTarget>();
+        dt.sp = sp;
+        Drone d = go.AddComponent<Drone>();
+        d.sp = sp;
+        d.ds = ds;
+        d.index = index;
+        d.timeBetweenAttacks = 1f;
+        Engine.Set(d, "canReverse", true);
+        Engine.Set(d, "detonationBounds", Vector3.one * 0.5f);
+        Engine.Set(d, "firingPoint", Child(go, "Firing Point", Vector3.zero));
+        Engine.Set(d, "firingPS", Child(go, "Beam", Vector3.zero).gameObject.AddComponent<ParticleSystem>());
+        Engine.Set(d, "beamTransform", Child(go, "Beam Scale", Vector3.zero));
+        Engine.Set(d, "hitPS", Child(go, "Beam Hit", Vector3.zero));
+        Engine.Set(d, "detonationPS", Engine.Prefab("Drone Explosion", typeof(ParticleSystem)));
+        AudioSource sound = go.AddComponent<AudioSource>();
+        sound.clip = AudioClip.Create("Beam", 44100, 1, 44100, false);
+        Engine.Set(d, "firingAudioSource", sound);
+        return d;
+    }
+
+    // The small ship with weapons on its bow, in the starboard group (1), from the middle out; its mount joins
+    // the cannons' group (0), so its gunner fires them.
+    public static SaveData3 Warship(params int[] weapons)
+    {
+        SaveData3 s = SmallShip();
+        int n = s.objID.Length;
+        s.groupNum[System.Array.IndexOf(s.objID, Mount)] = 0;
+        System.Array.Resize(ref s.objID, n + weapons.Length);
+        System.Array.Resize(ref s.position, n + weapons.Length);
+        System.Array.Resize(ref s.rotation, n + weapons.Length);
+        System.Array.Resize(ref s.groupNum, n + weapons.Length);
+        for (int i = 0; i < weapons.Length; i++)
+        {
+            s.objID[n + i] = weapons[i];
+            s.position[n + i] = new Vector3((i + 1) / 2 * (i % 2 == 0 ? 1 : -1), 0f, 3f);
+            s.rotation[n + i] = Quaternion.identity;
+            s.groupNum[n + i] = 1;
+        }
+        return s;
     }
 
     // A build part and its battle prefab: shipPart plus the part's own script.
@@ -150,6 +311,13 @@ public static class Prefabs
         sm.autoRepairSound = ship.AddComponent<AudioSource>();
         sm.engineDestroyedSound = ship.AddComponent<AudioSource>();
         sm.universalPartMaterial = new Material(Shader.Find("Standard"));
+        // Each weapon group's fire and reload sounds, and the sounds lent to parts.
+        shipManager.AudioSet Sounds(string name) => new shipManager.AudioSet
+        {
+            audios = new[] { Child(ship, name + " Fire", Vector3.zero).gameObject.AddComponent<AudioSource>(), Child(ship, name + " Reload", Vector3.zero).gameObject.AddComponent<AudioSource>() }
+        };
+        sm.WeaponAudios = new[] { Sounds("Port"), Sounds("Starboard"), Sounds("Forward"), Sounds("Aft") };
+        sm.rentASound = Sounds("Rented");
         return ship;
     }
 
@@ -181,12 +349,12 @@ public static class Prefabs
         };
     }
 
-    // The player's game object, as the lobby manager's game player prefab: commands with its
-    // private and auxiliary channel prefabs, control, hp, inventory, position sync and brain, a
-    // camera and a third-person model.
+    // The player's game object, as the lobby manager's game player prefab: its body's collider,
+    // commands with its private and auxiliary channel prefabs, control, hp, inventory, position
+    // sync and brain, a camera and a third-person model.
     public static GameObject Player()
     {
-        GameObject player = Engine.Prefab("Player", typeof(NetworkIdentity), typeof(CellTransform), typeof(commands), typeof(playerHP),
+        GameObject player = Engine.Prefab("Player", typeof(BoxCollider), typeof(NetworkIdentity), typeof(CellTransform), typeof(commands), typeof(playerHP),
             typeof(playerInventory), typeof(syncPlayerPos), typeof(playercontrol), typeof(playercontrol.Brain), typeof(playercontrol.FirstPersonArms));
         player.tag = "Player";
         player.GetComponent<NetworkIdentity>().localPlayerAuthority = true;
@@ -214,6 +382,34 @@ public static class Prefabs
         hand.transform.SetParent(player.transform, false);
         player.GetComponent<playerInventory>().hand = hand.transform;
         return player;
+    }
+
+    // What players place on ship parts (the network manager's spawn prefabs): 0, an armed charge, pinging over its
+    // 3 s fuse, that blows 100 (or a tenth of the part's hp) into its part, or tumbles off once disarmed.
+    public static GameObject ArmedCharge()
+    {
+        GameObject go = Engine.Prefab("Armed Charge", typeof(NetworkIdentity), typeof(ArmedCharge));
+        ArmedCharge ac = go.GetComponent<ArmedCharge>();
+        ac.fuse = 3f;
+        Engine.Set(ac, "damage", 100);
+        Engine.Set(ac, "rotationCurve", new AnimationCurve(new Keyframe(0f, 1f), new Keyframe(2f, 0f)));
+        AudioSource Sound(GameObject on, string name)
+        {
+            AudioSource a = on.AddComponent<AudioSource>();
+            a.clip = AudioClip.Create(name, 44100, 1, 44100, false);
+            return a;
+        }
+        ac.detonationPS = Child(go, "Blast", Vector3.zero).gameObject.AddComponent<ParticleSystem>();
+        ac.detonationSound = Sound(ac.detonationPS.gameObject, "Blast");
+        ac.placementSound = Sound(go, "Placed");
+        ac.disarmSound = Sound(go, "Disarmed");
+        GameObject ping = Child(go, "Ping", Vector3.zero).gameObject;
+        Engine.Set(ac, "ping", ping);
+        Engine.Set(ac, "pingSprite", Child(ping, "Sprite", Vector3.zero));
+        projectile charge = Child(go, "Charge Damage", Vector3.zero).gameObject.AddComponent<projectile>();
+        charge.gameObject.SetActive(false);
+        Engine.Set(ac, "pseudoProjectile", charge);
+        return go;
     }
 
     // A player in the lobby, as the lobby manager's lobby player prefab.
@@ -274,11 +470,16 @@ public static class Prefabs
         cm.mapMarkerPrefab = Engine.Prefab("Map Marker", typeof(SpriteRenderer), typeof(Note));
         for (int i = 0; i < Islands.Length; i++)
         {
-            CellData cd = Engine.Prefab("Island " + Islands[i], typeof(CellTransform), typeof(CellData)).GetComponent<CellData>();
+            CellData cd = Engine.Prefab("Island " + Islands[i], typeof(CellTransform), typeof(CellData), typeof(LayerCake)).GetComponent<CellData>();
             cd.location = Islands[i];
             cd.cellName = "Island " + Islands[i].x + " " + Islands[i].y;
             cd.seed = i + 1;
-            cd.lc = Child(cd.gameObject, "Terrain", Vector3.zero).gameObject.AddComponent<LayerCake>();
+            cd.lc = cd.GetComponent<LayerCake>(); // on the root: a cell hidden when far comes back with it
+            // A tree in the middle of the island, 20 m tall.
+            Transform tree = Child(cd.gameObject, "Tree", Vector3.zero);
+            tree.localPosition = new Vector3(0f, 10f, 0f);
+            tree.gameObject.AddComponent<BoxCollider>().size = new Vector3(2f, 20f, 2f);
+            tree.gameObject.AddComponent<pseudoTree>();
             cm.cellAddresses[i] = "Cells/" + cd.cellName;
             Engine.RegisterResource(cm.cellAddresses[i], cd.gameObject);
         }

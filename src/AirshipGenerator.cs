@@ -114,11 +114,20 @@ public static class AirshipGenerator
             sp.props.thrustOff = cp.thrustOffset;
             parts[i] = sp;
         }
+        // A part's slaves (its shells, drones...) are parts of the ship too, numbered after the saved parts.
+        List<shipPart> all = new List<shipPart>(parts);
         for (int i = 0; i < parts.Length; i++)
         {
             parts[i].props.neighbors = Neighbors(save, i).ToArray();
             parts[i].transform.SetParent(t, true);
+            foreach (shipPart s in parts[i].hasSlaves ? parts[i].slaves : new shipPart[0])
+            {
+                s.sm = sm;
+                s.partNum = (ushort)all.Count;
+                all.Add(s);
+            }
         }
+        sm.sProps.parts = all.ToArray();
         Object.Destroy(holder.gameObject);
         sm.FinishBuild();
     }
@@ -319,7 +328,7 @@ public static class AirshipGenerator
         {
             foreach (shipPart sp in sm.sProps.parts)
             {
-                if (sp.alive)
+                if (sp.alive && !sp.standalone)
                 {
                     sp.buildGO.GetComponent<cubeProps>().partCost.AddToTotal(total, 1);
                 }

@@ -160,14 +160,13 @@ public class AttachingProjectile : projectile
             {
                 int realDMG = damageManager.ApplyDamageReduction(damage, armorPenetration, p.props.damageReductionPercent, 1);
 
-                // A host applies the damage itself; the command below is also sent, through the
-                // auxiliary path for AI ships.
+                // A server without a client applies the damage itself; otherwise the command is sent,
+                // through the auxiliary path for AI ships.
                 if (!c.shipMan.isClient)
                 {
                     commands.cmds.DamagePart(p, realDMG);
                 }
-
-                if (c.shipMan.isAI)
+                else if (c.shipMan.isAI)
                 {
                     playercontrol.localPC.cmds.auxiliaryCommands.CallCmdDamageStandalonePart(p.GetDamageMessage(realDMG));
                 }

@@ -119,8 +119,8 @@ public class Missile : projectile
         ushort partNum = GetComponent<shipPart>().partNum;
 
         Vector3 syncPos = transform.position;
-        // Float bits are sent unchanged as uint under entries 13 to 15.
-        syncMessage.AddEntry(partNum, 13, System.BitConverter.ToUInt32(System.BitConverter.GetBytes(syncPos.x), 0));
+        // Float bits are sent unchanged as uint under entries 35, 14 and 15 (x, y, z).
+        syncMessage.AddEntry(partNum, 35, System.BitConverter.ToUInt32(System.BitConverter.GetBytes(syncPos.x), 0));
         syncMessage.AddEntry(partNum, 14, System.BitConverter.ToUInt32(System.BitConverter.GetBytes(syncPos.y), 0));
         syncMessage.AddEntry(partNum, 15, System.BitConverter.ToUInt32(System.BitConverter.GetBytes(syncPos.z), 0));
     }

@@ -548,7 +548,7 @@ public partial class commands : NetworkBehaviour {
     }
 
     public IEnumerator ScrollRng(uint target, fixedCannon fc) {
-        if (0u < target) {
+        for (uint rolls = 0u; rolls < target; rolls++) {
             fc.RandomInt();
             yield return new WaitForEndOfFrame();
         }

@@ -282,10 +282,10 @@ public partial class commands : NetworkBehaviour
     [Command]
     void CmdDamageManyPartsWithProjectile(GameObject ship, int[] targets, GameObject pShip, ushort p)
     {
-        fixedCannon fc = GetPartFromShip(pShip, (ushort)((p << ShowPart) >> ShowPart)).GetComponent<fixedCannon>();
+        fixedCannon fc = GetPartFromShip(pShip, (ushort)(((uint)p << ShowPart) >> ShowPart)).GetComponent<fixedCannon>();
         if (!fc)
         {
-            Debug.LogError("Cannon not found: " + ((ushort)((p << ShowPart) >> ShowPart)));
+            Debug.LogError("Cannon not found: " + ((ushort)(((uint)p << ShowPart) >> ShowPart)));
             return;
         }
         int pID = p >> MaskPart;

@@ -267,11 +267,11 @@ public partial class commands : NetworkBehaviour {
 				Debug.LogError("Fired cannon with no ship");
 				return;
 			}
-			shipPart sp = GetPartFromShip(ship, (ushort)(p<<ShowPart>>ShowPart));
+			shipPart sp = GetPartFromShip(ship, (ushort)((uint)p<<ShowPart>>ShowPart));
 			fixedCannon fc = sp.GetComponent<fixedCannon>();
 			ushort pNum = (ushort)(p >> MaskPart);
 			if (!fc) {
-				Debug.LogError("Fired a non-cannon: " + (ushort)(p << ShowPart >> ShowPart));
+				Debug.LogError("Fired a non-cannon: " + (ushort)((uint)p << ShowPart >> ShowPart));
 				CallRpcFireCannon(ship, p);
 				return;
 			}
@@ -317,7 +317,7 @@ public partial class commands : NetworkBehaviour {
 	[ClientRpc]
 	public void RpcFireCannon(GameObject ship, ushort p) {
 		if (!isServer && !ClientHasAuthority() && ship) {
-			shipPart sp = GetPartFromShip(ship, (ushort)(p<<ShowPart>>ShowPart));
+			shipPart sp = GetPartFromShip(ship, (ushort)((uint)p<<ShowPart>>ShowPart));
 			fixedCannon fc = sp.GetComponent<fixedCannon>();
 			ushort pNum = (ushort)(p >> MaskPart);
 			fc.NetFire(pNum, !ClientHasAuthority());

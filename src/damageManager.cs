@@ -73,6 +73,11 @@ public static class damageManager
                 c.enabled = false;
             }
         }
+        else
+        {
+            // A standalone part (a shell, a harpoon, a drone) leaves until it is reset and fired again.
+            sp.gameObject.SetActive(false);
+        }
     }
 
     /// <summary>
@@ -203,7 +208,8 @@ public static class damageManager
 
     /// <summary>
     /// The dying parts, then every living part that, without them, no longer connects through
-    /// living neighbours to a living root part. A ship without root parts has no orphans.
+    /// living neighbours to a living root part (standalone parts hang on nothing). A ship without
+    /// root parts has no orphans.
     /// </summary>
     public static List<shipPart> reconcileManyOrphans(List<shipPart> dying)
     {
@@ -235,7 +241,7 @@ public static class damageManager
         }
         foreach (shipPart p in parts)
         {
-            if (p && p.alive && !reached.Contains(p))
+            if (p && p.alive && !p.standalone && !reached.Contains(p))
             {
                 result.Add(p);
             }

@@ -239,7 +239,7 @@ public class shipManager : NetworkBehaviour
         {
             mass += sp.props.mass;
             com += sp.props.mass * sp.localCenterOfMass;
-            bounds.Encapsulate(sp.transform.localPosition);
+            if (!sp.standalone) bounds.Encapsulate(sp.transform.localPosition);
         }
         com /= Mathf.Max(mass, 0.001f);
         // Point masses about the centre of mass, the same terms shipPart removes when a part dies.
@@ -381,6 +381,10 @@ public class shipManager : NetworkBehaviour
             fireStarboard = playerInputFireStarboard;
             fireForward = playerInputFireForward;
             fireAft = playerInputFireAft;
+        }
+        foreach (fixedCannon fc in sProps.fixedCannons)
+        {
+            fc.sp.active = GetWeaponGroup(fc.sp.groupNum);
         }
         turnTime = Mathf.MoveTowards(turnTime, vTurn * 45f, 90f * Time.fixedDeltaTime);
     }

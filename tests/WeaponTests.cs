@@ -1,0 +1,401 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.Networking;
+using Xunit;
+
+// The weapons (J41 to J46) in a host match where the second player captains its own ship (team 1): the host's
+// weapons fire through their group (the helm's group key), the second player's through its connection.
+public class WeaponTests : EngineTest
+{
+    MatchScene.Match m;
+    shipManager host, enemy;
+
+    void Match(SaveData3 ship = null)
+    {
+        MatchScene.Register();
+        m = MatchScene.Host(true, ship ?? Prefabs.Warship());
+        host = m.HostShip;
+        enemy = m.second.pc.homeShip;
+        Place(host, new Vector3(100f, 150f, 100f));
+    }
+
+    // Holds a ship still at a place; for the second player's ship this is the pose its client reports.
+    static void Place(shipManager s, Vector3 at, float yaw = 0f)
+    {
+        s.transform.position = s.positionSync.netPosition = at;
+        s.transform.rotation = s.positionSync.netRotation = Quaternion.Euler(0f, yaw, 0f);
+        s.rb.velocity = s.rb.angularVelocity = Vector3.zero;
+    }
+
+    // A command from the second player's client, through its connection.
+    void Send(string command, Action<NetworkWriter> args)
+    {
+        NetworkWriter w = MatchScene.Command(m.second, (int)Engine.Get(m.second, "kCmd" + command));
+        args(w);
+        m.secondConnection.Receive(w.ToArray());
+    }
+
+    // The RPCs the server sent the second player's client from outbox entry `from` on.
+    string[] Rpcs(int from) => m.secondConnection.outbox.Skip(from).Select(o =>
+    {
+        NetworkReader r = new NetworkReader(o.bytes);
+        r.ReadInt16();
+        r.ReadInt16();
+        int id = (int)r.ReadPackedUInt32();
+        return typeof(commands).GetFields(BindingFlags.NonPublic | BindingFlags.Static).FirstOrDefault(f => f.Name.StartsWith("kRpc") && (int)f.GetValue(null) == id)?.Name.Substring(4);
+    }).ToArray();
+
+    // The engine leaves the weapon's reload state (SMReload): it is loaded.
+    static void Reloaded(fixedCannon c) => c.GetComponent<Animator>().GetBehaviour<SMReload>().OnStateExit(c.GetComponent<Animator>(), default, 0);
+
+    static int Progress(QuestManager.Challenge c) => ((int[])Engine.Get(QuestManager.qm, "challengeProgress"))[(int)c];
+
+    // J41, J42 auto fire: the port group on, the host's port cannon fires aft; its shell drops as it flies, hits the
+    // enemy's propellor (60 a shell), detonates for both players with a hit effect that follows the struck ship, and
+    // the kill advances the quest. The cannon heats and waits for its reload; a shell through the second player
+    // hurts it.
+    [Fact]
+    public void CannonShellsDropHitTheEnemyAndDetonateForBothPlayers()
+    {
+        Match();
+        Place(enemy, new Vector3(99f, 149f, 80f), 180f);
+        fixedCannon port = host.sProps.fixedCannons.First(c => c.transform.position.x < 100f);
+        shipPart prop = enemy.sProps.parts.First(p => p.GetComponent<propellor>() && p.transform.position.x == 98f);
+        int sent = m.secondConnection.outbox.Count, destroyed = Progress(QuestManager.Challenge.dutchmanDestroyer);
+
+        host.playerInputFirePort = true;
+        Engine.RunUntil(() => port.pArray.Any(p => p.gameObject.activeSelf), 10);
+        projectile shell = port.pArray.First(p => p.gameObject.activeSelf);
+        Engine.RunFrames(1);
+        float fall = shell.moveForce.y;
+        Engine.RunFrames(4);
+        Assert.Equal(fall - 5f * 0.02f * 4, shell.moveForce.y, 3);
+        Engine.RunUntil(() => !shell.gameObject.activeSelf, 100);
+
+        Assert.Equal(40, prop.hp);
+        Assert.False(port.cloaded);
+        Assert.InRange(port.temp, 1.5f, 2f);
+        Assert.Subset(Rpcs(sent).ToHashSet(), new[] { "RpcFireCannon", "RpcDamageManyParts", "RpcDetonateCannonShot" }.ToHashSet());
+        ProjectileExplosion puff = shell.hitPuff;
+        Assert.True(puff.gameObject.activeSelf);
+        Assert.Equal(98f, puff.transform.position.x, 1);
+        Vector3 offset = puff.transform.position - enemy.transform.position;
+        Place(enemy, new Vector3(99f, 149f, 75f), 180f);
+        Engine.RunFrames(1);
+        Assert.Equal(offset, puff.transform.position - enemy.transform.position);
+        puff.GetComponent<ParticleSystem>().Stop();
+        Engine.RunFrames(1);
+        Assert.False(puff.gameObject.activeSelf);
+
+        // Reloaded, the cannon fires its other shell, which kills the propellor.
+        Place(host, new Vector3(100f, 150f, 100f));
+        Reloaded(port);
+        Engine.RunUntil(() => !prop.alive, 100);
+        Assert.False(prop.alive);
+        Assert.Equal(destroyed + 1, Progress(QuestManager.Challenge.dutchmanDestroyer));
+
+        // The second player stands in the line of fire.
+        playerHP second = m.second.pc.hpModule;
+        Place(enemy, new Vector3(99f, 149f, 1000f));
+        second.transform.position = new Vector3(98f, 150f, 80f);
+        Place(host, new Vector3(100f, 150f, 100f));
+        Reloaded(port);
+        Engine.RunFrames(60);
+        Assert.Equal(40, second.hp);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    // J42 direct and remote fire: the host's gunner holds the mount of the cannons' group and clicks, and both cannons
+    // fire; the second player's client fires its port cannon's slot 1 (part 24 + 1 << 11) and the host's copy of the
+    // shell leaves along the barrel plus the spread the cannon's seeded generator (the part number) draws, as the
+    // shooter's did; a sync scrolls that generator by the shots fired (RpcSyncGun); the client's detonation places
+    // the shell. A cannon numbered 1024 or more is still found; a command naming a part that is no cannon is logged.
+    [Fact]
+    public void CannonsFireFromTheirMountAndForTheSecondPlayerWithTheSharedSpread()
+    {
+        Match();
+        Place(enemy, new Vector3(100f, 150f, 200f));
+        playercontrol gunner = m.host.pc;
+        gunner.transform.position = new Vector3(98f, 149.4f, 102f); // eyes level with the mount
+        gunner.transform.rotation = Quaternion.Euler(0f, 90f, 0f);
+        Cursor.visible = false; // the match locks the cursor
+        UniversalInput.currentInput.iam.FindAction("activate").Press();
+        UniversalInput.currentInput.iam.FindAction("Lmb").Press();
+        Engine.RunFrames(3);
+        UniversalInput.currentInput.iam.FindAction("Lmb").Release();
+        UniversalInput.currentInput.iam.FindAction("activate").Release();
+        Cursor.visible = true;
+        Assert.All(host.sProps.fixedCannons, c => Assert.Equal(1, c.pArray.Count(p => p.gameObject.activeSelf)));
+
+        fixedCannon port = enemy.sProps.fixedCannons.First(c => c.sp.partNum == 24);
+        int sent = m.secondConnection.outbox.Count;
+        Send("CmdFireCannon", w => { w.Write(enemy.gameObject); w.WritePackedUInt32(24 + (1 << 11)); });
+        projectile shell = port.pArray[1];
+        Assert.True(shell.gameObject.activeSelf);
+        Assert.False(shell.hasAuthority);
+        System.Random seed = new System.Random(24);
+        float angle = (float)(seed.NextDouble() * 2.0 * Math.PI);
+        Vector2 spread = new Vector2(Mathf.Cos(angle), Mathf.Sin(angle)) * (float)seed.NextDouble();
+        Vector3 dir = -port.barrel.transform.forward + port.barrel.transform.TransformDirection(spread) / 300f * port.baseAccuracy;
+        Assert.True(Vector3.Angle(dir, shell.transform.forward) < 0.01f);
+        Assert.Equal(new[] { "RpcFireCannon" }, Rpcs(sent));
+
+        NetworkWriter rpc = new NetworkWriter();
+        rpc.Write((short)0);
+        rpc.Write((short)2);
+        rpc.WritePackedUInt32((uint)(int)Engine.Get(m.host, "kRpcRpcSyncGun"));
+        rpc.Write(m.host.GetComponent<NetworkIdentity>().netId);
+        rpc.Write(enemy.gameObject);
+        rpc.WritePackedUInt32(24);
+        rpc.WritePackedUInt32(3);
+        NetworkServer.connections.First(c => c != m.secondConnection).Receive(rpc.ToArray());
+        Engine.RunFrames(5);
+        Assert.Equal(2u + 3u, port.numbersRolled);
+
+        Vector3 hit = new Vector3(98f, 150f, 150f);
+        Send("CmdDetonateCannonShot", w => { w.Write(enemy.gameObject); w.WritePackedUInt32(24); w.Write(hit); w.WritePackedUInt32(1); w.Write((GameObject)null); });
+        Assert.False(shell.gameObject.activeSelf);
+        Assert.Equal(hit, shell.transform.position);
+
+        // A ship of 1024 hull blocks and a cannon (part 1024), spawned for the world.
+        SaveData3 big = Prefabs.SmallShip();
+        big.objID = Enumerable.Repeat(Prefabs.Hull, 1024).Append(Prefabs.Cannon).ToArray();
+        big.position = Enumerable.Range(0, 1024).Select(i => new Vector3(i % 32, 0f, i / 32)).Append(new Vector3(32f, 0f, 0f)).ToArray();
+        big.rotation = big.objID.Select(_ => Quaternion.identity).ToArray();
+        big.groupNum = big.objID.Select(_ => 0).ToArray();
+        shipManager fort = MatchScene.SpawnShip(big, new Vector3(300f, 150f, 300f), 2, false);
+        fixedCannon far = fort.sProps.fixedCannons.Single();
+        Send("CmdFireCannon", w => { w.Write(fort.gameObject); w.WritePackedUInt32(1024); });
+        Assert.True(far.pArray[0].gameObject.activeSelf);
+        Send("CmdDamageManyPartsWithProjectile", w => { w.Write(enemy.gameObject); Unity.GeneratedNetworkCode._WriteArrayInt32_None(w, new[] { 0 }); w.Write(fort.gameObject); w.WritePackedUInt32(1024); });
+        Assert.Equal(240, enemy.sProps.parts[0].hp);
+
+        Send("CmdFireCannon", w => { w.Write(enemy.gameObject); w.WritePackedUInt32(0); });
+        Assert.Contains(Engine.Logs, l => l.Contains("Fired a non-cannon: 0"));
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    // J42 rail gun: with its group on, an idle gun charges (trigger Fire); the engine plays the charge and its events,
+    // and the beam damages the enemy's parts along its line up to the first blocker plus the penetration, never the
+    // own ship's. Only the group's owner deals beam damage; the second player's gun charges on its command.
+    [Fact]
+    public void RailGunChargesAndItsBeamDamagesThePartsInLine()
+    {
+        Match(Prefabs.Warship(Prefabs.RailGun));
+        Place(enemy, new Vector3(100f, 150f, 140f));
+        railGun gun = host.GetComponentInChildren<railGun>();
+        Animator a = gun.GetComponent<Animator>();
+        a.Play("Idle");
+        int sent = m.secondConnection.outbox.Count;
+
+        host.playerInputFireStarboard = true;
+        Engine.RunFrames(2);
+        Assert.False(gun.cloaded);
+        Assert.True(a.GetBool("Fire"));
+        a.Play("Fire");
+        foreach (string e in new[] { "StartChargeEffects", "EndChargeEffects", "StartRecoil", "TryToDealDamage", "FinishRecoil" })
+            Engine.Call(gun, e);
+        Assert.True(gun.cloaded);
+        shipPart[] hit = enemy.sProps.parts.Where(p => p.hp < p.props.maxHp).ToArray();
+        Assert.Contains(enemy.sProps.parts[5], hit);
+        Assert.Equal(260, enemy.sProps.parts[5].hp);
+        Assert.All(hit, p => Assert.Equal(new Vector2(100f, 150f), new Vector2(p.transform.position.x, p.transform.position.y)));
+        Assert.All(hit, p => Assert.InRange(p.transform.position.z, 138f, 143f));
+        Assert.DoesNotContain(host.sProps.parts, p => p.hp < p.props.maxHp);
+        Assert.Contains("RpcDamageManyParts", Rpcs(sent));
+
+        railGun theirs = enemy.GetComponentInChildren<railGun>();
+        Place(host, new Vector3(100f, 150f, 160f));
+        Engine.Call(theirs, "TryToDealDamage");
+        Assert.DoesNotContain(host.sProps.parts, p => p.hp < p.props.maxHp);
+        Send("CmdFireCannon", w => { w.Write(enemy.gameObject); w.WritePackedUInt32(theirs.sp.partNum); });
+        Assert.False(theirs.cloaded);
+        Assert.True(theirs.GetComponent<Animator>().GetBool("Fire"));
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    // J43 missiles: fired ahead, a missile picks the enemy ship once primed and turns onto it, detonates beside it
+    // and its blast damages the parts around (80 each); its sync entries (late joiners) carry x, y and z. With
+    // no enemy in range it flies straight on.
+    [Fact]
+    public void MissileHomesOnTheEnemyAndItsBlastDamagesTheShip()
+    {
+        Match(Prefabs.Warship(Prefabs.MissileLauncher));
+        Place(enemy, new Vector3(130f, 150f, 200f));
+        fixedCannon launcher = host.sProps.fixedCannons.Single(c => c.pArray[0] is Missile);
+        int sent = m.secondConnection.outbox.Count;
+
+        host.playerInputFireStarboard = true;
+        Engine.RunUntil(() => launcher.activeShots > 0, 10);
+        host.playerInputFireStarboard = false;
+        Missile missile = (Missile)launcher.pArray.First(p => p.gameObject.activeSelf);
+        Engine.RunFrames(10);
+        Assert.True(Vector3.Angle(Vector3.forward, missile.transform.forward) < 1f);
+        Engine.RunFrames(10);
+        Assert.True(missile.transform.forward.x > 0.3f);
+
+        shipPart.BuildableSyncMessage sync = new shipPart.BuildableSyncMessage(host.gameObject, commands.cmds);
+        missile.GetComponent<shipPart>().syncState(sync);
+        Vector3 at = missile.transform.position;
+        missile.transform.position = Vector3.zero;
+        m.host.RpcSendSyncBatch(sync.GetFinal());
+        Assert.Equal(at, missile.transform.position);
+
+        Engine.RunUntil(() => !missile.gameObject.activeSelf, 300);
+        Assert.Equal(0, launcher.activeShots);
+        Assert.True((missile.transform.position - enemy.transform.position).magnitude < 5f);
+        Assert.Contains(enemy.sProps.parts, p => p.hp == p.props.maxHp - 80);
+        Assert.Subset(Rpcs(sent).ToHashSet(), new[] { "RpcFireCannon", "RpcDamageManyParts", "RpcDetonateCannonShot" }.ToHashSet());
+
+        Place(host, new Vector3(100f, 150f, 100f));
+        Place(enemy, new Vector3(100f, 150f, -900f));
+        Reloaded(launcher);
+        host.playerInputFireStarboard = true;
+        Engine.RunUntil(() => launcher.activeShots > 0, 10);
+        Engine.RunFrames(60);
+        Assert.True(Vector3.Angle(Vector3.forward, launcher.pArray.Single(p => p.gameObject.activeSelf).transform.forward) < 1f);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    // J43 harpoons: the harpoon hits the enemy (30 damage, the hit quest), attaches and rides with the ship; a double
+    // toggle of its group detaches it for everyone. Reloaded, it attaches to the island's tree; one through the
+    // second player hurts it and never attaches.
+    [Fact]
+    public void HarpoonAttachesToAShipAndATreeAndDetaches()
+    {
+        Match(Prefabs.Warship(Prefabs.Harpoon));
+        Place(enemy, new Vector3(100f, 150f, 140f));
+        fixedCannon gun = host.sProps.fixedCannons.Single(c => c.pArray[0] is AttachingProjectile);
+        AttachingProjectile poon = (AttachingProjectile)gun.pArray[0];
+        int sent = m.secondConnection.outbox.Count, hits = Progress(QuestManager.Challenge.achPirateHunter);
+
+        host.playerInputFireStarboard = true;
+        Engine.RunUntil(() => poon.pooned, 60);
+        Assert.Equal(0, poon.lastTargetType);
+        Assert.Same(enemy.transform, poon.transform.parent);
+        Assert.Equal(270, enemy.sProps.parts[5].hp);
+        Assert.Equal(hits + 1, Progress(QuestManager.Challenge.achPirateHunter));
+        Place(enemy, new Vector3(90f, 150f, 140f));
+        Engine.RunFrames(20);
+        Assert.Equal(90f, poon.transform.position.x, 3);
+        Assert.True(poon.gameObject.activeSelf);
+
+        host.playerInputFireStarboard = false;
+        Engine.RunFrames(3);
+        host.playerInputFireStarboard = true;
+        Engine.RunFrames(3);
+        Assert.False(poon.gameObject.activeSelf);
+        Assert.False(poon.pooned);
+        Assert.Null(poon.transform.parent);
+        Assert.Contains("RpcDestroyPoon2", Rpcs(sent));
+
+        Place(host, new Vector3(0f, 10f, -40f));
+        Reloaded(gun);
+        Engine.RunUntil(() => poon.pooned, 60);
+
+        Assert.Equal(2, poon.lastTargetType);
+        Assert.NotNull(poon.transform.parent.GetComponent<pseudoTree>());
+        Assert.Contains("RpcAttachToTree2", Rpcs(sent));
+
+        host.playerInputFireStarboard = false;
+        Engine.RunFrames(3);
+        host.playerInputFireStarboard = true;
+        Engine.RunFrames(3);
+        playerHP second = m.second.pc.hpModule;
+        second.transform.position = new Vector3(0f, 10f, -20f);
+        Place(host, new Vector3(0f, 10f, -40f));
+        Reloaded(gun);
+        Engine.RunUntil(() => second.hp < 100, 60);
+        Engine.RunFrames(1);
+        Assert.Equal(70, second.hp);
+        Assert.False(poon.pooned);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    // J44 armed charges: the host places a charge on the enemy's balloon (spawn prefab 0); its ping turns over the
+    // fuse, then it blows 100 into the balloon and is cleaned up. A disarmed charge tumbles
+    // off and goes in 2 s without a blast; one whose part dies is cleaned up unfired; an unknown prefab id places none.
+    [Fact]
+    public void ArmedChargeFusesAndDetonatesOrIsDisarmed()
+    {
+        Match();
+        Place(enemy, new Vector3(100f, 150f, 140f));
+        shipPart balloon = enemy.sProps.parts.First(p => p.GetComponent<balloon>());
+        ArmedCharge Placed()
+        {
+            m.host.CallCmdSendDropable(0, enemy.gameObject, balloon.partNum, Vector3.up * 0.5f, Quaternion.identity);
+            return UnityEngine.Object.FindObjectsOfType<ArmedCharge>().Last();
+        }
+
+        ArmedCharge charge = Placed();
+        Assert.Same(balloon.transform, charge.parent);
+        Assert.True(charge.locallyOwned);
+        Engine.RunFrames(50);
+        Assert.Equal(-180f, ((Transform)Engine.Get(charge, "pingSprite")).localEulerAngles.z - 360f, 0);
+        Assert.Equal(150, balloon.hp);
+        Engine.RunFrames(101);
+        Assert.False(charge);
+        Assert.Equal(50, balloon.hp);
+
+        charge = Placed();
+        Engine.RunFrames(10);
+        charge.Disarm();
+        Assert.False(((GameObject)Engine.Get(charge, "ping")).activeSelf);
+        Assert.True(charge.disarmSound.isPlaying);
+        Engine.RunFrames(60);
+        Assert.True(charge.transform.localScale.x < 0.4f);
+        Engine.RunFrames(50);
+        Assert.False(charge);
+        Assert.Equal(50, balloon.hp);
+
+        charge = Placed();
+        damageManager.instantKillPart(balloon);
+        Engine.RunFrames(2);
+        Assert.False(charge);
+        int count = UnityEngine.Object.FindObjectsOfType<ArmedCharge>().Length;
+        m.host.CallCmdSendDropable(1, enemy.gameObject, balloon.partNum, Vector3.zero, Quaternion.identity);
+        Assert.Equal(count, UnityEngine.Object.FindObjectsOfType<ArmedCharge>().Length);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    // J45, J46 drones: with its group on, the swarm picks the enemy ahead (its engine the subtarget) and launches a
+    // drone, which registers in the nine cells around its own; it orbits the enemy and fires its beam (50 into the
+    // part it hits). When its own ship leaves it 600 behind the drone self-destructs, back in the swarm's pool and
+    // out of those cells. A deploy command for a drone the swarm lacks is ignored.
+    [Fact]
+    public void DroneSwarmLaunchesDronesThatOrbitFireAndSelfDestruct()
+    {
+        Match(Prefabs.Warship(Prefabs.DroneSwarm));
+        Place(enemy, new Vector3(100f, 150f, 200f));
+        DroneSwarm swarm = host.GetComponentInChildren<DroneSwarm>();
+        Drone drone = swarm.drones[0];
+        int sent = m.secondConnection.outbox.Count;
+        CellData[] near = Enumerable.Range(0, 9).Select(i => CellManager.cellManager.GetCellData(new Vector2Int(i % 3 - 1, i / 3 - 1))).ToArray();
+
+        host.playerInputFireStarboard = true;
+        Engine.RunUntil(() => drone.gameObject.activeSelf, 500);
+        Assert.Same(enemy.gameObject, swarm.target);
+        Assert.Same(enemy.sProps.engines[0].partData, swarm.subTarget);
+        Assert.All(near, c => Assert.Contains(drone.GetComponent<DeployableTarget>(), c.deployableTargets));
+        Assert.Subset(Rpcs(sent).ToHashSet(), new[] { "RpcSyncDroneSwarmTarget", "RpcDeployDrone" }.ToHashSet());
+
+        Engine.RunUntil(() => enemy.sProps.parts.Any(p => p.hp < p.props.maxHp), 400);
+        Assert.InRange((drone.transform.position - enemy.transform.position).magnitude, 3f, 8f);
+        Assert.Contains(enemy.sProps.parts, p => p.hp == p.props.maxHp - 50);
+        Assert.Contains("RpcFireDrone", Rpcs(sent));
+
+        host.playerInputFireStarboard = false;
+        Place(host, new Vector3(100f, 150f, -600f));
+        Engine.RunUntil(() => !drone.gameObject.activeSelf, 10);
+        Assert.False(drone.sp.alive);
+        Assert.Equal(0, (int)Engine.Get(swarm, "activeDrones"));
+        Assert.All(near, c => Assert.DoesNotContain(drone.GetComponent<DeployableTarget>(), c.deployableTargets));
+
+        DroneSwarm theirs = enemy.GetComponentInChildren<DroneSwarm>();
+        Send("CmdDeployDrone", w => { w.Write(enemy.gameObject); w.WritePackedUInt32(theirs.sp.partNum); w.WritePackedUInt32(5); w.Write(Vector3.up); });
+        Assert.DoesNotContain(theirs.drones, d => d.gameObject.activeSelf);
+        Assert.Empty(Engine.Exceptions);
+    }
+}
