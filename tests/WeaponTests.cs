@@ -29,14 +29,6 @@ public class WeaponTests : EngineTest
         s.rb.velocity = s.rb.angularVelocity = Vector3.zero;
     }
 
-    // A command from the second player's client, through its connection.
-    void Send(string command, Action<NetworkWriter> args)
-    {
-        NetworkWriter w = MatchScene.Command(m.second, (int)Engine.Get(m.second, "kCmd" + command));
-        args(w);
-        m.secondConnection.Receive(w.ToArray());
-    }
-
     // The RPCs the server sent the second player's client from outbox entry `from` on.
     string[] Rpcs(int from) => m.secondConnection.outbox.Skip(from).Select(o =>
     {
@@ -131,7 +123,7 @@ public class WeaponTests : EngineTest
 
         fixedCannon port = enemy.sProps.fixedCannons.First(c => c.sp.partNum == 24);
         int sent = m.secondConnection.outbox.Count;
-        Send("CmdFireCannon", w => { w.Write(enemy.gameObject); w.WritePackedUInt32(24 + (1 << 11)); });
+        MatchScene.Send(m, "CmdFireCannon", w => { w.Write(enemy.gameObject); w.WritePackedUInt32(24 + (1 << 11)); });
         projectile shell = port.pArray[1];
         Assert.True(shell.gameObject.activeSelf);
         Assert.False(shell.hasAuthority);
@@ -155,7 +147,7 @@ public class WeaponTests : EngineTest
         Assert.Equal(2u + 3u, port.numbersRolled);
 
         Vector3 hit = new Vector3(98f, 150f, 150f);
-        Send("CmdDetonateCannonShot", w => { w.Write(enemy.gameObject); w.WritePackedUInt32(24); w.Write(hit); w.WritePackedUInt32(1); w.Write((GameObject)null); });
+        MatchScene.Send(m, "CmdDetonateCannonShot", w => { w.Write(enemy.gameObject); w.WritePackedUInt32(24); w.Write(hit); w.WritePackedUInt32(1); w.Write((GameObject)null); });
         Assert.False(shell.gameObject.activeSelf);
         Assert.Equal(hit, shell.transform.position);
 
@@ -167,12 +159,12 @@ public class WeaponTests : EngineTest
         big.groupNum = big.objID.Select(_ => 0).ToArray();
         shipManager fort = MatchScene.SpawnShip(big, new Vector3(300f, 150f, 300f), 2, false);
         fixedCannon far = fort.sProps.fixedCannons.Single();
-        Send("CmdFireCannon", w => { w.Write(fort.gameObject); w.WritePackedUInt32(1024); });
+        MatchScene.Send(m, "CmdFireCannon", w => { w.Write(fort.gameObject); w.WritePackedUInt32(1024); });
         Assert.True(far.pArray[0].gameObject.activeSelf);
-        Send("CmdDamageManyPartsWithProjectile", w => { w.Write(enemy.gameObject); Unity.GeneratedNetworkCode._WriteArrayInt32_None(w, new[] { 0 }); w.Write(fort.gameObject); w.WritePackedUInt32(1024); });
+        MatchScene.Send(m, "CmdDamageManyPartsWithProjectile", w => { w.Write(enemy.gameObject); Unity.GeneratedNetworkCode._WriteArrayInt32_None(w, new[] { 0 }); w.Write(fort.gameObject); w.WritePackedUInt32(1024); });
         Assert.Equal(240, enemy.sProps.parts[0].hp);
 
-        Send("CmdFireCannon", w => { w.Write(enemy.gameObject); w.WritePackedUInt32(0); });
+        MatchScene.Send(m, "CmdFireCannon", w => { w.Write(enemy.gameObject); w.WritePackedUInt32(0); });
         Assert.Contains(Engine.Logs, l => l.Contains("Fired a non-cannon: 0"));
         Assert.Empty(Engine.Exceptions);
     }
@@ -210,7 +202,7 @@ public class WeaponTests : EngineTest
         Place(host, new Vector3(100f, 150f, 160f));
         Engine.Call(theirs, "TryToDealDamage");
         Assert.DoesNotContain(host.sProps.parts, p => p.hp < p.props.maxHp);
-        Send("CmdFireCannon", w => { w.Write(enemy.gameObject); w.WritePackedUInt32(theirs.sp.partNum); });
+        MatchScene.Send(m, "CmdFireCannon", w => { w.Write(enemy.gameObject); w.WritePackedUInt32(theirs.sp.partNum); });
         Assert.False(theirs.cloaded);
         Assert.True(theirs.GetComponent<Animator>().GetBool("Fire"));
         Assert.Empty(Engine.Exceptions);
@@ -394,7 +386,7 @@ public class WeaponTests : EngineTest
         Assert.All(near, c => Assert.DoesNotContain(drone.GetComponent<DeployableTarget>(), c.deployableTargets));
 
         DroneSwarm theirs = enemy.GetComponentInChildren<DroneSwarm>();
-        Send("CmdDeployDrone", w => { w.Write(enemy.gameObject); w.WritePackedUInt32(theirs.sp.partNum); w.WritePackedUInt32(5); w.Write(Vector3.up); });
+        MatchScene.Send(m, "CmdDeployDrone", w => { w.Write(enemy.gameObject); w.WritePackedUInt32(theirs.sp.partNum); w.WritePackedUInt32(5); w.Write(Vector3.up); });
         Assert.DoesNotContain(theirs.drones, d => d.gameObject.activeSelf);
         Assert.Empty(Engine.Exceptions);
     }
