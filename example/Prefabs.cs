@@ -353,10 +353,12 @@ public static class Prefabs
         return s;
     }
 
-    // A build part and its battle prefab: shipPart plus the part's own script.
+    // A build part and its battle prefab: shipPart plus the part's own script, on the ship parts' layer (8:
+    // weapons hit it, a missile's sight does not stop at it).
     static cubeProps Part(int id, string name, float hp, float mass, System.Type script = null)
     {
         GameObject battle = Engine.Prefab(name, typeof(BoxCollider), typeof(shipPart));
+        battle.layer = 8;
         if (script != null)
             battle.AddComponent(script);
         cubeProps cp = Engine.Prefab(name, typeof(MeshRenderer), typeof(cubeProps)).GetComponent<cubeProps>();
