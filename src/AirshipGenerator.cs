@@ -328,7 +328,7 @@ public static class AirshipGenerator
         {
             foreach (shipPart sp in sm.sProps.parts)
             {
-                if (sp.alive)
+                if (sp.alive && !sp.standalone)
                 {
                     sp.buildGO.GetComponent<cubeProps>().partCost.AddToTotal(total, 1);
                 }
