@@ -208,7 +208,30 @@ public static class MatchScene
         hud.popupText = Text(hud.popup, "Text");
         hud.popupSubText = Text(hud.popup, "Sub Text");
         hud.ordersMenu = Panel(canvas, "Orders");
+        MapView(canvas);
         canvas.SetActive(true);
+    }
+
+    // The map screen: a square view of the map camera, the note under the cursor and the cell's owner and influence.
+    static void MapView(GameObject canvas)
+    {
+        GameObject map = Panel(canvas, "Map View");
+        MapCasting mc = map.AddComponent<MapCasting>();
+        RectTransform rect = (RectTransform)map.transform;
+        rect.sizeDelta = new Vector2(600f, 600f);
+        rect.position = new Vector3(960f, 540f, 0f);
+        Engine.Set(mc, "mapRect", rect);
+        Engine.Set(mc, "outputText", (TextMeshProUGUI)Text(map, "Note"));
+        Engine.Set(mc, "locationName", (TextMeshProUGUI)Text(map, "Location"));
+        Engine.Set(mc, "locationInfo", (TextMeshProUGUI)Text(map, "Location Info"));
+        GameObject owner = Panel(map, "Owner Flag");
+        Engine.Set(mc, "ownerImage", owner.AddComponent<UnityEngine.UI.Image>());
+        Camera cam = new GameObject("Map Camera").AddComponent<Camera>();
+        cam.orthographic = true;
+        cam.aspect = 1f;
+        cam.transform.rotation = Quaternion.Euler(90f, 0f, 0f);
+        Engine.Set(mc, "mapCamera", cam);
+        map.SetActive(true);
     }
 
     static GameObject Panel(GameObject parent, string name)

@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using UnityEngine.Networking;
 
@@ -235,7 +236,7 @@ public static class Prefabs
             db.cargoDatas[i] = new CargoParcel.CargoData
             {
                 cargoName = names[i],
-                prefab = Engine.Prefab("Parcel " + names[i], typeof(BoxCollider), typeof(CargoParcel)),
+                prefab = Engine.Prefab("Parcel " + names[i], typeof(BoxCollider), typeof(CellTransform), typeof(CargoParcel)),
                 givesResource = (CargoParcel.CargoItem)(i < 5 ? i : 0),
                 capacity = 10,
                 goldValue = 5 + i
@@ -251,6 +252,8 @@ public static class Prefabs
         ExpeditionMapData md = Engine.Prefab("Test Expedition", typeof(ExpeditionMapData)).GetComponent<ExpeditionMapData>();
         md.metersAcross = MapSize * 1024f;
         md.allowEdgeExtraction = true;
+        md.layercakeData.seaLevel = -2f;
+        md.lightingData = new MapData.LightingData { sunAngle = 35f, lightColor = new Color(1f, 0.9f, 0.8f), ambientIntensity = 1.2f, fogColor = new Color(0.5f, 0.6f, 0.7f), fogStart = 200f, fogEnd = 2500f };
         md.cellManager = CellManagerPrefab();
         md.regionalSpawnLocations = new ExpeditionMapData.SpawnRegion[2];
         for (int y = 0; y < 2; y++)
@@ -271,18 +274,87 @@ public static class Prefabs
         cm.cellsOnMap = new CellData[Islands.Length];
         cm.cellAddresses = new string[Islands.Length];
         cm.influenceMapDisplayPrefab = InfluenceDisplay();
-        cm.mapMarkerPrefab = Engine.Prefab("Map Marker", typeof(SpriteRenderer), typeof(Note));
+        cm.mapMarkerPrefab = Engine.Prefab("Map Marker", typeof(SpriteRenderer), typeof(Note), typeof(BoxCollider));
+        cm.mapMarkerPrefab.layer = 25;
+        cm.mapMarkerPrefab.GetComponent<BoxCollider>().isTrigger = true;
+        cm.mapMarkerPrefab.GetComponent<BoxCollider>().size = new Vector3(1f, 0.1f, 1f);
+        cm.undiscoveredIslandSprite = new Sprite();
+        cm.airshipSpawnsByDifficulty = new[] { SpawnSet(null) };
+        cm.airshipSpawnsByRescueDifficulty = new[] { SpawnSet(null) };
+        cm.cargoShipSpawns = SpawnSet(null);
         for (int i = 0; i < Islands.Length; i++)
         {
-            CellData cd = Engine.Prefab("Island " + Islands[i], typeof(CellTransform), typeof(CellData)).GetComponent<CellData>();
+            CellData cd = Engine.Prefab("Island " + Islands[i], typeof(CellTransform), typeof(CellData), typeof(LayerCake)).GetComponent<CellData>();
             cd.location = Islands[i];
             cd.cellName = "Island " + Islands[i].x + " " + Islands[i].y;
             cd.seed = i + 1;
-            cd.lc = Child(cd.gameObject, "Terrain", Vector3.zero).gameObject.AddComponent<LayerCake>();
+            cd.lc = cd.GetComponent<LayerCake>(); // on the root: a cell hidden when far comes back with it
+            IslandLife(cd);
             cm.cellAddresses[i] = "Cells/" + cd.cellName;
             Engine.RegisterResource(cm.cellAddresses[i], cd.gameObject);
         }
         return cm.gameObject;
+    }
+
+    // The AI's airship (the small ship) as the spawn lists hold it, a saved ship file.
+    static CellData.ShipSpawn[] AiShips() => new[] { new CellData.ShipSpawn { airship = new TextAsset(System.Text.Encoding.UTF8.GetBytes(JsonUtility.ToJson(SmallShip()))), spawnOdds = 1 } };
+
+    static CellData.SpawnSet SpawnSet(GameObject cell, params Vector3[] points)
+    {
+        var set = new CellData.SpawnSet { shipSpawns = AiShips(), odds = 1, spawnPoints = new Transform[points.Length] };
+        for (int i = 0; i < points.Length; i++)
+            (set.spawnPoints[i] = Child(cell, "Spawn Point", new Vector3(0f, 90f * i, 0f))).localPosition = points[i];
+        return set;
+    }
+
+    // What lives on an island: 20 trees and a capture point in its terrain, its map marker sprite, the
+    // AI's spawn points around it, its neighbours on the map. The owners, installation, treasure, siege
+    // and safe spawn point differ per island.
+    static void IslandLife(CellData cd)
+    {
+        Vector2Int at = cd.location;
+        cd.mapMarkerSprite = new Sprite();
+        cd.lc.treeContainer = Child(cd.gameObject, "Trees", Vector3.zero);
+        for (int i = 0; i < 20; i++)
+        {
+            pseudoTree tree = Child(cd.lc.treeContainer.gameObject, "Tree", Vector3.zero).gameObject.AddComponent<pseudoTree>();
+            tree.transform.localPosition = new Vector3(i % 5 * 40f - 80f, 10f, i / 5 * 40f - 60f);
+            tree.spawnChance = 0.75f;
+        }
+        GameObject point = Child(cd.lc.treeContainer.gameObject, "Capture Point", Vector3.zero).gameObject;
+        Engine.Set(point.AddComponent<CellTransform>(), "doNotMoveIfChild", true);
+        BFCapturePoint cp = point.AddComponent<BFCapturePoint>();
+        cp.startHP = 20;
+        cp.doNotDespawn = true;
+        cp.blueCanCapture = cp.redCanCapture = true;
+        foreach (string sprite in new[] { "controlSpriteMap", "lockedControlSpriteMap", "controlSpriteHUD" })
+            Engine.Set(cp, sprite, Child(point, sprite, Vector3.zero).gameObject.AddComponent<SpriteRenderer>());
+        cd.neighboringCellDatas = System.Array.FindAll(Islands, n => n != at);
+        cd.islandOwner = at == Islands[0] ? 0 : at == Islands[3] ? 1 : -1;
+        cd.captureable = true;
+        var spawns = ScriptableObject.CreateInstance<ShipSpawnList>();
+        spawns.spawns = AiShips();
+        // Four points 300 out, each facing the island.
+        cd.spawnSets = new[] { new CellData.SpawnSetSimple { shipSpawns = spawns, odds = 1, spawnPoints = Enumerable.Range(0, 4).Select(i =>
+            new CellData.SimpleSpawnPoint { position = Quaternion.Euler(0f, 90f * i, 0f) * new Vector3(0f, 80f, -300f), rotation = Quaternion.Euler(0f, 90f * i, 0f) }).ToArray() } };
+        if (at == Islands[1])
+        {
+            // The unowned island with an installation that its defenders guard, and a safe place to appear by it.
+            cd.hasInstallation = true;
+            cd.installationSpawnSets = new[] { SpawnSet(cd.gameObject, new Vector3(0f, 80f, 300f), new Vector3(0f, 80f, -300f)) };
+            cd.resourceCaches = new[] { Child(cd.gameObject, "Cache", Vector3.zero).gameObject.AddComponent<ResourceCache>() };
+            cd.genericSafeSpawnPoint = Child(cd.gameObject, "Safe Spawn", Vector3.zero);
+            cd.genericSafeSpawnPoint.localPosition = new Vector3(-200f, 60f, 200f);
+        }
+        if (at == Islands[2])
+            cd.treasureCaches.Add(Child(cd.gameObject, "Treasure", Vector3.zero).gameObject.AddComponent<CargoDump>());
+        if (at == Islands[3])
+        {
+            Transform fort = Child(cd.gameObject, "Fort Spawn", Vector3.zero), ship = Child(cd.gameObject, "Ship Spawn", Vector3.zero);
+            fort.localPosition = new Vector3(0f, 50f, 0f);
+            ship.localPosition = new Vector3(200f, 80f, 0f);
+            cd.expeditionSieges = new[] { new CellData.ExpeditionSiege { fortress = AiShips()[0], fortressSpawn = fort, shipSpawn = ship, waveSpawns = new CellData.SpawnSet[0] } };
+        }
     }
 
     // A cell's influence borders: four sides and four corners, the corners with their meshes.

@@ -30,6 +30,12 @@ public class AutoPilot : MonoBehaviour
 
     public static void AIDefendCell(shipManager sm, Vector2Int cell)
     {
+        // An island's encounter ship is spawned without the AI flag; defending hands it to the AI.
+        if (!sm.aiBrain)
+        {
+            sm.isAI = true;
+            sm.aiBrain = sm.gameObject.AddComponent<AutoPilot>();
+        }
         sm.aiBrain.defendCell = true;
         sm.aiBrain.cellToDefend = cell;
         sm.aiBrain.journeyTarget = cell;

@@ -750,7 +750,7 @@ public class CellData : MonoBehaviour
             if (nearbyCell.genericSafeSpawnPoint)
             {
                 spawnPoint = nearbyCell.genericSafeSpawnPoint.position;
-                spawnOffset = transform.position - spawnPoint;
+                spawnOffset = spawnPoint - transform.position;
                 spawnOffset.y = 0f;
                 return;
             }
@@ -855,12 +855,9 @@ public class CellData : MonoBehaviour
             
             if (ship < totalSpawnOdds)
             {
-                // Position and rotation come from two independent random spawn points, so the
-                // heading may belong to a different point.
-                Vector3 place =
-                    spawnSets[spawnSet].spawnPoints[
-                        UnityEngine.Random.Range(0, spawnSets[spawnSet].spawnPoints.Length)].position +
-                    transform.position;
+                SimpleSpawnPoint point = spawnSets[spawnSet].spawnPoints[
+                    UnityEngine.Random.Range(0, spawnSets[spawnSet].spawnPoints.Length)];
+                Vector3 place = point.position + transform.position;
 
                 // The spawn is abandoned, not moved, when any airship is within 100 units of the
                 // point.
@@ -873,9 +870,7 @@ public class CellData : MonoBehaviour
                     }
                 }
 
-                Quaternion spot =
-                    spawnSets[spawnSet].spawnPoints[
-                        UnityEngine.Random.Range(0, spawnSets[spawnSet].spawnPoints.Length)].rotation;
+                Quaternion spot = point.rotation;
                 int place2 = GMData.GMDataScript.teamData.Length - 1;
                 bool playerIsMain = false;
                 foreach (var gtd in GMData.GMDataScript.teamData)

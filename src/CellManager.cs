@@ -783,6 +783,7 @@ public class CellManager : MonoBehaviour
                     {
                         UI_HUDManager.HUDCanvas.QuestCompletePopup("Discovered Island", tempCell.cellName, newItems);
                         tempCell.mapMarker.sprite = tempCell.mapMarkerSprite;
+                        tempCell.mapMarker.GetComponent<Note>().note = tempCell.cellName;
                         tempCell.mapMarker.transform.localScale = Vector3.one * tempCell.mapMarkerScale;
                     }
                     else

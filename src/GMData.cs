@@ -293,7 +293,8 @@ public class GMData : MonoBehaviour
         ClanData c = clans.Find(x => x.clanID == id);
         if (c == null)
         {
-            c = new ClanData { clanID = id, clanName = id == 0 ? "No Faction" : "Faction " + id };
+            c = new ClanData { clanID = id, clanName = id == 0 ? "No Faction" : "Faction " + id,
+                flag = new FlagGenerator.Flag { borderMaterial = new Material(Shader.Find("Border")) { name = "Border " + id }, blipCoreMaterial = new Material(Shader.Find("Blip")) } };
             clans.Add(c);
         }
         return c;

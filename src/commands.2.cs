@@ -722,7 +722,7 @@ public partial class commands : NetworkBehaviour
 			{
 				tree.ServerReduceHP(pc.hpModule);
 			}
-			RpcDamageTree(t, x, y);
+			CallRpcDamageTree(t, x, y);
 		}
 	}
 

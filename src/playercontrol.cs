@@ -110,13 +110,17 @@ public class playercontrol : NetworkBehaviour
 
     void Update()
     {
-        if (isServer && CellManager.cellManager && (!nearCellsSet || nearCell != currentCell))
+        // Near once the server can reach the player alone (cells send it their contents); the new block
+        // first, so the cells still near are not left (and despawned) on the way.
+        if (isServer && CellManager.cellManager && cmds.onlyThisUser && (!nearCellsSet || nearCell != currentCell))
         {
-            if (nearCellsSet)
-                SetNearCells(nearCell, false);
+            Vector2Int old = nearCell;
+            bool moved = nearCellsSet;
             nearCell = currentCell;
             nearCellsSet = true;
             SetNearCells(nearCell, true);
+            if (moved)
+                SetNearCells(old, false);
         }
         if (isLocalPlayer)
             RelocateOnPlatform(true);
@@ -125,19 +129,24 @@ public class playercontrol : NetworkBehaviour
     void OnDestroy()
     {
         if (nearCellsSet && CellManager.cellManager)
+        {
+            nearCellsSet = false;
             SetNearCells(nearCell, false);
+        }
     }
 
+    // The player is near the cells within two of its own (CellData spawns encounters from two cells off).
     void SetNearCells(Vector2Int cell, bool near)
     {
-        for (int x = -1; x <= 1; x++)
+        for (int x = -2; x <= 2; x++)
         {
-            for (int y = -1; y <= 1; y++)
+            for (int y = -2; y <= 2; y++)
             {
+                Vector2Int c = cell + new Vector2Int(x, y);
                 if (near)
-                    CellManager.cellManager.RegisterPlayerNearbyCell(this, cell + new Vector2Int(x, y));
-                else
-                    CellManager.cellManager.UnregisterPlayerNearbyCell(this, cell + new Vector2Int(x, y));
+                    CellManager.cellManager.RegisterPlayerNearbyCell(this, c);
+                else if (!nearCellsSet || Mathf.Abs(c.x - nearCell.x) > 2 || Mathf.Abs(c.y - nearCell.y) > 2)
+                    CellManager.cellManager.UnregisterPlayerNearbyCell(this, c);
             }
         }
     }

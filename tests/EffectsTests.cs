@@ -101,4 +101,151 @@ public class EffectsTests : EngineTest
         }
         Assert.Contains("ran", Engine.Logs);
     }
+
+    static CustomParticleEmitter Emitter(int seed)
+    {
+        var go = new GameObject("sparks");
+        go.SetActive(false);
+        var e = go.AddComponent<CustomParticleEmitter>();
+        e.ps = go.AddComponent<ParticleSystem>();
+        e.randomSeed = seed;
+        Engine.Set(e, "emissionsPerSecond", 4f);
+        Engine.Set(e, "startLifeTimeMin", 1f);
+        Engine.Set(e, "startLifeTimeMax", 2f);
+        Engine.Set(e, "startSpeedMin", 5f);
+        Engine.Set(e, "startSpeedMax", 10f);
+        Engine.Set(e, "shapeScale", new Vector3(100, 0, 100));
+        Engine.Call(e, "OnValidate");
+        go.SetActive(true);
+        return e;
+    }
+
+    static Vector3[] Particles(CustomParticleEmitter e)
+    {
+        var p = new ParticleSystem.Particle[e.ps.particleCount];
+        e.ps.GetParticles(p);
+        return p.Select(x => x.position).ToArray();
+    }
+
+    // Emitters with the same seed fed the same match time show the same particles (a pool of rate x longest life + 1,
+    // each placed by its emission's seed); a jump in match time past the longest life rebuilds the pool at the new time.
+    [Fact]
+    public void SeededEmittersKeepTheSameParticlesWithMatchTime()
+    {
+        var match = Make<GMData>();
+        var emitters = new[] { Emitter(3), Emitter(3), Emitter(4) };
+        void Run(int frames)
+        {
+            for (int f = 0; f < frames; f++)
+            {
+                match.UpdateMatchTime(match.matchTime + 0.02f);
+                Engine.RunFrames(1);
+                foreach (var e in emitters) Engine.Call(e, "OnParticleUpdateJobScheduled");
+            }
+        }
+        Run(200);
+        Assert.All(emitters, e => Assert.Equal(9, e.ps.particleCount));
+        Assert.Equal(Particles(emitters[0]), Particles(emitters[1]));
+        Assert.NotEqual(Particles(emitters[0]), Particles(emitters[2]));
+        Assert.Equal(match.matchTime, emitters[0].time, 3);
+        Assert.Contains(Particles(emitters[0]), p => p.x != 0 && Mathf.Abs(p.x) < 80);
+
+        // A small slip is taken up; a jump of 30 s starts over from two seconds before the new time.
+        match.UpdateMatchTime(match.matchTime + 30f);
+        Run(1);
+        Assert.Equal(match.matchTime, emitters[0].time, 3);
+        Assert.Equal(Particles(emitters[0]), Particles(emitters[1]));
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    // A hit's explosion plays where the shell struck and moves with the ship it hit until its particles end.
+    [Fact]
+    public void ExplosionFollowsTheStruckShipUntilItsParticlesEnd()
+    {
+        var puff = Make<ProjectileExplosion>();
+        var ps = puff.gameObject.AddComponent<ParticleSystem>();
+        Engine.Set(puff, "ps", ps);
+        puff.gameObject.SetActive(false);
+        var ship = new GameObject("ship").transform;
+        ship.position = new Vector3(100, 50, 0);
+        ship.rotation = Quaternion.Euler(0, 90, 0);
+
+        puff.Detonate(new Vector3(102, 51, 3), Quaternion.identity, ship);
+        Assert.True(puff.gameObject.activeSelf && ps.isPlaying);
+        ship.position += new Vector3(10, 0, 0);
+        ship.rotation = Quaternion.Euler(0, 180, 0);
+        Engine.RunFrames(1);
+        Assert.True(Vector3.Distance(new Vector3(113, 51, -2), puff.transform.position) < 0.01f);
+
+        ps.Stop();
+        Engine.RunFrames(1);
+        Assert.False(puff.gameObject.activeSelf);
+        puff.Detonate(new Vector3(5, 6, 7), Quaternion.identity, null);
+        Engine.RunFrames(1);
+        Assert.Equal(new Vector3(5, 6, 7), puff.transform.position);
+    }
+
+    // The water fog on the camera: the ocean camera's depth as its mask, the depth under the sea (at least its minimum),
+    // the day's water colour, the waves' phase and the view's corner rays, drawn from the frame into the target.
+    [Fact]
+    public void WaterFogGetsTheCameraDepthAndTheDaysColour()
+    {
+        var gm = Make<GMData>();
+        gm.oceanCam = Make<Camera>("ocean");
+        gm.oceanCam.targetTexture = new RenderTexture(64, 64, 16);
+        var go = new GameObject("eye");
+        go.SetActive(false);
+        go.AddComponent<Camera>().farClipPlane = 1000;
+        var fog = go.AddComponent<DepthBuffToWorldPosDemo>();
+        fog.fogShader = Shader.Find("Water Fog");
+        Color day = new Color(0, 1, 1), night = new Color(0, 0, 0.2f);
+        Engine.Set(fog, "waterColor", day);
+        Engine.Set(fog, "waterColorNight", night);
+        go.SetActive(true);
+        Engine.RunFrames(10);
+        var m = (Material)Engine.Get(fog, "fogMaterial");
+        Assert.Same(gm.oceanCam.targetTexture, m.GetTexture("_DepthMask"));
+
+        RenderTexture frame = new RenderTexture(64, 64, 0), target = new RenderTexture(64, 64, 0);
+        foreach (float y in new[] { -30f, 20f })
+        {
+            go.transform.position = new Vector3(0, y, 0);
+            Engine.Call(fog, "OnRenderImage", frame, target);
+            Assert.Equal(y < 0 ? 30f : 0.5f, m.GetFloat("_Depth"));
+        }
+        gm.SetTimeOfDay(0.5f);
+        Engine.Call(fog, "OnRenderImage", frame, target);
+        Assert.Equal(0.5f, m.GetColor("_Color").g, 3);
+        Assert.Equal(0.6f, m.GetColor("_Color").b, 3);
+        Assert.Equal((gm.waterTime, -1000f), (m.GetFloat("_Phase"), m.GetFloat("_FarPixels")));
+        Assert.Same(frame, m.GetTexture("_MainTex"));
+        Assert.Same(target, RenderTexture.active);
+        // Corner rays top left, top right, bottom right, bottom left, reaching the far plane.
+        Matrix4x4 corners = m.GetMatrix("_FrustumCornersWS");
+        Assert.Equal(new[] { -1, 1, 1, -1 }, Enumerable.Range(0, 4).Select(r => System.Math.Sign(corners[r, 0])));
+        Assert.Equal(new[] { 1, 1, -1, -1 }, Enumerable.Range(0, 4).Select(r => System.Math.Sign(corners[r, 1])));
+        Assert.All(Enumerable.Range(0, 4), r => Assert.True(corners[r, 2] > 900));
+    }
+
+    // A body moved in the fixed step is shown at the pose of the step before, and each step starts from its true pose.
+    [Fact]
+    public void InterpolatedBodyShowsThePoseOfTheStepBefore()
+    {
+        var go = new GameObject("drone");
+        go.SetActive(false);
+        go.AddComponent<InterpolatedTransform>();
+        go.AddComponent<Stepper>();
+        go.AddComponent<InterpolatedTransformUpdater>();
+        go.SetActive(true);
+
+        Engine.RunFrames(5);
+        Assert.Equal(4, go.transform.position.x, 3);
+        Engine.RunFrames(1);
+        Assert.Equal(5, go.transform.position.x, 3);
+    }
+}
+
+public class Stepper : MonoBehaviour
+{
+    void FixedUpdate() => transform.position += Vector3.right;
 }
