@@ -1,7 +1,9 @@
+using System.Collections.Generic;
 using System.Linq;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Networking;
+using UnityEngine.UI;
 
 // The multiplayer scenes as the game loads them: the lobby ("multiplayerLobby", build index 2) with the
 // network manager, the lobby's menu and team manager, and the battle ("deathmatch", 3) with the match's
@@ -10,6 +12,9 @@ public static class MatchScene
 {
     public const int LobbyIndex = 2, BattleIndex = 3;
     public const string LobbyName = "multiplayerLobby", BattleName = "deathmatch";
+    // The game servers Steam lists (address, players, ping in ms, version); they all run on this machine.
+    public static readonly (string ip, int players, int ping, string version)[] Servers =
+        { ("127.0.0.2", 1, 10, "1.0"), ("127.0.0.3", 8, 20, "0.9"), ("127.0.0.1", 7, 30, "1.0"), ("127.0.0.4", 8, 200, "1.0") };
 
     // What a test gets from Host(): the two players, their lobby players and the second one's connection.
     public class Match
@@ -26,14 +31,31 @@ public static class MatchScene
     // match, and frames run (SecondClient answering for the second player) until both are loaded in.
     public static Match Host(bool secondIsCaptain = false, SaveData3 ship = null, int maxFrames = 3000)
     {
+        Match m = JoinLobby(ship);
+        DMTeamManager.DMTM.SmartRegisterCaptain(0, m.hostLobby, m.hostLobby.playerShip);
+        if (secondIsCaptain)
+            DMTeamManager.DMTM.SmartRegisterCaptain(1, m.secondLobby, m.secondLobby.playerShip);
+        else
+            DMTeamManager.DMTM.ServerJoinCrew(m.secondLobby, 0, 0);
+        Launch(m, maxFrames);
+        return m;
+    }
+
+    // The host and the second player in the lobby, in no crew yet: the host's lobby as the hangar's
+    // "Play online" left it, or made here.
+    public static Match JoinLobby(SaveData3 ship = null)
+    {
         ship = ship ?? Prefabs.SmallShip();
-        // What the hangar leaves: its chat, progress and the bottle with the ship; its input and events go with it.
-        MenuScene.AddInput();
-        if (!ChatManager.chatManager) MenuScene.Chat().SetActive(true);
-        if (!QuestManager.qm) Quests();
-        if (!localPlayer.localBottle) new GameObject("Bottle").AddComponent<localPlayer>().shipFile = ship;
-        Engine.RunFrames(1);
-        UnityEngine.SceneManagement.SceneManager.LoadScene(LobbyName);
+        if (UnityEngine.SceneManagement.SceneManager.GetActiveScene().name != LobbyName)
+        {
+            // What the hangar leaves: its chat, progress and the bottle with the ship; its input and events go with it.
+            MenuScene.AddInput();
+            if (!ChatManager.chatManager) MenuScene.Chat().SetActive(true);
+            if (!QuestManager.qm) Quests();
+            if (!localPlayer.localBottle) new GameObject("Bottle").AddComponent<localPlayer>().shipFile = ship;
+            Engine.RunFrames(1);
+            UnityEngine.SceneManagement.SceneManager.LoadScene(LobbyName);
+        }
         DMManager.mainMenu.connect2IP(true);
         Match m = new Match { secondConnection = NetworkServer.AddRemoteConnection() };
         NetworkManager.singleton.OnServerAddPlayer(m.secondConnection, 0);
@@ -44,14 +66,14 @@ public static class MatchScene
         m.secondLobby.alias = "Second";
         m.secondLobby.steamID = 2;
         m.secondLobby.playerShip = ship;
-        DMTeamManager.DMTM.SmartRegisterCaptain(0, m.hostLobby, m.hostLobby.playerShip);
-        if (secondIsCaptain)
-            DMTeamManager.DMTM.SmartRegisterCaptain(1, m.secondLobby, m.secondLobby.playerShip);
-        else
-            DMTeamManager.DMTM.ServerJoinCrew(m.secondLobby, 0, 0);
+        return m;
+    }
+
+    // The host launches the match from the lobby; frames run until both players are loaded in.
+    public static void Launch(Match m, int maxFrames = 3000)
+    {
         DMManager.mainMenu.launchDM();
         Engine.RunUntil(() => playercontrol.localPC && FindPlayer(m) && SecondClient(m) && HostPicksSpawn(m, 0) && m.host.completelyLoadedIn && m.second.completelyLoadedIn, maxFrames);
-        return m;
     }
 
     // A ship the server spawns for the world (as its debug spawn does), run until it is built.
@@ -68,7 +90,6 @@ public static class MatchScene
     // spawns (RpcAskForPreferedSpawn) with CmdRequestInitialSpawn(1).
     public static bool SecondClient(Match m)
     {
-        int Id(string k) => (int)Engine.Get(m.second, k);
         for (; m.secondRead < m.secondConnection.outbox.Count; m.secondRead++)
         {
             NetworkReader r = new NetworkReader(m.secondConnection.outbox[m.secondRead].bytes);
@@ -76,18 +97,28 @@ public static class MatchScene
             if (r.ReadInt16() != 2) continue;
             int rpc = (int)r.ReadPackedUInt32();
             if (rpc == Id("kRpcRpcGenericConfirmation") || rpc == Id("kRpcRpcRequestAirshipCompleteConfirmation"))
-                m.secondConnection.Receive(Command(m.second, Id("kCmdCmdReconnectCheckIn")).ToArray());
+                Send(m, "CmdReconnectCheckIn");
             else if (rpc == Id("kRpcRpcAskForPreferedSpawn"))
-            {
-                NetworkWriter w = Command(m.second, Id("kCmdCmdRequestInitialSpawn"));
-                w.WritePackedUInt32(1);
-                m.secondConnection.Receive(w.ToArray());
-            }
+                Send(m, "CmdRequestInitialSpawn", w => w.WritePackedUInt32(1));
         }
         return true;
     }
 
-    static NetworkWriter Command(commands to, int id)
+    // A command's or RPC's id, of the players' commands or their lobby players.
+    static int Id(string k) => (int)(typeof(commands).GetField(k, Flags) ?? typeof(lobbyPlayerManager).GetField(k, Flags)).GetValue(null);
+    const System.Reflection.BindingFlags Flags = System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic;
+
+    // A command from the second player's client, as its CallCmd writes it (the arguments by args),
+    // arriving on its connection: for its commands, or another of its objects (to).
+    public static void Send(Match m, string cmd, System.Action<NetworkWriter> args = null, NetworkBehaviour to = null)
+    {
+        NetworkWriter w = Command(to ?? m.second, Id("kCmd" + cmd));
+        args?.Invoke(w);
+        m.secondConnection.Receive(w.ToArray());
+    }
+
+    // The start of a command message for the object, up to its arguments.
+    public static NetworkWriter Command(NetworkBehaviour to, int id)
     {
         NetworkWriter w = new NetworkWriter();
         w.Write((short)0);
@@ -95,6 +126,21 @@ public static class MatchScene
         w.WritePackedUInt32((uint)id);
         w.Write(to.GetComponent<NetworkIdentity>().netId);
         return w;
+    }
+
+    // What the server sent the second player's client: each RPC of that name, read up to its
+    // arguments, with the object it is for.
+    public static List<(GameObject to, NetworkReader args)> Sent(Match m, string rpc)
+    {
+        var sent = new List<(GameObject, NetworkReader)>();
+        foreach (var message in m.secondConnection.outbox)
+        {
+            NetworkReader r = new NetworkReader(message.bytes);
+            r.ReadInt16();
+            if (r.ReadInt16() == 2 && (int)r.ReadPackedUInt32() == Id("kRpc" + rpc))
+                sent.Add((NetworkServer.FindLocalObject(r.ReadNetworkId()), r));
+        }
+        return sent;
     }
 
     // The host's captain picks the spawn region once the HUD offers the choice.
@@ -149,6 +195,10 @@ public static class MatchScene
         tm.maps = new MapCollection { mapNames = new[] { Prefabs.Map } };
         tm.crewsPerTeam = 2;
         teams.SetActive(true);
+
+        ServerBrowser sb = new GameObject("Server Browser").AddComponent<ServerBrowser>();
+        foreach (var (ip, players, ping, version) in Servers)
+            sb.steamServers.Add(new ServerBrowser.steamServer { ip = ip, version = version, server = new Steamworks.gameserveritem_t { m_nPlayers = players, m_nPing = ping } });
         MenuScene.AddInput();
     }
 
@@ -183,14 +233,17 @@ public static class MatchScene
         MenuScene.AddInput();
     }
 
-    // The player's progress the menu keeps: one explored-map entry per cell of the map.
-    static void Quests()
+    // The player's progress the menu keeps: one explored-map entry per cell of the map; the palette and
+    // its colour swaps (cosmetic 4 paints palette place (8, 12) red).
+    public static void Quests()
     {
         GameObject go = new GameObject("Quest Manager");
         go.SetActive(false);
         QuestManager qm = go.AddComponent<QuestManager>();
         qm.explorationProgress.mapsToExplore = Enumerable.Range(0, Prefabs.Islands.Length).Select(_ => new QuestManager.MapToExplore()).ToArray();
         qm.resourceStockpile.resources = new int[5];
+        qm.shipColorPaletteBase = new Texture2D(4, 4);
+        qm.colorSwapOptions = new[] { new QuestManager.ColorSwap { requiredCosmetic = (QuestManager.Cosmetic)4, palleteLocation = new Vector2Int(8, 12), newColor = Color.red } };
         go.SetActive(true);
     }
 
@@ -208,30 +261,96 @@ public static class MatchScene
         hud.popupText = Text(hud.popup, "Text");
         hud.popupSubText = Text(hud.popup, "Sub Text");
         hud.ordersMenu = Panel(canvas, "Orders");
-        MapView(canvas);
+        Map(hud.statePanels[(int)UI_HUDManager.HudState.map]);
+        hud.contractContainer = ContractMenu(hud.statePanels[(int)UI_HUDManager.HudState.contracts]);
         canvas.SetActive(true);
     }
 
-    // The map screen: a square view of the map camera, the note under the cursor and the cell's owner and influence.
-    static void MapView(GameObject canvas)
+    // The map screen: an 800 px square in the middle of the screen showing what the map camera,
+    // square and looking straight down, sees; the note under the cursor, the cell's name, owner and influence.
+    static void Map(GameObject panel)
     {
-        GameObject map = Panel(canvas, "Map View");
-        MapCasting mc = map.AddComponent<MapCasting>();
-        RectTransform rect = (RectTransform)map.transform;
-        rect.sizeDelta = new Vector2(600f, 600f);
-        rect.position = new Vector3(960f, 540f, 0f);
-        Engine.Set(mc, "mapRect", rect);
-        Engine.Set(mc, "outputText", (TextMeshProUGUI)Text(map, "Note"));
-        Engine.Set(mc, "locationName", (TextMeshProUGUI)Text(map, "Location"));
-        Engine.Set(mc, "locationInfo", (TextMeshProUGUI)Text(map, "Location Info"));
-        GameObject owner = Panel(map, "Owner Flag");
-        Engine.Set(mc, "ownerImage", owner.AddComponent<UnityEngine.UI.Image>());
-        Camera cam = new GameObject("Map Camera").AddComponent<Camera>();
+        GameObject go = new GameObject("Map", typeof(RectTransform));
+        go.SetActive(false);
+        go.transform.SetParent(panel.transform, false);
+        RectTransform rect = (RectTransform)go.transform;
+        rect.sizeDelta = new Vector2(800f, 800f);
+        rect.localPosition = new Vector3(960f, 540f, 0f);
+        Camera cam = new GameObject("Map Camera", typeof(Camera)).GetComponent<Camera>();
         cam.orthographic = true;
         cam.aspect = 1f;
         cam.transform.rotation = Quaternion.Euler(90f, 0f, 0f);
-        Engine.Set(mc, "mapCamera", cam);
-        map.SetActive(true);
+        MapCasting map = go.AddComponent<MapCasting>();
+        Engine.Set(map, "mapRect", rect);
+        Engine.Set(map, "outputText", Text(go, "Hover Info"));
+        Engine.Set(map, "locationName", Text(go, "Location"));
+        Engine.Set(map, "locationInfo", Text(go, "Location Info"));
+        Image flag = new GameObject("Owner Flag", typeof(RectTransform), typeof(Image)).GetComponent<Image>();
+        flag.transform.SetParent(go.transform, false);
+        Engine.Set(map, "ownerImage", flag);
+        Engine.Set(map, "mapCamera", cam);
+        go.SetActive(true);
+    }
+
+    // The outpost menu on the contracts screen: its row prototypes (a contract card whose select button
+    // takes it, a region row), the service buttons and the header texts.
+    static HUDContractSelector ContractMenu(GameObject screen)
+    {
+        GameObject menuObj = Panel(screen, "Outpost Menu");
+        HUDContractSelector menu = menuObj.AddComponent<HUDContractSelector>();
+        GameObject list = Panel(menuObj, "List");
+        list.SetActive(true);
+        Engine.Set(menu, "scrollRect", list.AddComponent<ScrollRect>());
+        Engine.Set(menu, "headerText", Label(menuObj, "Header"));
+        Engine.Set(menu, "explanationText", Label(menuObj, "Explanation"));
+
+        ContractSelector card = Panel(list, "Contract").AddComponent<ContractSelector>();
+        foreach (string field in new[] { "Name", "Difficulty", "Requirements", "Rewards", "Destination", "Description" })
+            Engine.Set(card, "contract" + field, Label(card.gameObject, field));
+        Button select = UIButton(card.gameObject, "Select");
+        select.onClick.AddPersistentListener(card, "SelectContract");
+        Engine.Set(card, "selectButton", select.gameObject);
+        Engine.Set(menu, "contractDisplayProto", card.gameObject);
+
+        RedeploySelector region = Panel(list, "Region").AddComponent<RedeploySelector>();
+        region.button = UIButton(region.gameObject, "Deploy");
+        region.regionNameText = Label(region.gameObject, "Name");
+        region.regionThreatText = Label(region.gameObject, "Threat");
+        region.regionAccommodationsText = Label(region.gameObject, "Accommodations");
+        region.regionDescriptionText = Label(region.gameObject, "Description");
+        Engine.Set(menu, "redployDisplayProto", region.gameObject);
+
+        var services = new (string field, UnityEngine.Events.UnityAction click)[]
+        {
+            ("extractionButton", menu.ExtractHere), ("scrapRefillButton", menu.RefillScrapHere), ("repairButton", menu.RepairHere),
+            ("toolRefillButton", menu.RefillToolsHere), ("extractCargoButton", menu.ExtractCargoHere), ("changeShipButton", menu.ChangeHangarShip),
+            ("abandonShipButton", menu.AbandonShip), ("abandonContractsButton", menu.AbandonContracts), ("enemyIntelButton", menu.RequestEnemyIntel),
+            ("refreshButton", menu.Refresh)
+        };
+        foreach (var s in services)
+        {
+            Button b = UIButton(menuObj, s.field.Replace("Button", ""));
+            b.onClick.AddListener(s.click);
+            Engine.Set(menu, s.field, b.gameObject);
+        }
+        Button close = UIButton(menuObj, "Close");
+        close.onClick.AddListener(menu.CloseMenu);
+        menuObj.SetActive(true);
+        return menu;
+    }
+
+    static Text Label(GameObject parent, string name)
+    {
+        GameObject go = new GameObject(name, typeof(RectTransform), typeof(Text));
+        go.transform.SetParent(parent.transform, false);
+        return go.GetComponent<Text>();
+    }
+
+    static Button UIButton(GameObject parent, string name)
+    {
+        GameObject go = new GameObject(name, typeof(RectTransform), typeof(Button));
+        go.transform.SetParent(parent.transform, false);
+        return go.GetComponent<Button>();
     }
 
     static GameObject Panel(GameObject parent, string name)

@@ -1,14 +1,18 @@
 using System.Linq;
 using UnityEngine;
 using UnityEngine.Networking;
+using UnityEngine.UI;
+using Kind = Contracts.Contract.ContractType;
 
 // The assets the game's code loads or instantiates, as the editor would have made them: the ship
 // parts (build part with its cubeProps, battle prefab with its part scripts), the ship root
-// "ShipBase", the players, the cargo table, the map and its cells.
+// "ShipBase", the players, the cargo table, the map and its cells with their contract sites.
 public static class Prefabs
 {
     // Part ids: the index in buildPrefabs.prefabs and SaveData3.objID.
     public const int Helm = 0, Hull = 1, Balloon = 2, Ballast = 3, Propellor = 4, EngineBlock = 5, Capacitor = 6, Cannon = 7, Mount = 8, Door = 9;
+    public const int AltitudeHold = 10, Manometer = 11, AutoRepairer = 12, MagDrive = 13, Repulsor = 14, RamBow = 15, Crate = 16, Armour = 17, Flag = 18, Lookout = 19;
+    public const int SiegeConsole = 20, Pad = 21;
     public const string Map = "Maps/Test Expedition";
     public const int MapSize = 12;
     public static readonly Vector2Int[] Islands = { new Vector2Int(0, 0), new Vector2Int(1, 0), new Vector2Int(0, 1), new Vector2Int(1, 1) };
@@ -46,7 +50,7 @@ public static class Prefabs
     {
         if (parts != null)
             return parts;
-        parts = new GameObject[10];
+        parts = new GameObject[22];
         cubeProps cp = Part(Helm, "Helm", 200, 0.5f, typeof(controlStation));
         cp.controlStation = true;
         controlStation helm = cp.battlePF.GetComponent<controlStation>();
@@ -80,6 +84,8 @@ public static class Prefabs
         engine e = cp.battlePF.GetComponent<engine>();
         e.partData = e.GetComponent<shipPart>();
         Engine.Set(e, "exhaustPoint", Child(e.gameObject, "Exhaust", Vector3.zero));
+        e.ps = Child(e.gameObject, "Smoke", Vector3.zero).gameObject.AddComponent<ParticleSystem>();
+        Engine.Set(e, "smokeScreenPrefab", Engine.Prefab("Smoke Screen", typeof(ParticleSystem)));
 
         cp = Part(Capacitor, "Capacitor", 150, 0.5f, typeof(Capacitor));
         Capacitor c = cp.battlePF.GetComponent<Capacitor>();
@@ -112,7 +118,78 @@ public static class Prefabs
 
         Door door = Part(Door, "Door", 100, 0.2f, typeof(Door)).battlePF.GetComponent<Door>();
         door.a = door.gameObject.AddComponent<Animator>();
+        ShipJobParts();
+
+        // A siege fort's console: using it starts the next wave of its island's siege.
+        Part(SiegeConsole, "Siege Console", 300, 1f, typeof(SiegeStarter));
+        CargoPad pad = Part(Pad, "Cargo Pad", 150, 0.5f, typeof(CargoPad)).battlePF.GetComponent<CargoPad>();
+        Engine.Set(pad, "slots", new[] { Child(pad.gameObject, "Slot 0", Vector3.zero), Child(pad.gameObject, "Slot 1", Vector3.zero) });
         return parts;
+    }
+
+    // Parts that hold altitude, show pressure, repair, launch, repulse, ram, spill cargo, armour a
+    // broadside, fly a flag and carry a crow's nest that falls with its mast.
+    static void ShipJobParts()
+    {
+        Engine.Call(Part(AltitudeHold, "Altitude Holder", 100, 0.3f, typeof(AltitudeMaintainer)).battlePF.GetComponent<AltitudeMaintainer>(), "Reset");
+
+        manometer gauge = Part(Manometer, "Manometer", 100, 0.2f, typeof(manometer)).battlePF.GetComponent<manometer>();
+        gauge.controller = gauge.gameObject.AddComponent<Animator>();
+
+        AutoRepair ar = Part(AutoRepairer, "Auto Repair", 150, 0.5f, typeof(AutoRepair)).battlePF.GetComponent<AutoRepair>();
+        ar.sp = ar.GetComponent<shipPart>();
+        Engine.Set(ar, "pressureCost", 40);
+        scrapBox sb = ar.gameObject.AddComponent<scrapBox>();
+        sb.scrapCount = 3;
+        Engine.Set(ar, "sb", sb);
+        Engine.Set(ar, "a", ar.gameObject.AddComponent<Animation>());
+
+        MagneticDrive md = Part(MagDrive, "Magnetic Drive", 200, 1f, typeof(MagneticDrive)).battlePF.GetComponent<MagneticDrive>();
+        Engine.Set(md, "sp", md.GetComponent<shipPart>());
+        Engine.Set(md, "a", md.gameObject.AddComponent<Animator>());
+        Engine.Set(md, "pressureToCharge", 20);
+        Engine.Set(md.gameObject.AddComponent<ForceWeaponGroup>(), "group", 2);
+
+        MagneticShipRepulsor msr = Part(Repulsor, "Repulsor", 200, 1f, typeof(MagneticShipRepulsor)).battlePF.GetComponent<MagneticShipRepulsor>();
+        Engine.Call(msr, "Reset");
+        Engine.Set(msr, "particlePrefab", Engine.Prefab("Repulsor Field", typeof(ParticleSystem)));
+        Engine.Set(msr, "droneAudioPrefab", Engine.Prefab("Repulsor Hum", typeof(AudioSource)));
+        Engine.Set(msr, "activateAudPrefab", Engine.Prefab("Repulsor Click", typeof(AudioSource)));
+        Engine.Set(msr, "massWorthOfForce", 50f);
+
+        Ram ram = Part(RamBow, "Ram", 400, 2f, typeof(Ram)).battlePF.GetComponent<Ram>();
+        ram.GetComponent<BoxCollider>().isTrigger = true;
+        ram.aud = ram.gameObject.AddComponent<AudioSource>();
+        Transform shell = Child(ram.gameObject, "Ram Shell", Vector3.zero);
+        shell.gameObject.SetActive(false);
+        Engine.Set(ram, "p", shell.gameObject.AddComponent<projectile>());
+        Engine.Set(ram, "noDamageDirection", Vector3.right);
+        Engine.Set(ram, "damageProfiles", new[] { new Ram.RamDamageProfile { freeDamage = 50, velocityThreshhold = 2f, momentumMultiplier = 10f, ramDirection = Vector3.forward } });
+
+        DropParcelWhenDamaged drop = Part(Crate, "Cargo Crate", 400, 0.5f, typeof(DropParcelWhenDamaged)).battlePF.GetComponent<DropParcelWhenDamaged>();
+        Engine.Set(drop, "sp", drop.GetComponent<shipPart>());
+        Engine.Set(drop, "resource", CargoParcel.CargoItem.wood);
+        Engine.Set(drop, "dropPoint", Child(drop.gameObject, "Spill", Vector3.zero));
+        DebrisDropPoint splinters = Child(drop.gameObject, "Splinters", Vector3.zero).gameObject.AddComponent<DebrisDropPoint>();
+        Engine.Set(splinters, "sp", drop.GetComponent<shipPart>());
+        Engine.Set(splinters, "debris", Engine.Prefab("Crate Splinters"));
+
+        Part(Armour, "Broadside Armour", 300, 2f, typeof(BroadsideBuff)).battlePF.GetComponent<shipPart>().debris = Engine.Prefab("Armour Debris");
+
+        PirateFlag flag = Part(Flag, "Pirate Flag", 50, 0.1f, typeof(PirateFlag)).battlePF.GetComponent<PirateFlag>();
+        Engine.Set(flag, "cloth", Child(flag.gameObject, "Cloth", Vector3.zero).gameObject.AddComponent<Cloth>());
+        GameObject pole = Child(flag.gameObject, "Pole", Vector3.zero).gameObject;
+        pole.AddComponent<MeshRenderer>();
+        pole.AddComponent<GrabShipMaterial>();
+
+        shipPart mast = Part(Lookout, "Lookout Mast", 150, 0.4f).battlePF.GetComponent<shipPart>();
+        GameObject nest = Engine.Prefab("Crow's Nest", typeof(shipPart), typeof(DestructionChain));
+        nest.transform.SetParent(mast.transform, false);
+        nest.transform.localPosition = Vector3.up;
+        nest.GetComponent<shipPart>().props = new partProps { maxHp = 50, mass = 0.1f };
+        Engine.Set(nest.GetComponent<DestructionChain>(), "parentPart", mast);
+        mast.hasSlaves = true;
+        mast.slaves = new[] { nest.GetComponent<shipPart>() };
     }
 
     // A build part and its battle prefab: shipPart plus the part's own script.
@@ -121,8 +198,10 @@ public static class Prefabs
         GameObject battle = Engine.Prefab(name, typeof(BoxCollider), typeof(shipPart));
         if (script != null)
             battle.AddComponent(script);
-        cubeProps cp = Engine.Prefab(name, typeof(cubeProps)).GetComponent<cubeProps>();
+        cubeProps cp = Engine.Prefab(name, typeof(MeshRenderer), typeof(cubeProps)).GetComponent<cubeProps>();
+        cp.GetComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard")) { name = name };
         cp.cubeName = name;
+        cp.handScale = 0.2f;
         cp.objID = id;
         cp.maxHp = hp;
         cp.mass = mass;
@@ -139,6 +218,22 @@ public static class Prefabs
         t.SetParent(parent.transform, false);
         t.localEulerAngles = euler;
         return t;
+    }
+
+    // The editor's icon studio: a camera drawing into a square texture, and the build parts to shoot.
+    public static pictureTaker PictureTaker(int size)
+    {
+        GameObject studio = new GameObject("Picture Taker");
+        studio.SetActive(false);
+        pictureTaker pt = studio.AddComponent<pictureTaker>();
+        Camera cam = new GameObject("Icon Camera", typeof(Camera)).GetComponent<Camera>();
+        cam.targetTexture = new RenderTexture(size, size, 24);
+        Engine.Set(pt, "cam", cam);
+        pt.imageSize = size;
+        pt.camOffset = new Vector3(0f, 0f, -4f);
+        pt.parts = Parts();
+        studio.SetActive(true);
+        return pt;
     }
 
     // The ship root AirshipGenerator instantiates for every ship.
@@ -182,6 +277,17 @@ public static class Prefabs
         };
     }
 
+    // The small airship with two cargo pads (two parcels each) at the bow.
+    public static SaveData3 CargoShip()
+    {
+        SaveData3 s = SmallShip();
+        s.objID = s.objID.Concat(new[] { Pad, Pad }).ToArray();
+        s.position = s.position.Concat(new[] { new Vector3(-1, 1, 2), new Vector3(1, 1, 2) }).ToArray();
+        s.rotation = s.rotation.Concat(new[] { Quaternion.identity, Quaternion.identity }).ToArray();
+        s.groupNum = s.groupNum.Concat(new[] { -1, -1 }).ToArray();
+        return s;
+    }
+
     // The player's game object, as the lobby manager's game player prefab: commands with its
     // private and auxiliary channel prefabs, control, hp, inventory, position sync and brain, a
     // camera and a third-person model.
@@ -204,6 +310,7 @@ public static class Prefabs
         pc.camCon = eye.GetComponent<cameraControl>();
         pc.camCon.pc = pc;
         pc.cam = eye.GetComponent<Camera>();
+        eye.tag = "MainCamera";
 
         GameObject model = Engine.Prefab("Model", typeof(Animator), typeof(thirdPersonAnimationManager));
         model.transform.SetParent(player.transform, false);
@@ -223,7 +330,52 @@ public static class Prefabs
         GameObject lp = Engine.Prefab("Lobby Player", typeof(NetworkIdentity), typeof(NetworkLobbyPlayer), typeof(lobbyPlayerManager));
         lp.tag = "Player";
         lp.GetComponent<NetworkIdentity>().localPlayerAuthority = true;
+        Avatar().transform.SetParent(lp.transform, false);
         return lp.GetComponent<NetworkLobbyPlayer>();
+    }
+
+    // The lobby player's avatar: a body in its team's colour, a right foot, a head and a back to hang
+    // cosmetics on, and the cosmetics it can wear: 1 a hat in team colours, 2 a cape with its clasp, 3 a
+    // peg leg (the foot goes), 4 red paint (a colour swap of the palette, QuestManager's colorSwapOptions).
+    static PlayerDummy Avatar()
+    {
+        PlayerDummy d = Engine.Prefab("Avatar", typeof(PlayerDummy)).GetComponent<PlayerDummy>();
+        d.origin = d;
+        Material Paint(string name, Color c) => new Material(Shader.Find("Standard")) { name = name, color = c };
+        Engine.Set(d, "teamMaterials", new[] { Paint("Team -2", Color.gray), Paint("Team -1", Color.white), Paint("Team 0", Color.blue), Paint("Team 1", Color.red) });
+        TeamColoredRender body = Child(d.gameObject, "Body", Vector3.zero).gameObject.AddComponent<TeamColoredRender>();
+        body.gameObject.AddComponent<MeshRenderer>();
+        d.teamColoredRends = new[] { body };
+        d.rightFoot = Child(d.gameObject, "Right Foot", Vector3.zero).gameObject;
+        d.cosmeticParents = new[] { Child(d.gameObject, "Head", Vector3.zero), Child(d.gameObject, "Back", Vector3.zero) };
+        PlayerCosmeticAnchor Cosmetic(int id, string name, int parent)
+        {
+            PlayerCosmeticAnchor a = Engine.Prefab(name, typeof(MeshRenderer), typeof(PlayerCosmeticAnchor)).GetComponent<PlayerCosmeticAnchor>();
+            a.parentIndex = parent;
+            a.cosmeticInformation = new PlayerDummy.CosmeticPart { id = (QuestManager.Cosmetic)id, cosmetic = a.gameObject, renderersInCosmetic = new Renderer[] { a.GetComponent<MeshRenderer>() }, takeMeWithYous = new PlayerCosmeticAnchor[0] };
+            return a;
+        }
+        PlayerCosmeticAnchor hat = Cosmetic(1, "Hat", 0), cape = Cosmetic(2, "Cape", 1), peg = Cosmetic(3, "Peg Leg", 1), paint = Cosmetic(4, "Red Paint", 0);
+        hat.gameObject.AddComponent<TeamColoredRender>();
+        cape.cosmeticInformation.takeMeWithYous = new[] { Cosmetic(5, "Clasp", 0) };
+        peg.cosmeticInformation.hideFoot = true;
+        paint.cosmeticInformation.cosmetic = null;
+        paint.cosmeticInformation.colorSwap = true;
+        d.cosmeticAnchors = new[] { hat, cape, peg, paint };
+        // The palette materials (slot 1 becomes the universal one on the first swap).
+        System.Type gen = typeof(PlayerDummy).GetNestedType("GeneratableMaterial", System.Reflection.BindingFlags.NonPublic);
+        System.Array generated = System.Array.CreateInstance(gen, 2);
+        for (int i = 0; i < 2; i++)
+        {
+            object g = System.Activator.CreateInstance(gen);
+            Engine.Set(g, "material", Paint("Palette " + i, Color.white));
+            Engine.Set(g, "palletteX", 8 * i);
+            Engine.Set(g, "palletteY", 12 * i);
+            generated.SetValue(g, i);
+        }
+        Engine.Set(d, "generatedMaterials", generated);
+        Engine.Set(d, "universalMaterial", Paint("Universal", Color.white));
+        return d;
     }
 
     // One parcel prefab per cargo item; the first five are the stockpile's resources.
@@ -252,7 +404,6 @@ public static class Prefabs
         ExpeditionMapData md = Engine.Prefab("Test Expedition", typeof(ExpeditionMapData)).GetComponent<ExpeditionMapData>();
         md.metersAcross = MapSize * 1024f;
         md.allowEdgeExtraction = true;
-        md.layercakeData.seaLevel = -2f;
         md.lightingData = new MapData.LightingData { sunAngle = 35f, lightColor = new Color(1f, 0.9f, 0.8f), ambientIntensity = 1.2f, fogColor = new Color(0.5f, 0.6f, 0.7f), fogStart = 200f, fogEnd = 2500f };
         md.cellManager = CellManagerPrefab();
         md.regionalSpawnLocations = new ExpeditionMapData.SpawnRegion[2];
@@ -279,16 +430,17 @@ public static class Prefabs
         cm.mapMarkerPrefab.GetComponent<BoxCollider>().isTrigger = true;
         cm.mapMarkerPrefab.GetComponent<BoxCollider>().size = new Vector3(1f, 0.1f, 1f);
         cm.undiscoveredIslandSprite = new Sprite();
-        cm.airshipSpawnsByDifficulty = new[] { SpawnSet(null) };
-        cm.airshipSpawnsByRescueDifficulty = new[] { SpawnSet(null) };
-        cm.cargoShipSpawns = SpawnSet(null);
+        // Hunt and rescue quarries of each difficulty: the small airship.
+        cm.airshipSpawnsByDifficulty = Enumerable.Range(0, 5).Select(_ => new CellData.SpawnSet { shipSpawns = AiShips() }).ToArray();
+        cm.airshipSpawnsByRescueDifficulty = cm.airshipSpawnsByDifficulty;
         for (int i = 0; i < Islands.Length; i++)
         {
-            CellData cd = Engine.Prefab("Island " + Islands[i], typeof(CellTransform), typeof(CellData), typeof(LayerCake)).GetComponent<CellData>();
+            CellData cd = Engine.Prefab("Island " + Islands[i], typeof(CellTransform), typeof(CellData)).GetComponent<CellData>();
             cd.location = Islands[i];
             cd.cellName = "Island " + Islands[i].x + " " + Islands[i].y;
             cd.seed = i + 1;
-            cd.lc = cd.GetComponent<LayerCake>(); // on the root: a cell hidden when far comes back with it
+            cd.lc = cd.gameObject.AddComponent<LayerCake>(); // on the root: a cell seen again comes back with it
+            ContractSites(cd);
             IslandLife(cd);
             cm.cellAddresses[i] = "Cells/" + cd.cellName;
             Engine.RegisterResource(cm.cellAddresses[i], cd.gameObject);
@@ -319,7 +471,7 @@ public static class Prefabs
         {
             pseudoTree tree = Child(cd.lc.treeContainer.gameObject, "Tree", Vector3.zero).gameObject.AddComponent<pseudoTree>();
             tree.transform.localPosition = new Vector3(i % 5 * 40f - 80f, 10f, i / 5 * 40f - 60f);
-            tree.spawnChance = 0.75f;
+            tree.spawnChance = i < 16 ? 1f : 0.5f;
         }
         GameObject point = Child(cd.lc.treeContainer.gameObject, "Capture Point", Vector3.zero).gameObject;
         Engine.Set(point.AddComponent<CellTransform>(), "doNotMoveIfChild", true);
@@ -353,8 +505,53 @@ public static class Prefabs
             Transform fort = Child(cd.gameObject, "Fort Spawn", Vector3.zero), ship = Child(cd.gameObject, "Ship Spawn", Vector3.zero);
             fort.localPosition = new Vector3(0f, 50f, 0f);
             ship.localPosition = new Vector3(200f, 80f, 0f);
-            cd.expeditionSieges = new[] { new CellData.ExpeditionSiege { fortress = AiShips()[0], fortressSpawn = fort, shipSpawn = ship, waveSpawns = new CellData.SpawnSet[0] } };
+            // Its siege: the fort and where it spawns; the first wave sends no ships.
+            cd.expeditionSieges = new[] { new CellData.ExpeditionSiege { fortress = AiShips()[0], fortressSpawn = fort, shipSpawn = ship,
+                waveSpawns = new[] { new CellData.SpawnSet { shipSpawns = new CellData.ShipSpawn[0], spawnPoints = new Transform[0] } } } };
         }
+    }
+
+    // An island's contract sites, beside where row 0's ships spawn: an outpost offering a slot of each
+    // kind (the rescue is withdrawn once taken), a board showing one of each kind it rolls, side by side (a
+    // display the player activates takes its contract) and a delivery point. Its quarries and caches are at the island itself.
+    static void ContractSites(CellData cd)
+    {
+        cd.contractDestinations = new[] { cd.location };
+        ContractProvider cp = Site<ContractProvider>(cd, "Outpost", new Vector3(130f, 150f, 100f));
+        cp.serverManagedContracts = true;
+        var offers = new[] { (Kind.delivery, 0), (Kind.hunt, 1), (Kind.smuggling, 0), (Kind.rescue, 0), (Kind.capture, 2), (Kind.harvest, 1), (Kind.refining, 0) };
+        cp.availableContracts = offers.Select(o => new ContractProvider.AvailableContract
+        {
+            contractData = new Contracts.QuickContract { contractType = (int)o.Item1, difficulty = o.Item2 },
+            hideOnSelect = o.Item1 == Kind.rescue
+        }).ToArray();
+
+        ContractBoard board = Site<ContractBoard>(cd, "Contract Board", new Vector3(100f, 150f, 130f));
+        board.cell = cd.location;
+        GameObject canvas = Child(board.gameObject, "Canvas", Vector3.zero).gameObject;
+        Engine.Set(board, "canvas", canvas);
+        Engine.Set(board, "contractDisplays", new[] { Kind.delivery, Kind.harvest, Kind.hunt, Kind.smuggling, Kind.capture }.Select((k, i) =>
+        {
+            ContractWorldDisplay d = Child(canvas, k.ToString(), Vector3.zero).gameObject.AddComponent<ContractWorldDisplay>();
+            d.transform.localPosition = new Vector3(2f * i, 0f, 0f);
+            d.gameObject.AddComponent<BoxCollider>();
+            d.contractType = k;
+            d.difficulty = i % 2;
+            d.texts = Enumerable.Range(0, 5).Select(t => Child(d.gameObject, "Text " + t, Vector3.zero).gameObject.AddComponent<Text>()).ToArray();
+            d.onActivate.AddPersistentListener(board, "TakeContract", d);
+            return d;
+        }).ToArray());
+
+        CFDeliveryPoint point = Site<CFDeliveryPoint>(cd, "Delivery Point", new Vector3(70f, 150f, 100f));
+        point.landshipAccessible = cd.location.x == 0;
+        point.watercraftAccessible = true;
+    }
+
+    static T Site<T>(CellData cd, string name, Vector3 position) where T : Component
+    {
+        Transform t = Child(cd.gameObject, name, Vector3.zero);
+        t.localPosition = position;
+        return t.gameObject.AddComponent<T>();
     }
 
     // A cell's influence borders: four sides and four corners, the corners with their meshes.

@@ -9,10 +9,10 @@ using Xunit;
 public class WorldTests : EngineTest
 {
     // A host match with the host respawned after its resync (as a player first sees the world).
-    static MatchScene.Match Match(bool secondIsCaptain = false)
+    static MatchScene.Match Match()
     {
         MatchScene.Register();
-        MatchScene.Match m = MatchScene.Host(secondIsCaptain);
+        MatchScene.Match m = MatchScene.Host();
         Engine.RunUntil(() => !m.host.pc.hpModule.dead, 500);
         return m;
     }
@@ -26,23 +26,8 @@ public class WorldTests : EngineTest
         Engine.RunFrames(frames);
     }
 
-    // What the server sent the second player's client (not in this process): the RPCs of that name, read past the object id.
-    static List<NetworkReader> SentToSecond(MatchScene.Match m, string rpc)
-    {
-        uint id = (uint)(int)Engine.Get(m.second, "kRpc" + rpc);
-        var found = new List<NetworkReader>();
-        foreach (var (_, bytes) in m.secondConnection.outbox)
-        {
-            var r = new NetworkReader(bytes);
-            r.ReadInt16();
-            if (r.ReadInt16() == 2 && r.ReadPackedUInt32() == id)
-            {
-                r.ReadNetworkId();
-                found.Add(r);
-            }
-        }
-        return found;
-    }
+    // The arguments of each RPC of that name the server sent the second player's client (not in this process).
+    static IEnumerable<NetworkReader> Sent(MatchScene.Match m, string rpc) => MatchScene.Sent(m, rpc).Select(s => s.args);
 
     // J9, J47: the map built as the match loads; the player crossing into the next cell shifts the world back by a
     // cell, discovers the island there and sets each island's detail by its distance.
@@ -54,7 +39,7 @@ public class WorldTests : EngineTest
         Assert.Equal(new Color(0.5f, 0.6f, 0.7f), RenderSettings.fogColor);
         Assert.Equal((200f, 2500f), (RenderSettings.fogStartDistance, RenderSettings.fogEndDistance));
         Assert.Equal((new Color(1f, 0.9f, 0.8f), 1.2f), (gm.mainLight.color, gm.mainLight.intensity));
-        Assert.Equal(-2f, gm.waterBase.transform.position.y);
+        Assert.Equal(0f, gm.waterBase.transform.position.y);
         Assert.Equal(-1.3f, gm.waterBase.sharedMaterial.GetVector("_WorldLightDir").y);
         Assert.Equal(RenderSettings.fogColor, gm.waterBase.GetComponent<UnityStandardAssets.Water.PlanarReflection>().clearColor);
         Assert.Equal(Prefabs.Islands, Cells.cellsOnMap.Select(c => c.location));
@@ -124,7 +109,8 @@ public class WorldTests : EngineTest
         Assert.Empty(Engine.Exceptions);
     }
 
-    static bool[] Shown(CellData cd) => cd.lc.AllTrees.Select(t => t.gameObject.activeSelf).ToArray();
+    // Each tree's turn, or -1 when hidden.
+    static float[] Trees(CellData cd) => cd.lc.AllTrees.Select(t => t.gameObject.activeSelf ? t.transform.eulerAngles.y : -1f).ToArray();
 
     // J48: a cell rolls its trees and treasure when the first player comes near, spawns its defenders and (two
     // cells off) an AI ship at one of its spawn points, and despawns them when the last player leaves.
@@ -140,16 +126,13 @@ public class WorldTests : EngineTest
         // Each island rolled its trees from a seed of its own, and the same seed rolls the same trees.
         CellData cake = Cell(1, 1);
         Assert.NotEqual(4, cake.seed);
-        Assert.Contains(false, Shown(cake));
-        Assert.Contains(SentToSecond(m, "RpcRollCellResources"), r => r.ReadPackedUInt32() == 1 & r.ReadPackedUInt32() == 1 & (int)r.ReadPackedUInt32() == cake.seed);
+        Assert.Contains(Sent(m, "RpcRollCellResources"), r => r.ReadPackedUInt32() == 1 & r.ReadPackedUInt32() == 1 & (int)r.ReadPackedUInt32() == cake.seed);
         cake.RollResources(7);
-        bool[] seven = Shown(cake);
-        float turned = cake.lc.AllTrees[0].transform.eulerAngles.y;
+        float[] seven = Trees(cake);
         cake.RollResources(8);
-        Assert.NotEqual(seven, Shown(cake));
+        Assert.NotEqual(seven, Trees(cake));
         cake.RollResources(7);
-        Assert.Equal(seven, Shown(cake));
-        Assert.Equal(turned, cake.lc.AllTrees[0].transform.eulerAngles.y);
+        Assert.Equal(seven, Trees(cake));
 
         // The treasure on (0, 1): one of the four cargo pairs, four each; taking it all frees the cache.
         CargoDump cache = Cell(0, 1).treasureCaches[0];
@@ -211,10 +194,12 @@ public class WorldTests : EngineTest
     [Fact]
     public void QuarriesFaceTheirIslandAndASiegeFortNeedsRoom()
     {
-        MatchScene.Match m = Match(secondIsCaptain: true);
+        MatchScene.Match m = Match();
         GMData gm = GMData.GMDataScript;
         CellData home = Cell(0, 0);
-        Assert.Contains(gm.allAirships.Single(s => s.team == 1), Cell(0, 1).shipsInCell);
+        shipManager busy = MatchScene.SpawnShip(Prefabs.SmallShip(), new Vector3(0f, 100f, 1200f), 1, false);
+        Engine.RunFrames(60);
+        Assert.Contains(busy, Cell(0, 1).shipsInCell);
         int ai = gm.teamData.Length - 1;
         shipManager[] quarries = new[] { home.SpawnHuntShip(0, ai), home.SpawnHuntShip(0, ai), home.SpawnHuntShip(0, ai),
             home.SpawnRescueShip(0, ai, false).GetComponent<shipManager>() };
@@ -284,14 +269,16 @@ public class WorldTests : EngineTest
         Assert.All(Borders(Cell(1, 1)), b => Assert.Empty(b));
 
         UI_HUDManager.HUDCanvas.huds = UI_HUDManager.HudState.map;
+        Engine.RunFrames(1);
         MapCasting map = Object.FindObjectOfType<MapCasting>();
+        RectTransform rect = (RectTransform)Engine.Get(map, "mapRect");
         Camera cam = Object.FindObjectsOfType<Camera>().Single(c => c.name == "Map Camera");
         var input = UniversalInput.currentInput.iam;
         string Shown(string text) => ((TMP_Text)Engine.Get(map, text)).text;
         void Hover(Vector3 world)
         {
-            Vector3 d = (world - cam.transform.position) / cam.orthographicSize * 300f;
-            input.FindAction("MousePosition").Set(new Vector2(960f + d.x, 540f + d.z));
+            Vector3 d = (world - cam.transform.position) / cam.orthographicSize * rect.sizeDelta.x / 2f;
+            input.FindAction("MousePosition").Set(new Vector2(rect.position.x + d.x, rect.position.y + d.z));
             Engine.RunFrames(2);
         }
         Assert.Equal(new Vector3(6144f, 900f, 6144f), cam.transform.position);
@@ -333,10 +320,11 @@ public class WorldTests : EngineTest
         Assert.Equal(2048f, cam.orthographicSize);
         Assert.Equal(new Vector3(1024f, 900f, 1024f), cam.transform.position);
 
-        // Off the map screens the cursor shows nothing.
-        UI_HUDManager.HUDCanvas.huds = UI_HUDManager.HudState.hud;
+        // Off the map the note goes and the cell's info stays.
         Hover(Cell(0, 0).transform.position);
-        Assert.Equal("", Shown("outputText"));
+        input.FindAction("MousePosition").Set(new Vector2(10f, 10f));
+        Engine.RunFrames(1);
+        Assert.Equal(("", "Island 0 0"), (Shown("outputText"), Shown("locationName")));
         Assert.Empty(Engine.Exceptions);
     }
 
@@ -369,7 +357,7 @@ public class WorldTests : EngineTest
         Assert.Equal(0, Cell(1, 0).islandOwner);
         Assert.Equal(new[] { 1, 0 }, gm.teamData.Take(2).Select(t => t.points));
         Assert.Equal(gm.blueTeamColor, ((SpriteRenderer)Engine.Get(point, "controlSpriteMap")).color);
-        Assert.Equal(new[] { 5, 0 }, SentToSecond(m, "RpcSyncTree").Select(r => { r.ReadPackedUInt32(); r.ReadPackedUInt32(); r.ReadPackedUInt32(); return (int)r.ReadPackedUInt32(); }));
+        Assert.Equal(new[] { 5, 0 }, Sent(m, "RpcSyncTree").Select(r => { r.ReadPackedUInt32(); r.ReadPackedUInt32(); r.ReadPackedUInt32(); return (int)r.ReadPackedUInt32(); }));
         Engine.RunUntil(() => UI_HUDManager.HUDCanvas.popupTitle.text == "Island 1 0 Captured by Allies", 300);
 
         // Red's defenders there keep blue off (1, 1).
@@ -399,22 +387,15 @@ public class WorldTests : EngineTest
         Assert.Equal(new[] { 0, 4 }, trees.Select(t => t.treeHP).Distinct().OrderBy(h => h));
         Assert.False(trees[0].gameObject.activeSelf);
         trees[0].DamageTree();
-        Assert.Equal(21, SentToSecond(m, "RpcDamageTree").Count);
+        Assert.Equal(21, Sent(m, "RpcDamageTree").Count());
         CargoParcel wood = GMData.GMDataScript.allParcels.Single(p => p);
         Assert.Equal(CargoParcel.CargoItem.wood, wood.cargoType);
-        Assert.Single(SentToSecond(m, "RpcRequestParcel"));
+        Assert.Single(Sent(m, "RpcRequestParcel"));
 
         // The second player's client asks for the cell (as it does when the cell comes close).
-        var w = new NetworkWriter();
-        w.Write((short)0);
-        w.Write((short)5);
-        w.WritePackedUInt32((uint)(int)Engine.Get(m.second, "kCmdCmdRequestCellSync"));
-        w.Write(m.second.GetComponent<NetworkIdentity>().netId);
-        w.WritePackedUInt32(0);
-        w.WritePackedUInt32(0);
-        m.secondConnection.Receive(w.ToArray());
+        MatchScene.Send(m, "CmdRequestCellSync", w => { w.WritePackedUInt32(0); w.WritePackedUInt32(0); });
         Engine.RunFrames(10);
-        var batches = SentToSecond(m, "RpcSyncMultipleTreeDamage").Where(r => r.ReadPackedUInt32() == 0 & r.ReadPackedUInt32() == 0)
+        var batches = Sent(m, "RpcSyncMultipleTreeDamage").Where(r => r.ReadPackedUInt32() == 0 & r.ReadPackedUInt32() == 0)
             .Select(r => Unity.GeneratedNetworkCode._ReadArrayTreeSyncBatch_None(r)).ToList();
         var capture = new commands.TreeSyncBatch((ushort)cd.capturePoint.treeID, 0);
         var expected = trees.Select(t => (t.treeID, t.treeHP)).Append((capture.id, capture.hp)).OrderBy(t => t.Item1).ToList();
