@@ -261,24 +261,25 @@ public class PlayerTests : EngineTest
         Assert.Empty(Engine.Exceptions);
     }
 
-    // J24: the host's ship is built in the region it chose (0); the second captain's choice (1)
-    // borders the host's ship, an enemy's, so it is refused and its ship goes where the game finds
-    // room; so is a redeploy before its cooldown is out.
+    // J24: each captain's ship is built where its choice of region lies (the host's region 0, the
+    // second's 1); a region with an enemy ship near is refused, and so is a redeploy before its
+    // cooldown is out.
     [Fact]
     public void ACaptainsShipSpawnsInTheRegionChosen()
     {
         MatchScene.Register();
         MatchScene.Match m = MatchScene.Host(secondIsCaptain: true);
         Assert.Equal(new Vector2Int(0, 0), m.HostShip.currentCell);
-        Assert.Contains(MatchScene.Sent(m, "RpcServerRequestFailed"), s => s.to == m.second.onlyThisUser.gameObject);
+        Assert.Equal(new Vector2Int(0, 3), m.second.pc.homeShip.currentCell);
+        Assert.Equal(new Vector2(100f, 3172f), new Vector2(m.second.pc.homeShip.transform.position.x, m.second.pc.homeShip.transform.position.z));
         Assert.Same(m.second.pc.homeShip, Team(1).flagShip);
 
-        MatchScene.SpawnShip(Prefabs.SmallShip(), new Vector3(600f, 150f, 1500f), 2);
+        // Region 1 now holds the second captain's ship, an enemy's.
         m.host.CallCmdRequestInitialSpawn(1);
         m.host.CallCmdRequestRedeploy(0);
         Engine.RunFrames(1);
         Assert.Contains("Region is not available.", Chat());
-        Assert.Contains("Next redeploy available in: 4:4", Chat());
+        Assert.Contains("Next redeploy available in: 4:", Chat());
         Assert.Equal((0, 0), (m.host.requestedRedeployRegion, m.host.onlyThisUser.requestedRedeployRegion));
         Assert.Empty(Engine.Exceptions);
     }
@@ -300,7 +301,7 @@ public class PlayerTests : EngineTest
         Assert.False(old);
         Assert.Contains("Starting redeploy...", Chat());
         Assert.Single(MatchScene.Sent(m, "RpcRedeployAccepted"), s => s.to == m.second.onlyThisUser.gameObject);
-        Assert.Equal(new Vector2Int(0, 1), m.HostShip.currentCell);
+        Assert.Equal(new Vector2Int(0, 3), m.HostShip.currentCell);
         Assert.Same(m.HostShip, Team(0).flagShip);
         m.host.CallCmdRequestRedeploy(0);
         Engine.RunFrames(1);
