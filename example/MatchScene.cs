@@ -299,7 +299,7 @@ public static class MatchScene
     }
 
     // The map screen: an 800 px square in the middle of the screen showing what the map camera,
-    // square and looking straight down, sees.
+    // square and looking straight down, sees; the note under the cursor, the cell's name, owner and influence.
     static void Map(GameObject panel)
     {
         GameObject go = new GameObject("Map", typeof(RectTransform));
@@ -315,6 +315,11 @@ public static class MatchScene
         MapCasting map = go.AddComponent<MapCasting>();
         Engine.Set(map, "mapRect", rect);
         Engine.Set(map, "outputText", Text(go, "Hover Info"));
+        Engine.Set(map, "locationName", Text(go, "Location"));
+        Engine.Set(map, "locationInfo", Text(go, "Location Info"));
+        Image flag = new GameObject("Owner Flag", typeof(RectTransform), typeof(Image)).GetComponent<Image>();
+        flag.transform.SetParent(go.transform, false);
+        Engine.Set(map, "ownerImage", flag);
         Engine.Set(map, "mapCamera", cam);
         go.SetActive(true);
     }

@@ -698,10 +698,10 @@ public static class Prefabs
         return db;
     }
 
-    // Parcels lie on their own layer (9), which the bailer keeps its chute clear of.
+    // Parcels lie on their own layer (9), which the bailer keeps its chute clear of, and shift with the world.
     static GameObject Parcel(string name)
     {
-        GameObject parcel = Engine.Prefab("Parcel " + name, typeof(BoxCollider), typeof(CargoParcel));
+        GameObject parcel = Engine.Prefab("Parcel " + name, typeof(BoxCollider), typeof(CellTransform), typeof(CargoParcel));
         parcel.layer = 9;
         parcel.GetComponent<BoxCollider>().size = Vector3.one * 0.5f;
         return parcel;
@@ -715,6 +715,7 @@ public static class Prefabs
         ExpeditionMapData md = Engine.Prefab("Test Expedition", typeof(ExpeditionMapData)).GetComponent<ExpeditionMapData>();
         md.metersAcross = MapSize * 1024f;
         md.allowEdgeExtraction = true;
+        md.lightingData = new MapData.LightingData { sunAngle = 35f, lightColor = new Color(1f, 0.9f, 0.8f), ambientIntensity = 1.2f, fogColor = new Color(0.5f, 0.6f, 0.7f), fogStart = 200f, fogEnd = 2500f };
         md.cellManager = CellManagerPrefab();
         md.regionalSpawnLocations = new ExpeditionMapData.SpawnRegion[2];
         for (int y = 0; y < 2; y++)
@@ -735,10 +736,13 @@ public static class Prefabs
         cm.cellsOnMap = new CellData[Islands.Length];
         cm.cellAddresses = new string[Islands.Length];
         cm.influenceMapDisplayPrefab = InfluenceDisplay();
-        cm.mapMarkerPrefab = Engine.Prefab("Map Marker", typeof(SpriteRenderer), typeof(Note));
+        cm.mapMarkerPrefab = Engine.Prefab("Map Marker", typeof(SpriteRenderer), typeof(Note), typeof(BoxCollider));
+        cm.mapMarkerPrefab.layer = 25;
+        cm.mapMarkerPrefab.GetComponent<BoxCollider>().isTrigger = true;
+        cm.mapMarkerPrefab.GetComponent<BoxCollider>().size = new Vector3(1f, 0.1f, 1f);
+        cm.undiscoveredIslandSprite = new Sprite();
         // Hunt and rescue quarries of each difficulty: the small airship.
-        var quarry = new CellData.ShipSpawn { airship = new TextAsset(System.Text.Encoding.UTF8.GetBytes(JsonUtility.ToJson(SmallShip()))), spawnOdds = 1 };
-        cm.airshipSpawnsByDifficulty = Enumerable.Range(0, 5).Select(_ => new CellData.SpawnSet { shipSpawns = new[] { quarry } }).ToArray();
+        cm.airshipSpawnsByDifficulty = Enumerable.Range(0, 5).Select(_ => new CellData.SpawnSet { shipSpawns = AiShips() }).ToArray();
         cm.airshipSpawnsByRescueDifficulty = cm.airshipSpawnsByDifficulty;
         for (int i = 0; i < Islands.Length; i++)
         {
@@ -748,18 +752,74 @@ public static class Prefabs
             cd.seed = i + 1;
             cd.lc = cd.GetComponent<LayerCake>(); // on the root: a cell hidden when far comes back with it
             ContractSites(cd);
-            // A tree in the middle of the island, 20 m tall.
-            Transform tree = Child(cd.gameObject, "Tree", Vector3.zero);
-            tree.localPosition = new Vector3(0f, 10f, 0f);
-            tree.gameObject.AddComponent<BoxCollider>().size = new Vector3(2f, 20f, 2f);
-            tree.gameObject.AddComponent<pseudoTree>();
-            // The last island holds a siege; its first wave sends no ships.
-            if (i == Islands.Length - 1)
-                cd.expeditionSieges = new[] { new CellData.ExpeditionSiege { waveSpawns = new[] { new CellData.SpawnSet { shipSpawns = new CellData.ShipSpawn[0], spawnPoints = new Transform[0] } } } };
+            IslandLife(cd);
             cm.cellAddresses[i] = "Cells/" + cd.cellName;
             Engine.RegisterResource(cm.cellAddresses[i], cd.gameObject);
         }
         return cm.gameObject;
+    }
+
+    // The AI's airship (the small ship) as the spawn lists hold it, a saved ship file.
+    static CellData.ShipSpawn[] AiShips() => new[] { new CellData.ShipSpawn { airship = new TextAsset(System.Text.Encoding.UTF8.GetBytes(JsonUtility.ToJson(SmallShip()))), spawnOdds = 1 } };
+
+    static CellData.SpawnSet SpawnSet(GameObject cell, params Vector3[] points)
+    {
+        var set = new CellData.SpawnSet { shipSpawns = AiShips(), odds = 1, spawnPoints = new Transform[points.Length] };
+        for (int i = 0; i < points.Length; i++)
+            (set.spawnPoints[i] = Child(cell, "Spawn Point", new Vector3(0f, 90f * i, 0f))).localPosition = points[i];
+        return set;
+    }
+
+    // What lives on an island: 20 trees and a capture point in its terrain, its map marker sprite, the
+    // AI's spawn points around it, its neighbours on the map. The owners, installation, treasure, siege
+    // and safe spawn point differ per island.
+    static void IslandLife(CellData cd)
+    {
+        Vector2Int at = cd.location;
+        cd.mapMarkerSprite = new Sprite();
+        cd.lc.treeContainer = Child(cd.gameObject, "Trees", Vector3.zero);
+        for (int i = 0; i < 20; i++)
+        {
+            pseudoTree tree = Child(cd.lc.treeContainer.gameObject, "Tree", Vector3.zero).gameObject.AddComponent<pseudoTree>();
+            tree.transform.localPosition = new Vector3(i % 5 * 40f - 80f, 10f, i / 5 * 40f - 60f);
+            tree.spawnChance = i < 16 ? 1f : 0.5f;
+        }
+        GameObject point = Child(cd.lc.treeContainer.gameObject, "Capture Point", Vector3.zero).gameObject;
+        Engine.Set(point.AddComponent<CellTransform>(), "doNotMoveIfChild", true);
+        BFCapturePoint cp = point.AddComponent<BFCapturePoint>();
+        cp.startHP = 20;
+        cp.doNotDespawn = true;
+        cp.blueCanCapture = cp.redCanCapture = true;
+        foreach (string sprite in new[] { "controlSpriteMap", "lockedControlSpriteMap", "controlSpriteHUD" })
+            Engine.Set(cp, sprite, Child(point, sprite, Vector3.zero).gameObject.AddComponent<SpriteRenderer>());
+        cd.neighboringCellDatas = System.Array.FindAll(Islands, n => n != at);
+        cd.islandOwner = at == Islands[0] ? 0 : at == Islands[3] ? 1 : -1;
+        cd.captureable = true;
+        var spawns = ScriptableObject.CreateInstance<ShipSpawnList>();
+        spawns.spawns = AiShips();
+        // Four points 300 out, each facing the island.
+        cd.spawnSets = new[] { new CellData.SpawnSetSimple { shipSpawns = spawns, odds = 1, spawnPoints = Enumerable.Range(0, 4).Select(i =>
+            new CellData.SimpleSpawnPoint { position = Quaternion.Euler(0f, 90f * i, 0f) * new Vector3(0f, 80f, -300f), rotation = Quaternion.Euler(0f, 90f * i, 0f) }).ToArray() } };
+        if (at == Islands[1])
+        {
+            // The unowned island with an installation that its defenders guard, and a safe place to appear by it.
+            cd.hasInstallation = true;
+            cd.installationSpawnSets = new[] { SpawnSet(cd.gameObject, new Vector3(0f, 80f, 300f), new Vector3(0f, 80f, -300f)) };
+            cd.resourceCaches = new[] { Child(cd.gameObject, "Cache", Vector3.zero).gameObject.AddComponent<ResourceCache>() };
+            cd.genericSafeSpawnPoint = Child(cd.gameObject, "Safe Spawn", Vector3.zero);
+            cd.genericSafeSpawnPoint.localPosition = new Vector3(-200f, 60f, 200f);
+        }
+        if (at == Islands[2])
+            cd.treasureCaches.Add(Child(cd.gameObject, "Treasure", Vector3.zero).gameObject.AddComponent<CargoDump>());
+        if (at == Islands[3])
+        {
+            Transform fort = Child(cd.gameObject, "Fort Spawn", Vector3.zero), ship = Child(cd.gameObject, "Ship Spawn", Vector3.zero);
+            fort.localPosition = new Vector3(0f, 50f, 0f);
+            ship.localPosition = new Vector3(200f, 80f, 0f);
+            // Its siege: the fort and where it spawns; the first wave sends no ships.
+            cd.expeditionSieges = new[] { new CellData.ExpeditionSiege { fortress = AiShips()[0], fortressSpawn = fort, shipSpawn = ship,
+                waveSpawns = new[] { new CellData.SpawnSet { shipSpawns = new CellData.ShipSpawn[0], spawnPoints = new Transform[0] } } } };
+        }
     }
 
     // An island's contract sites, beside where row 0's ships spawn: an outpost offering a slot of each
