@@ -3768,4 +3768,268 @@ public partial class commands : NetworkBehaviour
     }
 
     public void CallRpcSyncBuff(GameObject ship, float damageMult, syncEffects.ShipBuffEffects effect, float hpMult) => CallRpcSyncBuff(ship, damageMult, (int)effect, hpMult);
+
+    public void CallCmdExtractFromFort(GameObject ship)
+    {
+        if (!NetworkClient.active)
+        {
+            Debug.LogError("Command function CmdExtractFromFort called on server.");
+            return;
+        }
+        if (isServer)
+        {
+            CmdExtractFromFort(ship);
+            return;
+        }
+        NetworkWriter writer = new NetworkWriter();
+        writer.Write((short)0);
+        writer.Write((short)5);
+        writer.WritePackedUInt32((uint)kCmdCmdExtractFromFort);
+        writer.Write(GetComponent<NetworkIdentity>().netId);
+        writer.Write(ship);
+        SendCommandInternal(writer, 0, "CmdExtractFromFort");
+    }
+
+    public void CallRpcActivate(GameObject ship, ushort p)
+    {
+        if (!NetworkServer.active)
+        {
+            Debug.LogError("RPC Function RpcActivate called on client.");
+            return;
+        }
+        NetworkWriter writer = new NetworkWriter();
+        writer.Write((short)0);
+        writer.Write((short)2);
+        writer.WritePackedUInt32((uint)kRpcRpcActivate);
+        writer.Write(GetComponent<NetworkIdentity>().netId);
+        writer.Write(ship);
+        writer.WritePackedUInt32((uint)p);
+        SendRPCInternal(writer, 0, "RpcActivate");
+    }
+
+    public void CallRpcActivateFromClient(GameObject ship, ushort p)
+    {
+        if (!NetworkServer.active)
+        {
+            Debug.LogError("RPC Function RpcActivateFromClient called on client.");
+            return;
+        }
+        NetworkWriter writer = new NetworkWriter();
+        writer.Write((short)0);
+        writer.Write((short)2);
+        writer.WritePackedUInt32((uint)kRpcRpcActivateFromClient);
+        writer.Write(GetComponent<NetworkIdentity>().netId);
+        writer.Write(ship);
+        writer.WritePackedUInt32((uint)p);
+        SendRPCInternal(writer, 0, "RpcActivateFromClient");
+    }
+
+    public void CallRpcActivateGyro(GameObject ship, ushort p)
+    {
+        if (!NetworkServer.active)
+        {
+            Debug.LogError("RPC Function RpcActivateGyro called on client.");
+            return;
+        }
+        NetworkWriter writer = new NetworkWriter();
+        writer.Write((short)0);
+        writer.Write((short)2);
+        writer.WritePackedUInt32((uint)kRpcRpcActivateGyro);
+        writer.Write(GetComponent<NetworkIdentity>().netId);
+        writer.Write(ship);
+        writer.WritePackedUInt32((uint)p);
+        SendRPCInternal(writer, 0, "RpcActivateGyro");
+    }
+
+    public void CallRpcActivateNetworkPart(GameObject part)
+    {
+        if (!NetworkServer.active)
+        {
+            Debug.LogError("RPC Function RpcActivateNetworkPart called on client.");
+            return;
+        }
+        NetworkWriter writer = new NetworkWriter();
+        writer.Write((short)0);
+        writer.Write((short)2);
+        writer.WritePackedUInt32((uint)kRpcRpcActivateNetworkPart);
+        writer.Write(GetComponent<NetworkIdentity>().netId);
+        writer.Write(part);
+        SendRPCInternal(writer, 0, "RpcActivateNetworkPart");
+    }
+
+    public void CallRpcDestroyParcel(int parcelId)
+    {
+        if (!NetworkServer.active)
+        {
+            Debug.LogError("RPC Function RpcDestroyParcel called on client.");
+            return;
+        }
+        NetworkWriter writer = new NetworkWriter();
+        writer.Write((short)0);
+        writer.Write((short)2);
+        writer.WritePackedUInt32((uint)kRpcRpcDestroyParcel);
+        writer.Write(GetComponent<NetworkIdentity>().netId);
+        writer.WritePackedUInt32((uint)parcelId);
+        SendRPCInternal(writer, 0, "RpcDestroyParcel");
+    }
+
+    public void CallRpcDestroyParcelOnPad(GameObject ship, ushort p, int parcelId)
+    {
+        if (!NetworkServer.active)
+        {
+            Debug.LogError("RPC Function RpcDestroyParcelOnPad called on client.");
+            return;
+        }
+        NetworkWriter writer = new NetworkWriter();
+        writer.Write((short)0);
+        writer.Write((short)2);
+        writer.WritePackedUInt32((uint)kRpcRpcDestroyParcelOnPad);
+        writer.Write(GetComponent<NetworkIdentity>().netId);
+        writer.Write(ship);
+        writer.WritePackedUInt32((uint)p);
+        writer.WritePackedUInt32((uint)parcelId);
+        SendRPCInternal(writer, 0, "RpcDestroyParcelOnPad");
+    }
+
+    public void CallRpcDismountRideable(GameObject ship, ushort p)
+    {
+        if (!NetworkServer.active)
+        {
+            Debug.LogError("RPC Function RpcDismountRideable called on client.");
+            return;
+        }
+        NetworkWriter writer = new NetworkWriter();
+        writer.Write((short)0);
+        writer.Write((short)2);
+        writer.WritePackedUInt32((uint)kRpcRpcDismountRideable);
+        writer.Write(GetComponent<NetworkIdentity>().netId);
+        writer.Write(ship);
+        writer.WritePackedUInt32((uint)p);
+        SendRPCInternal(writer, 0, "RpcDismountRideable");
+    }
+
+    public void CallRpcDismountTurret(GameObject ship, ushort p, GameObject player)
+    {
+        if (!NetworkServer.active)
+        {
+            Debug.LogError("RPC Function RpcDismountTurret called on client.");
+            return;
+        }
+        NetworkWriter writer = new NetworkWriter();
+        writer.Write((short)0);
+        writer.Write((short)2);
+        writer.WritePackedUInt32((uint)kRpcRpcDismountTurret);
+        writer.Write(GetComponent<NetworkIdentity>().netId);
+        writer.Write(ship);
+        writer.WritePackedUInt32((uint)p);
+        writer.Write(player);
+        SendRPCInternal(writer, 0, "RpcDismountTurret");
+    }
+
+    public void CallRpcDockSubVehicle(GameObject dockShip, ushort pd, GameObject vehicleShip, ushort pv)
+    {
+        if (!NetworkServer.active)
+        {
+            Debug.LogError("RPC Function RpcDockSubVehicle called on client.");
+            return;
+        }
+        NetworkWriter writer = new NetworkWriter();
+        writer.Write((short)0);
+        writer.Write((short)2);
+        writer.WritePackedUInt32((uint)kRpcRpcDockSubVehicle);
+        writer.Write(GetComponent<NetworkIdentity>().netId);
+        writer.Write(dockShip);
+        writer.WritePackedUInt32((uint)pd);
+        writer.Write(vehicleShip);
+        writer.WritePackedUInt32((uint)pv);
+        SendRPCInternal(writer, 0, "RpcDockSubVehicle");
+    }
+
+    public void CallRpcMountTurret(GameObject ship, ushort p, GameObject player)
+    {
+        if (!NetworkServer.active)
+        {
+            Debug.LogError("RPC Function RpcMountTurret called on client.");
+            return;
+        }
+        NetworkWriter writer = new NetworkWriter();
+        writer.Write((short)0);
+        writer.Write((short)2);
+        writer.WritePackedUInt32((uint)kRpcRpcMountTurret);
+        writer.Write(GetComponent<NetworkIdentity>().netId);
+        writer.Write(ship);
+        writer.WritePackedUInt32((uint)p);
+        writer.Write(player);
+        SendRPCInternal(writer, 0, "RpcMountTurret");
+    }
+
+    public void CallRpcSendSubVehiclePostion(SubVehicle.SubVehiclePositionMessage svpm)
+    {
+        if (!NetworkServer.active)
+        {
+            Debug.LogError("RPC Function RpcSendSubVehiclePostion called on client.");
+            return;
+        }
+        NetworkWriter writer = new NetworkWriter();
+        writer.Write((short)0);
+        writer.Write((short)2);
+        writer.WritePackedUInt32((uint)kRpcRpcSendSubVehiclePostion);
+        writer.Write(GetComponent<NetworkIdentity>().netId);
+        GeneratedNetworkCode._WriteSubVehiclePositionMessage_SubVehicle(writer, svpm);
+        SendRPCInternal(writer, 2, "RpcSendSubVehiclePostion");
+    }
+
+    public void CallRpcSpoolLeft(GameObject ship, ushort p, bool state)
+    {
+        if (!NetworkServer.active)
+        {
+            Debug.LogError("RPC Function RpcSpoolLeft called on client.");
+            return;
+        }
+        NetworkWriter writer = new NetworkWriter();
+        writer.Write((short)0);
+        writer.Write((short)2);
+        writer.WritePackedUInt32((uint)kRpcRpcSpoolLeft);
+        writer.Write(GetComponent<NetworkIdentity>().netId);
+        writer.Write(ship);
+        writer.WritePackedUInt32((uint)p);
+        writer.Write(state);
+        SendRPCInternal(writer, 0, "RpcSpoolLeft");
+    }
+
+    public void CallRpcSpoolRight(GameObject ship, ushort p, bool state)
+    {
+        if (!NetworkServer.active)
+        {
+            Debug.LogError("RPC Function RpcSpoolRight called on client.");
+            return;
+        }
+        NetworkWriter writer = new NetworkWriter();
+        writer.Write((short)0);
+        writer.Write((short)2);
+        writer.WritePackedUInt32((uint)kRpcRpcSpoolRight);
+        writer.Write(GetComponent<NetworkIdentity>().netId);
+        writer.Write(ship);
+        writer.WritePackedUInt32((uint)p);
+        writer.Write(state);
+        SendRPCInternal(writer, 0, "RpcSpoolRight");
+    }
+
+    public void CallRpcToggleHandsFreeRideable(GameObject ship, ushort p, bool handsFree)
+    {
+        if (!NetworkServer.active)
+        {
+            Debug.LogError("RPC Function RpcToggleHandsFreeRideable called on client.");
+            return;
+        }
+        NetworkWriter writer = new NetworkWriter();
+        writer.Write((short)0);
+        writer.Write((short)2);
+        writer.WritePackedUInt32((uint)kRpcRpcToggleHandsFreeRideable);
+        writer.Write(GetComponent<NetworkIdentity>().netId);
+        writer.Write(ship);
+        writer.WritePackedUInt32((uint)p);
+        writer.Write(handsFree);
+        SendRPCInternal(writer, 0, "RpcToggleHandsFreeRideable");
+    }
 }

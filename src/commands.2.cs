@@ -130,7 +130,7 @@ public partial class commands : NetworkBehaviour
 			dropable.GetComponent<Dropable>().locallyOwned = true;
 		}
 
-		RpcSendDropable(dropable, ship, p, lPos, lRot);
+		CallRpcSendDropable(dropable, ship, p, lPos, lRot);
 	}
 
 	[ClientRpc]
@@ -157,7 +157,7 @@ public partial class commands : NetworkBehaviour
 	[Command]
 	public void CmdMeleeHitEffect()
 	{
-		RpcMeleeHitEffect();
+		CallRpcMeleeHitEffect();
 	}
 
 	[ClientRpc]
@@ -179,7 +179,7 @@ public partial class commands : NetworkBehaviour
 	[Command]
 	public void CmdSecMeleeHitEffect()
 	{
-		RpcSecMeleeHitEffect();
+		CallRpcSecMeleeHitEffect();
 	}
 
 	[ClientRpc]
@@ -207,7 +207,7 @@ public partial class commands : NetworkBehaviour
 	public void CmdEarlyReload(GameObject ship, ushort p)
 	{
 		GetPartFromShip(ship, p).GetComponent<turret>().EarlyReload(false);
-		RpcEarlyReload(ship, p);
+		CallRpcEarlyReload(ship, p);
 	}
 
 	[ClientRpc]
@@ -234,7 +234,7 @@ public partial class commands : NetworkBehaviour
 		{
 			GetPartFromShip(ship, p).GetComponent<Sail>().SetTrim(angle, fold);
 		}
-		RpcSetSailTrim(ship, p, angle, fold);
+		CallRpcSetSailTrim(ship, p, angle, fold);
 	}
 
 	[ClientRpc]
@@ -260,7 +260,7 @@ public partial class commands : NetworkBehaviour
 			}
 			t.SetTurn(tp);
 		}
-		RpcSetTurnable(ship, p, tp);
+		CallRpcSetTurnable(ship, p, tp);
 	}
 
 
@@ -305,7 +305,7 @@ public partial class commands : NetworkBehaviour
 	[Command]
 	public void CmdSpookyTeleporterUsed(GameObject ship, ushort p)
 	{
-		RpcSpookyTeleporterUsed(ship, p);
+		CallRpcSpookyTeleporterUsed(ship, p);
 	}
 
 	[ClientRpc]
@@ -322,7 +322,7 @@ public partial class commands : NetworkBehaviour
 		{
 			GetPartFromShip(ship, p).GetComponent<fixedCannon>().EarlyReload(false);
 		}
-		RpcEarlyReloadOne(ship, p);
+		CallRpcEarlyReloadOne(ship, p);
 	}
 
 	[Command]
@@ -353,7 +353,7 @@ public partial class commands : NetworkBehaviour
 			pc.tpam.EquipEquipment(tool, equip);
 		}
 		
-		RpcEquipEquipment(tool, equip);
+		CallRpcEquipEquipment(tool, equip);
 	}
 
 	[ClientRpc]
@@ -369,7 +369,7 @@ public partial class commands : NetworkBehaviour
 	[Command]
 	public void CmdFireGrappling()
 	{
-		RpcFireGrappling();
+		CallRpcFireGrappling();
 
 		if (isClient && !isLocalPlayer)
 		{
@@ -460,7 +460,7 @@ public partial class commands : NetworkBehaviour
 	[Command]
 	public void CmdLaunchHookGrappling(Vector3 pos, Vector3 dir)
 	{
-		RpcLaunchHookGrappling(pos, dir);
+		CallRpcLaunchHookGrappling(pos, dir);
 
 		if (isClient && !isLocalPlayer)
 		{
@@ -498,7 +498,7 @@ public partial class commands : NetworkBehaviour
 		{
 			r.ReadyParcelToTake();
 		}
-		RpcFinishSmelt(ship, p);
+		CallRpcFinishSmelt(ship, p);
 
 	}
 
@@ -523,10 +523,10 @@ public partial class commands : NetworkBehaviour
 
 		if (parcelID == -1) { return; }
 
-		RpcRequestParcel(parcelID, r.transform.position, (int)r.returnsResource);
+		CallRpcRequestParcel(parcelID, r.transform.position, (int)r.returnsResource);
 		CargoParcel.GetParcel(parcelID).hiddenBecausePickedUp = true;
-		RpcRequestParcelPickup(parcelID);
-		RpcGiveRefineryParcel(ship, p);
+		CallRpcRequestParcelPickup(parcelID);
+		CallRpcGiveRefineryParcel(ship, p);
 	}
 
 
@@ -546,7 +546,7 @@ public partial class commands : NetworkBehaviour
 	{
 		ResourceRefiner r = GetPartFromShip(ship, p).GetComponent<ResourceRefiner>();
 		r.AddParcel(isLocalPlayer);
-		RpcAddRefineryParcel(ship, p);
+		CallRpcAddRefineryParcel(ship, p);
 	}
 
 
@@ -579,7 +579,7 @@ public partial class commands : NetworkBehaviour
 	[Command(channel = 1)]
 	public void CmdPing(float t)
 	{
-		RpcPing(t);
+		CallRpcPing(t);
 
 	}
 	[ClientRpc(channel = 1)]
@@ -598,14 +598,14 @@ public partial class commands : NetworkBehaviour
 	public void CmdDecrementToolCount(GameObject ship, ushort p)
 	{
 		GetPartFromShip(ship, p).GetComponent<toolCabinent>().toolCount--;
-		RpcDecrementToolCount(ship, p);
+		CallRpcDecrementToolCount(ship, p);
 	}
 
 	[ClientRpc]
 	public void RpcDecrementToolCount(GameObject ship, ushort p)
 	{
 		if (ship == null) {
-			CmdRequestShipUpdate(NetworkInstanceId.Invalid);
+			CallCmdRequestShipUpdate(NetworkInstanceId.Invalid);
 			return;
 		}
 		if (isServer || isLocalPlayer)
@@ -622,14 +622,14 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!ship) { return; }
 		GetPartFromShip(ship, p).GetComponent<toolCabinent>().toolCount++;
-		RpcIncrementToolCount(ship, p);
+		CallRpcIncrementToolCount(ship, p);
 	}
 
 	[ClientRpc]
 	public void RpcIncrementToolCount(GameObject ship, ushort p)
 	{
 		if(ship == null) {
-			CmdRequestShipUpdate(NetworkInstanceId.Invalid);
+			CallCmdRequestShipUpdate(NetworkInstanceId.Invalid);
 			return; }
 		if (isServer || isLocalPlayer)
 		{
@@ -645,7 +645,7 @@ public partial class commands : NetworkBehaviour
 	public void CmdDecrementScrap(GameObject ship, ushort p, float scrapAmt)
 	{
 		GetPartFromShip(ship, p).GetComponent<scrapBox>().scrapCount -= scrapAmt;
-		RpcDecrementScrap(ship, p, scrapAmt);
+		CallRpcDecrementScrap(ship, p, scrapAmt);
 	}
 
 	[ClientRpc]
@@ -680,7 +680,7 @@ public partial class commands : NetworkBehaviour
 	public void CmdSendLightState(GameObject ship, ushort p, bool s)
 	{
 		GetPartFromShip(ship, p).GetComponent<TurnableSpotlight>().Toggle(s);
-		RpcSendLightState(ship, p, s);
+		CallRpcSendLightState(ship, p, s);
 	}
 
 	[ClientRpc]
@@ -755,8 +755,8 @@ public partial class commands : NetworkBehaviour
 		CargoParcel parc = CargoParcel.GetParcel(parcelId);
 		if (parc)
 		{
-			onlyThisUser.RpcRequestParcel(parcelId, parc.transform.position, (int)parc.cargoType);
-			onlyThisUser.RpcMoveParcel(parcelId, parc.transform.position);
+			onlyThisUser.CallRpcRequestParcel(parcelId, parc.transform.position, (int)parc.cargoType);
+			onlyThisUser.CallRpcMoveParcel(parcelId, parc.transform.position);
 		}
 	}
 
@@ -768,7 +768,7 @@ public partial class commands : NetworkBehaviour
 			CargoParcel parc = CargoParcel.GetParcel(parcelId);
 			if (!parc)
 			{
-				playercontrol.localPC.cmds.CmdMissingCargoMove(parcelId);
+				playercontrol.localPC.cmds.CallCmdMissingCargoMove(parcelId);
 				return;
 			}
 			

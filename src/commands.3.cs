@@ -20,8 +20,8 @@ public partial class commands : NetworkBehaviour {
     public void CmdMissingCargoAddCargoToPad(GameObject ship, ushort p, int parcelId) {
         CargoParcel cp = CargoParcel.GetParcel(parcelId);
         if(cp) {
-            onlyThisUser.RpcRequestParcel(parcelId, cp.transform.position, (int)cp.cargoType);
-            onlyThisUser.RpcAddCargoToPad(ship, p, parcelId);
+            onlyThisUser.CallRpcRequestParcel(parcelId, cp.transform.position, (int)cp.cargoType);
+            onlyThisUser.CallRpcAddCargoToPad(ship, p, parcelId);
             return;
         }
     }
@@ -34,18 +34,18 @@ public partial class commands : NetworkBehaviour {
         CargoParcel cp = CargoParcel.GetParcel(parcelId);
         if (!cp) {
             //Desync. Need to get that parcel, fast.
-            playercontrol.localPC.cmds.CmdMissingCargoAddCargoToPad(ship, p, parcelId);
+            playercontrol.localPC.cmds.CallCmdMissingCargoAddCargoToPad(ship, p, parcelId);
             return;
         }
         if(GetPartFromShip(ship, p).GetComponent<CargoPad>().ForceAddCargo(cp) && isLocalPlayer) {
-            playercontrol.localPC.cmds.CmdMoveParcel(parcelId, transform.position);
+            playercontrol.localPC.cmds.CallCmdMoveParcel(parcelId, transform.position);
         }
         return;
     }
 
     [ClientRpc]
     public void RpcAddCargoFailed(int parcelId) {
-        CmdMoveParcel(parcelId, transform.position);
+        CallCmdMoveParcel(parcelId, transform.position);
     }
 
     [Command]
@@ -58,7 +58,7 @@ public partial class commands : NetworkBehaviour {
         }
         cp.RemoveCargoFromSlot(cargoP.gameObject);
         Destroy(cargoP.gameObject);
-        RpcDestroyParcelOnPad(ship, p, parcelId);
+        CallRpcDestroyParcelOnPad(ship, p, parcelId);
     }
 
     [Command]
@@ -69,7 +69,7 @@ public partial class commands : NetworkBehaviour {
             return;
         }
         Destroy(cargoP.gameObject);
-        RpcDestroyParcel(parcelId);
+        CallRpcDestroyParcel(parcelId);
     }
 
     [ClientRpc]
@@ -125,8 +125,8 @@ public partial class commands : NetworkBehaviour {
         CargoParcel cp = CargoParcel.GetParcel(parcelId);
         if (cp) {
             Debug.Log($"{pc.hpModule.alias} was missing a parcel taken from a pad");
-            onlyThisUser.RpcRequestParcel(parcelId, cp.transform.position, (int)cp.cargoType);
-            onlyThisUser.RpcTakeCargoFromPad(ship, p, parcelId);
+            onlyThisUser.CallRpcRequestParcel(parcelId, cp.transform.position, (int)cp.cargoType);
+            onlyThisUser.CallRpcTakeCargoFromPad(ship, p, parcelId);
             return;
         }
     }
@@ -140,7 +140,7 @@ public partial class commands : NetworkBehaviour {
         CargoParcel cargoP = CargoParcel.GetParcel(parcelId);
         if (!cargoP) {
             //I pick up non-existant cargo
-            playercontrol.localPC.cmds.CmdMissingCargoTakenFromPad(parcelId, ship, p);
+            playercontrol.localPC.cmds.CallCmdMissingCargoTakenFromPad(parcelId, ship, p);
             return;
         }
         if (isLocalPlayer && cp.HasParcel(parcelId)) {
@@ -149,7 +149,7 @@ public partial class commands : NetworkBehaviour {
                 newTool.GetComponent<InventoryCargo>().cargoParcel = cargoP;
             }
             else {
-                CmdMoveParcel(cargoP.id, transform.position);
+                CallCmdMoveParcel(cargoP.id, transform.position);
             }
         }
         cp.RemoveCargoFromSlot(cargoP.gameObject);
@@ -204,9 +204,9 @@ public partial class commands : NetworkBehaviour {
     public void CmdRequestParcelToInventory(int cargoType) {
         int id = CargoParcel.SpawnParcel((CargoParcel.CargoItem)cargoType, transform.position);
         if(id > -1) {
-            RpcRequestParcel(id, transform.position, cargoType);
+            CallRpcRequestParcel(id, transform.position, cargoType);
             CargoParcel.GetParcel(id).hiddenBecausePickedUp = true;
-            RpcRequestParcelPickup(id);
+            CallRpcRequestParcelPickup(id);
         }
     }
 
@@ -219,7 +219,7 @@ public partial class commands : NetworkBehaviour {
         }
         if (!cp.hiddenBecausePickedUp) {
             cp.hiddenBecausePickedUp = true;
-            RpcRequestParcelPickup(parcelId);
+            CallRpcRequestParcelPickup(parcelId);
             return;
         }
         Debug.Log("requested double parcel pickup");
@@ -229,8 +229,8 @@ public partial class commands : NetworkBehaviour {
     public void CmdMissingCargoPickedup(int parcelId) {
         CargoParcel cp = CargoParcel.GetParcel(parcelId);
         if (cp) {
-            onlyThisUser.RpcRequestParcel(parcelId, cp.transform.position, (int)cp.cargoType);
-            onlyThisUser.RpcRequestParcelPickup(parcelId);
+            onlyThisUser.CallRpcRequestParcel(parcelId, cp.transform.position, (int)cp.cargoType);
+            onlyThisUser.CallRpcRequestParcelPickup(parcelId);
             return;
         }
     }
@@ -242,12 +242,12 @@ public partial class commands : NetworkBehaviour {
         }
         CargoParcel cp = CargoParcel.GetParcel(parcelId);
         if (!cp) {
-            playercontrol.localPC.cmds.CmdMissingCargoPickedup(parcelId);
+            playercontrol.localPC.cmds.CallCmdMissingCargoPickedup(parcelId);
             return; //We don't have this parcel.
         }
         cp.hiddenBecausePickedUp = true;
         if(ClientHasAuthority() && !cp.PickUp(pc.inventory)) {
-            CmdMoveParcel(cp.id, cp.transform.position);
+            CallCmdMoveParcel(cp.id, cp.transform.position);
         }
     }
 
@@ -275,14 +275,14 @@ public partial class commands : NetworkBehaviour {
         turret t = GetPartFromShip(ship, p).GetComponent<turret>();
         if (t.g1On != state) {
             t.g1On = state;
-            RpcSpoolLeft(ship, p, state);
+            CallRpcSpoolLeft(ship, p, state);
         }
     }
 
     [ClientRpc]
     public void RpcSpoolLeft(GameObject ship, ushort p, bool state) {
         if (!ship) {
-            CmdRequestShipUpdate(NetworkInstanceId.Invalid);
+            CallCmdRequestShipUpdate(NetworkInstanceId.Invalid);
             return;
         }
         if (!isServer) {
@@ -295,13 +295,13 @@ public partial class commands : NetworkBehaviour {
     [Command]
     public void CmdSpoolRight(GameObject ship, ushort p, bool state) {
         if (!ship) {
-            CmdRequestShipUpdate(NetworkInstanceId.Invalid);
+            CallCmdRequestShipUpdate(NetworkInstanceId.Invalid);
             return;
         }
         turret t = GetPartFromShip(ship, p).GetComponent<turret>();
         if (t.g2On != state) {
             t.g2On = state;
-            RpcSpoolRight(ship, p, state);
+            CallRpcSpoolRight(ship, p, state);
         }
     }
 
@@ -322,7 +322,7 @@ public partial class commands : NetworkBehaviour {
         //if we aren't a player, we're an AI
         if (!GetComponent<playerHP>()) {
             t.isAI = true;
-            RpcMountTurret(ship, p, null);
+            CallRpcMountTurret(ship, p, null);
             t.DetermineIfActive();
             return;
         }
@@ -331,7 +331,7 @@ public partial class commands : NetworkBehaviour {
         //Boarding enemy turret
         if(t.user && t.sm.team == newTeam && t.user.hpModule.team != newTeam) {
             //Dismount the enemy user
-            RpcDismountTurret(ship, p, t.user.gameObject);
+            CallRpcDismountTurret(ship, p, t.user.gameObject);
             t.user = null;
             t.DetermineIfActive();
             return;
@@ -342,7 +342,7 @@ public partial class commands : NetworkBehaviour {
                 return;
             }
 
-            RpcMountTurret(ship, p, gameObject);
+            CallRpcMountTurret(ship, p, gameObject);
             t.MountRemoteUser(gameObject);
         }
     }
@@ -361,7 +361,7 @@ public partial class commands : NetworkBehaviour {
         if (!player) {
             t.isAI = false;
         }
-        RpcDismountTurret(ship, p, player);
+        CallRpcDismountTurret(ship, p, player);
         if (!isLocalPlayer) {
             t.DismountRemoteUser(player);
         }
@@ -435,7 +435,7 @@ public partial class commands : NetworkBehaviour {
 
     [Command]
     public void CmdToggleHandsFreeRideable(GameObject ship, ushort p, bool handsFree) {
-        RpcToggleHandsFreeRideable(ship, p, handsFree);
+        CallRpcToggleHandsFreeRideable(ship, p, handsFree);
         Rideable r = GetPartFromShip(ship, p).GetComponent<Rideable>();
         if (!isLocalPlayer) {
             if (handsFree) {
@@ -471,7 +471,7 @@ public partial class commands : NetworkBehaviour {
             r.DismountUser();
         }
 
-        RpcDismountRideable(ship, p);
+        CallRpcDismountRideable(ship, p);
     }
 
     [ClientRpc]
@@ -501,7 +501,7 @@ public partial class commands : NetworkBehaviour {
                 p.DockVehicle(v);
             }
         }
-        RpcDockSubVehicle(dockShip, pd, vehicleShip, pv);
+        CallRpcDockSubVehicle(dockShip, pd, vehicleShip, pv);
     }
 
     [ClientRpc]
@@ -524,7 +524,7 @@ public partial class commands : NetworkBehaviour {
 
     [Command(channel = 2)]
     public void CmdSendSubVehiclePosition(SubVehicle.SubVehiclePositionMessage svpm) {
-        RpcSendSubVehiclePostion(svpm);
+        CallRpcSendSubVehiclePostion(svpm);
         svpm.position = ApplyCellShift(svpm.position);
         GetPartFromShip(svpm.ship, svpm.partNum).GetComponent<SubVehicle>().ReceivePositionUpdate(svpm);
     }
@@ -578,7 +578,7 @@ public partial class commands : NetworkBehaviour {
     [Command]
     public void CmdActivateNetworkPart(GameObject part) {
         part.GetComponent<Activatable>().ForceActivate(this);
-        RpcActivateNetworkPart(part);
+        CallRpcActivateNetworkPart(part);
     }
 
     [ClientRpc]
@@ -635,13 +635,13 @@ public partial class commands : NetworkBehaviour {
     [Command]
     public void CmdActivate(GameObject ship, ushort p) {
         GetPartFromShip(ship,p).GetComponent<Activatable>().ForceActivate(this);
-        RpcActivate(ship, p);
+        CallRpcActivate(ship, p);
     }
 
     [Command]
     public void CmdActivateFromClient(GameObject ship, ushort p) {
         GetPartFromShip(ship, p).GetComponent<Activatable>().ForceActivate(this);
-        RpcActivateFromClient(ship, p);
+        CallRpcActivateFromClient(ship, p);
     }
 
     [ClientRpc]
@@ -664,7 +664,7 @@ public partial class commands : NetworkBehaviour {
     public void CmdActivateGyro(GameObject ship, ushort p) {
         if (!isLocalPlayer) {
             GetPartFromShip(ship, p).GetComponent<Activatable>().Activate(pc);
-            RpcActivateGyro(ship, p);
+            CallRpcActivateGyro(ship, p);
         }
     }
 

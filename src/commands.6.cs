@@ -31,7 +31,7 @@ public partial class commands : NetworkBehaviour
     [Command]
     public void CmdAttachHarpoon2(GameObject poonShip, ushort p1, GameObject targetShip, ushort p2, Vector3 pos)
     {
-        RpcAttachHarpoon2(poonShip, p1, targetShip, p2, pos);
+        CallRpcAttachHarpoon2(poonShip, p1, targetShip, p2, pos);
         if (ClientHasAuthority())
             return;
 
@@ -360,7 +360,7 @@ public partial class commands : NetworkBehaviour
     
     public void ExtractFromFort(GameObject ship)
     {
-        CmdExtractFromFort(ship);
+        CallCmdExtractFromFort(ship);
     }
 
     [Command]
