@@ -782,6 +782,7 @@ public static class Prefabs
         {
             pseudoTree tree = Child(cd.lc.treeContainer.gameObject, "Tree", Vector3.zero).gameObject.AddComponent<pseudoTree>();
             tree.transform.localPosition = new Vector3(i % 5 * 40f - 80f, 10f, i / 5 * 40f - 60f);
+            tree.gameObject.AddComponent<BoxCollider>().size = new Vector3(2f, 20f, 2f); // 20 m tall
             tree.spawnChance = i < 16 ? 1f : 0.5f;
         }
         GameObject point = Child(cd.lc.treeContainer.gameObject, "Capture Point", Vector3.zero).gameObject;

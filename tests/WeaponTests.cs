@@ -18,7 +18,9 @@ public class WeaponTests : EngineTest
         m = MatchScene.Host(true, ship ?? Prefabs.Warship());
         host = m.HostShip;
         enemy = m.second.pc.homeShip;
-        Place(host, new Vector3(100f, 150f, 100f));
+        Engine.RunUntil(() => !m.host.pc.hpModule.dead, 300); // the host's player respawns (5 s) after its resync
+        // 50 m above the spawn, clear of the island's contract board 30 m ahead of it.
+        Place(host, new Vector3(100f, 200f, 100f));
     }
 
     // Holds a ship still at a place; for the second player's ship this is the pose its client reports.
@@ -52,7 +54,7 @@ public class WeaponTests : EngineTest
     public void CannonShellsDropHitTheEnemyAndDetonateForBothPlayers()
     {
         Match();
-        Place(enemy, new Vector3(99f, 149f, 80f), 180f);
+        Place(enemy, new Vector3(99f, 199f, 80f), 180f);
         fixedCannon port = host.sProps.fixedCannons.First(c => c.transform.position.x < 100f);
         shipPart prop = enemy.sProps.parts.First(p => p.GetComponent<propellor>() && p.transform.position.x == 98f);
         int sent = m.secondConnection.outbox.Count, destroyed = Progress(QuestManager.Challenge.dutchmanDestroyer);
@@ -74,7 +76,7 @@ public class WeaponTests : EngineTest
         Assert.True(puff.gameObject.activeSelf);
         Assert.Equal(98f, puff.transform.position.x, 1);
         Vector3 offset = puff.transform.position - enemy.transform.position;
-        Place(enemy, new Vector3(99f, 149f, 75f), 180f);
+        Place(enemy, new Vector3(99f, 199f, 75f), 180f);
         Engine.RunFrames(1);
         Assert.Equal(offset, puff.transform.position - enemy.transform.position);
         puff.GetComponent<ParticleSystem>().Stop();
@@ -82,7 +84,7 @@ public class WeaponTests : EngineTest
         Assert.False(puff.gameObject.activeSelf);
 
         // Reloaded, the cannon fires its other shell, which kills the propellor.
-        Place(host, new Vector3(100f, 150f, 100f));
+        Place(host, new Vector3(100f, 200f, 100f));
         Reloaded(port);
         Engine.RunUntil(() => !prop.alive, 100);
         Assert.False(prop.alive);
@@ -90,9 +92,9 @@ public class WeaponTests : EngineTest
 
         // The second player stands in the line of fire.
         playerHP second = m.second.pc.hpModule;
-        Place(enemy, new Vector3(99f, 149f, 1000f));
-        second.transform.position = new Vector3(98f, 150f, 80f);
-        Place(host, new Vector3(100f, 150f, 100f));
+        Place(enemy, new Vector3(99f, 199f, 1000f));
+        second.transform.position = new Vector3(98f, 200f, 80f);
+        Place(host, new Vector3(100f, 200f, 100f));
         Reloaded(port);
         Engine.RunFrames(60);
         Assert.Equal(40, second.hp);
@@ -108,9 +110,9 @@ public class WeaponTests : EngineTest
     public void CannonsFireFromTheirMountAndForTheSecondPlayerWithTheSharedSpread()
     {
         Match();
-        Place(enemy, new Vector3(100f, 150f, 200f));
+        Place(enemy, new Vector3(100f, 200f, 200f));
         playercontrol gunner = m.host.pc;
-        gunner.transform.position = new Vector3(98f, 149.4f, 102f); // eyes level with the mount
+        gunner.transform.position = new Vector3(98f, 199.4f, 102f); // eyes level with the mount
         gunner.transform.rotation = Quaternion.Euler(0f, 90f, 0f);
         Cursor.visible = false; // the match locks the cursor
         UniversalInput.currentInput.iam.FindAction("activate").Press();
@@ -146,7 +148,7 @@ public class WeaponTests : EngineTest
         Engine.RunFrames(5);
         Assert.Equal(2u + 3u, port.numbersRolled);
 
-        Vector3 hit = new Vector3(98f, 150f, 150f);
+        Vector3 hit = new Vector3(98f, 200f, 150f);
         MatchScene.Send(m, "CmdDetonateCannonShot", w => { w.Write(enemy.gameObject); w.WritePackedUInt32(24); w.Write(hit); w.WritePackedUInt32(1); w.Write((GameObject)null); });
         Assert.False(shell.gameObject.activeSelf);
         Assert.Equal(hit, shell.transform.position);
@@ -176,7 +178,7 @@ public class WeaponTests : EngineTest
     public void RailGunChargesAndItsBeamDamagesThePartsInLine()
     {
         Match(Prefabs.Warship(Prefabs.RailGun));
-        Place(enemy, new Vector3(100f, 150f, 140f));
+        Place(enemy, new Vector3(100f, 200f, 140f));
         railGun gun = host.GetComponentInChildren<railGun>();
         Animator a = gun.GetComponent<Animator>();
         a.Play("Idle");
@@ -193,13 +195,13 @@ public class WeaponTests : EngineTest
         shipPart[] hit = enemy.sProps.parts.Where(p => p.hp < p.props.maxHp).ToArray();
         Assert.Contains(enemy.sProps.parts[5], hit);
         Assert.Equal(260, enemy.sProps.parts[5].hp);
-        Assert.All(hit, p => Assert.Equal(new Vector2(100f, 150f), new Vector2(p.transform.position.x, p.transform.position.y)));
+        Assert.All(hit, p => Assert.Equal(new Vector2(100f, 200f), new Vector2(p.transform.position.x, p.transform.position.y)));
         Assert.All(hit, p => Assert.InRange(p.transform.position.z, 138f, 143f));
         Assert.DoesNotContain(host.sProps.parts, p => p.hp < p.props.maxHp);
         Assert.Contains("RpcDamageManyParts", Rpcs(sent));
 
         railGun theirs = enemy.GetComponentInChildren<railGun>();
-        Place(host, new Vector3(100f, 150f, 160f));
+        Place(host, new Vector3(100f, 200f, 160f));
         Engine.Call(theirs, "TryToDealDamage");
         Assert.DoesNotContain(host.sProps.parts, p => p.hp < p.props.maxHp);
         MatchScene.Send(m, "CmdFireCannon", w => { w.Write(enemy.gameObject); w.WritePackedUInt32(theirs.sp.partNum); });
@@ -215,7 +217,7 @@ public class WeaponTests : EngineTest
     public void MissileHomesOnTheEnemyAndItsBlastDamagesTheShip()
     {
         Match(Prefabs.Warship(Prefabs.MissileLauncher));
-        Place(enemy, new Vector3(130f, 150f, 200f));
+        Place(enemy, new Vector3(130f, 200f, 200f));
         fixedCannon launcher = host.sProps.fixedCannons.Single(c => c.pArray[0] is Missile);
         int sent = m.secondConnection.outbox.Count;
 
@@ -241,8 +243,8 @@ public class WeaponTests : EngineTest
         Assert.Contains(enemy.sProps.parts, p => p.hp == p.props.maxHp - 80);
         Assert.Subset(Rpcs(sent).ToHashSet(), new[] { "RpcFireCannon", "RpcDamageManyParts", "RpcDetonateCannonShot" }.ToHashSet());
 
-        Place(host, new Vector3(100f, 150f, 100f));
-        Place(enemy, new Vector3(100f, 150f, -900f));
+        Place(host, new Vector3(100f, 200f, 100f));
+        Place(enemy, new Vector3(100f, 200f, -900f));
         Reloaded(launcher);
         host.playerInputFireStarboard = true;
         Engine.RunUntil(() => launcher.activeShots > 0, 10);
@@ -258,7 +260,7 @@ public class WeaponTests : EngineTest
     public void HarpoonAttachesToAShipAndATreeAndDetaches()
     {
         Match(Prefabs.Warship(Prefabs.Harpoon));
-        Place(enemy, new Vector3(100f, 150f, 140f));
+        Place(enemy, new Vector3(100f, 200f, 140f));
         fixedCannon gun = host.sProps.fixedCannons.Single(c => c.pArray[0] is AttachingProjectile);
         AttachingProjectile poon = (AttachingProjectile)gun.pArray[0];
         int sent = m.secondConnection.outbox.Count, hits = Progress(QuestManager.Challenge.achPirateHunter);
@@ -269,7 +271,7 @@ public class WeaponTests : EngineTest
         Assert.Same(enemy.transform, poon.transform.parent);
         Assert.Equal(270, enemy.sProps.parts[5].hp);
         Assert.Equal(hits + 1, Progress(QuestManager.Challenge.achPirateHunter));
-        Place(enemy, new Vector3(90f, 150f, 140f));
+        Place(enemy, new Vector3(90f, 200f, 140f));
         Engine.RunFrames(20);
         Assert.Equal(90f, poon.transform.position.x, 3);
         Assert.True(poon.gameObject.activeSelf);
@@ -296,7 +298,7 @@ public class WeaponTests : EngineTest
         host.playerInputFireStarboard = true;
         Engine.RunFrames(3);
         playerHP second = m.second.pc.hpModule;
-        second.transform.position = new Vector3(0f, 10f, -20f);
+        second.transform.position = new Vector3(0f, 10f, -30f);
         Place(host, new Vector3(0f, 10f, -40f));
         Reloaded(gun);
         Engine.RunUntil(() => second.hp < 100, 60);
@@ -313,7 +315,7 @@ public class WeaponTests : EngineTest
     public void ArmedChargeFusesAndDetonatesOrIsDisarmed()
     {
         Match();
-        Place(enemy, new Vector3(100f, 150f, 140f));
+        Place(enemy, new Vector3(100f, 200f, 140f));
         shipPart balloon = enemy.sProps.parts.First(p => p.GetComponent<balloon>());
         ArmedCharge Placed()
         {
@@ -360,7 +362,7 @@ public class WeaponTests : EngineTest
     public void DroneSwarmLaunchesDronesThatOrbitFireAndSelfDestruct()
     {
         Match(Prefabs.Warship(Prefabs.DroneSwarm));
-        Place(enemy, new Vector3(100f, 150f, 200f));
+        Place(enemy, new Vector3(100f, 200f, 200f));
         DroneSwarm swarm = host.GetComponentInChildren<DroneSwarm>();
         Drone drone = swarm.drones[0];
         int sent = m.secondConnection.outbox.Count;
@@ -379,7 +381,7 @@ public class WeaponTests : EngineTest
         Assert.Contains("RpcFireDrone", Rpcs(sent));
 
         host.playerInputFireStarboard = false;
-        Place(host, new Vector3(100f, 150f, -600f));
+        Place(host, new Vector3(100f, 200f, -600f));
         Engine.RunUntil(() => !drone.gameObject.activeSelf, 10);
         Assert.False(drone.sp.alive);
         Assert.Equal(0, (int)Engine.Get(swarm, "activeDrones"));
