@@ -63,19 +63,20 @@ namespace UnityEngine
 		}
 		public static void Set(object target, string field, object value)
 		{
-			for (Type t = target.GetType(); t != null; t = t.BaseType)
-			{
-				var f = t.GetField(field, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-				if (f != null) { f.SetValue(f.IsStatic ? null : target, value); return; }
-			}
-			throw new MissingFieldException(target.GetType().Name, field);
+			var f = Field(target, field);
+			f.SetValue(f.IsStatic ? null : target, value);
 		}
 		public static object Get(object target, string field)
+		{
+			var f = Field(target, field);
+			return f.GetValue(f.IsStatic ? null : target);
+		}
+		static FieldInfo Field(object target, string field)
 		{
 			for (Type t = target.GetType(); t != null; t = t.BaseType)
 			{
 				var f = t.GetField(field, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-				if (f != null) return f.GetValue(f.IsStatic ? null : target);
+				if (f != null) return f;
 			}
 			throw new MissingFieldException(target.GetType().Name, field);
 		}
