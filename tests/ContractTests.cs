@@ -18,21 +18,8 @@ public class ContractTests : EngineTest
 
     // What the server sent the second player's client: per call of the RPC, its whole-number arguments from
     // the first to the count-th.
-    static List<string> Sent(MatchScene.Match m, string rpc, int first, int count)
-    {
-        int id = (int)Engine.Get(m.second, "kRpc" + rpc);
-        var seen = new List<string>();
-        foreach (var msg in m.secondConnection.outbox)
-        {
-            NetworkReader r = new NetworkReader(msg.bytes);
-            r.ReadInt16();
-            if (r.ReadInt16() != 2 || (int)r.ReadPackedUInt32() != id) continue;
-            r.ReadNetworkId();
-            int[] args = Enumerable.Range(0, count).Select(_ => (int)r.ReadPackedUInt32()).ToArray();
-            seen.Add(string.Join(" ", args.Skip(first)));
-        }
-        return seen;
-    }
+    static List<string> Sent(MatchScene.Match m, string rpc, int first, int count) =>
+        MatchScene.Sent(m, rpc).Select(s => string.Join(" ", Enumerable.Range(0, count).Select(_ => (int)s.args.ReadPackedUInt32()).ToArray().Skip(first))).ToList();
 
     static HUDContractSelector OpenMenu()
     {
