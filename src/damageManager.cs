@@ -63,7 +63,13 @@ public static class damageManager
         {
             return;
         }
+        // The hp left is the killing hit; a part a hit already took to 0 had its effects then.
+        int left = sp.hp;
         sp.hp = 0;
+        if (left > 0)
+        {
+            damageEffects(sp, left);
+        }
         sp.disablePart?.Invoke();
         if (!sp.standalone)
         {

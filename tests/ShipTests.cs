@@ -433,6 +433,21 @@ public class ShipTests : EngineTest
         Assert.Empty(Engine.Exceptions);
     }
 
+    // J30, J31, J35: a part killed outright by a hit past its hp loses what a hit of the hp it had left
+    // takes: a balloon its lift, a damaged engine the pressure it still gave, a crate a parcel.
+    [Fact]
+    public void PartKilledOutrightLosesLiftPressureAndParcel()
+    {
+        shipManager sm = Host(Ship((Prefabs.Crate, 1, 1, 1, 0, -1)));
+        shipPart engine = Part(sm, Prefabs.EngineBlock);
+        Hit(engine, 200);
+        Hit(engine, 1000);
+        Hit(sm.sProps.parts[16], 500);
+        Hit(Part(sm, Prefabs.Crate), 1000);
+        Assert.Equal((0, 16, 1), (sm.pressureMax, sm.totalLift, GMData.GMDataScript.allParcels.Count(p => p)));
+        Assert.Empty(Engine.Exceptions);
+    }
+
     // J10: the icon studio shoots each build part it had at start into images/parts/<name>.png, the
     // camera framing the part.
     [Fact]
