@@ -143,11 +143,14 @@ public static class MatchScene
         return sent;
     }
 
-    // The host's captain picks the spawn region once the HUD offers the choice.
+    // The host's captain picks the spawn region once the HUD offers the choice: Select Spawn, then the region's Deploy.
     static bool HostPicksSpawn(Match m, int region)
     {
-        if (UI_HUDManager.HUDCanvas.selectSpawnButton.activeSelf && !m.host.onlyThisUser.requestedInitialSpawnLocation)
-            m.host.CallCmdRequestInitialSpawn(region);
+        if (UI_HUDManager.HUDCanvas.selectSpawnButton.activeSelf)
+        {
+            UI_HUDManager.HUDCanvas.selectSpawnButton.GetComponent<Button>().Click();
+            UI_HUDManager.HUDCanvas.contractContainer.GetComponentsInChildren<RedeploySelector>()[region].button.Click();
+        }
         return true;
     }
 
@@ -188,6 +191,14 @@ public static class MatchScene
         DMManager dm = menuObj.AddComponent<DMManager>();
         dm.allUIObjects = new GameObject("Lobby UI");
         dm.allUIObjects.transform.SetParent(menuObj.transform);
+        // Its buttons and the server's address field.
+        TMP_InputField address = new GameObject("Address", typeof(RectTransform), typeof(TMP_InputField)).GetComponent<TMP_InputField>();
+        address.transform.SetParent(dm.allUIObjects.transform, false);
+        address.onEndEdit.AddListener(dm.submitIP);
+        UIButton(dm.allUIObjects, "Host").onClick.AddPersistentListener(dm, "connect2IP", true);
+        UIButton(dm.allUIObjects, "Join").onClick.AddPersistentListener(dm, "connect2IP", false);
+        UIButton(dm.allUIObjects, "Launch").onClick.AddPersistentListener(dm, "launchDM");
+        UIButton(dm.allUIObjects, "Hangar").onClick.AddPersistentListener(dm, "toHangar");
         menuObj.SetActive(true);
 
         GameObject teams = new GameObject("Team Manager");
@@ -254,7 +265,10 @@ public static class MatchScene
         canvas.SetActive(false);
         UI_HUDManager hud = canvas.AddComponent<UI_HUDManager>();
         hud.statePanels = System.Enum.GetNames(typeof(UI_HUDManager.HudState)).Select(n => Panel(canvas, n)).ToArray();
-        hud.selectSpawnButton = Panel(canvas, "Select Spawn");
+        hud.statePanels[(int)UI_HUDManager.HudState.hud].SetActive(true);
+        Button selectSpawn = UIButton(canvas, "Select Spawn");
+        selectSpawn.gameObject.SetActive(false);
+        hud.selectSpawnButton = selectSpawn.gameObject;
         hud.reconnectOverlay = Panel(canvas, "Reconnect Overlay");
         hud.syncProgressText = Text(hud.reconnectOverlay, "Sync Progress");
         hud.popup = Panel(canvas, "Popup");
@@ -274,6 +288,11 @@ public static class MatchScene
         ch.bloom = Panel(cross, "Bloom").transform;
         Map(hud.statePanels[(int)UI_HUDManager.HudState.map]);
         hud.contractContainer = ContractMenu(hud.statePanels[(int)UI_HUDManager.HudState.contracts]);
+        // Select Spawn puts itself away and opens the region choice on the contracts screen (a state the editor
+        // cannot pass, so set by a listener).
+        selectSpawn.onClick.AddPersistentListener(selectSpawn.gameObject, "SetActive", false);
+        selectSpawn.onClick.AddPersistentListener(hud.contractContainer, "OpenForSpawnSelect");
+        selectSpawn.onClick.AddListener(() => hud.huds = UI_HUDManager.HudState.contracts);
         Crosshair(canvas);
         canvas.SetActive(true);
     }

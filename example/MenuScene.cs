@@ -179,7 +179,7 @@ public static class MenuScene
 	/// <summary>The screens and texts on show, and the chat's lines, as the player would see them.</summary>
 	public static string Shown()
 	{
-		var shown = new Component[] { Object.FindObjectOfType<menu>(), QuestManager.qm }.Where(r => r)
+		var shown = new Component[] { Object.FindObjectOfType<menu>(), QuestManager.qm, DMManager.mainMenu, UI_HUDManager.HUDCanvas }.Where(r => r)
 			.SelectMany(r => r.transform.Cast<Transform>()).Where(t => t.gameObject.activeInHierarchy)
 			.Select(t => t.name + Describe(t));
 		var chat = Object.FindObjectsOfType<ChatManager>().SelectMany(c => c.chatContainer.transform.Cast<Transform>().Where(t => c.chatRects.Contains(t)))
@@ -187,6 +187,9 @@ public static class MenuScene
 		string overlay = SteamHost.storePagesOpened.Count > 0 ? "\nSteam overlay: the store page of app " + SteamHost.storePagesOpened.Last() : "";
 		var net = UnityEngine.Networking.NetworkManager.singleton;
 		if (net && net.isNetworkActive) overlay += "\nnetwork: " + (UnityEngine.Networking.NetworkServer.active ? "host" : "client of " + net.networkAddress);
+		if (UI_HUDManager.HUDCanvas) overlay += "\nHUD: " + UI_HUDManager.HUDCanvas.huds;
+		shipManager ship = playercontrol.localPC ? playercontrol.localPC.homeShip : null;
+		if (ship) overlay += "\nship: " + ship.name + " in cell " + CellManager.cellManager.GetCellOfPosition(ship.transform.position) + ", " + ship.livingParts + " of " + ship.partCount + " parts alive";
 		return "scene " + SceneManager.GetActiveScene().name + ": " + string.Join("; ", shown) + "\nchat: " + string.Join(" | ", chat) + overlay;
 	}
 

@@ -1,6 +1,7 @@
 // The start: it does the engine's part. It points the data folders at a folder of its own, registers the scenes
 // the game loads, loads the hangar's main menu, runs its frames and prints what is shown.
-// Arguments: "demo" starts the demo build; any other is the name of a button on show to click, in turn.
+// Arguments: "demo" starts the demo build; one beginning with "/" is a chat line to type; any other is the name of
+// a button to click once it is on show (the player waits up to 10 s for it), in turn.
 using System;
 using System.IO;
 using System.Linq;
@@ -20,9 +21,25 @@ Engine.RunFrames(50);
 Console.WriteLine(MenuScene.Shown());
 foreach (string name in args.Where(a => a != "demo"))
 {
-	Button button = UnityEngine.Object.FindObjectsOfType<Button>().FirstOrDefault(b => b.name == name);
-	Console.WriteLine("> click " + name + (button ? "" : ": no such button on show"));
-	if (button) button.Click();
+	if (name.StartsWith("/"))
+	{
+		// A chat line: the player opens the chat with its key (in the hangar's menus, by a click into its field),
+		// types the line and presses Enter.
+		Console.WriteLine("> type " + name);
+		UniversalInput.currentInput.iam.FindAction("chat").Press();
+		Engine.RunFrames(1);
+		UniversalInput.currentInput.iam.FindAction("chat").Release();
+		ChatManager.chatManager.ipf.Select();
+		ChatManager.chatManager.ipf.Type(name);
+		ChatManager.chatManager.ipf.Submit();
+	}
+	else
+	{
+		Button button = null;
+		Engine.RunUntil(() => button = UnityEngine.Object.FindObjectsOfType<Button>().FirstOrDefault(b => b.name == name), 500);
+		Console.WriteLine("> click " + name + (button ? "" : ": no such button on show"));
+		if (button) button.Click();
+	}
 	Engine.RunFrames(50);
 	Console.WriteLine(MenuScene.Shown());
 }

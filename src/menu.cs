@@ -297,7 +297,7 @@ public class menu : MonoBehaviour
         {
             ChatManager.chatManager.AddMessage("Autosave ship updated!", null, Color.gray);
         }
-        Instantiate(bottle);
+        Instantiate(bottle).GetComponent<localPlayer>().shipFile = AirshipGenerator.GarageToRawSave();
         if (autoExpedition)
         {
             localPlayer.localBottle.instantSiege = true;

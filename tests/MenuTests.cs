@@ -118,8 +118,10 @@ public class MenuTests : EngineTest
 		Assert.Empty(Engine.Exceptions);
 	}
 
+	// J1, J2, J24: from the hangar through the lobby's menu and chat commands into the match, the saved ship spawned
+	// in the region picked.
 	[Fact]
-	public void GoingOnlineSavesTheShipAndLoadsTheLobby()
+	public void GoingOnlineTakesTheSavedShipThroughTheLobbyIntoTheRegionPicked()
 	{
 		Load();
 		garage.garageObj.saveName = "Skylark";
@@ -131,6 +133,17 @@ public class MenuTests : EngineTest
 		Assert.Equal(new[] { 0, 1, 2, 1 }, ship.objID);
 		Assert.True(File.Exists(garage.SaveFolder + "autosave.png") && localPlayer.localBottle && !localPlayer.localBottle.instantSiege);
 		Assert.Contains("Autosave ship updated!", MenuScene.Shown());
+		Assert.Contains("Lobby UI [Host] [Join] [Launch] [Hangar]", MenuScene.Shown());
+
+		Click("Host");
+		ChatTests.Say("/captain Player 0");
+		ChatTests.Say("/start");
+		Assert.True(Engine.RunUntil(() => UI_HUDManager.HUDCanvas && UI_HUDManager.HUDCanvas.selectSpawnButton.activeSelf, 1000));
+		Click("Select Spawn");
+		Assert.Contains("HUD: contracts", MenuScene.Shown());
+		UI_HUDManager.HUDCanvas.contractContainer.GetComponentsInChildren<RedeploySelector>()[1].button.Click();
+		Assert.True(Engine.RunUntil(() => playercontrol.localPC.homeShip && playercontrol.localPC.homeShip.IsDone(), 1000));
+		Assert.EndsWith("HUD: hud\nship: ShipBase(Clone) in cell (0, 3), 4 of 4 parts alive", MenuScene.Shown());
 		Assert.Empty(Engine.Exceptions);
 	}
 

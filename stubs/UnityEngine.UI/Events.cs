@@ -1,7 +1,7 @@
 // Stand-in for UnityEngine.Events and the EventSystem of UnityEngine.EventSystems (not Unity's code): events that
 // call the listeners added at run time, in order, and the one selected UI object. What the editor would wire into
 // an event the host adds with AddListener; run-time listeners are not copied by Instantiate. An event of a prefab the
-// host wires with AddPersistentListener (an object's method, with an optional object argument): Instantiate points
+// host wires with AddPersistentListener (an object's method, with an optional object or bool argument): Instantiate points
 // the copy's calls at the copy's own objects, and they run before the run-time listeners.
 using System;
 using System.Collections.Generic;
@@ -17,6 +17,7 @@ namespace UnityEngine.Events
 		public Object target;
 		public string methodName;
 		public Object argument;
+		public bool boolArgument, isBool;
 	}
 
 	public class UnityEvent
@@ -26,13 +27,15 @@ namespace UnityEngine.Events
 		public void AddListener(UnityAction call) => (calls ??= new List<UnityAction>()).Add(call);
 		public void AddPersistentListener(Object target, string methodName, Object argument = null) =>
 			(persistentCalls ??= new List<PersistentCall>()).Add(new PersistentCall { target = target, methodName = methodName, argument = argument });
+		public void AddPersistentListener(Object target, string methodName, bool argument) =>
+			(persistentCalls ??= new List<PersistentCall>()).Add(new PersistentCall { target = target, methodName = methodName, boolArgument = argument, isBool = true });
 		public void RemoveListener(UnityAction call) => calls?.Remove(call);
 		public void RemoveAllListeners() => calls?.Clear();
 		public void Invoke()
 		{
 			if (persistentCalls != null)
 				foreach (var p in persistentCalls.ToArray())
-					if (p.target) Engine.Call(p.target, p.methodName, p.argument ? new object[] { p.argument } : new object[0]);
+					if (p.target) Engine.Call(p.target, p.methodName, p.isBool ? new object[] { p.boolArgument } : p.argument ? new object[] { p.argument } : new object[0]);
 			if (calls != null) foreach (var call in calls.ToArray()) call();
 		}
 	}
