@@ -272,11 +272,14 @@ public static class Prefabs
         Engine.Set(rg, "trailPS", Child(rg.gameObject, "Beam", Vector3.zero).gameObject.AddComponent<ParticleSystem>());
         Engine.Set(rg, "chargingPS", Child(rg.gameObject, "Charge", Vector3.zero).gameObject.AddComponent<ParticleSystem>());
         rg.lExhaustEmitter = Child(rg.gameObject, "Exhaust", Vector3.zero).gameObject.AddComponent<ParticleSystem>();
-        // The beam's hits are matched to a stand-in shell for the quests; the animator starts idle.
+        // The beam's hits are matched to a stand-in shell for the quests; its fire state charges for a second, then
+        // fires the beam, deals its damage and recoils.
         rg.p = Child(rg.gameObject, "Beam Damage", Vector3.zero).gameObject.AddComponent<projectile>();
         rg.p.c = rg;
         rg.p.gameObject.SetActive(false);
-        rg.GetComponent<Animator>().runtimeAnimatorController.stateTags["Idle"] = "idle";
+        AnimatorState charge = rg.GetComponent<Animator>().runtimeAnimatorController.states[1];
+        charge.length = 1.5f;
+        charge.events.AddRange(new[] { (0f, "StartChargeEffects"), (1f, "EndChargeEffects"), (1f, "StartRecoil"), (1.05f, "TryToDealDamage"), (1.4f, "FinishRecoil") });
 
         fixedCannon ml = Weapon<fixedCannon>(MissileLauncher, "Missile Launcher");
         ml.pArray = new projectile[] { Shell<Missile>(ml, 0, 0f, 8f, 80), Shell<Missile>(ml, 1, 0f, 8f, 80) };
@@ -327,17 +330,32 @@ public static class Prefabs
         return fc;
     }
 
-    // The animator whose reload states (SMReload, SMDrainMag) the engine runs after each shot.
+    // The weapon's animator and its controller: from Idle the Fire trigger plays the fire state (SMDrainMag takes the
+    // shot from the magazine), then the reload (SMReload, at the ReloadSpeed the weapon sets) back to Idle; the
+    // EarlyReload trigger plays the long reload, which empties the magazine first.
     static void Reloads(fixedCannon fc)
     {
         Engine.Set(fc, "a", fc.gameObject.AddComponent<Animator>());
-        var reload = new RuntimeAnimatorController();
-        reload.behaviours.Add(ScriptableObject.CreateInstance<SMReload>());
-        reload.behaviours.Add(ScriptableObject.CreateInstance<SMDrainMag>());
-        fc.GetComponent<Animator>().runtimeAnimatorController = reload;
+        AnimatorState idle = new AnimatorState { name = "Idle", tag = "idle" }, fire = new AnimatorState { name = "Fire", length = 0.2f };
+        AnimatorState load = new AnimatorState { name = "Reload", tag = "reloading", length = 2f, speedParameter = "ReloadSpeed" };
+        AnimatorState early = new AnimatorState { name = "Long Reload", tag = "longReloading", length = 2f, speedParameter = "ReloadSpeed" };
+        SMDrainMag drainAll = ScriptableObject.CreateInstance<SMDrainMag>();
+        drainAll.drainAll = true;
+        fire.behaviours.Add(ScriptableObject.CreateInstance<SMDrainMag>());
+        load.behaviours.Add(ScriptableObject.CreateInstance<SMReload>());
+        early.behaviours.AddRange(new StateMachineBehaviour[] { drainAll, ScriptableObject.CreateInstance<SMReload>() });
+        idle.transitions.Add(new AnimatorStateTransition { destination = "Fire", trigger = "Fire" });
+        idle.transitions.Add(new AnimatorStateTransition { destination = "Long Reload", trigger = "EarlyReload" });
+        fire.transitions.Add(new AnimatorStateTransition { destination = "Reload", exitTime = 1f });
+        load.transitions.Add(new AnimatorStateTransition { destination = "Idle", exitTime = 1f });
+        early.transitions.Add(new AnimatorStateTransition { destination = "Idle", exitTime = 1f });
+        var controller = new RuntimeAnimatorController();
+        controller.states.AddRange(new[] { idle, fire, load, early });
+        fc.GetComponent<Animator>().runtimeAnimatorController = controller;
     }
 
-    // A pooled shell of the weapon (slot index), with its hit effect and sound; full damage over its flight.
+    // A pooled shell of the weapon (slot index), with its hit effect (a puff of a second, not looping) and sound; full
+    // damage over its flight.
     // Shells that can be hit or cut (missiles, harpoons) are standalone parts of the ship, slaves of the weapon.
     static T Shell<T>(fixedCannon fc, ushort index, float speed, float lifeTime, int damage) where T : projectile
     {
@@ -357,7 +375,10 @@ public static class Prefabs
         Engine.Set(p, "doPartsDestroyed", true);
         Engine.Set(p, "partsDestroyedChallenge", QuestManager.Challenge.dutchmanDestroyer);
         p.hitPuff = Child(go, "Hit Puff", Vector3.zero).gameObject.AddComponent<ProjectileExplosion>();
-        Engine.Set(p.hitPuff, "ps", p.hitPuff.gameObject.AddComponent<ParticleSystem>());
+        ParticleSystem.MainModule puff = p.hitPuff.gameObject.AddComponent<ParticleSystem>().main;
+        puff.duration = 1f;
+        puff.loop = false;
+        Engine.Set(p.hitPuff, "ps", p.hitPuff.GetComponent<ParticleSystem>());
         AudioSource sound = Child(go, "Hit Sound", Vector3.zero).gameObject.AddComponent<AudioSource>();
         sound.clip = AudioClip.Create("Hit", 44100, 1, 44100, false);
         Engine.Set(p, "audSrc", sound);

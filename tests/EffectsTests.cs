@@ -162,9 +162,8 @@ public class EffectsTests : EngineTest
     [Fact]
     public void ExplosionFollowsTheStruckShipUntilItsParticlesEnd()
     {
-        var puff = Make<ProjectileExplosion>();
-        var ps = puff.gameObject.AddComponent<ParticleSystem>();
-        Engine.Set(puff, "ps", ps);
+        var puff = Object.Instantiate(Prefabs.Parts()[Prefabs.Cannon].GetComponent<cubeProps>().battlePF.GetComponent<fixedCannon>().pArray[0].hitPuff);
+        var ps = puff.GetComponent<ParticleSystem>();
         puff.gameObject.SetActive(false);
         var ship = new GameObject("ship").transform;
         ship.position = new Vector3(100, 50, 0);
@@ -177,9 +176,9 @@ public class EffectsTests : EngineTest
         Engine.RunFrames(1);
         Assert.True(Vector3.Distance(new Vector3(113, 51, -2), puff.transform.position) < 0.01f);
 
-        ps.Stop();
-        Engine.RunFrames(1);
-        Assert.False(puff.gameObject.activeSelf);
+        Engine.RunUntil(() => !puff.gameObject.activeSelf, 100);
+        Assert.False(ps.isPlaying);
+        Assert.Equal(1f, Time.time, 3);
         puff.Detonate(new Vector3(5, 6, 7), Quaternion.identity, null);
         Engine.RunFrames(1);
         Assert.Equal(new Vector3(5, 6, 7), puff.transform.position);

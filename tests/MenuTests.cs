@@ -134,6 +134,23 @@ public class MenuTests : EngineTest
 		Assert.Empty(Engine.Exceptions);
 	}
 
+	// J1, J2: hangar, lobby, hangar, lobby, hangar: each hangar's duplicate chat goes in its Awake and is never started,
+	// so no scene change reaches a destroyed chat.
+	[Fact]
+	public void HangarAndLobbyComeAndGoTwiceWithoutAnError()
+	{
+		Load();
+		for (int i = 0; i < 2; i++)
+		{
+			Click("Play online");
+			DMManager.mainMenu.toHangar(); // what the lobby's Hangar button calls
+			Engine.RunFrames(2);
+		}
+		Assert.Equal("build", SceneManager.GetActiveScene().name);
+		Assert.Single(Object.FindObjectsOfType<ChatManager>());
+		Assert.Empty(Engine.Exceptions);
+	}
+
 	[Fact]
 	public void TheDemoKeepsOneManagerShowsItsIntroAndSendsOnlinePlayToTheStore()
 	{

@@ -41,15 +41,12 @@ public class WeaponTests : EngineTest
         return typeof(commands).GetFields(BindingFlags.NonPublic | BindingFlags.Static).FirstOrDefault(f => f.Name.StartsWith("kRpc") && (int)f.GetValue(null) == id)?.Name.Substring(4);
     }).ToArray();
 
-    // The engine leaves the weapon's reload state (SMReload): it is loaded.
-    static void Reloaded(fixedCannon c) => c.GetComponent<Animator>().GetBehaviour<SMReload>().OnStateExit(c.GetComponent<Animator>(), default, 0);
-
     static int Progress(QuestManager.Challenge c) => ((int[])Engine.Get(QuestManager.qm, "challengeProgress"))[(int)c];
 
     // J41, J42 auto fire: the port group on, the host's port cannon fires aft; its shell drops as it flies, hits the
-    // enemy's propellor (60 a shell), detonates for both players with a hit effect that follows the struck ship, and
-    // the kill advances the quest. The cannon heats and waits for its reload; a shell through the second player
-    // hurts it.
+    // enemy's propellor (60 a shell), detonates for both players with a hit effect that follows the struck ship until
+    // its particles end. The cannon heats and reloads (its animator's reload state), fires again and the kill
+    // advances the quest; a shell through the second player hurts it.
     [Fact]
     public void CannonShellsDropHitTheEnemyAndDetonateForBothPlayers()
     {
@@ -79,13 +76,12 @@ public class WeaponTests : EngineTest
         Place(enemy, new Vector3(99f, 199f, 75f), 180f);
         Engine.RunFrames(1);
         Assert.Equal(offset, puff.transform.position - enemy.transform.position);
-        puff.GetComponent<ParticleSystem>().Stop();
-        Engine.RunFrames(1);
+        Engine.RunUntil(() => !puff.gameObject.activeSelf, 60);
         Assert.False(puff.gameObject.activeSelf);
 
         // Reloaded, the cannon fires its other shell, which kills the propellor.
+        Engine.RunUntil(() => port.cloaded, 150);
         Place(host, new Vector3(100f, 200f, 100f));
-        Reloaded(port);
         Engine.RunUntil(() => !prop.alive, 100);
         Assert.False(prop.alive);
         Assert.Equal(destroyed + 1, Progress(QuestManager.Challenge.dutchmanDestroyer));
@@ -93,9 +89,9 @@ public class WeaponTests : EngineTest
         // The second player stands in the line of fire.
         playerHP second = m.second.pc.hpModule;
         Place(enemy, new Vector3(99f, 199f, 1000f));
+        Engine.RunUntil(() => port.cloaded, 150);
         second.transform.position = new Vector3(98f, 200f, 80f);
         Place(host, new Vector3(100f, 200f, 100f));
-        Reloaded(port);
         Engine.RunFrames(60);
         Assert.Equal(40, second.hp);
         Assert.Empty(Engine.Exceptions);
@@ -171,26 +167,22 @@ public class WeaponTests : EngineTest
         Assert.Empty(Engine.Exceptions);
     }
 
-    // J42 rail gun: with its group on, an idle gun charges (trigger Fire); the engine plays the charge and its events,
+    // J42 rail gun: with its group on, an idle gun charges (trigger Fire); its animator plays the charge and its events,
     // and the beam damages the enemy's parts along its line up to the first blocker plus the penetration, never the
-    // own ship's. Only the group's owner deals beam damage; the second player's gun charges on its command.
+    // own ship's. Only the group's owner deals beam damage; the second player's gun charges and fires on its command.
     [Fact]
     public void RailGunChargesAndItsBeamDamagesThePartsInLine()
     {
         Match(Prefabs.Warship(Prefabs.RailGun));
         Place(enemy, new Vector3(100f, 200f, 140f));
         railGun gun = host.GetComponentInChildren<railGun>();
-        Animator a = gun.GetComponent<Animator>();
-        a.Play("Idle");
         int sent = m.secondConnection.outbox.Count;
 
         host.playerInputFireStarboard = true;
         Engine.RunFrames(2);
         Assert.False(gun.cloaded);
-        Assert.True(a.GetBool("Fire"));
-        a.Play("Fire");
-        foreach (string e in new[] { "StartChargeEffects", "EndChargeEffects", "StartRecoil", "TryToDealDamage", "FinishRecoil" })
-            Engine.Call(gun, e);
+        Assert.True(((ParticleSystem)Engine.Get(gun, "chargingPS")).isPlaying);
+        Engine.RunUntil(() => { Place(host, new Vector3(100f, 200f, 100f)); return gun.cloaded; }, 100); // held still while it charges
         Assert.True(gun.cloaded);
         shipPart[] hit = enemy.sProps.parts.Where(p => p.hp < p.props.maxHp).ToArray();
         Assert.Contains(enemy.sProps.parts[5], hit);
@@ -202,11 +194,12 @@ public class WeaponTests : EngineTest
 
         railGun theirs = enemy.GetComponentInChildren<railGun>();
         Place(host, new Vector3(100f, 200f, 160f));
-        Engine.Call(theirs, "TryToDealDamage");
-        Assert.DoesNotContain(host.sProps.parts, p => p.hp < p.props.maxHp);
         MatchScene.Send(m, "CmdFireCannon", w => { w.Write(enemy.gameObject); w.WritePackedUInt32(theirs.sp.partNum); });
         Assert.False(theirs.cloaded);
         Assert.True(theirs.GetComponent<Animator>().GetBool("Fire"));
+        Engine.RunUntil(() => { Place(host, new Vector3(100f, 200f, 160f)); return theirs.cloaded; }, 100);
+        Assert.True(theirs.cloaded);
+        Assert.DoesNotContain(host.sProps.parts, p => p.hp < p.props.maxHp);
         Assert.Empty(Engine.Exceptions);
     }
 
@@ -243,12 +236,11 @@ public class WeaponTests : EngineTest
         Assert.Contains(enemy.sProps.parts, p => p.hp == p.props.maxHp - 80);
         Assert.Subset(Rpcs(sent).ToHashSet(), new[] { "RpcFireCannon", "RpcDamageManyParts", "RpcDetonateCannonShot" }.ToHashSet());
 
+        Engine.RunUntil(() => launcher.cloaded, 150);
         Place(host, new Vector3(100f, 200f, 100f));
         Place(enemy, new Vector3(100f, 200f, -900f));
-        Reloaded(launcher);
         host.playerInputFireStarboard = true;
         Engine.RunUntil(() => launcher.activeShots > 0, 10);
-        Engine.RunFrames(60);
         Assert.True(Vector3.Angle(Vector3.forward, launcher.pArray.Single(p => p.gameObject.activeSelf).transform.forward) < 1f);
         Assert.Empty(Engine.Exceptions);
     }
@@ -285,8 +277,8 @@ public class WeaponTests : EngineTest
         Assert.Null(poon.transform.parent);
         Assert.Contains("RpcDestroyPoon2", Rpcs(sent));
 
+        Engine.RunUntil(() => gun.cloaded, 150);
         Place(host, new Vector3(0f, 10f, -40f));
-        Reloaded(gun);
         Engine.RunUntil(() => poon.pooned, 60);
 
         Assert.Equal(2, poon.lastTargetType);
@@ -298,9 +290,9 @@ public class WeaponTests : EngineTest
         host.playerInputFireStarboard = true;
         Engine.RunFrames(3);
         playerHP second = m.second.pc.hpModule;
+        Engine.RunUntil(() => gun.cloaded, 150);
         second.transform.position = new Vector3(0f, 10f, -30f);
         Place(host, new Vector3(0f, 10f, -40f));
-        Reloaded(gun);
         Engine.RunUntil(() => second.hp < 100, 60);
         Engine.RunFrames(1);
         Assert.Equal(70, second.hp);

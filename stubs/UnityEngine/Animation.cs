@@ -1,6 +1,8 @@
-// Stand-in for UnityEngine's animation types (not Unity's code): nothing moves. Animators keep their parameters,
-// triggers and current state (set by Play); their StateMachineBehaviours are per-animator copies of those the host
-// put on the controller. AnimationCurve evaluates its keys for real (Hermite between keys, clamped at the ends).
+// Stand-in for UnityEngine's animation types (not Unity's code): nothing moves. Animators keep their parameters and
+// run their controller's states (layer 0) once a frame after Update: a state plays for its length (at the speed its
+// parameter gives), sends its events to the object's scripts and calls its StateMachineBehaviours (per-animator copies
+// of those the host put on the controller); a transition leaves it on its trigger (which it consumes) or at its exit
+// time. AnimationCurve evaluates its keys for real (Hermite between keys, clamped at the ends).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -21,9 +23,24 @@ namespace UnityEngine
 
 	public class RuntimeAnimatorController : Object
 	{
-		// Not Unity's members: what the controller asset would hold, filled by the host.
+		// Not Unity's members: what the controller asset would hold, filled by the host; the first state is the default.
+		public readonly List<AnimatorState> states = new List<AnimatorState>();
+	}
+
+	// Not Unity's runtime API (the editor's AnimatorState and AnimatorStateTransition): a state as the asset holds it.
+	public class AnimatorState
+	{
+		public string name, tag = "", speedParameter; // the float parameter its speed is multiplied by
+		public float length = 1f; // the clip's, in seconds
 		public readonly List<StateMachineBehaviour> behaviours = new List<StateMachineBehaviour>();
-		public readonly Dictionary<string, string> stateTags = new Dictionary<string, string>();
+		public readonly List<(float time, string function)> events = new List<(float, string)>(); // at a time of the clip
+		public readonly List<AnimatorStateTransition> transitions = new List<AnimatorStateTransition>();
+	}
+
+	public class AnimatorStateTransition
+	{
+		public string destination, trigger;
+		public float exitTime = -1f; // normalized; the default leaves on the trigger alone
 	}
 
 	public struct AnimatorStateInfo
@@ -37,9 +54,10 @@ namespace UnityEngine
 	public class Animator : Behaviour
 	{
 		readonly Dictionary<int, object> parameters = new Dictionary<int, object>();
-		[NonSerialized] List<StateMachineBehaviour> behaviours;
-		[NonSerialized] RuntimeAnimatorController behavioursFrom;
-		[NonSerialized] AnimatorStateInfo state;
+		[NonSerialized] Dictionary<StateMachineBehaviour, StateMachineBehaviour> copies;
+		[NonSerialized] RuntimeAnimatorController copiesOf;
+		[NonSerialized] AnimatorState current;
+		[NonSerialized] float time;
 		public RuntimeAnimatorController runtimeAnimatorController;
 		public bool keepAnimatorControllerStateOnDisable;
 
@@ -70,29 +88,49 @@ namespace UnityEngine
 		public void SetInteger(int id, int value) => parameters[id] = value;
 		public int GetInteger(string name) => Get<int>(StringToHash(name));
 		public int GetInteger(int id) => Get<int>(id);
-		// A trigger stays set (GetBool reads it) until ResetTrigger: no state machine consumes it here.
+		// A trigger stays set (GetBool reads it) until a transition takes it or ResetTrigger.
 		public void SetTrigger(string name) => parameters[StringToHash(name)] = true;
 		public void SetTrigger(int id) => parameters[id] = true;
 		public void ResetTrigger(string name) => parameters[StringToHash(name)] = false;
 		public void ResetTrigger(int id) => parameters[id] = false;
 
-		/// <summary>Makes the named state current; its tag comes from the controller's stateTags.</summary>
-		public void Play(string stateName, int layer = -1, float normalizedTime = 0f)
-		{
-			string tag = "";
-			runtimeAnimatorController?.stateTags.TryGetValue(stateName, out tag);
-			state = new AnimatorStateInfo { shortNameHash = StringToHash(stateName), tagHash = StringToHash(tag ?? ""), normalizedTime = normalizedTime };
-		}
-		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => state;
+		AnimatorStateInfo Info(AnimatorState s) => s == null ? default : new AnimatorStateInfo { shortNameHash = StringToHash(s.name), tagHash = StringToHash(s.tag), normalizedTime = time / s.length };
+		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => Info(current ?? runtimeAnimatorController?.states.FirstOrDefault());
 
-		List<StateMachineBehaviour> Behaviours()
+		/// <summary>The frame's step: enters the default state, takes a transition that holds, then plays the state on.</summary>
+		internal void Advance(float deltaTime)
 		{
-			if (behavioursFrom != runtimeAnimatorController || behaviours == null)
+			var states = runtimeAnimatorController?.states;
+			if (states == null || states.Count == 0) return;
+			if (current == null) Enter(states[0]);
+			var next = current.transitions.FirstOrDefault(t => (t.trigger == null || GetBool(t.trigger)) && time / current.length >= t.exitTime);
+			if (next != null)
 			{
-				behavioursFrom = runtimeAnimatorController;
-				behaviours = runtimeAnimatorController == null ? new List<StateMachineBehaviour>() : runtimeAnimatorController.behaviours.Select(b => (StateMachineBehaviour)Instantiate(b)).ToList();
+				if (next.trigger != null) ResetTrigger(next.trigger);
+				foreach (var b in Behaviours(current)) b.OnStateExit(this, Info(current), 0);
+				Enter(states.First(s => s.name == next.destination));
 			}
-			return behaviours;
+			float from = time;
+			time += deltaTime * (current.speedParameter == null ? 1f : GetFloat(current.speedParameter));
+			foreach (var e in current.events.Where(e => e.time >= from && e.time < time).ToArray()) gameObject.SendMessage(e.function);
+			foreach (var b in Behaviours(current)) b.OnStateUpdate(this, Info(current), 0);
+		}
+		void Enter(AnimatorState s)
+		{
+			current = s;
+			time = 0f;
+			foreach (var b in Behaviours(s)) b.OnStateEnter(this, Info(s), 0);
+		}
+
+		StateMachineBehaviour[] Behaviours(AnimatorState s = null)
+		{
+			if (copiesOf != runtimeAnimatorController || copies == null)
+			{
+				copiesOf = runtimeAnimatorController;
+				copies = new Dictionary<StateMachineBehaviour, StateMachineBehaviour>();
+			}
+			var own = s != null ? s.behaviours : runtimeAnimatorController?.states.SelectMany(x => x.behaviours) ?? Enumerable.Empty<StateMachineBehaviour>();
+			return own.Select(b => copies.TryGetValue(b, out var c) ? c : copies[b] = (StateMachineBehaviour)Instantiate(b)).ToArray();
 		}
 		public T GetBehaviour<T>() where T : StateMachineBehaviour => Behaviours().OfType<T>().FirstOrDefault();
 		public T[] GetBehaviours<T>() where T : StateMachineBehaviour => Behaviours().OfType<T>().ToArray();

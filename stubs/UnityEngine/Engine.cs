@@ -1,6 +1,7 @@
 // Not part of Unity's API: the host side of the engine stand-in. It keeps the scene's objects, sends the
 // messages in Unity's order (Awake, OnEnable, Start, FixedUpdate, Update, LateUpdate, OnGUI, OnDisable, OnDestroy),
-// runs coroutines and invokes, destroys at the end of the frame, copies objects for Instantiate and loads scenes.
+// runs coroutines, invokes and the animators (after Update), destroys at the end of the frame, copies objects for
+// Instantiate and loads scenes.
 // A host (the example or a test) builds the objects a scene would hold, then runs frames.
 using System;
 using System.Collections;
@@ -99,6 +100,9 @@ namespace UnityEngine
 			Broadcast("Update");
 			Resume(0);
 			RunInvokes();
+			foreach (var a in objects.ToArray().Where(g => g.Live).SelectMany(g => g.components.OfType<Animator>()).ToArray())
+				if (a.enabled && !a.destroyed && a.gameObject.Live)
+					try { a.Advance(Time.deltaTime); } catch (Exception ex) { LogException(ex); }
 			Broadcast("LateUpdate");
 			Broadcast("OnGUI");
 			Resume(2);
@@ -115,7 +119,13 @@ namespace UnityEngine
 		static void RunStarts()
 		{
 			foreach (var b in Behaviours().ToArray())
-				if (!b.started && b.enabled && b.awoken && !b.destroyed && b.gameObject.Live) { b.started = true; Send(b, "Start", null); }
+				if (!b.started && b.enabled && b.awoken && !b.destroyed && b.gameObject.Live && !Doomed(b)) { b.started = true; Send(b, "Start", null); }
+		}
+		// Its object (or a parent) or itself is to be destroyed at the end of the frame: Unity sends it no Start.
+		static bool Doomed(Component c)
+		{
+			for (Transform t = c.transform; t != null; t = t.parentRef) if (t.gameObject.destroyPending) return true;
+			return c.destroyPending;
 		}
 		static void Broadcast(string message)
 		{

@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.ParticleSystem and UnityEngine.ParticleSystemJobs (not Unity's code): nothing is drawn
-// or simulated over time. A system keeps its module settings, its play state and the particles emitted into it
-// as records; a particle job's Schedule runs Execute at once over those records and writes the results back.
+// or simulated over time. A system keeps its module settings, its play state (from Play for its duration, or until
+// Stop when it loops) and the particles emitted into it as records; a particle job's Schedule runs Execute at once
+// over those records and writes the results back.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -18,7 +19,8 @@ namespace UnityEngine
 		internal ParticleSystemSimulationSpace simulationSpace;
 		internal Transform customSimulationSpace;
 		internal float startRotationX, startRotationY, startRotationZ;
-		internal float startLifetime = 5f;
+		internal float startLifetime = 5f, duration = 5f;
+		internal bool loop = true;
 		internal int maxParticles = 1000;
 		internal bool emissionEnabled = true, rotationOverLifetimeEnabled;
 		internal float rateOverTimeMultiplier = 10f;
@@ -26,6 +28,7 @@ namespace UnityEngine
 		internal float shapeRadius = 1f;
 		public uint randomSeed;
 		[NonSerialized] bool playing;
+		[NonSerialized] float startedAt;
 		[NonSerialized] internal List<Particle> particles = new List<Particle>();
 
 		public MainModule main => new MainModule(this);
@@ -33,11 +36,18 @@ namespace UnityEngine
 		public ShapeModule shape => new ShapeModule(this);
 		public RotationOverLifetimeModule rotationOverLifetime => new RotationOverLifetimeModule(this);
 
-		public bool isPlaying => playing;
+		public bool isPlaying => playing && (loop || Time.time - startedAt < duration);
 		public int particleCount => particles.Count;
 		IEnumerable<ParticleSystem> Systems(bool withChildren) => withChildren ? GetComponentsInChildren<ParticleSystem>(true) : new[] { this };
 
-		public void Play(bool withChildren = true) { foreach (var ps in Systems(withChildren)) ps.playing = true; }
+		public void Play(bool withChildren = true)
+		{
+			foreach (var ps in Systems(withChildren))
+			{
+				if (!ps.isPlaying) ps.startedAt = Time.time;
+				ps.playing = true;
+			}
+		}
 		public void Stop(bool withChildren = true, ParticleSystemStopBehavior stopBehavior = ParticleSystemStopBehavior.StopEmitting)
 		{
 			foreach (var ps in Systems(withChildren))
@@ -47,7 +57,7 @@ namespace UnityEngine
 			}
 		}
 		/// <summary>Alive while playing or while any emitted particle is kept.</summary>
-		public bool IsAlive(bool withChildren = true) => Systems(withChildren).Any(ps => ps.playing || ps.particles.Count > 0);
+		public bool IsAlive(bool withChildren = true) => Systems(withChildren).Any(ps => ps.isPlaying || ps.particles.Count > 0);
 
 		/// <summary>New particles start at the shape's position (in world space when simulated there), at rest, with the start lifetime and rotation.</summary>
 		public void Emit(int count) => Emit(new EmitParams(), count);
@@ -91,6 +101,8 @@ namespace UnityEngine
 			public float startRotationY { get => ps.startRotationY; set => ps.startRotationY = value; }
 			public float startRotationZ { get => ps.startRotationZ; set => ps.startRotationZ = value; }
 			public int maxParticles { get => ps.maxParticles; set => ps.maxParticles = value; }
+			public float duration { get => ps.duration; set => ps.duration = value; }
+			public bool loop { get => ps.loop; set => ps.loop = value; }
 		}
 		public struct EmissionModule
 		{
