@@ -63,10 +63,25 @@ public static class MatchScene
         m.hostLobby = lobbyPlayerManager.localLobbyPM;
         m.secondLobby = DMTeamManager.DMTM.lobbyPlayerManagers.First(l => l != m.hostLobby);
         // What the second player's client sends: its profile and ship.
-        m.secondLobby.alias = "Second";
-        m.secondLobby.steamID = 2;
+        SendProfile(m, m.secondLobby, "Second", 2);
         m.secondLobby.playerShip = ship;
         return m;
+    }
+
+    // A client's profile (lobbyPlayerManager.SendProfile) for its lobby player, on the connection of m: its alias,
+    // Steam id, no clan, squad mode, difficulty 2 and the cosmetics it wears.
+    public static void SendProfile(Match m, lobbyPlayerManager to, string alias, ulong steamID, params int[] cosmetics)
+    {
+        Send(m, "CmdSetProfile", w =>
+        {
+            w.Write(alias);
+            w.WritePackedUInt64(steamID);
+            w.WritePackedUInt64(0);
+            w.WritePackedUInt32(0);
+            w.WritePackedUInt32(2);
+            w.WritePackedUInt32((uint)cosmetics.Length);
+            foreach (int c in cosmetics) w.WritePackedUInt32((uint)c);
+        }, to);
     }
 
     // The host launches the match from the lobby; frames run until both players are loaded in.
@@ -181,6 +196,7 @@ public static class MatchScene
         lm.gamePlayerPrefab = Prefabs.Player();
         lm.playScene = BattleName;
         lm.spawnPrefabs.Add(Prefabs.ArmedCharge());
+        net.AddComponent<MyHostMigrationManager>();
         net.SetActive(true);
 
         GameObject menuObj = new GameObject("Lobby Menu");
@@ -195,6 +211,10 @@ public static class MatchScene
         DMTeamManager tm = teams.AddComponent<DMTeamManager>();
         tm.maps = new MapCollection { mapNames = new[] { Prefabs.Map } };
         tm.crewsPerTeam = 2;
+        // The roster of the lobby's players, one block each, on the lobby's menu.
+        tm.playerBlock = Prefabs.PlayerBlock();
+        tm.playerList = new GameObject("Roster", typeof(RectTransform)).transform;
+        tm.playerList.SetParent(dm.allUIObjects.transform, false);
         teams.SetActive(true);
 
         ServerBrowser sb = new GameObject("Server Browser").AddComponent<ServerBrowser>();

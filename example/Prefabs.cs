@@ -635,6 +635,16 @@ public static class Prefabs
         return lp.GetComponent<NetworkLobbyPlayer>();
     }
 
+    // A lobby player's block in the lobby's roster: its name tag; a click asks to join the player's crew.
+    public static PlayerBlock PlayerBlock()
+    {
+        PlayerBlock b = Engine.Prefab("Player Block", typeof(RectTransform), typeof(Button), typeof(PlayerBlock)).GetComponent<PlayerBlock>();
+        b.rt = (RectTransform)b.transform;
+        b.nameTag = Child(b.gameObject, "Name", Vector3.zero).gameObject.AddComponent<Text>();
+        b.GetComponent<Button>().onClick.AddPersistentListener(b, "JoinCrew");
+        return b;
+    }
+
     // The lobby player's avatar: a body in its team's colour, a right foot, a head and a back to hang
     // cosmetics on, and the cosmetics it can wear: 1 a hat in team colours, 2 a cape with its clasp, 3 a
     // peg leg (the foot goes), 4 red paint (a colour swap of the palette, QuestManager's colorSwapOptions).

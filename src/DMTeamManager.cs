@@ -79,6 +79,9 @@ public class DMTeamManager : MonoBehaviour
     public int playersConfirmed;
     public bool matchBegun;
     public ShipDisplay brManager = new ShipDisplay();
+    // The lobby's roster: the block each lobby player gets in it.
+    public PlayerBlock playerBlock;
+    public Transform playerList;
     public GameObject[] expeditionMenus = new GameObject[0];
     [NonSerialized] public List<lobbyPlayerManager> lobbyPlayerManagers = new List<lobbyPlayerManager>();
     [NonSerialized] public List<GameObject> readyGamePlayerList = new List<GameObject>();
@@ -225,6 +228,7 @@ public class DMTeamManager : MonoBehaviour
         lpm.playerTeamNum = team;
         lpm.playerCaptainNum = crew;
         lpm.captain = captain;
+        lpm.ShowSlot();
         if (team < 0) return;
         if (captain) teamData.SetCaptain(team, crew, lpm);
         teamData.SetCrewPrivate(team, crew, isPrivate);

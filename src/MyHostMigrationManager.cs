@@ -9,6 +9,8 @@ public class MyHostMigrationManager : NetworkMigrationManager {
     /// </summary>
     protected override void OnClientDisconnectedFromHost(NetworkConnection conn, out SceneChangeOption sceneChange) {
         sceneChange = SceneChangeOption.StayInOnlineScene;
+        // A client that was kicked or turned rehosting off ("/nohost") leaves instead.
+        if (NetworkManager.singleton.GetComponent<lobbyOverrides>().dontRehost) { sceneChange = SceneChangeOption.SwitchToOfflineScene; return; }
 
         Debug.Log(BecomeNewHost(7777));
 

@@ -38,6 +38,12 @@ public class lobbyPlayerManager : NetworkBehaviour
         DontDestroyOnLoad(gameObject);
         if (DMTeamManager.DMTM && !DMTeamManager.DMTM.lobbyPlayerManagers.Contains(this))
             DMTeamManager.DMTM.lobbyPlayerManagers.Add(this);
+        if (DMTeamManager.DMTM && DMTeamManager.DMTM.playerList)
+        {
+            block = Instantiate(DMTeamManager.DMTM.playerBlock, DMTeamManager.DMTM.playerList);
+            block.lb = this;
+        }
+        ShowSlot();
         if (!isLocalPlayer) return;
         localLobbyPM = this;
         localLobbyPlayer = gameObject;
@@ -45,6 +51,7 @@ public class lobbyPlayerManager : NetworkBehaviour
         if (SteamManager.Initialized) steamID = SteamUser.GetSteamID().m_SteamID;
         if (QuestManager.qm) cosmeticLoadout = QuestManager.qm.DefaultLoadout();
         if (localPlayer.localBottle) playerShip = localPlayer.localBottle.shipFile;
+        ShowSlot();
         SendProfile();
     }
 
@@ -55,6 +62,7 @@ public class lobbyPlayerManager : NetworkBehaviour
 
     void OnDestroy()
     {
+        ClearScp();
         if (DMTeamManager.DMTM) DMTeamManager.DMTM.lobbyPlayerManagers.Remove(this);
         if (localLobbyPM != this) return;
         localLobbyPM = null;
@@ -72,6 +80,16 @@ public class lobbyPlayerManager : NetworkBehaviour
         if (block) Destroy(block.gameObject);
     }
 
+    // The lobby's block shows the player's name and slot, the avatar the team's colours.
+    public void ShowSlot()
+    {
+        GetComponentInChildren<PlayerDummy>().ChangeTeam(playerTeamNum);
+        if (!block) return;
+        block.nameTag.text = alias;
+        block.team = playerTeamNum;
+        block.captain = playerCaptainNum;
+    }
+
     public void SendProfile()
     {
         CallCmdSetProfile(alias, steamID, clanID, expeditionGameMode, playerSelectedDifficulty, cosmeticLoadout.Select(c => (int)c).ToArray());
@@ -86,6 +104,10 @@ public class lobbyPlayerManager : NetworkBehaviour
         expeditionGameMode = mode;
         playerSelectedDifficulty = difficulty;
         cosmeticLoadout = QuestManager.IntToCosmeticLoadout(cosmetics);
+        PlayerDummy avatar = GetComponentInChildren<PlayerDummy>();
+        avatar.ResetCosmeticState();
+        avatar.ConfigureCosmetics(cosmeticLoadout, playerTeamNum);
+        ShowSlot();
         DMTeamManager.DMTM.ServerCheckPlayer(this);
     }
 

@@ -294,29 +294,25 @@ public class ContractTests : EngineTest
         Assert.Empty(Engine.Exceptions);
     }
 
-    // J57: the lobby avatar puts on the loadout's cosmetics (a linked one with it, a colour swap recolours the
-    // palette, one that hides the foot), in the team's colours; the team can change after; with cosmetics
-    // hidden in the settings it wears the default loadout.
+    // J57: the lobby avatar puts on the cosmetics of the player's profile (a linked one with it, a colour swap
+    // recolours the palette, one that hides the foot), in the colours of the team of the player's slot; with
+    // cosmetics hidden in the settings it wears the default loadout.
     [Fact]
     public void LobbyAvatarWearsTheLoadoutInTeamColours()
     {
         MatchScene.Register();
-        MatchScene.Quests();
-        UnityEngine.SceneManagement.SceneManager.LoadScene(MatchScene.LobbyName);
-        DMManager.mainMenu.connect2IP(true);
-        Engine.RunFrames(1);
-        PlayerDummy avatar = lobbyPlayerManager.localLobbyPM.GetComponentInChildren<PlayerDummy>();
+        MatchScene.Match m = MatchScene.JoinLobby();
+        PlayerDummy avatar = m.secondLobby.GetComponentInChildren<PlayerDummy>();
         string Worn() => string.Join(", ", avatar.cosmeticParents.SelectMany(p => p.Cast<Transform>())
             .Select(t => t.name.Replace("(Clone)", "") + (t.GetComponent<TeamColoredRender>() ? " " + (t.GetComponent<Renderer>().sharedMaterial?.name ?? "plain") : "")));
-        var loadout = new HashSet<QuestManager.Cosmetic>(new[] { 1, 2, 3, 4, 9 }.Select(i => (QuestManager.Cosmetic)i));
 
-        avatar.ConfigureCosmetics(loadout, 0);
-        Assert.Equal("Hat Team 0, Clasp, Cape, Peg Leg", Worn());
+        MatchScene.SendProfile(m, m.secondLobby, "Second", 2, 1, 2, 3, 4, 9);
+        Assert.Equal("Hat Team -1, Clasp, Cape, Peg Leg", Worn());
         Assert.False(avatar.rightFoot.activeSelf);
         Assert.Equal(Color.red, avatar.GetGenMaterial(1).color);
         Assert.Equal(Color.red, ((Texture2D)avatar.GetGenMaterial(1).mainTexture).GetPixel(2, 3));
         Assert.Equal(Color.white, avatar.GetGenMaterial(0).color);
-        avatar.ChangeTeam(1);
+        m.hostLobby.CallCmdSendChatMessage("/captain Sec 1", m.hostLobby.gameObject);
         Assert.Equal("Hat Team 1, Clasp, Cape, Peg Leg", Worn());
         Assert.Equal("Team 1", avatar.teamColoredRends[0].GetComponent<Renderer>().sharedMaterial.name);
 
@@ -325,10 +321,9 @@ public class ContractTests : EngineTest
         avatar.ConfigureCosmetics(new HashSet<QuestManager.Cosmetic> { (QuestManager.Cosmetic)1 }, -3);
         Assert.Equal("Hat plain", Worn());
         Assert.True(avatar.rightFoot.activeSelf);
-        avatar.ResetCosmeticState();
-        Engine.RunFrames(1);
         PlayerPrefs.SetInt("hideCosmetics", 1);
-        avatar.ConfigureCosmetics(loadout, 0);
+        MatchScene.SendProfile(m, m.secondLobby, "Second", 2, 1, 2, 3, 4, 9);
+        Engine.RunFrames(1);
         Assert.Equal("", Worn());
         Assert.Empty(Engine.Exceptions);
     }

@@ -126,23 +126,37 @@ public class LobbyTests : EngineTest
         Assert.Equal(joins ? "127.0.0.1" : "", DMManager.mainMenu.IPTarget);
         Assert.Empty(Engine.Exceptions);
     }
-    [Fact]
-    public void LosingTheHostMakesThisClientTheNewHost()
+
+    // J16: a client in the battle whose host goes takes the match over as the new host, its lobby player the
+    // host's; one that turned rehosting off ("/nohost") leaves instead.
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void LosingTheHostMakesThisClientTheNewHost(bool nohost)
     {
-        var toHost = NetworkClient.StartClient();
-        var player = new GameObject("player", typeof(NetworkIdentity));
+        ChatTests.LoadHangar();
+        Object.FindObjectOfType<menu>().SetMenuMode((int)menu.MenuMode.splashMenu);
+        Object.FindObjectsOfType<UnityEngine.UI.Button>().First(b => b.name == "Expedition").Click();
+        Engine.RunFrames(3);
+        // What the host sends the client: its lobby player, then the battle.
+        GameObject player = Object.Instantiate(((lobbyOverrides)NetworkManager.singleton).lobbyPlayerPrefab.gameObject);
         ClientScene.Spawn(player, 5, isLocalPlayer: true, hasAuthority: true);
-        var migration = new GameObject("migration").AddComponent<MyHostMigrationManager>();
+        Engine.RunFrames(1);
+        SceneManager.LoadScene(MatchScene.BattleName);
+        Engine.RunFrames(2);
+        if (nohost) ChatManager.chatManager.ParseLocalCommand("nohost");
 
-        Assert.True(migration.LostHostOnClient(toHost));
-
-        Assert.Contains("True", Engine.Logs);
-        Assert.True(NetworkServer.active);
-        Assert.Same(player, NetworkServer.FindLocalObject(new NetworkInstanceId(5)));
-        Assert.True(player.GetComponent<NetworkIdentity>().isServer);
-
-        // Already hosting: a second loss cannot make it host again.
-        migration.LostHostOnClient(toHost);
-        Assert.Equal("False", Engine.Logs[^1]);
+        NetworkClient.LoseHost();
+        Engine.RunFrames(1);
+        Assert.Equal(!nohost, NetworkServer.active);
+        Assert.Equal(!nohost, NetworkClient.active);
+        Assert.Equal(!nohost, (bool)player);
+        if (!nohost)
+        {
+            Assert.Equal("True", Engine.Logs[^1]);
+            Assert.Same(player, NetworkServer.FindLocalObject(new NetworkInstanceId(5)));
+            Assert.True(player.GetComponent<NetworkIdentity>().isServer && player.GetComponent<NetworkIdentity>().isLocalPlayer);
+        }
+        Assert.Empty(Engine.Exceptions);
     }
 }

@@ -83,6 +83,35 @@ public class MatchTests : EngineTest
         Assert.Empty(Engine.Exceptions);
     }
 
+    // J18: a player who connects while the battle runs gets its lobby player and its game player, and
+    // once its client asked for the host's crew it is brought up to date onto the host's ship; asking
+    // for a crew the captain made private ("/private") sends it home, the host staying in.
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void APlayerJoinsTheRunningMatch(bool privateCrew)
+    {
+        MatchScene.Register();
+        MatchScene.Match m = MatchScene.Host();
+        if (privateCrew) ChatManager.chatManager.ParseLocalCommand("private");
+        MatchScene.Match third = new MatchScene.Match { secondConnection = NetworkServer.AddRemoteConnection() };
+        NetworkManager.singleton.OnServerAddPlayer(third.secondConnection, 0);
+        third.second = third.secondConnection.playerControllers[0].gameObject.GetComponent<commands>();
+        lobbyPlayerManager lpm = third.secondConnection.playerControllers[1].gameObject.GetComponent<lobbyPlayerManager>();
+        MatchScene.SendProfile(third, lpm, "Third", 3);
+        MatchScene.Send(third, "CmdSendCrewRequest", w => { w.WritePackedUInt32(0); w.WritePackedUInt32(0); }, lpm);
+        Engine.RunUntil(() => MatchScene.SecondClient(third) && (!third.second || third.second.completelyLoadedIn), 3000);
+
+        Assert.Equal(privateCrew, !third.second);
+        Assert.Equal(privateCrew ? 1 : 0, MatchScene.Sent(third, "RpcSelfKick").Count);
+        Assert.Equal(privateCrew ? new string[0] : new[] { "Building Ships", "Syncing Players", "Syncing  Map State", "Joining Crew" },
+            MatchScene.Sent(third, "RpcSetSyncProgress").Select(s => s.args.ReadString()).Where(t => t != "").Distinct());
+        if (!privateCrew) Assert.Same(m.HostShip, third.second.pc.originalHomeShip);
+        Assert.False(lpm.block);
+        Assert.True(NetworkServer.active && m.host.completelyLoadedIn);
+        Assert.Empty(Engine.Exceptions);
+    }
+
     // J18: a crew member whose captain is gone from the lobby is told so and sent home.
     [Fact]
     public void APlayerWithoutACaptainIsSentHome()

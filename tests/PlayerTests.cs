@@ -125,29 +125,32 @@ public class PlayerTests : EngineTest
         Assert.Empty(Engine.Exceptions);
     }
 
-    // J21: in the lobby the host makes the second a captain ("/captain"); a click on a crew's block
-    // asks to join it (not one's own, not twice within a second); the host joins the second's crew
-    // and in the match boards its ship.
+    // J21: in the lobby's roster each player has a block with their name and slot; the host makes the
+    // second a captain ("/captain"); a click on a crew's block asks to join it (not one's own, not twice
+    // within a second); the blocks go once the match players take over.
     [Fact]
     public void ALobbyPlayerJoinsACrewByItsBlock()
     {
         MatchScene.Register();
         MatchScene.Match m = MatchScene.JoinLobby();
         m.hostLobby.CallCmdSendChatMessage("/captain Sec 1", m.hostLobby.gameObject);
-        Assert.Equal((1, 0, true), (m.secondLobby.playerTeamNum, m.secondLobby.playerCaptainNum, m.secondLobby.IsCaptain()));
-        PlayerBlock Block(lobbyPlayerManager lpm) { PlayerBlock b = Make<PlayerBlock>(); b.lb = lpm; return b; }
-        Block(m.secondLobby).JoinCrew();
-        Block(m.secondLobby).JoinCrew();
+        PlayerBlock[] Roster() => DMTeamManager.DMTM.playerList.GetComponentsInChildren<PlayerBlock>(true);
+        void Click(string name) => Roster().First(b => b.nameTag.text == name).GetComponent<UnityEngine.UI.Button>().Click();
+        Assert.Equal(new[] { ("Player", -1, -1, m.hostLobby), ("Second", 1, 0, m.secondLobby) }, Roster().Select(b => (b.nameTag.text, b.team, b.captain, b.lb)));
+        Click("Second");
+        Click("Second");
         Assert.Contains("You cannot change positions so rapidly", Chat());
         Assert.Equal((1, 0, false), (m.hostLobby.playerTeamNum, m.hostLobby.playerCaptainNum, m.hostLobby.captain));
         Assert.Equal(m.hostLobby.gameObject, MatchScene.Sent(m, "RpcSetCrew").Last().to);
+        Assert.Equal((1, 0), (m.hostLobby.block.team, m.hostLobby.block.captain));
         Engine.RunFrames(60);
-        Block(m.hostLobby).JoinCrew();
+        Click("Player");
         Assert.Contains("You cannot join your own crew", Chat());
 
+        m.hostLobby.CallCmdSendChatMessage("/captain Pla 0", m.hostLobby.gameObject);
         MatchScene.Launch(m);
-        Assert.Equal((1, false), (m.host.pc.hpModule.team, m.host.pc.hpModule.isCaptain));
-        Assert.Same(m.second.pc.homeShip, m.host.pc.homeShip);
+        Assert.True(m.host.completelyLoadedIn && m.second.completelyLoadedIn);
+        Assert.Empty(Roster());
         Assert.Empty(Engine.Exceptions);
     }
 

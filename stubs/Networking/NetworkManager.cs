@@ -69,10 +69,7 @@ namespace UnityEngine.Networking
 				var conn = slot.connectionToClient;
 				var game = Instantiate(gamePlayerPrefab);
 				if (!OnLobbyServerSceneLoadedForPlayer(slot.gameObject, game)) { Destroy(game); continue; }
-				// The game player takes the connection's first player slot; the lobby player stays the connection's.
-				NetworkServer.AddPlayerForConnection(conn, game);
-				conn.playerControllers.Insert(0, conn.playerControllers[^1]);
-				conn.playerControllers.RemoveAt(conn.playerControllers.Count - 1);
+				NetworkServer.ReplacePlayerForConnection(conn, game, 0);
 			}
 		}
 		public virtual bool OnLobbyServerSceneLoadedForPlayer(GameObject lobbyPlayer, GameObject gamePlayer) => true;

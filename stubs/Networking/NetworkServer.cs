@@ -54,6 +54,15 @@ namespace UnityEngine.Networking
 			else if (!had) id.StartAuthority();
 			return true;
 		}
+		/// <summary>The player takes the connection's player slot playerControllerId; unlike UNet's, the one it replaces
+		/// (the lobby player) stays the connection's, after the others.</summary>
+		public static bool ReplacePlayerForConnection(NetworkConnection conn, GameObject player, short playerControllerId)
+		{
+			if (!AddPlayerForConnection(conn, player)) return false;
+			conn.playerControllers.Insert(playerControllerId, conn.playerControllers[^1]);
+			conn.playerControllers.RemoveAt(conn.playerControllers.Count - 1);
+			return true;
+		}
 		public static void Reset()
 		{
 			active = NetworkClient.active = false;
@@ -110,6 +119,14 @@ namespace UnityEngine.Networking
 		{
 			active = true;
 			return connection = new NetworkConnection(false) { isReady = true };
+		}
+		/// <summary>Host call (not Unity's API), on a client: its host goes away. As UNet's client does, it tells the
+		/// network manager's migration manager, and stops unless that one keeps it in the online scene.</summary>
+		public static void LoseHost()
+		{
+			if (connection == null) return;
+			var migration = NetworkManager.singleton ? NetworkManager.singleton.GetComponent<NetworkMigrationManager>() : null;
+			if (!migration || !migration.LostHostOnClient(connection)) Stop();
 		}
 		internal static void Stop()
 		{
