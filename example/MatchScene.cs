@@ -224,6 +224,8 @@ public static class MatchScene
         gm.escortArtifact = new GameObject("Escort Artifact").AddComponent<EscortArtifact>();
         gm.escortArtifact.gameObject.SetActive(false);
         gm.raceManager = new GameObject("Race Manager").AddComponent<RaceManager>();
+        // What the map's cells spawn: AI ships by the islands, the defences of its installation island and their attackers.
+        gm.spawnEnemyAIOnIslands = gm.spawnIslandDefenses = gm.spawnIslandAttackers = true;
         data.SetActive(true);
 
         GameObject server = new GameObject("Server Commands", typeof(NetworkIdentity), typeof(commands));
@@ -262,19 +264,10 @@ public static class MatchScene
         hud.popupText = Text(hud.popup, "Text");
         hud.popupSubText = Text(hud.popup, "Sub Text");
         hud.ordersMenu = Panel(canvas, "Orders");
-        // The crosshair: the note and tool tip, the dot, the hit markers and the bloom ring.
-        GameObject cross = new GameObject("Crosshair", typeof(RectTransform));
-        cross.transform.SetParent(canvas.transform, false);
-        CrosshairManager ch = cross.AddComponent<CrosshairManager>();
-        ch.actText = cross.AddComponent<UnityEngine.UI.Text>();
-        ch.toolTip = Panel(cross, "Tool Tip").AddComponent<UnityEngine.UI.Text>();
-        ch.dot = Panel(cross, "Dot");
-        ch.hitMarker = Panel(cross, "Hit Marker");
-        ch.playerHitMarker = Panel(cross, "Player Hit Marker");
-        ch.bloom = Panel(cross, "Bloom").transform;
         Map(hud.statePanels[(int)UI_HUDManager.HudState.map]);
         hud.contractContainer = ContractMenu(hud.statePanels[(int)UI_HUDManager.HudState.contracts]);
         Crosshair(canvas);
+        MenuScene.Notifications(canvas.transform);
         canvas.SetActive(true);
     }
 

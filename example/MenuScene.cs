@@ -41,6 +41,8 @@ public static class MenuScene
 		qm.resourceStockpile.resources = new int[5];
 		foreach (var back in new[] { qm.researchMenu, qm.challengeMenu, qm.cosmeticMenu, qm.stockpileMenu, qm.tutorialMenu, qm.questMenu.gameObject })
 			Button(back.transform, "Back", () => Object.FindObjectOfType<menu>().SetMenuMode((int)menu.MenuMode.splashMenu));
+		// The screen switch leaves the tutorials panel to its own Back.
+		qm.tutorialMenu.GetComponentInChildren<Button>(true).onClick.AddListener(() => qm.tutorialMenu.SetActive(false));
 
 		var bpf = Prefabs.BuildPrefabs();
 
@@ -130,6 +132,7 @@ public static class MenuScene
 		Engine.Set(m, "sandboxMaps", maps);
 
 		GameObject chatRoot = Chat();
+		Notifications(null);
 
 		foreach (var root in new[] { steam, demoRoot, qmRoot, hangar, canvas, chatRoot }) root.SetActive(true);
 	}
@@ -156,6 +159,20 @@ public static class MenuScene
 		var sounds = Node("Interface sounds", chatRoot.transform, false).AddComponent<UIAudiomanager>();
 		sounds.mouseover = sounds.takeParcel = sounds.gameObject.AddComponent<AudioSource>();
 		return chatRoot;
+	}
+
+	// The notification pop-ups (a text each) under the canvas given, or at the scene's root: five on show, five more waiting.
+	public static NotificationCenter Notifications(Transform canvas)
+	{
+		GameObject popup = Engine.Prefab("Notification", typeof(RectTransform), typeof(NotificationPopup));
+		popup.GetComponent<NotificationPopup>().text = Label(popup.transform, "");
+		GameObject go = Panel("Notifications", canvas, false);
+		var center = go.AddComponent<NotificationCenter>();
+		Engine.Set(center, "popupPrefab", popup);
+		Engine.Set(center, "popupParent", go.transform);
+		Engine.Set(center, "maxQueuedNotifications", 5);
+		go.SetActive(true);
+		return center;
 	}
 
 	// The player's input, which each scene holds: the UI's event system, a PlayerInput with the game's action

@@ -698,10 +698,10 @@ public static class Prefabs
         return db;
     }
 
-    // Parcels lie on their own layer (9), which the bailer keeps its chute clear of, and shift with the world.
+    // Parcels lie on their own layer (9), which the bailer keeps its chute clear of, fall and shift with the world.
     static GameObject Parcel(string name)
     {
-        GameObject parcel = Engine.Prefab("Parcel " + name, typeof(BoxCollider), typeof(CellTransform), typeof(CargoParcel));
+        GameObject parcel = Engine.Prefab("Parcel " + name, typeof(BoxCollider), typeof(Rigidbody), typeof(CellTransform), typeof(CargoParcel));
         parcel.layer = 9;
         parcel.GetComponent<BoxCollider>().size = Vector3.one * 0.5f;
         return parcel;
@@ -803,9 +803,10 @@ public static class Prefabs
             new CellData.SimpleSpawnPoint { position = Quaternion.Euler(0f, 90f * i, 0f) * new Vector3(0f, 80f, -300f), rotation = Quaternion.Euler(0f, 90f * i, 0f) }).ToArray() } };
         if (at == Islands[1])
         {
-            // The unowned island with an installation that its defenders guard, and a safe place to appear by it.
+            // The unowned island with an installation that its defenders guard from the next cell east (so the spawn
+            // region beside the island, on (0, 0), is not near them), and a safe place to appear by it.
             cd.hasInstallation = true;
-            cd.installationSpawnSets = new[] { SpawnSet(cd.gameObject, new Vector3(0f, 80f, 300f), new Vector3(0f, 80f, -300f)) };
+            cd.installationSpawnSets = new[] { SpawnSet(cd.gameObject, new Vector3(700f, 80f, 300f), new Vector3(700f, 80f, -300f)) };
             cd.resourceCaches = new[] { Child(cd.gameObject, "Cache", Vector3.zero).gameObject.AddComponent<ResourceCache>() };
             cd.genericSafeSpawnPoint = Child(cd.gameObject, "Safe Spawn", Vector3.zero);
             cd.genericSafeSpawnPoint.localPosition = new Vector3(-200f, 60f, 200f);
@@ -837,6 +838,18 @@ public static class Prefabs
             contractData = new Contracts.QuickContract { contractType = (int)o.Item1, difficulty = o.Item2 },
             hideOnSelect = o.Item1 == Kind.rescue
         }).ToArray();
+        // Its consoles side by side, one per menu it offers on the HUD.
+        string[] menus = { "OpenContracts", "OpenFactory", "OpenBunker", "OpenListeningPost", "OpenResupply", "OpenRedeploy" };
+        for (int i = 0; i < menus.Length; i++)
+        {
+            string name = menus[i].Substring(4);
+            Transform console = Child(cp.gameObject, name + " Console", Vector3.zero);
+            console.localPosition = new Vector3(2f * i, 0f, 0f);
+            console.gameObject.AddComponent<BoxCollider>();
+            Activatable use = console.gameObject.AddComponent<Activatable>();
+            use.activateText = "E: " + name;
+            use.onActivate.AddPersistentListener(cp, menus[i]);
+        }
 
         ContractBoard board = Site<ContractBoard>(cd, "Contract Board", new Vector3(100f, 150f, 130f));
         board.cell = cd.location;

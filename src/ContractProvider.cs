@@ -57,6 +57,28 @@ public class ContractProvider : MonoBehaviour
             availableContracts[i].contractData = contracts[i];
     }
 
+    // What the site's consoles call (their onActivate): the HUD's contracts screen opens with one of
+    // this outpost's menus. The faction menus of a server-managed provider fetch the server's list,
+    // whose rows UpdateContracts rebuilds by their rule.
+    public void OpenContracts() { Menu().OpenForProvider(this); }
+    public void OpenFactory() { Menu().OpenFactionFactoryMenu(this); FetchContracts(); }
+    public void OpenBunker() { Menu().OpenFactionBunkerMenu(this); FetchContracts(); }
+    public void OpenListeningPost() { Menu().OpenListeningPostMenu(this); }
+    public void OpenResupply() { Menu().OpenForResupply(this); }
+    public void OpenRedeploy() { Menu().OpenForRedeploy(this); }
+
+    HUDContractSelector Menu()
+    {
+        UI_HUDManager.HUDCanvas.huds = UI_HUDManager.HudState.contracts;
+        return UI_HUDManager.HUDCanvas.contractContainer;
+    }
+
+    void FetchContracts()
+    {
+        if (serverManagedContracts)
+            playercontrol.localPC.cmds.RequestProviderContracts(this);
+    }
+
     /// <summary>Server: false when the contract is no longer on offer.</summary>
     public bool RemoveContract(Contracts.QuickContract taken)
     {

@@ -76,16 +76,31 @@ public class UI_HUDManager : MonoBehaviour
             hudChanged = true;
             for (int i = 0; i < statePanels.Length; i++)
                 statePanels[i].SetActive(i == (int)value);
+            LockCursor();
         }
     }
 
     void Awake()
     {
         HUDCanvas = this;
+        LockCursor();
+    }
+
+    // In play (hud, none) the cursor is locked and hidden for looking and firing; the screens free it.
+    void LockCursor()
+    {
+        bool play = state == HudState.hud || state == HudState.none;
+        Cursor.visible = !play;
+        Cursor.lockState = play ? CursorLockMode.Locked : CursorLockMode.None;
     }
 
     void Update()
     {
+        // Tab opens the map screen from play and closes it; cancel leaves it for the HUD.
+        if (UniversalInput.currentInput.GetButtonDown(UniversalControl.tab) && (state == HudState.hud || state == HudState.map))
+            huds = state == HudState.map ? HudState.hud : HudState.map;
+        else if (state == HudState.map && UniversalInput.currentInput.GetButtonDown(UniversalControl.cancel))
+            huds = HudState.hud;
         if (popupTimer > 0f)
         {
             popupTimer -= Time.deltaTime;

@@ -15,6 +15,8 @@ public enum UniversalControl
     activate = 14,
     spectate = 15,
     dismount = 19,
+    tab = 27,
+    cancel = 34,
     pilotForward = 35,
     pilotReverse = 36,
     pilotTurnRight = 37,

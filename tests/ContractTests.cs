@@ -21,9 +21,21 @@ public class ContractTests : EngineTest
     static List<string> Sent(MatchScene.Match m, string rpc, int first, int count) =>
         MatchScene.Sent(m, rpc).Select(s => string.Join(" ", Enumerable.Range(0, count).Select(_ => (int)s.args.ReadPackedUInt32()).ToArray().Skip(first))).ToList();
 
-    static HUDContractSelector OpenMenu()
+    // The host's player (respawned) walks up to a site, looks at it and presses the activate key.
+    static void Use(MatchScene.Match m, Activatable site)
     {
-        UI_HUDManager.HUDCanvas.huds = UI_HUDManager.HudState.contracts;
+        Engine.RunUntil(() => !m.host.pc.hpModule.dead, 300);
+        m.host.pc.transform.position += site.transform.position + Vector3.back * 2f - m.host.pc.camCon.transform.position;
+        UniversalInput.currentInput.iam.FindAction("activate").Press();
+        Engine.RunFrames(1);
+        UniversalInput.currentInput.iam.FindAction("activate").Release();
+        Engine.RunFrames(1);
+    }
+
+    // The outpost's console of a menu, used: the HUD's contracts screen shows that menu.
+    static HUDContractSelector OpenMenu(MatchScene.Match m, string console)
+    {
+        Use(m, Home.GetComponentsInChildren<Activatable>().Single(a => a.name == console + " Console"));
         return UI_HUDManager.HUDCanvas.contractContainer;
     }
 
@@ -48,16 +60,8 @@ public class ContractTests : EngineTest
 
         // Once respawned, the player walks up to each display in turn, looks at it and presses the activate key.
         Assert.True(Engine.RunUntil(() => !m.host.pc.hpModule.dead, 300));
-        void Use(ContractWorldDisplay d)
-        {
-            m.host.pc.transform.position += d.transform.position + Vector3.back * 2f - m.host.pc.camCon.transform.position;
-            UniversalInput.currentInput.iam.FindAction("activate").Press();
-            Engine.RunFrames(1);
-            UniversalInput.currentInput.iam.FindAction("activate").Release();
-            Engine.RunFrames(1);
-        }
         foreach (ContractWorldDisplay d in shown)
-            Use(d);
+            Use(m, d);
         Assert.Equal(new Kind?[] { Kind.hunt, Kind.capture, null, null }, Slots(m.host));
         Assert.Equal(new Kind?[] { Kind.hunt, Kind.capture, null, null }, Slots(m.second));
         Assert.Equal(new[] { "1", "3" }, Sent(m, "RpcAssignContract", 2, 3)); // types hunt, capture
@@ -67,7 +71,7 @@ public class ContractTests : EngineTest
         Assert.Contains("Failed: Insufficient gold.", Chat());
 
         m.HostShip.transform.position += Vector3.right * 200f;
-        Use(shown[2]);
+        Use(m, shown[2]);
         Assert.Contains("Failed: Homeship is not nearby.", Chat());
         Assert.Equal(Kind.hunt, Slots(m.host)[0]);
         Assert.Null(Slots(m.host)[2]);
@@ -84,7 +88,7 @@ public class ContractTests : EngineTest
         MatchScene.Match m = MatchScene.Host(secondIsCaptain: true);
         QuestManager.qm.resourceStockpile.resources[0] = 20;
         ContractProvider outpost = Home.GetComponentInChildren<ContractProvider>();
-        OpenMenu().OpenForProvider(outpost);
+        OpenMenu(m, "Contracts");
         ContractSelector[] cards = Cards();
         Assert.Equal("Available Contracts", ((Text)Engine.Get(UI_HUDManager.HUDCanvas.contractContainer, "headerText")).text);
         Assert.Equal(new[]
@@ -142,8 +146,7 @@ public class ContractTests : EngineTest
     {
         MatchScene.Register();
         MatchScene.Match m = MatchScene.Host();
-        ContractProvider outpost = Home.GetComponentInChildren<ContractProvider>();
-        HUDContractSelector menu = OpenMenu();
+        HUDContractSelector menu = UI_HUDManager.HUDCanvas.contractContainer;
         string View()
         {
             Engine.RunFrames(1);
@@ -151,24 +154,24 @@ public class ContractTests : EngineTest
                 + ": " + ((Text)Engine.Get(menu, "explanationText")).text + " (" + Cards().Length + " cards, " + menu.GetComponentsInChildren<RedeploySelector>().Length + " regions)";
         }
         QuestManager.qm.resourceStockpile.resources[0] = 1;
-        menu.OpenForProvider(outpost);
+        OpenMenu(m, "Contracts");
         Select(Cards()[6]);
 
-        menu.OpenFactionFactoryMenu(outpost);
+        OpenMenu(m, "Factory");
         Assert.Equal(": This territroy must be controlled by your faction or unoccupied to accept contracts. (0 cards, 0 regions)", View());
         m.host.pc.hpModule.clanId = 7;
-        menu.OpenFactionFactoryMenu(outpost);
+        OpenMenu(m, "Factory");
         Assert.Equal("scrapRefill repair toolRefill: Browse and accept contracts. Completing contracts provides their listed reward. (7 cards, 0 regions)", View());
-        menu.OpenListeningPostMenu(outpost);
+        OpenMenu(m, "ListeningPost");
         Assert.Equal(": This territroy must be controlled by your faction to accept contracts. (0 cards, 0 regions)", View());
         Home.mainInfluencer = new CellData.ClanInfluence { factionID = 7, influence = 700 };
-        menu.OpenListeningPostMenu(outpost);
+        OpenMenu(m, "ListeningPost");
         Assert.Equal("enemyIntel: Browse and accept contracts. Completing contracts provides their listed reward. (7 cards, 0 regions)", View());
         Home.mainInfluencer = new CellData.ClanInfluence { factionID = 8, influence = 700 };
         CellManager.cellManager.GetCellData(1, 1).mainInfluencer = new CellData.ClanInfluence { factionID = 7, influence = 700 };
-        menu.OpenFactionBunkerMenu(outpost);
+        OpenMenu(m, "Bunker");
         Assert.Equal(": This territroy must be controlled by your faction or unoccupied to accept contracts. (0 cards, 0 regions)", View());
-        menu.OpenForResupply(outpost);
+        OpenMenu(m, "Resupply");
         Assert.Equal("extraction scrapRefill repair toolRefill extractCargo changeShip abandonShip abandonContracts: Select a resupply option. (0 cards, 0 regions)", View());
 
         // Services: each needs 2 gold in hand, then the server charges it.
@@ -188,7 +191,7 @@ public class ContractTests : EngineTest
         Service("abandonContracts").Click();
         Assert.Null(Slots(m.host)[0]);
 
-        menu.OpenForRedeploy(outpost);
+        OpenMenu(m, "Redeploy");
         Assert.Equal("extraction changeShip abandonShip refresh: Select a region to redeploy. Redeploying completes your expedition and starts a new one. (0 cards, 2 regions)", View());
         Assert.Equal("Row 1 | Low | Airships | ", Texts(menu.GetComponentsInChildren<RedeploySelector>()[1]));
         menu.GetComponentsInChildren<RedeploySelector>()[1].button.Click();
@@ -213,8 +216,7 @@ public class ContractTests : EngineTest
         MatchScene.Match m = MatchScene.Host(ship: Prefabs.CargoShip());
         QuestManager.qm.resourceStockpile.resources[0] = 10;
         shipManager ship = m.HostShip;
-        ContractProvider outpost = Home.GetComponentInChildren<ContractProvider>();
-        OpenMenu().OpenForProvider(outpost);
+        OpenMenu(m, "Contracts");
         ContractSelector[] cards = Cards();
         foreach (int i in new[] { 0, 1, 2, 5 })
             Select(cards[i]);
@@ -272,7 +274,7 @@ public class ContractTests : EngineTest
         MatchScene.Register();
         MatchScene.Match m = MatchScene.Host();
         QuestManager.qm.resourceStockpile.resources[0] = 10;
-        OpenMenu().OpenForProvider(Home.GetComponentInChildren<ContractProvider>());
+        OpenMenu(m, "Contracts");
         ContractSelector[] cards = Cards();
         foreach (int i in new[] { 3, 4, 6 })
             Select(cards[i]);

@@ -60,19 +60,13 @@ public class InterfaceTests : EngineTest
         Assert.Equal(new Vector3(-1900, 50, 0), panel.transform.localPosition);
     }
 
-    NotificationCenter Center(int max, int maxQueued)
+    // The hangar's notification centre: five pop-ups on show, five more waiting.
+    static NotificationCenter Center()
     {
-        var prefab = Engine.Prefab("popup");
-        prefab.AddComponent<NotificationPopup>().text = prefab.AddComponent<Text>();
-        var go = new GameObject("notifications");
-        go.SetActive(false);
-        var center = go.AddComponent<NotificationCenter>();
-        Engine.Set(center, "popupPrefab", prefab);
-        Engine.Set(center, "popupParent", go.transform);
-        Engine.Set(center, "maxNotifications", max);
-        Engine.Set(center, "maxQueuedNotifications", maxQueued);
-        go.SetActive(true);
-        return center;
+        Scenes.Register();
+        SceneManager.LoadScene("build");
+        Engine.RunFrames(1);
+        return Object.FindObjectOfType<NotificationCenter>();
     }
 
     static string[] Shown(NotificationCenter center) =>
@@ -81,28 +75,28 @@ public class InterfaceTests : EngineTest
     [Fact]
     public void NotificationsShowUpToTheCapAndQueueTheRest()
     {
-        var center = Center(2, 2);
-        foreach (var text in new[] { "A", "B", "C", "D" }) NotificationCenter.Notify(text);
+        var center = Center();
+        foreach (var text in "ABCDEFG") NotificationCenter.Notify(text.ToString());
         Engine.RunFrames(1);
-        Assert.Equal(new[] { "A", "B" }, Shown(center));
+        Assert.Equal(new[] { "A", "B", "C", "D", "E" }, Shown(center));
 
         // The end of a pop-up's animation lets the first queued one in.
         center.GetComponentsInChildren<NotificationPopup>()[0].DoneDisplaying();
         Engine.RunFrames(1);
-        Assert.Equal(new[] { "B", "C" }, Shown(center));
+        Assert.Equal(new[] { "B", "C", "D", "E", "F" }, Shown(center));
     }
 
     [Fact]
     public void AFullQueueShowsTheNewOneAndDropsTheOldest()
     {
-        var center = Center(2, 1);
-        foreach (var text in new[] { "A", "B", "C", "D" }) NotificationCenter.Notify(text);
+        var center = Center();
+        foreach (var text in "ABCDEFGHIJK") NotificationCenter.Notify(text.ToString());
         Engine.RunFrames(1);
-        Assert.Equal(new[] { "B", "D" }, Shown(center));
+        Assert.Equal(new[] { "B", "C", "D", "E", "K" }, Shown(center));
 
         center.KillLatestNotification();
         Engine.RunFrames(1);
-        Assert.Equal(new[] { "D", "C" }, Shown(center));
+        Assert.Equal(new[] { "C", "D", "E", "K", "F" }, Shown(center));
     }
 
     [Fact]
@@ -126,7 +120,7 @@ public class InterfaceTests : EngineTest
     {
         MenuScene.AddInput();
         var input = UniversalInput.currentInput;
-        Assert.Equal("Horizontal Vertical Lmb chat TeamChat Rmb 1 2 3 4 activate spect dismount shipf shipr shiptr shiptl shipa shipd shipBrake wheel SwapChan crewOrders MousePosition",
+        Assert.Equal("Horizontal Vertical Lmb chat TeamChat Rmb 1 2 3 4 activate spect dismount tab cancel shipf shipr shiptr shiptl shipa shipd shipBrake wheel SwapChan crewOrders MousePosition",
             string.Join(" ", System.Enum.GetValues<UniversalControl>().Select(c => input.inputCallbacks[(int)c].name)));
 
         input.iam.FindAction("shipf").Press();

@@ -37,7 +37,7 @@ public class MatchTests : EngineTest
         Assert.True(ship.IsDone());
         Assert.Same(ship, m.second.pc.homeShip);
         Assert.Same(ship, GMData.GMDataScript.teamData[0].flagShip);
-        Assert.Equal(new[] { ship }, GMData.GMDataScript.allAirships);
+        Assert.Equal(new[] { ship }, GMData.GMDataScript.allAirships.Where(s => !s.isAI)); // and the island's defender
         Assert.Contains(ship, CellManager.cellManager.GetCellData(ship.currentCell).shipsInCell);
         Assert.Equal(design.objID.Length, ship.livingParts);
         Assert.Equal(buildPrefabs.bpf.GetMassFromSave(design), ship.rb.mass, 3);

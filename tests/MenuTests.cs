@@ -83,6 +83,9 @@ public class MenuTests : EngineTest
 		Click("settings");
 		Click("Back"); // the settings' Back opens the last mode
 		Assert.Equal(new[] { "Main menu" }, Screens());
+		Click("tutorials");
+		Click("Back"); // the tutorials panel, which the modes leave on, goes with its Back
+		Assert.Equal(new[] { "Main menu" }, Screens());
 		Assert.Empty(Engine.Exceptions);
 	}
 

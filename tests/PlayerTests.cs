@@ -151,17 +151,18 @@ public class PlayerTests : EngineTest
         Assert.Empty(Engine.Exceptions);
     }
 
-    // J22: a left click on the map pings the spot for the team (the captain's marker); a second click
-    // within the second is not sent; a crew member's ping brings its marker and a chat line; the
-    // captain's marker is taken away again.
+    // J22: on the map screen (tab opens it, cancel leaves it) a left click pings the spot for the team (the
+    // captain's marker); a second click within the second is not sent; a crew member's ping brings its marker
+    // and a chat line; the captain's marker is taken away again.
     [Fact]
     public void AMapClickPingsTheTeam()
     {
         MatchScene.Register();
         MatchScene.Match m = MatchScene.Host();
         var input = UniversalInput.currentInput.iam;
-        UI_HUDManager.HUDCanvas.huds = UI_HUDManager.HudState.map;
+        input.FindAction("tab").Press(); // the map screen
         Engine.RunFrames(1);
+        input.FindAction("tab").Release();
         // 200 and 100 px right of and above the middle of the 800 px map, which shows the 12 cells
         // and one more around them: (0.75, 0.625) of the map camera's view.
         input.FindAction("MousePosition").Set(new Vector2(1160f, 640f));
@@ -185,7 +186,10 @@ public class PlayerTests : EngineTest
         Object.FindObjectOfType<MapCasting>().RemoveCaptainMarker();
         Engine.RunFrames(1);
         Assert.False(Team(0).captainPingPlaced);
-        Assert.Equal(2, UI_HUDManager.HUDCanvas.markers.Count); // the extraction beacon's and the crew's
+        Assert.Equal(3, UI_HUDManager.HUDCanvas.markers.Count); // the extraction beacon's, the crew's and the island defender's
+        input.FindAction("cancel").Press(); // back to play, the cursor locked again
+        Engine.RunFrames(1);
+        Assert.Equal((UI_HUDManager.HudState.hud, false), (UI_HUDManager.HUDCanvas.huds, Cursor.visible));
         Assert.Empty(Engine.Exceptions);
     }
 

@@ -278,7 +278,7 @@ public class StationTests : EngineTest
     // J40: parcels spawned on the server reach both players; the hopper loads those it touches onto the pad
     // it joins until the pad is full; holding activate on a slot hands its parcel to the player (hidden for
     // both), a tap stores it back; with the bailer's group on, it dumps a parcel out of its chute every
-    // timeBetweenDumps (1.5 s here; CargoBailer.cs:37 mended), unless a parcel blocks the chute.
+    // timeBetweenDumps (1.5 s here; CargoBailer.cs:37 mended), unless a parcel blocks the chute: a dumped one falls clear.
     [Fact]
     public void HopperLoadsThePadThePadHandsOutAndTheBailerDumps()
     {
@@ -319,8 +319,9 @@ public class StationTests : EngineTest
         Assert.Equal(1, Sent(m, "RpcMoveParcel"));
 
         Engine.RunFrames(150);
-        Assert.Same(parcels[0], pad.GetCargoInSlot(0));
-        Assert.Equal(1, Sent(m, "RpcMoveParcel"));
+        Assert.True(parcels[1].transform.position.y < chute.position.y - 1f);
+        Assert.Null(pad.GetCargoInSlot(0));
+        Assert.Equal(2, Sent(m, "RpcMoveParcel"));
         Assert.Empty(Engine.Exceptions);
     }
 }

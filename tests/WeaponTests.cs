@@ -114,13 +114,11 @@ public class WeaponTests : EngineTest
         playercontrol gunner = m.host.pc;
         gunner.transform.position = new Vector3(98f, 199.4f, 102f); // eyes level with the mount
         gunner.transform.rotation = Quaternion.Euler(0f, 90f, 0f);
-        Cursor.visible = false; // the match locks the cursor
-        UniversalInput.currentInput.iam.FindAction("activate").Press();
+        UniversalInput.currentInput.iam.FindAction("activate").Press(); // in play the HUD keeps the cursor locked
         UniversalInput.currentInput.iam.FindAction("Lmb").Press();
         Engine.RunFrames(3);
         UniversalInput.currentInput.iam.FindAction("Lmb").Release();
         UniversalInput.currentInput.iam.FindAction("activate").Release();
-        Cursor.visible = true;
         Assert.All(host.sProps.fixedCannons, c => Assert.Equal(1, c.pArray.Count(p => p.gameObject.activeSelf)));
 
         fixedCannon port = enemy.sProps.fixedCannons.First(c => c.sp.partNum == 24);
@@ -227,8 +225,7 @@ public class WeaponTests : EngineTest
         Missile missile = (Missile)launcher.pArray.First(p => p.gameObject.activeSelf);
         Engine.RunFrames(10);
         Assert.True(Vector3.Angle(Vector3.forward, missile.transform.forward) < 1f);
-        Engine.RunFrames(10);
-        Assert.True(missile.transform.forward.x > 0.3f);
+        Assert.True(Engine.RunUntil(() => missile.transform.forward.x > 0.3f, 20)); // its sweep passes the island's defender too
 
         shipPart.BuildableSyncMessage sync = new shipPart.BuildableSyncMessage(host.gameObject, commands.cmds);
         missile.GetComponent<shipPart>().syncState(sync);
@@ -375,7 +372,7 @@ public class WeaponTests : EngineTest
         Assert.All(near, c => Assert.Contains(drone.GetComponent<DeployableTarget>(), c.deployableTargets));
         Assert.Subset(Rpcs(sent).ToHashSet(), new[] { "RpcSyncDroneSwarmTarget", "RpcDeployDrone" }.ToHashSet());
 
-        Engine.RunUntil(() => enemy.sProps.parts.Any(p => p.hp < p.props.maxHp), 400);
+        Engine.RunUntil(() => enemy.sProps.parts.Any(p => p.hp < p.props.maxHp), 1000); // an orbit that meets the hull detonates it; it is sent again
         Assert.InRange((drone.transform.position - enemy.transform.position).magnitude, 3f, 8f);
         Assert.Contains(enemy.sProps.parts, p => p.hp == p.props.maxHp - 50);
         Assert.Contains("RpcFireDrone", Rpcs(sent));

@@ -121,7 +121,7 @@ public class WorldTests : EngineTest
         GMData gm = GMData.GMDataScript;
         m.secondConnection.Disconnect();
         Engine.RunFrames(1);
-        Assert.Equal(16, Cells.offMapCells.Count);
+        Assert.Equal(17, Cells.offMapCells.Count); // past the edge by the player and, one more, by (1, 0)'s defender in (2, 0)
 
         // Each island rolled its trees from a seed of its own, and the same seed rolls the same trees.
         CellData cake = Cell(1, 1);
@@ -143,7 +143,6 @@ public class WorldTests : EngineTest
         Assert.Empty(cache.GetContents());
         Assert.Equal(8, gm.allParcels.Count(p => p && p.hiddenBecausePickedUp));
 
-        gm.spawnEnemyAIOnIslands = gm.spawnIslandDefenses = true;
         MoveTo(m.host, 6000f, 150f, 6000f);
         Assert.All(Cells.cellsOnMap, c => Assert.Empty(c.nearbyPlayers));
         Assert.Equal(5, Cells.offMapCells.Count); // off the map's edge now only by the ship in (0, 0)
@@ -156,7 +155,7 @@ public class WorldTests : EngineTest
         Assert.Equal(1, Cell(1, 0).defenders);
         shipManager defender = Cell(1, 0).defenderShips.Single();
         Assert.Contains(UI_HUDManager.HUDCanvas.markers.Values, k => k.target == defender.transform && k.type == 8);
-        Assert.Equal(new Vector3(-1024f, 80f, -724f), defender.transform.position);
+        Assert.Equal(new Vector3(-324f, 80f, -724f), defender.transform.position);
         // No AI ship one cell off (1, 0), nor where a ship is already (the host's, in (0, 0)); (0, 1) gets one.
         shipManager ai = gm.allAirships.Single(s => s != m.HostShip && s != defender);
         CellData.SimpleSpawnPoint point = Cell(0, 1).spawnSets[0].spawnPoints.OrderBy(p => (p.position + Cell(0, 1).transform.position - ai.transform.position).sqrMagnitude).First();
@@ -268,8 +267,8 @@ public class WorldTests : EngineTest
         Assert.DoesNotContain("", Borders(Cell(1, 0)));
         Assert.All(Borders(Cell(1, 1)), b => Assert.Empty(b));
 
-        UI_HUDManager.HUDCanvas.huds = UI_HUDManager.HudState.map;
-        Engine.RunFrames(1);
+        UniversalInput.currentInput.iam.FindAction("tab").Press(); // the map screen
+        Engine.RunFrames(2);
         MapCasting map = Object.FindObjectOfType<MapCasting>();
         RectTransform rect = (RectTransform)Engine.Get(map, "mapRect");
         Camera cam = Object.FindObjectsOfType<Camera>().Single(c => c.name == "Map Camera");
@@ -342,6 +341,9 @@ public class WorldTests : EngineTest
         });
         MatchScene.Match m = MatchScene.Host();
         GMData gm = GMData.GMDataScript;
+        shipManager defender = Cell(1, 0).defenderShips.Single(); // the neutral island's defender holds it from both teams
+        Engine.RunUntil(defender.IsDone, 100);
+        damageManager.DestroyShip(defender, false);
         Assert.Equal(4, gm.pointsToWin);
         Assert.Equal(new[] { 0, 10, 10, 20 }, Cells.cellsOnMap.Select(c => c.capturePoint.treeHP));
         BFCapturePoint point = Cell(1, 0).capturePoint;
