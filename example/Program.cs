@@ -40,7 +40,7 @@ foreach (string name in args.Where(a => a != "demo"))
 		Console.WriteLine("> click " + name + (button ? "" : ": no such button on show"));
 		if (button) button.Click();
 	}
-	Engine.RunFrames(50);
+	Engine.RunFrames(100);
 	Console.WriteLine(MenuScene.Shown());
 }
 
