@@ -159,8 +159,8 @@ public class MenuTests : EngineTest
 		for (int i = 0; i < 2; i++)
 		{
 			Click("Play online");
-			DMManager.mainMenu.toHangar(); // what the lobby's Hangar button calls
-			Engine.RunFrames(2);
+			Click("Hangar");
+			Engine.RunFrames(1);
 		}
 		Assert.Equal("build", SceneManager.GetActiveScene().name);
 		Assert.Single(Object.FindObjectsOfType<ChatManager>());
