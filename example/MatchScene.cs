@@ -268,7 +268,7 @@ public static class MatchScene
     }
 
     // The player's progress the menu keeps: one explored-map entry per cell of the map; the palette and
-    // its colour swaps (cosmetic 4 paints palette place (8, 12) red).
+    // its colour swaps.
     public static void Quests()
     {
         GameObject go = new GameObject("Quest Manager");
@@ -276,8 +276,7 @@ public static class MatchScene
         QuestManager qm = go.AddComponent<QuestManager>();
         qm.explorationProgress.mapsToExplore = Enumerable.Range(0, Prefabs.Islands.Length).Select(_ => new QuestManager.MapToExplore()).ToArray();
         qm.resourceStockpile.resources = new int[5];
-        qm.shipColorPaletteBase = new Texture2D(4, 4);
-        qm.colorSwapOptions = new[] { new QuestManager.ColorSwap { requiredCosmetic = (QuestManager.Cosmetic)4, palleteLocation = new Vector2Int(8, 12), newColor = Color.red } };
+        MenuScene.Palette(qm);
         go.SetActive(true);
     }
 

@@ -39,6 +39,7 @@ public static class MenuScene
 		qm.quests = new[] { new QuestManager.Quest { title = "First flight", goals = new[] { 1 } } };
 		qm.explorationProgress.mapsToExplore = Prefabs.Islands.Select(_ => new QuestManager.MapToExplore()).ToArray();
 		qm.resourceStockpile.resources = new int[5];
+		Palette(qm);
 		foreach (var back in new[] { qm.researchMenu, qm.challengeMenu, qm.cosmeticMenu, qm.stockpileMenu, qm.tutorialMenu, qm.questMenu.gameObject })
 			Button(back.transform, "Back", () => Object.FindObjectOfType<menu>().SetMenuMode((int)menu.MenuMode.splashMenu));
 		// The screen switch leaves the tutorials panel to its own Back.
@@ -161,11 +162,22 @@ public static class MenuScene
 		return chatRoot;
 	}
 
-	// The notification pop-ups (a text each) under the canvas given, or at the scene's root: five on show, five more waiting.
+	// The ships' and avatars' colour palette and its colour swaps: cosmetic 4 paints palette place (8, 12) red.
+	public static void Palette(QuestManager qm)
+	{
+		qm.shipColorPaletteBase = new Texture2D(4, 4);
+		qm.colorSwapOptions = new[] { new QuestManager.ColorSwap { requiredCosmetic = (QuestManager.Cosmetic)4, palleteLocation = new Vector2Int(8, 12), newColor = Color.red } };
+	}
+
+	// The notification pop-ups (a text each, shown for 4 s) under the canvas given, or at the scene's root: five on show, five more waiting.
 	public static NotificationCenter Notifications(Transform canvas)
 	{
 		GameObject popup = Engine.Prefab("Notification", typeof(RectTransform), typeof(NotificationPopup));
 		popup.GetComponent<NotificationPopup>().text = Label(popup.transform, "");
+		// Its animation shows it for 4 s; the end calls DoneDisplaying.
+		var show = new AnimatorState { name = "Show", length = 4f };
+		show.events.Add((4f, "DoneDisplaying"));
+		popup.AddComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController { states = { show } };
 		GameObject go = Panel("Notifications", canvas, false);
 		var center = go.AddComponent<NotificationCenter>();
 		Engine.Set(center, "popupPrefab", popup);

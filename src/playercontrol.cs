@@ -6,8 +6,8 @@ using UnityEngine.Networking;
 // keeps the cells around the player's cell told that the player is near.
 public class playercontrol : NetworkBehaviour
 {
-    // Uses the part the player looks at when activate is pressed; a channel started so lasts while
-    // the key is held. activePart is the part in use (a station mounted).
+    // Shows the note of the part the player looks at and uses it when activate is pressed; a channel
+    // started so lasts while the key is held. activePart is the part in use (a station mounted).
     public class Brain : MonoBehaviour
     {
         public GameObject activePart;
@@ -27,15 +27,20 @@ public class playercontrol : NetworkBehaviour
                 return;
             if (held && held.channelling && !UniversalInput.currentInput.GetButton(UniversalControl.activate))
                 EndChannel();
+            Transform eye = pc.camCon.transform;
+            Activatable part = Physics.Raycast(new Ray(eye.position, eye.forward), out RaycastHit hit, reach, useMask) ? hit.collider.GetComponent<Activatable>() : null;
+            // The crosshair's note is of what is looked at, unless a channel's own note is on show.
+            if (!Activatable.localChannel)
+            {
+                if (part)
+                    part.CrosshairEffects();
+                else
+                    CrosshairManager.crosshair.actText.text = string.Empty;
+            }
             if (pc.movementOverride || pc.hpModule.dead || !UniversalInput.currentInput.GetButtonDown(UniversalControl.activate))
                 return;
-            Transform eye = pc.camCon.transform;
-            if (Physics.Raycast(new Ray(eye.position, eye.forward), out RaycastHit hit, reach, useMask))
-            {
-                Activatable part = hit.collider.GetComponent<Activatable>();
-                if (part && part.TryActivate(pc) && part.channelling)
-                    held = part;
-            }
+            if (part && part.TryActivate(pc) && part.channelling)
+                held = part;
         }
 
         // Stops the channel the player holds on a part; only a local player's channels run here.

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.Networking;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 using Kind = Contracts.Contract.ContractType;
@@ -155,7 +156,11 @@ public class ContractTests : EngineTest
         }
         QuestManager.qm.resourceStockpile.resources[0] = 1;
         OpenMenu(m, "Contracts");
+        Assert.Equal("E: Contracts", CrosshairManager.crosshair.actText.text); // the note of the console looked at
         Select(Cards()[6]);
+        m.host.pc.transform.position += Vector3.up * 50f;
+        Engine.RunFrames(1);
+        Assert.Equal("", CrosshairManager.crosshair.actText.text);
 
         OpenMenu(m, "Factory");
         Assert.Equal(": This territroy must be controlled by your faction or unoccupied to accept contracts. (0 cards, 0 regions)", View());
@@ -298,11 +303,14 @@ public class ContractTests : EngineTest
 
     // J57: the lobby avatar puts on the cosmetics of the player's profile (a linked one with it, a colour swap
     // recolours the palette, one that hides the foot), in the colours of the team of the player's slot; with
-    // cosmetics hidden in the settings it wears the default loadout.
+    // cosmetics hidden in the settings it wears the default loadout. The lobby is reached from the hangar's "Play online".
     [Fact]
     public void LobbyAvatarWearsTheLoadoutInTeamColours()
     {
-        MatchScene.Register();
+        Scenes.Register();
+        SceneManager.LoadScene("build");
+        Engine.RunFrames(2);
+        Object.FindObjectsOfType<Button>().First(b => b.name == "Play online").Click();
         MatchScene.Match m = MatchScene.JoinLobby();
         PlayerDummy avatar = m.secondLobby.GetComponentInChildren<PlayerDummy>();
         string Worn() => string.Join(", ", avatar.cosmeticParents.SelectMany(p => p.Cast<Transform>())

@@ -80,10 +80,9 @@ public class InterfaceTests : EngineTest
         Engine.RunFrames(1);
         Assert.Equal(new[] { "A", "B", "C", "D", "E" }, Shown(center));
 
-        // The end of a pop-up's animation lets the first queued one in.
-        center.GetComponentsInChildren<NotificationPopup>()[0].DoneDisplaying();
-        Engine.RunFrames(1);
-        Assert.Equal(new[] { "B", "C", "D", "E", "F" }, Shown(center));
+        // Each pop-up's animation ends after 4 s and lets the first queued one in.
+        Engine.RunFrames(210);
+        Assert.Equal(new[] { "F", "G" }, Shown(center));
     }
 
     [Fact]
