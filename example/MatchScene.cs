@@ -198,6 +198,7 @@ public static class MatchScene
         lm.lobbyPlayerPrefab = Prefabs.LobbyPlayer();
         lm.gamePlayerPrefab = Prefabs.Player();
         lm.playScene = BattleName;
+        lm.offlineScene = LobbyName;
         lm.spawnPrefabs.Add(Prefabs.ArmedCharge());
         net.AddComponent<MyHostMigrationManager>();
         net.SetActive(true);

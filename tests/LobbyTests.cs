@@ -127,12 +127,14 @@ public class LobbyTests : EngineTest
         Assert.Empty(Engine.Exceptions);
     }
 
-    // J16: a client in the battle whose host goes takes the match over as the new host, its lobby player the
-    // host's; one that turned rehosting off ("/nohost") leaves instead.
+    // J16, J13: a client in the battle whose host goes takes the match over as the new host, its lobby player the
+    // host's; one that turned rehosting off ("/nohost"), or that typed "/disconnect", leaves for the offline scene, the
+    // lobby, with its menu on show, whose Hangar button still reaches the hangar.
     [Theory]
-    [InlineData(false)]
-    [InlineData(true)]
-    public void LosingTheHostMakesThisClientTheNewHost(bool nohost)
+    [InlineData("")]
+    [InlineData("/nohost")]
+    [InlineData("/disconnect")]
+    public void LosingTheHostMakesThisClientTheNewHost(string line)
     {
         ChatTests.LoadHangar();
         Object.FindObjectOfType<menu>().SetMenuMode((int)menu.MenuMode.splashMenu);
@@ -144,18 +146,25 @@ public class LobbyTests : EngineTest
         Engine.RunFrames(1);
         SceneManager.LoadScene(MatchScene.BattleName);
         Engine.RunFrames(2);
-        if (nohost) ChatManager.chatManager.ParseLocalCommand("nohost");
+        if (line != "") ChatTests.Say(line);
 
         NetworkClient.LoseHost();
         Engine.RunFrames(1);
-        Assert.Equal(!nohost, NetworkServer.active);
-        Assert.Equal(!nohost, NetworkClient.active);
-        Assert.Equal(!nohost, (bool)player);
-        if (!nohost)
+        bool stays = line == "";
+        Assert.Equal(stays, NetworkServer.active);
+        Assert.Equal(stays, NetworkClient.active);
+        Assert.Equal(stays, (bool)player);
+        if (stays)
         {
             Assert.Equal("True", Engine.Logs[^1]);
             Assert.Same(player, NetworkServer.FindLocalObject(new NetworkInstanceId(5)));
             Assert.True(player.GetComponent<NetworkIdentity>().isServer && player.GetComponent<NetworkIdentity>().isLocalPlayer);
+        }
+        else
+        {
+            Assert.StartsWith("scene multiplayerLobby: Lobby UI [Host] [Join] [Launch] [Hangar]\n", MenuScene.Shown());
+            Object.FindObjectsOfType<UnityEngine.UI.Button>().Single(b => b.name == "Hangar").Click();
+            Assert.Equal("build", SceneManager.GetActiveScene().name);
         }
         Assert.Empty(Engine.Exceptions);
     }

@@ -151,7 +151,8 @@ public class MenuTests : EngineTest
 	}
 
 	// J1, J2: hangar, lobby, hangar, lobby, hangar: each hangar's duplicate chat goes in its Awake and is never started,
-	// so no scene change reaches a destroyed chat.
+	// so no scene change reaches a destroyed chat. The second time the player hosts: the Hangar button stops the host,
+	// which loads the offline scene (the lobby), and still ends in the hangar.
 	[Fact]
 	public void HangarAndLobbyComeAndGoTwiceWithoutAnError()
 	{
@@ -159,6 +160,7 @@ public class MenuTests : EngineTest
 		for (int i = 0; i < 2; i++)
 		{
 			Click("Play online");
+			if (i == 1) Click("Host");
 			Click("Hangar");
 			Engine.RunFrames(1);
 		}

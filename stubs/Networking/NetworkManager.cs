@@ -1,7 +1,7 @@
 // Stand-in for UNet's NetworkManager, NetworkLobbyManager, NetworkLobbyPlayer and NetworkMigrationManager
 // (UnityEngine.Networking; not Unity's code): the manager reads the state of NetworkServer and NetworkClient, the
-// lobby's slots are its connections' lobby players, each of them gets a game player in the play scene, and a
-// client that lost its host can become the new host.
+// lobby's slots are its connections' lobby players, each of them gets a game player in the play scene, a stopped
+// client or host loads the offline scene (when one is set), and a client that lost its host can become the new host.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -20,14 +20,16 @@ namespace UnityEngine.Networking
 			else if (singleton != this && singleton.gameObject != gameObject) { Destroy(gameObject); return; }
 			DontDestroyOnLoad(gameObject);
 		}
-		public void StopClient() => (NetworkServer.active ? NetworkServer.localConnection : NetworkClient.connection)?.Disconnect();
+		public string offlineScene = "";
+		public void StopClient() { (NetworkServer.active ? NetworkServer.localConnection : NetworkClient.connection)?.Disconnect(); Offline(); }
+		void Offline() { if (offlineScene != "") SceneManagement.SceneManager.LoadScene(offlineScene); }
 
 		// Starting opens no socket: a host is server and client here, a client's far end is its connection's outbox.
 		public string networkAddress = "localhost";
 		// The host's own client asks for its player at once.
 		public void StartHost() => OnServerAddPlayer(NetworkServer.StartHost(), 0);
 		public void StartClient() => NetworkClient.StartClient();
-		public void StopHost() => NetworkServer.Reset();
+		public void StopHost() { NetworkServer.Reset(); Offline(); }
 		// The scene loads at the end of the frame; the server spawns its networked objects, then OnServerSceneChanged.
 		public void ServerChangeScene(string newSceneName)
 		{

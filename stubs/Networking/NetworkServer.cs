@@ -121,12 +121,12 @@ namespace UnityEngine.Networking
 			return connection = new NetworkConnection(false) { isReady = true };
 		}
 		/// <summary>Host call (not Unity's API), on a client: its host goes away. As UNet's client does, it tells the
-		/// network manager's migration manager, and stops unless that one keeps it in the online scene.</summary>
+		/// network manager's migration manager, and stops (to the offline scene) unless that one keeps it in the online scene.</summary>
 		public static void LoseHost()
 		{
 			if (connection == null) return;
 			var migration = NetworkManager.singleton ? NetworkManager.singleton.GetComponent<NetworkMigrationManager>() : null;
-			if (!migration || !migration.LostHostOnClient(connection)) Stop();
+			if (!migration || !migration.LostHostOnClient(connection)) { if (NetworkManager.singleton) NetworkManager.singleton.StopClient(); else Stop(); }
 		}
 		internal static void Stop()
 		{
