@@ -852,6 +852,9 @@ public static class Prefabs
             // Its siege: the fort and where it spawns; the first wave sends no ships.
             cd.expeditionSieges = new[] { new CellData.ExpeditionSiege { fortress = AiShips()[0], fortressSpawn = fort, shipSpawn = ship,
                 waveSpawns = new[] { new CellData.SpawnSet { shipSpawns = new CellData.ShipSpawn[0], spawnPoints = new Transform[0] } } } };
+            // Its installation, guarded as (1, 0)'s from the next cell east, (2, 1), away from the spawn regions on (0, 0) and (0, 3).
+            cd.hasInstallation = true;
+            cd.installationSpawnSets = new[] { SpawnSet(cd.gameObject, new Vector3(700f, 80f, 0f)) };
         }
     }
 

@@ -189,7 +189,7 @@ public class PlayerTests : EngineTest
         Object.FindObjectOfType<MapCasting>().RemoveCaptainMarker();
         Engine.RunFrames(1);
         Assert.False(Team(0).captainPingPlaced);
-        Assert.Equal(3, UI_HUDManager.HUDCanvas.markers.Count); // the extraction beacon's, the crew's and the island defender's
+        Assert.Equal(4, UI_HUDManager.HUDCanvas.markers.Count); // the extraction beacon's, the crew's and the two island defenders'
         input.FindAction("cancel").Press(); // back to play, the cursor locked again
         Engine.RunFrames(1);
         Assert.Equal((UI_HUDManager.HudState.hud, false), (UI_HUDManager.HUDCanvas.huds, Cursor.visible));

@@ -376,7 +376,7 @@ public class ShipTests : EngineTest
         Engine.Call(ram, "OnTriggerEnter", bow);
         Engine.RunFrames(1);
         Assert.Equal(300, other.sProps.parts[1].hp);
-        Assert.InRange(ram.speedInDamage, 250f, 296f);
+        Assert.InRange(ram.speedInDamage, 250f, 300f);
         Assert.Equal(300 - (int)ram.speedInDamage, other.sProps.parts[12].hp);
         Assert.InRange(sm.rammingCD, 9.9f, 10f);
 

@@ -148,7 +148,7 @@ public class WorldTests : EngineTest
         Assert.Equal(5, Cells.offMapCells.Count); // off the map's edge now only by the ship in (0, 0)
         Assert.Single(gm.allAirships);
 
-        // Back to two cells off (0, 0) and (0, 1), one off (1, 0): the player is there again.
+        // Back to two cells off (0, 0) and (0, 1), one off (1, 0) and (1, 1): the player is there again.
         MoveTo(m.host, -4000f, 150f, -5000f);
         Assert.Equal(new Vector2Int(2, 1), Cells.currentCell);
         Assert.NotEqual(treasure.id, Assert.Single(cache.GetContents()).id);
@@ -156,8 +156,9 @@ public class WorldTests : EngineTest
         shipManager defender = Cell(1, 0).defenderShips.Single();
         Assert.Contains(UI_HUDManager.HUDCanvas.markers.Values, k => k.target == defender.transform && k.type == 8);
         Assert.Equal(new Vector3(-324f, 80f, -724f), defender.transform.position);
-        // No AI ship one cell off (1, 0), nor where a ship is already (the host's, in (0, 0)); (0, 1) gets one.
-        shipManager ai = gm.allAirships.Single(s => s != m.HostShip && s != defender);
+        // No AI ship one cell off (1, 0) and (1, 1) (only their defenders), nor where a ship is already (the host's, in
+        // (0, 0)); (0, 1) gets one.
+        shipManager ai = gm.allAirships.Except(Cell(1, 1).defenderShips).Single(s => s != m.HostShip && s != defender);
         CellData.SimpleSpawnPoint point = Cell(0, 1).spawnSets[0].spawnPoints.OrderBy(p => (p.position + Cell(0, 1).transform.position - ai.transform.position).sqrMagnitude).First();
         Assert.Equal(point.position + Cell(0, 1).transform.position, ai.transform.position, new Near(10f));
         Assert.True(Quaternion.Angle(point.rotation, ai.transform.rotation) < 10f);
@@ -184,6 +185,25 @@ public class WorldTests : EngineTest
         MoveTo(m.host, 6000f, 150f, 6000f, 5);
         MoveTo(m.host, -6000f, 150f, -6000f);
         Assert.Single(Cell(1, 0).defenderShips);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    // J48: the host's ship (team 0) entering (1, 1), team 1's island with its defender, gets an attacker of its team
+    // about 900 out from the island; leaving and coming back while the attacker lives brings no second one.
+    [Fact]
+    public void AShipEnteringTheOtherTeamsIslandGetsOneAttacker()
+    {
+        Match();
+        List<shipManager> ships = GMData.GMDataScript.allAirships;
+        int before = ships.Count;
+        foreach (string cell in new[] { "1 1", "0 0", "1 1" })
+        {
+            ChatTests.Say("/tp " + cell);
+            Engine.RunFrames(50); // the ship tells the map its cell each second
+        }
+        shipManager attacker = ships.Skip(before).Single();
+        Assert.Equal(("ShipBase(Clone)", 0, true), (attacker.name, attacker.team, attacker.isAI));
+        Assert.InRange((attacker.transform.position - Cell(1, 1).transform.position).magnitude, 700f, 1100f);
         Assert.Empty(Engine.Exceptions);
     }
 
