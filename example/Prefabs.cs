@@ -282,8 +282,9 @@ public static class Prefabs
         charge.events.AddRange(new[] { (0f, "StartChargeEffects"), (1f, "EndChargeEffects"), (1f, "StartRecoil"), (1.05f, "TryToDealDamage"), (1.4f, "FinishRecoil") });
 
         fixedCannon ml = Weapon<fixedCannon>(MissileLauncher, "Missile Launcher");
-        ml.pArray = new projectile[] { Shell<Missile>(ml, 0, 0f, 8f, 80), Shell<Missile>(ml, 1, 0f, 8f, 80) };
-        Engine.Set(ml, "pCount", 2u);
+        // As many missiles as the launcher lets fly at once.
+        ml.pArray = Enumerable.Range(0, (int)Engine.Get(ml, "maxActiveShots")).Select(i => (projectile)Shell<Missile>(ml, (ushort)i, 0f, 8f, 80)).ToArray();
+        Engine.Set(ml, "pCount", (uint)ml.pArray.Length);
         foreach (Missile mi in ml.pArray)
         {
             Engine.Set(mi, "speedOverLifeTime", new AnimationCurve(new Keyframe(0f, 0.5f), new Keyframe(1f, 1f)));

@@ -203,7 +203,7 @@ public class WeaponTests : EngineTest
 
     // J43 missiles: fired ahead, a missile picks the enemy ship once primed and turns onto it, detonates beside it
     // and its blast damages the parts around (80 each); its sync entries (late joiners) carry x, y and z. With
-    // no enemy in range it flies straight on.
+    // no enemy in range it flies straight on, and the launcher held fires steadily.
     [Fact]
     public void MissileHomesOnTheEnemyAndItsBlastDamagesTheShip()
     {
@@ -239,6 +239,18 @@ public class WeaponTests : EngineTest
         host.playerInputFireStarboard = true;
         Engine.RunUntil(() => launcher.activeShots > 0, 10);
         Assert.True(Vector3.Angle(Vector3.forward, launcher.pArray.Single(p => p.gameObject.activeSelf).transform.forward) < 1f);
+
+        // Held for 40 s, it launches every 2.26 s, each time a missile not in flight: none is pulled back.
+        int launches = 0;
+        for (float end = Time.time + 40f; Time.time < end;)
+        {
+            var flying = launcher.pArray.Where(p => p.gameObject.activeSelf).ToList();
+            Place(host, new Vector3(100f, 200f, 100f));
+            Engine.RunFrames(1);
+            launches += launcher.pArray.Count(p => p.gameObject.activeSelf && !flying.Contains(p));
+            Assert.Equal(launcher.activeShots, launcher.pArray.Count(p => p.gameObject.activeSelf));
+        }
+        Assert.Equal(17, launches);
         Assert.Empty(Engine.Exceptions);
     }
 
