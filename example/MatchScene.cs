@@ -322,6 +322,8 @@ public static class MatchScene
         ch.hitMarker = Panel(go, "Hit Marker");
         ch.playerHitMarker = Panel(go, "Player Hit Marker");
         ch.bloom = Panel(go, "Bloom").transform;
+        // The note, the tool tip and the dot are on show from the start; the hit markers wait for a hit.
+        foreach (GameObject shown in new[] { ch.actText.gameObject, ch.toolTip.gameObject, ch.dot }) shown.SetActive(true);
         go.SetActive(true);
         Activatable.menus help = Panel(canvas, "Controls Help").AddComponent<Activatable.menus>();
         help.defaultControlsPilot = Panel(help.gameObject, "Pilot");

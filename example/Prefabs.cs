@@ -109,6 +109,8 @@ public static class Prefabs
         cp = Part(Mount, "Turnable Mount", 200, 0.8f, typeof(Turnable));
         Turnable t = cp.battlePF.GetComponent<Turnable>();
         t.channelled = true;
+        t.activateText = "E: Turn Mount";
+        Engine.Set(t, "channelingNote", "Turning");
         Engine.Set(t, "connect", true);
         Transform turn = Child(t.gameObject, "Turn", Vector3.zero), tilt = Child(turn.gameObject, "Tilt", Vector3.zero);
         Engine.Set(t, "turnTransform", turn);

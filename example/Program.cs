@@ -23,13 +23,13 @@ foreach (string name in args.Where(a => a != "demo"))
 {
 	if (name.StartsWith("/"))
 	{
-		// A chat line: the player opens the chat with its key (in the hangar's menus, by a click into its field),
-		// types the line and presses Enter.
+		// A chat line: the player opens the chat with its key and clicks into its field (in the hangar's menus the
+		// click alone opens it), types the line and presses Enter.
 		Console.WriteLine("> type " + name);
 		UniversalInput.currentInput.iam.FindAction("chat").Press();
 		Engine.RunFrames(1);
 		UniversalInput.currentInput.iam.FindAction("chat").Release();
-		ChatManager.chatManager.ipf.Select();
+		ChatManager.chatManager.ipf.Click();
 		ChatManager.chatManager.ipf.Type(name);
 		ChatManager.chatManager.ipf.Submit();
 	}

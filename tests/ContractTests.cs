@@ -156,11 +156,11 @@ public class ContractTests : EngineTest
         }
         QuestManager.qm.resourceStockpile.resources[0] = 1;
         OpenMenu(m, "Contracts");
-        Assert.Equal("E: Contracts", CrosshairManager.crosshair.actText.text); // the note of the console looked at
+        Assert.Contains("; Crosshair \"E: Contracts\";", MenuScene.Shown()); // the note of the console looked at
         Select(Cards()[6]);
         m.host.pc.transform.position += Vector3.up * 50f;
         Engine.RunFrames(1);
-        Assert.Equal("", CrosshairManager.crosshair.actText.text);
+        Assert.Contains("; Crosshair;", MenuScene.Shown());
 
         OpenMenu(m, "Factory");
         Assert.Equal(": This territroy must be controlled by your faction or unoccupied to accept contracts. (0 cards, 0 regions)", View());

@@ -63,6 +63,8 @@ public class StationTests : EngineTest
         Assert.Same(pc, helm.user);
         Assert.True(pc.movementOverride && ship.pilot == pc.gameObject && ship.overrideAI == 1);
         Assert.Equal("E: Dismount", helm.GetNote());
+        Assert.Contains("; Crosshair \"1234: Activate Weapon Groups, ", MenuScene.Shown()); // the helm's tip
+        Assert.False(CrosshairManager.crosshair.dot.activeInHierarchy);
         Assert.True(Activatable.menus.mainMenu.defaultControlsPilot.activeSelf);
         Assert.Equal(1, Sent(m, "RpcMountWheel"));
 
@@ -95,7 +97,7 @@ public class StationTests : EngineTest
         Assert.Null(helm.user);
         Assert.False(pc.movementOverride);
         Assert.Equal(0, ship.overrideAI);
-        Assert.True(Activatable.menus.mainMenu.defaultControlsMan.activeSelf);
+        Assert.True(Activatable.menus.mainMenu.defaultControlsMan.activeSelf && CrosshairManager.crosshair.dot.activeInHierarchy);
         Assert.Equal(1, Sent(m, "RpcDismountWheel"));
         Assert.Empty(Engine.Exceptions);
     }
@@ -144,9 +146,11 @@ public class StationTests : EngineTest
         Key(UniversalControl.moveHorizontal).Set(1f);
         Key(UniversalControl.moveForward).Set(1f);
         Use(m.host.pc, mounts[0], above);
+        Assert.Contains("; Crosshair \"E: Turn Mount\"", MenuScene.Shown()); // the note of the mount looked at
         Key(UniversalControl.activate).Press();
         Engine.RunFrames(59);
         Assert.True(mounts[0].channelling);
+        Assert.Contains("; Crosshair \"Turning\" \"Hold W/S: Turn, ", MenuScene.Shown()); // its channelling note and turning tip
         Part(m, "CmdMountTurnable", mounts[0]);
         Batch(0f);
         Engine.RunFrames(1);
@@ -173,6 +177,8 @@ public class StationTests : EngineTest
         Engine.RunFrames(40);
         Assert.Equal(1, Sent(m, "RpcDismountTurnable"));
         Assert.All(mounts, t => Assert.Equal((0.25f, 0.25f), (t.turn, t.tilt)));
+        Engine.RunFrames(200); // the tip goes 5 s after it came
+        Assert.DoesNotContain("Hold W/S", MenuScene.Shown());
         Assert.Empty(Engine.Exceptions);
     }
 

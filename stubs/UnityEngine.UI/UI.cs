@@ -34,8 +34,14 @@ namespace UnityEngine.UI
 	public class Button : Selectable
 	{
 		public UnityEvent onClick = new UnityEvent();
-		/// <summary>Host side: the player clicks the button; an inactive or non-interactable one ignores it.</summary>
-		public void Click() { if (isActiveAndEnabled && interactable) onClick.Invoke(); }
+		/// <summary>Host side: the player clicks the button; an inactive or non-interactable one ignores it. An exception
+		/// from a listener is logged, as the event system logs one, and the click ends there.</summary>
+		public void Click()
+		{
+			if (!isActiveAndEnabled || !interactable) return;
+			try { onClick.Invoke(); }
+			catch (Exception ex) { Engine.LogException(ex); }
+		}
 	}
 
 	public class Dropdown : Selectable
