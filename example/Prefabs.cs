@@ -15,6 +15,7 @@ public static class Prefabs
     public const int SiegeConsole = 20;
     public const int Ladder = 21, ReconPod = 22, Pad = 23, Bailer = 24, Hopper = 25, Teleporter = 26;
     public const int RailGun = 27, MissileLauncher = 28, Harpoon = 29, DroneSwarm = 30;
+    public const int FlakCannon = 31;
     public const string Map = "Maps/Test Expedition";
     public const int MapSize = 12;
     public static readonly Vector2Int[] Islands = { new Vector2Int(0, 0), new Vector2Int(1, 0), new Vector2Int(0, 1), new Vector2Int(1, 1) };
@@ -52,7 +53,7 @@ public static class Prefabs
     {
         if (parts != null)
             return parts;
-        parts = new GameObject[31];
+        parts = new GameObject[FlakCannon + 1];
         cubeProps cp = Part(Helm, "Helm", 200, 0.5f, typeof(controlStation));
         cp.controlStation = true;
         controlStation helm = cp.battlePF.GetComponent<controlStation>();
@@ -129,6 +130,7 @@ public static class Prefabs
         Part(SiegeConsole, "Siege Console", 300, 1f, typeof(SiegeStarter));
         StationParts();
         WeaponParts();
+        WeaponKinds();
         return parts;
     }
 
@@ -316,6 +318,24 @@ public static class Prefabs
         Engine.Set(ds, "timeBetweenDeploys", 1f);
         Engine.Set(ds, "droneCount", 2);
         ds.drones = new[] { Drone(ds, 0), Drone(ds, 1) };
+    }
+
+    // The other kinds of weapon: a flak cannon whose shells burst near a target, or where they expire, and blast
+    // the parts around.
+    static void WeaponKinds()
+    {
+        fixedCannon flak = Weapon<fixedCannon>(FlakCannon, "Flak Cannon");
+        flak.pArray = new[] { Shell<projectile>(flak, 0, 150f, 1f, 60), Shell<projectile>(flak, 1, 150f, 1f, 60) };
+        Engine.Set(flak, "pCount", 2u);
+        foreach (projectile p in flak.pArray)
+        {
+            Engine.Set(p, "explodeOnExpire", true);
+            Engine.Set(p, "blastRadius", 4f);
+            // Its burst primes once clear of its own ship.
+            Engine.Set(p, "airburst", true);
+            Engine.Set(p, "airburstRadius", 3f);
+            Engine.Set(p, "airburstPrimeTime", 0.2f);
+        }
     }
 
     // A bow weapon part with its barrel turned about (shots leave along -barrel.forward, the part's forward), its

@@ -97,6 +97,42 @@ public class WeaponTests : EngineTest
         Assert.Empty(Engine.Exceptions);
     }
 
+    // J41 flak: a shell that meets nothing bursts where it expires (1 s, 150 m out) with its hit effect, for both
+    // players; fired at the enemy 60 m ahead, its fuse bursts it short of the hull and the blast damages the parts around.
+    [Fact]
+    public void FlakShellsBurstWhereTheyExpireAndNearTheirTarget()
+    {
+        Match(Prefabs.Warship(Prefabs.FlakCannon));
+        Place(enemy, new Vector3(100f, 200f, 900f));
+        fixedCannon flak = host.sProps.fixedCannons.Single(c => c.sp.groupNum == 1);
+        projectile Fire()
+        {
+            host.playerInputFireStarboard = true;
+            Engine.RunUntil(() => flak.pArray.Any(p => p.gameObject.activeSelf), 10);
+            host.playerInputFireStarboard = false;
+            projectile shell = flak.pArray.First(p => p.gameObject.activeSelf);
+            Engine.RunUntil(() => !shell.gameObject.activeSelf, 100);
+            return shell;
+        }
+        int sent = m.secondConnection.outbox.Count;
+
+        projectile shell = Fire();
+        Assert.InRange(shell.timeAlive, 1f, 1.05f);
+        Assert.True(shell.hitPuff.gameObject.activeSelf);
+        Assert.InRange(shell.hitPuff.transform.position.z, 250f, 255f);
+        Assert.Contains("RpcDetonateCannonShot", Rpcs(sent));
+        Assert.DoesNotContain("RpcDamageManyParts", Rpcs(sent));
+
+        Engine.RunUntil(() => flak.cloaded, 150);
+        Place(host, new Vector3(100f, 200f, 100f));
+        Place(enemy, new Vector3(100f, 200f, 160f));
+        shell = Fire();
+        Assert.InRange(shell.transform.position.z, 150f, 156f); // the hull's face is at 157.5
+        Assert.Contains(enemy.sProps.parts, p => p.hp == p.props.maxHp - 60);
+        Assert.Contains("RpcDamageManyParts", Rpcs(sent));
+        Assert.Empty(Engine.Exceptions);
+    }
+
     // J42 direct and remote fire: the host's gunner holds the mount of the cannons' group and clicks, and both cannons
     // fire; the second player's client fires its port cannon's slot 1 (part 24 + 1 << 11) and the host's copy of the
     // shell leaves along the barrel plus the spread the cannon's seeded generator (the part number) draws, as the
