@@ -15,7 +15,7 @@ public static class Prefabs
     public const int SiegeConsole = 20;
     public const int Ladder = 21, ReconPod = 22, Pad = 23, Bailer = 24, Hopper = 25, Teleporter = 26;
     public const int RailGun = 27, MissileLauncher = 28, Harpoon = 29, DroneSwarm = 30;
-    public const int FlakCannon = 31;
+    public const int FlakCannon = 31, RocketTurret = 32;
     public const string Map = "Maps/Test Expedition";
     public const int MapSize = 12;
     public static readonly Vector2Int[] Islands = { new Vector2Int(0, 0), new Vector2Int(1, 0), new Vector2Int(0, 1), new Vector2Int(1, 1) };
@@ -53,7 +53,7 @@ public static class Prefabs
     {
         if (parts != null)
             return parts;
-        parts = new GameObject[FlakCannon + 1];
+        parts = new GameObject[RocketTurret + 1];
         cubeProps cp = Part(Helm, "Helm", 200, 0.5f, typeof(controlStation));
         cp.controlStation = true;
         controlStation helm = cp.battlePF.GetComponent<controlStation>();
@@ -335,6 +335,37 @@ public static class Prefabs
             Engine.Set(p, "airburst", true);
             Engine.Set(p, "airburstRadius", 3f);
             Engine.Set(p, "airburstPrimeTime", 0.2f);
+        }
+
+        // A rocket turret: a mount (held like one, LMB fires its group) turning its own launcher. Its rockets fly on
+        // their thrust, wobble, and are steered back onto the barrel's line as it turns; the ship's accuracy (its
+        // captain's aim) scales their spread and steering, and its firepower counts as the captain's.
+        fixedCannon rt = Weapon<fixedCannon>(RocketTurret, "Rocket Turret");
+        rt.captainAimableFirepower = true;
+        rt.baseAccuracy = 1f;
+        Turnable t = rt.gameObject.AddComponent<Turnable>();
+        t.channelled = true;
+        t.activateText = "E: Aim Rockets";
+        Engine.Set(t, "channelingNote", "Aiming");
+        Engine.Set(t, "canFireGroup", true);
+        Transform turn = Child(t.gameObject, "Turn", Vector3.zero);
+        Engine.Set(t, "turnTransform", turn);
+        Engine.Set(t, "turnTransform0", Child(t.gameObject, "Turn Left", new Vector3(0f, -90f, 0f)));
+        Engine.Set(t, "turnTransform1", Child(t.gameObject, "Turn Right", new Vector3(0f, 90f, 0f)));
+        Engine.Set(t, "tiltTransform", Child(turn.gameObject, "Tilt", Vector3.zero));
+        Engine.Set(t, "tiltTransform0", Child(turn.gameObject, "Tilt Down", new Vector3(10f, 0f, 0f)));
+        Engine.Set(t, "tiltTransform1", Child(turn.gameObject, "Tilt Up", new Vector3(-30f, 0f, 0f)));
+        rt.barrel.transform.SetParent(turn, false);
+        rt.pArray = new[] { Shell<projectile>(rt, 0, 30f, 6f, 60), Shell<projectile>(rt, 1, 30f, 6f, 60) };
+        Engine.Set(rt, "pCount", 2u);
+        foreach (projectile p in rt.pArray)
+        {
+            p.drop = 0f;
+            Engine.Set(p, "rocketThrust", true);
+            Engine.Set(p, "wobble", true);
+            Engine.Set(p, "guided", true);
+            Engine.Set(p, "guidancePower", 3f);
+            Engine.Set(p, "maxGuidance", 3f);
         }
     }
 

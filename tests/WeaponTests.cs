@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.InputSystem;
 using UnityEngine.Networking;
 using Xunit;
 
@@ -130,6 +131,56 @@ public class WeaponTests : EngineTest
         Assert.InRange(shell.transform.position.z, 150f, 156f); // the hull's face is at 157.5
         Assert.Contains(enemy.sProps.parts, p => p.hp == p.props.maxHp - 60);
         Assert.Contains("RpcDamageManyParts", Rpcs(sent));
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    // J41, J42 rocket turret: its firepower counts as the captain's (100 / 10). Its gunner holds activate on it and
+    // clicks; the rocket leaves along the barrel plus the seeded spread, scaled by the ship's accuracy multiplier (a
+    // value of the ship root), wobbles off the barrel's line and, once the gunner turns the turret, is pulled onto the
+    // new line. At an accuracy of 4 the spread is four times as wide and the pull too weak to bring it back as soon.
+    [Fact]
+    public void GuidedRocketsWobbleAndFollowTheTurretsLineAsTheCaptainsAimAllows()
+    {
+        Match(Prefabs.Warship(Prefabs.RocketTurret));
+        Place(enemy, new Vector3(100f, 200f, -900f));
+        fixedCannon rt = host.sProps.fixedCannons.Single(c => c.sp.groupNum == 1);
+        Assert.Equal(10, host.captainAimableFirepower);
+        void Hold(int frames, Func<bool> until = null) => Engine.RunUntil(() => { Place(host, new Vector3(100f, 200f, 100f)); return --frames < 0 && (until == null || until()); }, 1000);
+        float Off(projectile r, Vector3 line) => Vector3.ProjectOnPlane(r.transform.position - rt.transform.position, line).magnitude;
+        InputAction Key(UniversalControl c) => UniversalInput.currentInput.inputCallbacks[(int)c];
+        playercontrol gunner = m.host.pc;
+        gunner.transform.rotation = Quaternion.LookRotation(Vector3.down); // from 2 m above
+        gunner.SnapToPosition(rt.transform.position + 2f * Vector3.up - gunner.transform.rotation * gunner.camCon.eyeOffset, host.transform);
+        Key(UniversalControl.activate).Press();
+        System.Random seed = new System.Random(rt.sp.partNum);
+
+        foreach (float accuracy in new[] { 1f, 4f })
+        {
+            host.accuracyMultiplier = accuracy;
+            Hold(0, () => rt.temp <= 0f && rt.pArray.All(p => !p.gameObject.activeSelf)); // cooled down: only the base accuracy spreads it
+            Key(UniversalControl.leftClick).Press();
+            Engine.RunUntil(() => rt.pArray.Any(p => p.gameObject.activeSelf), 10);
+            Key(UniversalControl.leftClick).Release();
+            projectile rocket = rt.pArray.Single(p => p.gameObject.activeSelf);
+            seed.NextDouble(); // the wobble's two seeds come first
+            seed.NextDouble();
+            float angle = (float)(seed.NextDouble() * 2.0 * Math.PI);
+            Vector2 spread = new Vector2(Mathf.Cos(angle), Mathf.Sin(angle)) * (float)seed.NextDouble();
+            Vector3 line = -rt.barrel.transform.forward;
+            Assert.Equal(0f, Vector3.Angle(line + rt.barrel.transform.TransformDirection(spread) / 300f * accuracy, rocket.transform.forward), 2);
+            Hold(25);
+            if (accuracy == 1f)
+                Assert.InRange(Off(rocket, line), 0.3f, 2f);
+
+            Key(UniversalControl.moveHorizontal).Set(accuracy == 1f ? 1f : -1f);
+            Hold(15);
+            Key(UniversalControl.moveHorizontal).Set(0f);
+            Assert.InRange(Vector3.Angle(line, -rt.barrel.transform.forward), 10f, 15f);
+            line = -rt.barrel.transform.forward;
+            Hold(25);
+            Assert.True(accuracy == 1f ? Off(rocket, line) < 2f : Off(rocket, line) > 2f);
+        }
+        Key(UniversalControl.activate).Release();
         Assert.Empty(Engine.Exceptions);
     }
 
