@@ -3,6 +3,7 @@ using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.UI;
 using Kind = Contracts.Contract.ContractType;
+using Category = BuildPart.PartCategories;
 
 // The assets the game's code loads or instantiates, as the editor would have made them: the ship
 // parts (build part with its cubeProps, battle prefab with its part scripts), the ship root
@@ -131,6 +132,9 @@ public static class Prefabs
         StationParts();
         WeaponParts();
         WeaponKinds();
+        // A part of no kind a kill counts for has an empty list, as the editor serializes it.
+        foreach (shipPart sp in parts.Where(p => p).SelectMany(p => p.GetComponent<cubeProps>().battlePF.GetComponentsInChildren<shipPart>(true)))
+            sp.partTypes ??= new Category[0];
         return parts;
     }
 
@@ -335,6 +339,14 @@ public static class Prefabs
             Engine.Set(p, "airburst", true);
             Engine.Set(p, "airburstRadius", 3f);
             Engine.Set(p, "airburstPrimeTime", 0.2f);
+            // Its kills advance the challenges of their kinds.
+            foreach (string kind in new[] { "Engines", "Weapons", "Turrets", "Props", "Rudders", "Balloons" })
+            {
+                Engine.Set(p, "do" + kind + "Destroyed", true);
+                Engine.Set(p, kind.ToLower() + "DestroyedChallenge", System.Enum.Parse<QuestManager.Challenge>(kind.ToLower() + "Destroyed"));
+            }
+            Engine.Set(p, "doPlayersKilled", true);
+            Engine.Set(p, "playersKilledChallenge", QuestManager.Challenge.playersKilled);
         }
 
         // A rocket turret: a mount (held like one, LMB fires its group) turning its own launcher. Its rockets fly on
@@ -358,6 +370,7 @@ public static class Prefabs
         rt.barrel.transform.SetParent(turn, false);
         rt.pArray = new[] { Shell<projectile>(rt, 0, 30f, 6f, 60), Shell<projectile>(rt, 1, 30f, 6f, 60) };
         Engine.Set(rt, "pCount", 2u);
+        rt.sp.reverseEngineeringChallenge = QuestManager.Challenge.rocketTurretReverseEngineered;
         foreach (projectile p in rt.pArray)
         {
             p.drop = 0f;
@@ -367,6 +380,15 @@ public static class Prefabs
             Engine.Set(p, "guidancePower", 3f);
             Engine.Set(p, "maxGuidance", 3f);
         }
+
+        // The kinds of part a kill counts for; the ship steers by its propellors.
+        void Kinds(int id, params Category[] kinds) => parts[id].GetComponent<cubeProps>().battlePF.GetComponent<shipPart>().partTypes = kinds;
+        Kinds(EngineBlock, Category.Engine);
+        Kinds(Balloon, Category.Lift);
+        Kinds(Propellor, Category.Propulsion, Category.Rudder);
+        Kinds(RocketTurret, Category.Weapon, Category.Turret);
+        foreach (int id in new[] { Cannon, RailGun, MissileLauncher, Harpoon, DroneSwarm, FlakCannon })
+            Kinds(id, Category.Weapon);
     }
 
     // A bow weapon part with its barrel turned about (shots leave along -barrel.forward, the part's forward), its

@@ -20,7 +20,10 @@ public class QuestManager : MonoBehaviour
         dailyMediumInstallationComplete, dailyMediumSiegeWavesComplete, dailyMediumSingleBountyCollect,
         defeatTaintedMeat, defeatUnstableMeat, defeatVanillaMeat, distancePiloted, dutchmanDestroyer, escortWins,
         ghostShipHunter, pirateKing, pirateLord, sharksDefeated, siegeWins, skullBountiesClaimedAsKing,
-        snowyMatchPlayed, snowyVictory, spookeningMatchPlayed, spookeningMatchWin, spookeningUndying, waterCraftVictory
+        snowyMatchPlayed, snowyVictory, spookeningMatchPlayed, spookeningMatchWin, spookeningUndying, waterCraftVictory,
+        // What a shell's quest hooks and a part's reverse engineering advance (projectile, shipPart).
+        enginesDestroyed, weaponsDestroyed, turretsDestroyed, propsDestroyed, ruddersDestroyed, balloonsDestroyed, playersKilled,
+        rocketTurretReverseEngineered
     }
 
     // Cosmetic ids; the items themselves are set up on the player dummies.

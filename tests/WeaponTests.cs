@@ -134,6 +134,36 @@ public class WeaponTests : EngineTest
         Assert.Empty(Engine.Exceptions);
     }
 
+    // J41 quest hooks: the flak's kills advance the challenges of the kinds of part they destroy (an engine; a cannon
+    // and the rocket turret, weapons; the turret; a propellor, the ship's rudder too; a balloon), the rocket turret's
+    // reverse engineering, and that of a player it kills. The parts stand in a row before a row of hull, spawned for team 1.
+    [Fact]
+    public void FlakKillsAdvanceTheChallengesOfWhatTheyDestroy()
+    {
+        Match(Prefabs.Warship(Prefabs.FlakCannon));
+        Place(enemy, new Vector3(100f, 200f, -900f));
+        QuestManager.Challenge[] kinds = "enginesDestroyed weaponsDestroyed turretsDestroyed propsDestroyed ruddersDestroyed balloonsDestroyed playersKilled rocketTurretReverseEngineered"
+            .Split(' ').Select(Enum.Parse<QuestManager.Challenge>).ToArray();
+        int[] before = kinds.Select(Progress).ToArray();
+        int[] Advanced() => kinds.Select((c, i) => Progress(c) - before[i]).ToArray();
+        bool Firing(Func<bool> until) => Engine.RunUntil(() => { Place(host, new Vector3(100f, 200f, 100f)); return until(); }, 1500);
+        host.playerInputFireStarboard = true;
+
+        playerHP second = m.second.pc.hpModule;
+        Assert.True(Firing(() => { second.transform.position = new Vector3(100f, 200f, 120f); return second.hp <= 0; }));
+        Assert.Equal(new[] { 0, 0, 0, 0, 0, 0, 1, 0 }, Advanced());
+
+        int[] ids = { Prefabs.EngineBlock, Prefabs.Cannon, Prefabs.RocketTurret, Prefabs.Propellor, Prefabs.Balloon, Prefabs.Hull, Prefabs.Hull, Prefabs.Hull, Prefabs.Hull, Prefabs.Hull };
+        SaveData3 row = new SaveData3 { objID = ids, position = ids.Select((_, i) => new Vector3(i % 5 - 2, 0f, i / 5 * 3)).ToArray(),
+            rotation = ids.Select(_ => Quaternion.identity).ToArray(), groupNum = ids.Select(_ => -1).ToArray() };
+        second.transform.position = new Vector3(0f, 200f, 0f);
+        shipManager target = MatchScene.SpawnShip(row, new Vector3(100f, 200f, 160f), 1, false);
+        Assert.True(Firing(() => { Place(target, new Vector3(100f, 200f, 160f)); return target.sProps.parts.Take(5).All(p => !p.alive); }));
+        host.playerInputFireStarboard = false;
+        Assert.Equal(new[] { 1, 2, 1, 1, 1, 1, 1, 1 }, Advanced());
+        Assert.Empty(Engine.Exceptions);
+    }
+
     // J41, J42 rocket turret: its firepower counts as the captain's (100 / 10). Its gunner holds activate on it and
     // clicks; the rocket leaves along the barrel plus the seeded spread, scaled by the ship's accuracy multiplier (a
     // value of the ship root), wobbles off the barrel's line and, once the gunner turns the turret, is pulled onto the
