@@ -16,7 +16,7 @@ public static class Prefabs
     public const int SiegeConsole = 20;
     public const int Ladder = 21, ReconPod = 22, Pad = 23, Bailer = 24, Hopper = 25, Teleporter = 26;
     public const int RailGun = 27, MissileLauncher = 28, Harpoon = 29, DroneSwarm = 30;
-    public const int FlakCannon = 31, RocketTurret = 32;
+    public const int FlakCannon = 31, RocketTurret = 32, SeekerLauncher = 33;
     public const string Map = "Maps/Test Expedition";
     public const int MapSize = 12;
     public static readonly Vector2Int[] Islands = { new Vector2Int(0, 0), new Vector2Int(1, 0), new Vector2Int(0, 1), new Vector2Int(1, 1) };
@@ -54,7 +54,7 @@ public static class Prefabs
     {
         if (parts != null)
             return parts;
-        parts = new GameObject[RocketTurret + 1];
+        parts = new GameObject[SeekerLauncher + 1];
         cubeProps cp = Part(Helm, "Helm", 200, 0.5f, typeof(controlStation));
         cp.controlStation = true;
         controlStation helm = cp.battlePF.GetComponent<controlStation>();
@@ -381,13 +381,34 @@ public static class Prefabs
             Engine.Set(p, "maxGuidance", 3f);
         }
 
+        // A seeker missile launcher: once locked on a ship (the nearest, by its priority) its missile speeds toward it
+        // for the rest of its life and leads it as it moves.
+        fixedCannon sl = Weapon<fixedCannon>(SeekerLauncher, "Seeker Launcher");
+        sl.pArray = Enumerable.Range(0, (int)Engine.Get(sl, "maxActiveShots")).Select(i => (projectile)Shell<Missile>(sl, (ushort)i, 0f, 8f, 80)).ToArray();
+        Engine.Set(sl, "pCount", (uint)sl.pArray.Length);
+        foreach (Missile mi in sl.pArray)
+        {
+            Engine.Set(mi, "speedOverLifeTime", new AnimationCurve(new Keyframe(0f, 0.5f), new Keyframe(1f, 1f)));
+            Engine.Set(mi, "primeTime", 0.5f);
+            Engine.Set(mi, "turnSpeed", 2f);
+            Engine.Set(mi, "maxTurn", 45f);
+            Engine.Set(mi, "blastRadius", 2f);
+            Engine.Set(mi, "sphereDetection", true);
+            Engine.Set(mi, "col", mi.gameObject.AddComponent<BoxCollider>());
+            Engine.Set(mi, "col2", mi.gameObject.AddComponent<SphereCollider>());
+            Engine.Set(mi, "targetPriority", Missile.TargetPriority.distance);
+            Engine.Set(mi, "speedOnLockOn", true);
+            Engine.Set(mi, "lockOnSpeed", 20f);
+            Engine.Set(mi, "predictTargetDestination", true);
+        }
+
         // The kinds of part a kill counts for; the ship steers by its propellors.
         void Kinds(int id, params Category[] kinds) => parts[id].GetComponent<cubeProps>().battlePF.GetComponent<shipPart>().partTypes = kinds;
         Kinds(EngineBlock, Category.Engine);
         Kinds(Balloon, Category.Lift);
         Kinds(Propellor, Category.Propulsion, Category.Rudder);
         Kinds(RocketTurret, Category.Weapon, Category.Turret);
-        foreach (int id in new[] { Cannon, RailGun, MissileLauncher, Harpoon, DroneSwarm, FlakCannon })
+        foreach (int id in new[] { Cannon, RailGun, MissileLauncher, Harpoon, DroneSwarm, FlakCannon, SeekerLauncher })
             Kinds(id, Category.Weapon);
     }
 

@@ -514,7 +514,7 @@ public class Missile : projectile
                 float selfSpeed = newSpeed.magnitude;
                 
                 if(selfSpeed > 0)
-                    err += targetSM.rb.GetPointVelocity(targetPosition) * (err.magnitude / (selfSpeed / Time.deltaTime));
+                    err += targetSM.rb.GetPointVelocity(targetPosition) * (err.magnitude / selfSpeed);
             }
 
             dot = Vector3.Angle(Vector3.Normalize(err), transform.forward);

@@ -371,6 +371,51 @@ public class WeaponTests : EngineTest
         Assert.Empty(Engine.Exceptions);
     }
 
+    // J43 seeker missiles: fired with the enemy crossing 120 m ahead at 20 m/s, a missile locks on it once primed, with
+    // 5 s of life left from then, and speeds up from under 40 to over 55 m/s. It leads the enemy: it flies on near its
+    // firing line to meet it (a chase would swing it 12 m toward where the enemy is) and its blast damages the ship.
+    [Fact]
+    public void SeekerMissileSpeedsUpOnLockAndLeadsAMovingShip()
+    {
+        Match(Prefabs.Warship(Prefabs.SeekerLauncher));
+        fixedCannon launcher = host.sProps.fixedCannons.Single(c => c.sp.groupNum == 1);
+        float start = Time.time;
+        void Frame()
+        {
+            Vector3 v = new Vector3(20f, 0f, 0f);
+            Place(enemy, new Vector3(60f, 200f, 220f) + v * (Time.time - start));
+            enemy.rb.velocity = v;
+            Place(host, new Vector3(100f, 200f, 100f));
+            Engine.RunFrames(1);
+        }
+        host.playerInputFireStarboard = true;
+        while (launcher.activeShots == 0) Frame();
+        host.playerInputFireStarboard = false;
+        Missile missile = (Missile)launcher.pArray.Single(p => p.gameObject.activeSelf);
+        Vector3 at = missile.transform.position;
+        float before = 0f, speed = 0f, closest = 100f;
+        while (!(Transform)Engine.Get(missile, "target"))
+        {
+            Frame();
+            (before, speed) = (speed, (missile.transform.position - at).magnitude / Time.fixedDeltaTime);
+            at = missile.transform.position;
+        }
+        Assert.Same(enemy.transform, Engine.Get(missile, "target"));
+        Assert.Equal(missile.lifeTime - 5f, missile.timeAlive, 1);
+        Assert.InRange(before, 20f, 40f);
+        Assert.InRange(speed, 55f, 80f);
+
+        while (missile.gameObject.activeSelf)
+        {
+            closest = Mathf.Min(closest, missile.transform.position.x);
+            Frame();
+        }
+        Assert.InRange(closest, 97f, 100f);
+        Assert.True((missile.transform.position - enemy.transform.position).magnitude < 5f);
+        Assert.Contains(enemy.sProps.parts, p => p.hp == p.props.maxHp - 80);
+        Assert.Empty(Engine.Exceptions);
+    }
+
     // J43 harpoons: the harpoon hits the enemy (30 damage, the hit quest), attaches and rides with the ship; a double
     // toggle of its group detaches it for everyone. Reloaded, it attaches to the island's tree; one through the
     // second player hurts it and never attaches.
