@@ -16,7 +16,7 @@ public static class Prefabs
     public const int SiegeConsole = 20;
     public const int Ladder = 21, ReconPod = 22, Pad = 23, Bailer = 24, Hopper = 25, Teleporter = 26;
     public const int RailGun = 27, MissileLauncher = 28, Harpoon = 29, DroneSwarm = 30;
-    public const int FlakCannon = 31, RocketTurret = 32, SeekerLauncher = 33;
+    public const int FlakCannon = 31, RocketTurret = 32, SeekerLauncher = 33, ShardLauncher = 34, HunterSwarm = 35, ShardSwarm = 36;
     public const string Map = "Maps/Test Expedition";
     public const int MapSize = 12;
     public static readonly Vector2Int[] Islands = { new Vector2Int(0, 0), new Vector2Int(1, 0), new Vector2Int(0, 1), new Vector2Int(1, 1) };
@@ -54,7 +54,7 @@ public static class Prefabs
     {
         if (parts != null)
             return parts;
-        parts = new GameObject[SeekerLauncher + 1];
+        parts = new GameObject[ShardSwarm + 1];
         cubeProps cp = Part(Helm, "Helm", 200, 0.5f, typeof(controlStation));
         cp.controlStation = true;
         controlStation helm = cp.battlePF.GetComponent<controlStation>();
@@ -381,26 +381,50 @@ public static class Prefabs
             Engine.Set(p, "maxGuidance", 3f);
         }
 
-        // A seeker missile launcher: once locked on a ship (the nearest, by its priority) its missile speeds toward it
-        // for the rest of its life and leads it as it moves.
-        fixedCannon sl = Weapon<fixedCannon>(SeekerLauncher, "Seeker Launcher");
-        sl.pArray = Enumerable.Range(0, (int)Engine.Get(sl, "maxActiveShots")).Select(i => (projectile)Shell<Missile>(sl, (ushort)i, 0f, 8f, 80)).ToArray();
-        Engine.Set(sl, "pCount", (uint)sl.pArray.Length);
-        foreach (Missile mi in sl.pArray)
+        // Missile launchers that target by priority: a seeker locks on a ship (the nearest), a shard launcher on its own
+        // side's drones tagged as shards (tag 1), which lead it to their target. Locked on, a missile speeds toward its
+        // target for the rest of its life; the seeker's leads the ship as it moves (a shard has no ship to lead).
+        foreach (var (id, name, priority) in new[] { (SeekerLauncher, "Seeker Launcher", Missile.TargetPriority.distance), (ShardLauncher, "Shard Launcher", Missile.TargetPriority.shards) })
         {
-            Engine.Set(mi, "speedOverLifeTime", new AnimationCurve(new Keyframe(0f, 0.5f), new Keyframe(1f, 1f)));
-            Engine.Set(mi, "primeTime", 0.5f);
-            Engine.Set(mi, "turnSpeed", 2f);
-            Engine.Set(mi, "maxTurn", 45f);
-            Engine.Set(mi, "blastRadius", 2f);
-            Engine.Set(mi, "sphereDetection", true);
-            Engine.Set(mi, "col", mi.gameObject.AddComponent<BoxCollider>());
-            Engine.Set(mi, "col2", mi.gameObject.AddComponent<SphereCollider>());
-            Engine.Set(mi, "targetPriority", Missile.TargetPriority.distance);
-            Engine.Set(mi, "speedOnLockOn", true);
-            Engine.Set(mi, "lockOnSpeed", 20f);
-            Engine.Set(mi, "predictTargetDestination", true);
+            fixedCannon sl = Weapon<fixedCannon>(id, name);
+            sl.pArray = Enumerable.Range(0, (int)Engine.Get(sl, "maxActiveShots")).Select(i => (projectile)Shell<Missile>(sl, (ushort)i, 0f, 8f, 80)).ToArray();
+            Engine.Set(sl, "pCount", (uint)sl.pArray.Length);
+            foreach (Missile mi in sl.pArray)
+            {
+                Engine.Set(mi, "speedOverLifeTime", new AnimationCurve(new Keyframe(0f, 0.5f), new Keyframe(1f, 1f)));
+                Engine.Set(mi, "primeTime", 0.5f);
+                Engine.Set(mi, "turnSpeed", 2f);
+                Engine.Set(mi, "maxTurn", 45f);
+                Engine.Set(mi, "blastRadius", 2f);
+                Engine.Set(mi, "sphereDetection", true);
+                Engine.Set(mi, "col", mi.gameObject.AddComponent<BoxCollider>());
+                Engine.Set(mi, "col2", mi.gameObject.AddComponent<SphereCollider>());
+                Engine.Set(mi, "targetPriority", priority);
+                Engine.Set(mi, "speedOnLockOn", true);
+                Engine.Set(mi, "lockOnSpeed", 20f);
+                Engine.Set(mi, "predictTargetDestination", priority != Missile.TargetPriority.shards);
+            }
         }
+
+        // Drone swarms of the other kinds: a hunter swarm, whose drones circle above an enemy player and fire on them,
+        // and a shard swarm, whose drones charge the enemy ship's engine and are shards for the shard launcher.
+        global::DroneSwarm Swarm(int id, string name, global::Drone.DroneMovementStyle style)
+        {
+            global::DroneSwarm ds = Part(id, name, 150, 0.6f, typeof(global::DroneSwarm)).battlePF.GetComponent<global::DroneSwarm>();
+            ds.sp = ds.GetComponent<shipPart>();
+            ds.deployPoint = Child(ds.gameObject, "Deploy Point", Vector3.zero);
+            ds.deployPoint.localPosition = new Vector3(0f, 0f, 2f);
+            Engine.Set(ds, "deployPS", ds.deployPoint.gameObject.AddComponent<ParticleSystem>());
+            Engine.Set(ds, "timeBetweenDeploys", 1f);
+            Engine.Set(ds, "droneCount", 2);
+            ds.drones = new[] { Drone(ds, 0), Drone(ds, 1) };
+            foreach (global::Drone d in ds.drones)
+                Engine.Set(d, "droneMovementStyle", style);
+            return ds;
+        }
+        Swarm(HunterSwarm, "Hunter Swarm", global::Drone.DroneMovementStyle.circleAbove).targetType = global::DroneSwarm.DroneSwarmTargetType.airmen;
+        foreach (global::Drone d in Swarm(ShardSwarm, "Shard Swarm", global::Drone.DroneMovementStyle.charge).drones)
+            d.GetComponent<DeployableTarget>().tagMask = 1;
 
         // The kinds of part a kill counts for; the ship steers by its propellors.
         void Kinds(int id, params Category[] kinds) => parts[id].GetComponent<cubeProps>().battlePF.GetComponent<shipPart>().partTypes = kinds;
@@ -408,7 +432,7 @@ public static class Prefabs
         Kinds(Balloon, Category.Lift);
         Kinds(Propellor, Category.Propulsion, Category.Rudder);
         Kinds(RocketTurret, Category.Weapon, Category.Turret);
-        foreach (int id in new[] { Cannon, RailGun, MissileLauncher, Harpoon, DroneSwarm, FlakCannon, SeekerLauncher })
+        foreach (int id in new[] { Cannon, RailGun, MissileLauncher, Harpoon, DroneSwarm, FlakCannon, SeekerLauncher, ShardLauncher, HunterSwarm, ShardSwarm })
             Kinds(id, Category.Weapon);
     }
 

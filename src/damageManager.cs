@@ -109,13 +109,14 @@ public static class damageManager
 
     static void DamagePlayer(playerHP p, int damage)
     {
+        // The damager lowers the hp at once; the command leaves the sender's own copy alone.
+        p.hp -= damage;
         if (playercontrol.localPC)
         {
             playercontrol.localPC.cmds.CallCmdSendPlayerDamage(damage, p.gameObject);
         }
         else
         {
-            p.hp -= damage;
             commands.cmds.CallRpcServerDamagePlayer(damage, p.gameObject);
         }
     }

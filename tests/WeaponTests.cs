@@ -555,4 +555,73 @@ public class WeaponTests : EngineTest
         Assert.DoesNotContain(theirs.drones, d => d.gameObject.activeSelf);
         Assert.Empty(Engine.Exceptions);
     }
+
+    // J45 hunter swarm: with its group on, the swarm takes the enemy player ahead as its target, for both players, and
+    // launches a drone, which circles 16.4 m above them, 20.8 m out, and fires its beam at them (50 a hit).
+    [Fact]
+    public void HunterSwarmCirclesAboveAnEnemyPlayerAndFiresOnThem()
+    {
+        Match(Prefabs.Warship(Prefabs.HunterSwarm));
+        Place(enemy, new Vector3(100f, 200f, -900f));
+        DroneSwarm swarm = host.GetComponentInChildren<DroneSwarm>();
+        playerHP second = m.second.pc.hpModule;
+        Vector3 at = new Vector3(100f, 200f, 160f);
+        int sent = m.secondConnection.outbox.Count;
+        bool Hunted(Func<bool> until) => Engine.RunUntil(() => { Place(host, new Vector3(100f, 200f, 100f)); second.transform.position = at; return until(); }, 800);
+
+        host.playerInputFireStarboard = true;
+        Assert.True(Hunted(() => swarm.drones[0].gameObject.activeSelf));
+        Assert.Same(second, swarm.playerTarget);
+        Assert.Same(second.gameObject, swarm.target);
+        Assert.Contains("RpcSyncDroneSwarmTarget", Rpcs(sent));
+        Drone drone = swarm.drones[0];
+        float settled = Time.time + 3f;
+        Hunted(() => Time.time > settled); // it leaves straight, then curves to its place
+        Vector3 from = drone.transform.position - at;
+        Assert.True(Hunted(() => second.hp < 100));
+        Vector3 to = drone.transform.position - at;
+        Assert.Equal(50, second.hp);
+        Assert.Equal(from.y, to.y, 1);
+        Assert.Equal(from.magnitude, to.magnitude, 1);
+        Assert.InRange(from.y, 1f, 20f);
+        Assert.True(Vector3.Angle(new Vector3(from.x, 0f, from.z), new Vector3(to.x, 0f, to.z)) > 30f);
+        Assert.Subset(Rpcs(sent).ToHashSet(), new[] { "RpcFireDrone", "RpcSendPlayerDamage" }.ToHashSet());
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    // J43, J45 shards: with its group on, the shard swarm's drone charges straight at its subtarget, the enemy's engine,
+    // and detonates on it. The shard launcher (in the forward group), fired as the drone nears, picks that drone, its own
+    // side's shard, over the enemy ship ahead and follows it onto the engine, where its blast damages the ship.
+    [Fact]
+    public void ShardMissileFollowsItsSidesChargingDroneOntoTheEnemy()
+    {
+        SaveData3 ship = Prefabs.Warship(Prefabs.ShardSwarm, Prefabs.ShardLauncher);
+        ship.groupNum[ship.groupNum.Length - 1] = 2;
+        Match(ship);
+        DroneSwarm swarm = host.GetComponentInChildren<DroneSwarm>();
+        fixedCannon launcher = host.sProps.fixedCannons.Single(c => c.pArray[0] is Missile);
+        Drone drone = swarm.drones[0];
+        Transform engine = enemy.sProps.engines[0].transform;
+        bool Run(Func<bool> until) => Engine.RunUntil(() => { Place(host, new Vector3(100f, 200f, 100f)); Place(enemy, new Vector3(100f, 200f, 220f)); return until(); }, 500);
+
+        host.playerInputFireStarboard = true;
+        Assert.True(Run(() => drone.gameObject.activeSelf));
+        host.playerInputFireStarboard = false;
+        Assert.Same(enemy.sProps.engines[0].partData, swarm.subTarget);
+        Run(() => (drone.transform.position - engine.position).magnitude < 40f);
+        host.playerInputFireForward = true;
+        Run(() => launcher.activeShots > 0);
+        host.playerInputFireForward = false;
+        Missile missile = (Missile)launcher.pArray.Single(p => p.gameObject.activeSelf);
+        Assert.True(Run(() => (Transform)Engine.Get(missile, "target") != null));
+        Assert.Same(drone.transform, Engine.Get(missile, "target"));
+
+        float closest = float.MaxValue;
+        Run(() => !missile.gameObject.activeSelf);
+        Assert.True((missile.transform.position - engine.position).magnitude < 5f);
+        Assert.True(Run(() => { closest = Mathf.Min(closest, (drone.transform.position - engine.position).magnitude); return !drone.gameObject.activeSelf; }));
+        Assert.InRange(closest, 0f, 2f); // an orbit keeps 0.7 berth (4.2) from the ship's pivot, 1.4 from the engine
+        Assert.Contains(enemy.sProps.parts, p => p.hp == p.props.maxHp - 80);
+        Assert.Empty(Engine.Exceptions);
+    }
 }
