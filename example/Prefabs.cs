@@ -16,7 +16,7 @@ public static class Prefabs
     public const int SiegeConsole = 20;
     public const int Ladder = 21, ReconPod = 22, Pad = 23, Bailer = 24, Hopper = 25, Teleporter = 26;
     public const int RailGun = 27, MissileLauncher = 28, Harpoon = 29, DroneSwarm = 30;
-    public const int FlakCannon = 31, RocketTurret = 32, SeekerLauncher = 33, ShardLauncher = 34, HunterSwarm = 35, ShardSwarm = 36;
+    public const int FlakCannon = 31, RocketTurret = 32, SeekerLauncher = 33, ShardLauncher = 34, HunterSwarm = 35, ShardSwarm = 36, DivingSwarm = 37;
     public const string Map = "Maps/Test Expedition";
     public const int MapSize = 12;
     public static readonly Vector2Int[] Islands = { new Vector2Int(0, 0), new Vector2Int(1, 0), new Vector2Int(0, 1), new Vector2Int(1, 1) };
@@ -54,7 +54,7 @@ public static class Prefabs
     {
         if (parts != null)
             return parts;
-        parts = new GameObject[ShardSwarm + 1];
+        parts = new GameObject[DivingSwarm + 1];
         cubeProps cp = Part(Helm, "Helm", 200, 0.5f, typeof(controlStation));
         cp.controlStation = true;
         controlStation helm = cp.battlePF.GetComponent<controlStation>();
@@ -406,8 +406,9 @@ public static class Prefabs
             }
         }
 
-        // Drone swarms of the other kinds: a hunter swarm, whose drones circle above an enemy player and fire on them,
-        // and a shard swarm, whose drones charge the enemy ship's engine and are shards for the shard launcher.
+        // Drone swarms of the other kinds: a hunter swarm, whose drones circle above an enemy player and fire on them, a
+        // shard swarm, whose drones charge the enemy ship's engine and are shards for the shard launcher, and a diving
+        // swarm, whose drones' orbit swings in through the enemy ship and out again.
         global::DroneSwarm Swarm(int id, string name, global::Drone.DroneMovementStyle style)
         {
             global::DroneSwarm ds = Part(id, name, 150, 0.6f, typeof(global::DroneSwarm)).battlePF.GetComponent<global::DroneSwarm>();
@@ -425,6 +426,7 @@ public static class Prefabs
         Swarm(HunterSwarm, "Hunter Swarm", global::Drone.DroneMovementStyle.circleAbove).targetType = global::DroneSwarm.DroneSwarmTargetType.airmen;
         foreach (global::Drone d in Swarm(ShardSwarm, "Shard Swarm", global::Drone.DroneMovementStyle.charge).drones)
             d.GetComponent<DeployableTarget>().tagMask = 1;
+        Swarm(DivingSwarm, "Diving Swarm", global::Drone.DroneMovementStyle.circleAndDive);
 
         // The kinds of part a kill counts for; the ship steers by its propellors.
         void Kinds(int id, params Category[] kinds) => parts[id].GetComponent<cubeProps>().battlePF.GetComponent<shipPart>().partTypes = kinds;
@@ -432,7 +434,7 @@ public static class Prefabs
         Kinds(Balloon, Category.Lift);
         Kinds(Propellor, Category.Propulsion, Category.Rudder);
         Kinds(RocketTurret, Category.Weapon, Category.Turret);
-        foreach (int id in new[] { Cannon, RailGun, MissileLauncher, Harpoon, DroneSwarm, FlakCannon, SeekerLauncher, ShardLauncher, HunterSwarm, ShardSwarm })
+        foreach (int id in new[] { Cannon, RailGun, MissileLauncher, Harpoon, DroneSwarm, FlakCannon, SeekerLauncher, ShardLauncher, HunterSwarm, ShardSwarm, DivingSwarm })
             Kinds(id, Category.Weapon);
     }
 

@@ -624,4 +624,26 @@ public class WeaponTests : EngineTest
         Assert.Contains(enemy.sProps.parts, p => p.hp == p.props.maxHp - 80);
         Assert.Empty(Engine.Exceptions);
     }
+
+    // J45 diving swarm: once launched at the enemy, its drone's place about the ship swings in through the ship's pivot
+    // and out to the orbit's 4.2 (0.7 berth) as the match's clock turns, so reaching the ship it dives in and detonates.
+    [Fact]
+    public void DivingSwarmsDroneSwingsInThroughTheEnemyShip()
+    {
+        Match(Prefabs.Warship(Prefabs.DivingSwarm));
+        Drone drone = host.GetComponentInChildren<DroneSwarm>().drones[0];
+        bool Run(Func<bool> until) => Engine.RunUntil(() => { Place(host, new Vector3(100f, 200f, 100f)); Place(enemy, new Vector3(100f, 200f, 200f)); return until(); }, 500);
+        host.playerInputFireStarboard = true;
+        Assert.True(Run(() => drone.gameObject.activeSelf));
+        host.playerInputFireStarboard = false;
+
+        float near = float.MaxValue, far = 0f, end = GMData.GMDataScript.matchTime + Mathf.PI;
+        Run(() => { near = Mathf.Min(near, drone.position.magnitude); far = Mathf.Max(far, drone.position.magnitude); return GMData.GMDataScript.matchTime > end; });
+        Assert.InRange(near, 0f, 0.5f);
+        Assert.InRange(far, 3f, 4.3f);
+        Assert.True(Run(() => !drone.gameObject.activeSelf));
+        Assert.False(drone.sp.alive);
+        Assert.True((drone.transform.position - enemy.transform.position).magnitude < 3f);
+        Assert.Empty(Engine.Exceptions);
+    }
 }
