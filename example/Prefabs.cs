@@ -324,8 +324,8 @@ public static class Prefabs
         ds.drones = new[] { Drone(ds, 0), Drone(ds, 1) };
     }
 
-    // The other kinds of weapon: a flak cannon whose shells burst near a target, or where they expire, and blast
-    // the parts around.
+    // The other kinds of weapon that the shell, missile and drone code tell apart. First a flak cannon, whose shells
+    // burst near a target, or where they expire, and blast the parts around.
     static void WeaponKinds()
     {
         fixedCannon flak = Weapon<fixedCannon>(FlakCannon, "Flak Cannon");
@@ -381,7 +381,7 @@ public static class Prefabs
             Engine.Set(p, "maxGuidance", 3f);
         }
 
-        // Missile launchers that target by priority: a seeker locks on a ship (the nearest), a shard launcher on its own
+        // Missile launchers that target by priority: a seeker locks on a ship by distance, a shard launcher on its own
         // side's drones tagged as shards (tag 1), which lead it to their target. Locked on, a missile speeds toward its
         // target for the rest of its life; the seeker's leads the ship as it moves (a shard has no ship to lead).
         foreach (var (id, name, priority) in new[] { (SeekerLauncher, "Seeker Launcher", Missile.TargetPriority.distance), (ShardLauncher, "Shard Launcher", Missile.TargetPriority.shards) })
