@@ -33,11 +33,11 @@ public class CaptureSynthesizer : Synthesizer
         controller = ship ? ship.GetComponent<shipManager>() : null;
     }
 
-    /// <summary>Brings a (re)joining player's copy up to date.</summary>
+    /// <summary>Brings a (re)joining player's copy up to date, through its private channel.</summary>
     public void SendSyncMessage(commands player)
     {
-        player.onlyThisUser.CallRpcSetActiveSynthesizer(cell.location.x, cell.location.y, runTime);
-        player.onlyThisUser.CallRpcSetSynthesizerController(controller ? controller.gameObject : null);
+        player.CallRpcSetActiveSynthesizer(cell.location.x, cell.location.y, runTime);
+        player.CallRpcSetSynthesizerController(controller ? controller.gameObject : null);
     }
 
     private void Update()
