@@ -115,9 +115,10 @@ public class playercontrol : NetworkBehaviour
 
     void Update()
     {
-        // Near once the server can reach the player alone (cells send it their contents); the new block
-        // first, so the cells still near are not left (and despawned) on the way.
-        if (isServer && CellManager.cellManager && cmds.onlyThisUser && (!nearCellsSet || nearCell != currentCell))
+        // Near once the player is loaded in where it arrives (not while it waits at the origin for its
+        // spawn) and the server can reach it alone (cells send it their contents); the new block first, so
+        // the cells still near are not left (and despawned) on the way.
+        if (isServer && CellManager.cellManager && cmds.onlyThisUser && cmds.completelyLoadedIn && (!nearCellsSet || nearCell != currentCell))
         {
             Vector2Int old = nearCell;
             bool moved = nearCellsSet;

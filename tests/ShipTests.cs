@@ -279,7 +279,7 @@ public class ShipTests : EngineTest
         Engine.RunFrames(20);
         Assert.Equal((0.8f, 0), (sm.efficiency, cap.pressureStored));
 
-        sm.transform.position = new Vector3(100f, -1f, 100f);
+        sm.transform.position = new Vector3(100f, -2f, 100f);
         Engine.RunFrames(2);
         Assert.Equal((0, 0f), (sm.pressureMax, sm.efficiency));
         Assert.Equal(0f, eng.ps.emission.rateOverTimeMultiplier);
