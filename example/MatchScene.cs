@@ -253,11 +253,13 @@ public static class MatchScene
         gm.enemyPositionMarker = Engine.Prefab("Enemy Marker");
         gm.extractionBeaconPrefab = Engine.Prefab("Extraction Beacon");
         gm.allowExtraction = true;
-        gm.escortArtifact = new GameObject("Escort Artifact").AddComponent<EscortArtifact>();
+        gm.escortArtifact = new GameObject("Escort Artifact", typeof(CellTransform)).AddComponent<EscortArtifact>();
         gm.escortArtifact.gameObject.SetActive(false);
         gm.raceManager = new GameObject("Race Manager").AddComponent<RaceManager>();
-        // What the map's cells spawn: AI ships by the islands, the defences of its installation island and their attackers.
-        gm.spawnEnemyAIOnIslands = gm.spawnIslandDefenses = gm.spawnIslandAttackers = true;
+        gm.raceManager.routes = new[] { RaceRoute() };
+        // What the map's cells spawn: AI ships by the islands, the defences of its installation islands and their attackers,
+        // the installations themselves and cargo ships on open water.
+        gm.spawnEnemyAIOnIslands = gm.spawnIslandDefenses = gm.spawnIslandAttackers = gm.spawnInstallations = gm.spawnCargoShips = true;
         data.SetActive(true);
 
         GameObject server = new GameObject("Server Commands", typeof(NetworkIdentity), typeof(commands));
@@ -266,6 +268,21 @@ public static class MatchScene
         Prefabs.BuildPrefabs();
         Hud();
         MenuScene.AddInput();
+    }
+
+    // A race route: checkpoints 150 m over the open water east of, beyond and north of the islands, cells (2, 0), (2, 2)
+    // and (0, 2), moving with the world when it shifts to the player's cell (made after GMData, which builds the map first).
+    static RaceManager.Route RaceRoute()
+    {
+        Transform route = new GameObject("Race Route", typeof(CellTransform)).transform;
+        Vector2Int[] cells = { new Vector2Int(2, 0), new Vector2Int(2, 2), new Vector2Int(0, 2) };
+        return new RaceManager.Route { checkpoints = cells.Select((c, i) =>
+        {
+            Transform t = new GameObject("Checkpoint " + i).transform;
+            t.SetParent(route, false);
+            t.localPosition = new Vector3(c.x * 1024f, 150f, c.y * 1024f);
+            return t;
+        }).ToArray() };
     }
 
     // The player's progress the menu keeps: one explored-map entry per cell of the map; the palette and

@@ -778,6 +778,8 @@ public static class Prefabs
         // Hunt and rescue quarries of each difficulty: the small airship.
         cm.airshipSpawnsByDifficulty = Enumerable.Range(0, 5).Select(_ => new CellData.SpawnSet { shipSpawns = AiShips() }).ToArray();
         cm.airshipSpawnsByRescueDifficulty = cm.airshipSpawnsByDifficulty;
+        // The cargo ships met on open water: the AI's airship.
+        cm.cargoShipSpawns = new CellData.SpawnSet { shipSpawns = AiShips() };
         for (int i = 0; i < Islands.Length; i++)
         {
             CellData cd = Engine.Prefab("Island " + Islands[i], typeof(CellTransform), typeof(CellData), typeof(LayerCake)).GetComponent<CellData>();
@@ -787,6 +789,7 @@ public static class Prefabs
             cd.lc = cd.GetComponent<LayerCake>(); // on the root: a cell hidden when far comes back with it
             ContractSites(cd);
             IslandLife(cd);
+            Encounters(cd);
             cm.cellAddresses[i] = "Cells/" + cd.cellName;
             Engine.RegisterResource(cm.cellAddresses[i], cd.gameObject);
         }
@@ -859,6 +862,21 @@ public static class Prefabs
             cd.hasInstallation = true;
             cd.installationSpawnSets = new[] { SpawnSet(cd.gameObject, new Vector3(700f, 80f, 0f)) };
         }
+    }
+
+    // The events an island offers: (1, 0) is where the escort's artifact appears, (0, 1) holds a synthesizer (its field
+    // on show while it runs), and (1, 1)'s installation has a cache for its reward.
+    static void Encounters(CellData cd)
+    {
+        cd.hasEscortArtifact = cd.location == Islands[1];
+        if (cd.location == Islands[2])
+        {
+            cd.synthesizer = Site<CaptureSynthesizer>(cd, "Synthesizer", new Vector3(0f, 120f, 50f));
+            cd.synthesizer.activeEffect = Child(cd.synthesizer.gameObject, "Synthesizer Field", Vector3.zero).gameObject;
+            cd.synthesizer.activeEffect.SetActive(false);
+        }
+        if (cd.location == Islands[3])
+            cd.resourceCaches = new[] { Child(cd.gameObject, "Cache", Vector3.zero).gameObject.AddComponent<ResourceCache>() };
     }
 
     // An island's contract sites, beside where row 0's ships spawn: an outpost offering a slot of each

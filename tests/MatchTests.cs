@@ -37,7 +37,7 @@ public class MatchTests : EngineTest
         Assert.True(ship.IsDone());
         Assert.Same(ship, m.second.pc.homeShip);
         Assert.Same(ship, GMData.GMDataScript.teamData[0].flagShip);
-        Assert.Equal(new[] { ship }, GMData.GMDataScript.allAirships.Where(s => !s.isAI)); // and the island's defender
+        Assert.Equal(new[] { ship }, GMData.GMDataScript.allAirships.Where(s => s.team == 0)); // and the AI's: defenders, a cargo ship
         Assert.Contains(ship, CellManager.cellManager.GetCellData(ship.currentCell).shipsInCell);
         Assert.Equal(design.objID.Length, ship.livingParts);
         Assert.Equal(buildPrefabs.bpf.GetMassFromSave(design), ship.rb.mass, 3);
@@ -94,13 +94,7 @@ public class MatchTests : EngineTest
         MatchScene.Register();
         MatchScene.Match m = MatchScene.Host();
         if (privateCrew) ChatManager.chatManager.ParseLocalCommand("private");
-        MatchScene.Match third = new MatchScene.Match { secondConnection = NetworkServer.AddRemoteConnection() };
-        NetworkManager.singleton.OnServerAddPlayer(third.secondConnection, 0);
-        third.second = third.secondConnection.playerControllers[0].gameObject.GetComponent<commands>();
-        lobbyPlayerManager lpm = third.secondConnection.playerControllers[1].gameObject.GetComponent<lobbyPlayerManager>();
-        MatchScene.SendProfile(third, lpm, "Third", 3);
-        MatchScene.Send(third, "CmdSendCrewRequest", w => { w.WritePackedUInt32(0); w.WritePackedUInt32(0); }, lpm);
-        Engine.RunUntil(() => MatchScene.SecondClient(third) && (!third.second || third.second.completelyLoadedIn), 3000);
+        MatchScene.Match third = JoinRunningMatch(out lobbyPlayerManager lpm);
 
         Assert.Equal(privateCrew, !third.second);
         Assert.Equal(privateCrew ? 1 : 0, MatchScene.Sent(third, "RpcSelfKick").Count);
@@ -110,6 +104,19 @@ public class MatchTests : EngineTest
         Assert.False(lpm.block);
         Assert.True(NetworkServer.active && m.host.completelyLoadedIn);
         Assert.Empty(Engine.Exceptions);
+    }
+
+    // A third player connecting to the running match, asking its client for the host's crew, run until it is in.
+    public static MatchScene.Match JoinRunningMatch(out lobbyPlayerManager lpm)
+    {
+        MatchScene.Match third = new MatchScene.Match { secondConnection = NetworkServer.AddRemoteConnection() };
+        NetworkManager.singleton.OnServerAddPlayer(third.secondConnection, 0);
+        third.second = third.secondConnection.playerControllers[0].gameObject.GetComponent<commands>();
+        lpm = third.secondConnection.playerControllers[1].gameObject.GetComponent<lobbyPlayerManager>();
+        MatchScene.SendProfile(third, lpm, "Third", 3);
+        MatchScene.Send(third, "CmdSendCrewRequest", w => { w.WritePackedUInt32(0); w.WritePackedUInt32(0); }, lpm);
+        Engine.RunUntil(() => MatchScene.SecondClient(third) && (!third.second || third.second.completelyLoadedIn), 3000);
+        return third;
     }
 
     // J18: a crew member whose captain is gone from the lobby is told so and sent home.

@@ -222,13 +222,34 @@ public class PlayerTests : EngineTest
         g.GiveTeamPoints(-1, 0);
         Assert.Single(MatchScene.Sent(m, "RpcEndEarlyEnd"));
 
-        // A race along one checkpoint at the host's ship: it starts 10 s after the announcement.
-        g.raceManager.routes = new[] { new RaceManager.Route { checkpoints = new[] { m.HostShip.transform } } };
+        // A race on the map's route (the match announced one by itself as the host arrived): "/race 0" starts it 10 s on
+        // for every player; a checkpoint counts once it has started and when it is the next; the host's ship taken through
+        // them in turn wins it. "/race 7", no such route, runs the last one.
+        RaceManager race = g.raceManager;
+        Assert.Contains("A race starts in 180 seconds.", Chat());
         m.host.CallCmdSendChatMessage("/race 0", m.hostLobby.gameObject, -1);
-        Assert.Single(MatchScene.Sent(m, "RpcSyncRaceRoute"));
-        Engine.RunUntil(() => !g.raceManager.IsRaceActive(), 700);
+        NetworkReader route = MatchScene.Sent(m, "RpcSyncRaceRoute").Last().args;
+        Assert.Equal((0u, race.raceStartsAtTime), (route.ReadPackedUInt32(), route.ReadSingle()));
+        Assert.Contains("A race starts in 10 seconds.", Chat());
+        m.HostShip.rb.isKinematic = true;
+        void Through(params int[] checkpoints)
+        {
+            foreach (int i in checkpoints)
+            {
+                m.HostShip.transform.position = race.routes[0].checkpoints[i].position;
+                Engine.RunFrames(3);
+            }
+        }
+        Through(0);
+        Engine.RunUntil(() => g.matchTime >= race.raceStartsAtTime, 700);
+        Through(1);
+        Assert.Equal(0, race.nextCheckpoint);
+        Through(0, 1, 2);
         Assert.Contains("Your crew won the race!", Chat());
         Assert.Equal(0u, MatchScene.Sent(m, "RpcEndRace").Single().args.ReadPackedUInt32());
+        m.host.CallCmdSendChatMessage("/race 7", m.hostLobby.gameObject, -1);
+        Assert.Equal(0u, MatchScene.Sent(m, "RpcSyncRaceRoute").Last().args.ReadPackedUInt32());
+        m.HostShip.rb.isKinematic = false;
 
         // A siege wave started from the fort's console on the siege island; it sends no ships, so it
         // ends at once and pays the team.

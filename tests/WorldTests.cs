@@ -121,7 +121,7 @@ public class WorldTests : EngineTest
         GMData gm = GMData.GMDataScript;
         m.secondConnection.Disconnect();
         Engine.RunFrames(1);
-        Assert.Equal(17, Cells.offMapCells.Count); // past the edge by the player and, one more, by (1, 0)'s defender in (2, 0)
+        Assert.Equal(20, Cells.offMapCells.Count); // past the edge by the player, by (1, 0)'s defender in (2, 0) and by a cargo ship in (0, -2)
 
         // Each island rolled its trees from a seed of its own, and the same seed rolls the same trees.
         CellData cake = Cell(1, 1);
@@ -146,7 +146,7 @@ public class WorldTests : EngineTest
         MoveTo(m.host, 6000f, 150f, 6000f);
         Assert.All(Cells.cellsOnMap, c => Assert.Empty(c.nearbyPlayers));
         Assert.Equal(5, Cells.offMapCells.Count); // off the map's edge now only by the ship in (0, 0)
-        Assert.Single(gm.allAirships);
+        Assert.DoesNotContain(gm.allAirships, s => s.isAI); // a cargo ship (no AI) may sail the open water about the player
 
         // Back to two cells off (0, 0) and (0, 1), one off (1, 0) and (1, 1): the player is there again.
         MoveTo(m.host, -4000f, 150f, -5000f);
@@ -157,8 +157,8 @@ public class WorldTests : EngineTest
         Assert.Contains(UI_HUDManager.HUDCanvas.markers.Values, k => k.target == defender.transform && k.type == 8);
         Assert.Equal(new Vector3(-324f, 80f, -724f), defender.transform.position);
         // No AI ship one cell off (1, 0) and (1, 1) (only their defenders), nor where a ship is already (the host's, in
-        // (0, 0)); (0, 1) gets one.
-        shipManager ai = gm.allAirships.Except(Cell(1, 1).defenderShips).Single(s => s != m.HostShip && s != defender);
+        // (0, 0)); (0, 1) gets one. (Cargo ships sail the open water about the player.)
+        shipManager ai = gm.allAirships.Single(s => s != m.HostShip && Prefabs.Islands.Contains(Cells.GetCellOfPosition(s.transform.position)));
         CellData.SimpleSpawnPoint point = Cell(0, 1).spawnSets[0].spawnPoints.OrderBy(p => (p.position + Cell(0, 1).transform.position - ai.transform.position).sqrMagnitude).First();
         Assert.Equal(point.position + Cell(0, 1).transform.position, ai.transform.position, new Near(10f));
         Assert.True(Quaternion.Angle(point.rotation, ai.transform.rotation) < 10f);
@@ -169,7 +169,7 @@ public class WorldTests : EngineTest
 
         // The last player leaving despawns them; a defender destroyed so does not hold its island's defence off.
         MoveTo(m.host, 6000f, 150f, 6000f, 5);
-        Assert.Single(gm.allAirships);
+        Assert.DoesNotContain(gm.allAirships, s => s.isAI);
         Assert.Equal((0, 0), (Cell(1, 0).defenders, Cell(1, 0).undefeatedDefenders));
         Assert.DoesNotContain(UI_HUDManager.HUDCanvas.markers.Values, k => k.type == 8);
         MoveTo(m.host, -6000f, 150f, -6000f);
@@ -204,6 +204,59 @@ public class WorldTests : EngineTest
         shipManager attacker = ships.Skip(before).Single();
         Assert.Equal(("ShipBase(Clone)", 0, true), (attacker.name, attacker.team, attacker.isAI));
         Assert.InRange((attacker.transform.position - Cell(1, 1).transform.position).magnitude, 700f, 1100f);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    // The host's ship, its player on deck, flown to the centre of cell (x, y) (the world shifts there); the second player's
+    // client reports the same cell.
+    static void Fly(MatchScene.Match m, int x, int y)
+    {
+        Vector2Int to = new Vector2Int(x, y) - Cells.currentCell;
+        m.HostShip.transform.position = new Vector3(to.x * 1024f, 150f, to.y * 1024f);
+        MatchScene.Send(m, "CmdSetCell", w => { w.WritePackedUInt32((uint)x); w.WritePackedUInt32((uint)y); });
+        Engine.RunFrames(50);
+    }
+
+    // J23, J48: the encounters the cells roll as the players arrive near them, with the rolls Random gives: a race
+    // announced, the escort's artifact at (1, 0) (following the world's shift), cargo ships at the centres of open-water
+    // cells, the synthesizer on (0, 1) started (the ship over it takes control), the installation placed on (1, 1) and
+    // its ship spawned when a player next comes near; a player joining later is told of the artifact and the synthesizer.
+    [Fact]
+    public void ArrivalsBringTheCellsEncounters()
+    {
+        MatchScene.Match m = Match();
+        GMData gm = GMData.GMDataScript;
+        m.host.pc.SnapToPosition(m.HostShip.transform.position + Vector3.up * 1.5f, m.HostShip.transform);
+        Assert.Contains(ChatManager.chatManager.chatMessages, t => t.text == "A race starts in 180 seconds.");
+        Assert.Equal(new Vector3(1024f, 0f, 0f), gm.escortArtifact.transform.position);
+        Assert.Equal(new Vector3(1024f, 0f, 0f), Sent(m, "RpcSetEscortPosition").First().ReadVector3());
+
+        Fly(m, 4, 4);
+        Assert.Equal(Cell(1, 0).transform.position, gm.escortArtifact.transform.position);
+        Assert.Contains(gm.allAirships, s => s.team == gm.teamData.Length - 1 && !s.isAI && !Prefabs.Islands.Contains(Cells.GetCellOfPosition(s.transform.position))
+            && (s.transform.position - Cells.WorldPositionOfCell(Cells.GetCellOfPosition(s.transform.position)) - Vector3.up * 30f).magnitude < 5f);
+
+        Fly(m, 1, 1);
+        CaptureSynthesizer synth = Cell(0, 1).synthesizer;
+        Assert.Same(synth, gm.activeSynthesizer);
+        Assert.True(synth.activeEffect.activeSelf);
+        NetworkReader started = Sent(m, "RpcSetActiveSynthesizer").Single();
+        Assert.Equal((0u, 1u), (started.ReadPackedUInt32(), started.ReadPackedUInt32()));
+        Assert.Same(Cell(1, 1), gm.installationCell);
+        NetworkReader placed = Sent(m, "RpcSyncInstallationLocation").Single();
+        Assert.Equal((1u, 1u), (placed.ReadPackedUInt32(), placed.ReadPackedUInt32()));
+        Assert.DoesNotContain(gm.allAirships, s => s.sProps.installationShip);
+        Fly(m, 5, 5);
+        Fly(m, 0, 1);
+        shipManager guard = gm.allAirships.Single(s => s.sProps.installationShip);
+        Assert.Equal(Cell(1, 1).installationSpawnSets[0].spawnPoints[0].position, guard.transform.position, new Near(10f));
+        Assert.Equal(m.HostShip.gameObject, MatchScene.Sent(m, "RpcSetSynthesizerController").Last().args.ReadGameObject());
+
+        MatchScene.Match third = MatchTests.JoinRunningMatch(out _);
+        Assert.Equal(gm.escortArtifact.transform.position, Sent(third, "RpcSetEscortPosition").Single().ReadVector3());
+        NetworkReader told = Sent(third, "RpcSetActiveSynthesizer").Single();
+        Assert.Equal((0u, 1u), (told.ReadPackedUInt32(), told.ReadPackedUInt32()));
+        Assert.Equal(m.HostShip.gameObject, MatchScene.Sent(third, "RpcSetSynthesizerController").Last().args.ReadGameObject());
         Assert.Empty(Engine.Exceptions);
     }
 
