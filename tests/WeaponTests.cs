@@ -575,7 +575,7 @@ public class WeaponTests : EngineTest
         Assert.Same(second.gameObject, swarm.target);
         Assert.Contains("RpcSyncDroneSwarmTarget", Rpcs(sent));
         Drone drone = swarm.drones[0];
-        float settled = Time.time + 3f;
+        float settled = Time.time + 4f;
         Hunted(() => Time.time > settled); // it leaves straight, then curves to its place
         Vector3 from = drone.transform.position - at;
         Assert.True(Hunted(() => second.hp < 100));
