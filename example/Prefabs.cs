@@ -15,6 +15,7 @@ public static class Prefabs
     public const int SiegeConsole = 20;
     public const int Ladder = 21, ReconPod = 22, Pad = 23, Bailer = 24, Hopper = 25, Teleporter = 26;
     public const int RailGun = 27, MissileLauncher = 28, Harpoon = 29, DroneSwarm = 30;
+    public const int Turret = 31, Sail = 32, Spotlight = 33, Seat = 34, SubDock = 35, SubVehicle = 36, Refinery = 37, ToolCabinet = 38;
     public const string Map = "Maps/Test Expedition";
     public const int MapSize = 12;
     public static readonly Vector2Int[] Islands = { new Vector2Int(0, 0), new Vector2Int(1, 0), new Vector2Int(0, 1), new Vector2Int(1, 1) };
@@ -52,7 +53,7 @@ public static class Prefabs
     {
         if (parts != null)
             return parts;
-        parts = new GameObject[31];
+        parts = new GameObject[ToolCabinet + 1];
         cubeProps cp = Part(Helm, "Helm", 200, 0.5f, typeof(controlStation));
         cp.controlStation = true;
         controlStation helm = cp.battlePF.GetComponent<controlStation>();
@@ -129,6 +130,7 @@ public static class Prefabs
         Part(SiegeConsole, "Siege Console", 300, 1f, typeof(SiegeStarter));
         StationParts();
         WeaponParts();
+        CrewParts();
         return parts;
     }
 
@@ -316,6 +318,47 @@ public static class Prefabs
         Engine.Set(ds, "timeBetweenDeploys", 1f);
         Engine.Set(ds, "droneCount", 2);
         ds.drones = new[] { Drone(ds, 0), Drone(ds, 1) };
+    }
+
+    // What a crew mans besides the helm: a turret whose head carries a cannon each side.
+    static void CrewParts()
+    {
+        turret tu = Part(Turret, "Turret", 300, 1f, typeof(turret)).battlePF.GetComponent<turret>();
+        tu.activateText = "E: Man Turret";
+        tu.head = Child(tu.gameObject, "Head", Vector3.zero);
+        tu.head.localPosition = new Vector3(0f, 0.5f, 0f);
+        tu.seat = Child(tu.gameObject, "Seat", Vector3.zero);
+        tu.seat.localPosition = new Vector3(0f, 0f, -1f);
+        turretAI ai = tu.gameObject.AddComponent<turretAI>();
+        ai.t = tu;
+        Engine.Set(tu, "aiModule", ai);
+        tu.leftCannons = new[] { TurretCannon(tu, "Left Cannon", -0.5f) };
+        tu.rightCannons = new[] { TurretCannon(tu, "Right Cannon", 0.5f) };
+    }
+
+    // A turret's cannon: a slave part of the turret on its head, fired along the head's forward when its
+    // master spools it, with its own fire and reload sounds.
+    static fixedCannon TurretCannon(turret master, string name, float x)
+    {
+        GameObject go = Child(master.head.gameObject, name, Vector3.zero).gameObject;
+        go.transform.localPosition = new Vector3(x, 0f, 0f);
+        shipPart sp = Slave(master.GetComponent<shipPart>(), go, 100);
+        sp.standalone = false;
+        fixedCannon fc = go.AddComponent<fixedCannon>();
+        fc.slaveMode = true;
+        fc.master = master;
+        fc.sp = sp;
+        fc.barrel = Child(go, "Barrel", new Vector3(0f, 180f, 0f)).gameObject;
+        fc.projSpawnPosition = Child(fc.barrel, "Muzzle", Vector3.zero);
+        fc.projSpawnPosition.localPosition = new Vector3(0f, 0f, -0.8f);
+        fc.pArray = new[] { Shell<projectile>(fc, 0, 150f, 2f, 60), Shell<projectile>(fc, 1, 150f, 2f, 60) };
+        Engine.Set(fc, "pCount", 2u);
+        fc.baseAccuracy = 1f;
+        go.AddComponent<AudioSource>();
+        fc.reloadAudioGO = Child(go, "Reload Sound", Vector3.zero).gameObject;
+        fc.reloadAudioGO.AddComponent<AudioSource>();
+        Reloads(fc);
+        return fc;
     }
 
     // A bow weapon part with its barrel turned about (shots leave along -barrel.forward, the part's forward), its
@@ -554,12 +597,12 @@ public static class Prefabs
     }
 
     // The small airship fitted out for its crew: a second mount beside the first (one group), a ladder,
-    // a recon pod, a cargo pad with a hopper and a bailer (aft group) beside it.
+    // a recon pod, a cargo pad with a hopper and a bailer (aft group) beside it, a turret at the bow.
     public static SaveData3 StationShip()
     {
         SaveData3 s = SmallShip();
         var extra = new[] { (Mount, new Vector3(1, 1, 2), -1), (Ladder, new Vector3(-2, 0, -2), -1), (ReconPod, new Vector3(1, 1, 1), -1),
-            (Pad, new Vector3(-1, 1, 1), -1), (Hopper, new Vector3(-2, 1, 1), -1), (Bailer, new Vector3(-1, 1, 2), 3) };
+            (Pad, new Vector3(-1, 1, 1), -1), (Hopper, new Vector3(-2, 1, 1), -1), (Bailer, new Vector3(-1, 1, 2), 3), (Turret, new Vector3(0, 1, 3), -1) };
         s.objID = s.objID.Concat(extra.Select(e => e.Item1)).ToArray();
         s.position = s.position.Concat(extra.Select(e => e.Item2)).ToArray();
         s.rotation = s.rotation.Concat(extra.Select(_ => Quaternion.identity)).ToArray();

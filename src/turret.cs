@@ -27,6 +27,14 @@ public class turret : Activatable
     public override void Awake()
     {
         base.Awake();
+        // An AI ship's turrets are manned by AI gunners, through the server's own commands.
+        sp.initialize += () =>
+        {
+            if (sm.isAI && sm.isServer)
+            {
+                commands.cmds.TurretMountRequest(sm.gameObject, sp.partNum);
+            }
+        };
         sp.syncState += SyncState;
         sp.disablePart += () =>
         {
@@ -105,10 +113,18 @@ public class turret : Activatable
         DetermineIfActive();
     }
 
+    // No player: an AI gunner.
     public void MountRemoteUser(GameObject player)
     {
-        user = player.GetComponent<playercontrol>();
-        user.tpam.OverrideAnimation(1);
+        user = player ? player.GetComponent<playercontrol>() : null;
+        if (user)
+        {
+            user.tpam.OverrideAnimation(1);
+        }
+        else
+        {
+            isAI = true;
+        }
         DetermineIfActive();
     }
 

@@ -70,7 +70,7 @@ public class turretAI : MonoBehaviour
             if (go != target || part != subTarget)
             {
                 ForceTarget(go, part);
-                sm.pilot.GetComponent<commands>().CallCmdSyncTurretPartTarget(sm.gameObject, t.sp.partNum, go, part ? part.partNum : (ushort)0);
+                (sm.pilot ? sm.pilot.GetComponent<commands>() : commands.cmds).CallCmdSyncTurretPartTarget(sm.gameObject, t.sp.partNum, go, part ? part.partNum : (ushort)0);
             }
         }
         pauseTimer -= Time.deltaTime;

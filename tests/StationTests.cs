@@ -24,11 +24,16 @@ public class StationTests : EngineTest
     // The host's player stands off the part (from, in the ship's axes), looks at it and holds activate.
     static void Use(playercontrol pc, Component part, Vector3 from, int frames = 1)
     {
+        Look(pc, part, from);
+        Hold(UniversalControl.activate, frames);
+    }
+
+    static void Look(playercontrol pc, Component part, Vector3 from)
+    {
         Vector3 eye = part.transform.position + part.transform.root.TransformDirection(from);
         pc.transform.rotation = Quaternion.LookRotation(part.transform.position - eye);
         pc.SnapToPosition(eye - pc.transform.rotation * pc.camCon.eyeOffset, part.transform.root);
         Engine.RunFrames(1);
-        Hold(UniversalControl.activate, frames);
     }
 
     static void Hold(UniversalControl c, int frames = 1)
@@ -328,6 +333,56 @@ public class StationTests : EngineTest
         Assert.True(parcels[1].transform.position.y < chute.position.y - 1f);
         Assert.Null(pad.GetCargoInSlot(0));
         Assert.Equal(2, Sent(m, "RpcMoveParcel"));
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    // J58: the turret shows its note; activate mounts the host (RpcMountTurret to the second player) and its view
+    // turns the head; LMB and RMB spool the left and right cannons (RpcSpoolLeft/Right), which fire through their
+    // master (RpcFireCannon), and again stop them; the dismount key leaves it (RpcDismountTurret). An AI ship's
+    // turret is manned by its AI gunner (turret.cs, turretAI.cs mended), which fires on the host's ship and keeps it.
+    [Fact]
+    public void TurretMountsAimsSpoolsItsCannonsAndAnAIShipsGunnerMansIt()
+    {
+        MatchScene.Match m = Start();
+        shipManager ship = m.HostShip;
+        playercontrol pc = m.host.pc;
+        turret t = ship.GetComponentInChildren<turret>();
+        Look(pc, t, above);
+        Assert.Contains("; Crosshair \"E: Man Turret\"", MenuScene.Shown());
+        Hold(UniversalControl.activate);
+        Engine.RunFrames(1);
+        Assert.Same(pc, t.user);
+        Assert.True(pc.movementOverride);
+        Assert.Equal(1, Sent(m, "RpcMountTurret"));
+
+        pc.transform.rotation = ship.transform.rotation * Quaternion.Euler(0f, 60f, 0f); // the player looks 60 degrees right
+        pc.GetPlatformRelativePosition();
+        Engine.RunFrames(50);
+        Assert.Equal(60f, t.head.localEulerAngles.y, 0);
+        Hold(UniversalControl.leftClick);
+        Engine.RunFrames(10);
+        Hold(UniversalControl.rightClick);
+        Engine.RunFrames(10);
+        Assert.True(t.g1On && t.g2On);
+        Assert.All(t.leftCannons.Concat(t.rightCannons), c => Assert.Contains(c.pArray, p => p.gameObject.activeSelf));
+        Hold(UniversalControl.leftClick);
+        Hold(UniversalControl.rightClick);
+        Assert.False(t.g1On || t.g2On);
+        Assert.Equal((2, 2, 2), (Sent(m, "RpcSpoolLeft"), Sent(m, "RpcSpoolRight"), Sent(m, "RpcFireCannon")));
+        Hold(UniversalControl.dismount);
+        Assert.Null(t.user);
+        Assert.False(pc.movementOverride);
+        Assert.Equal(1, Sent(m, "RpcDismountTurret"));
+
+        shipManager ai = MatchScene.SpawnShip(Prefabs.StationShip(), ship.transform.position + ship.transform.forward * 100f, 1);
+        turret gunner = ai.GetComponentInChildren<turret>();
+        Assert.True(gunner.isAI && gunner.activeAIModule.enabled);
+        Assert.True(Engine.RunUntil(() => gunner.leftCannons[0].pArray.Any(p => p.gameObject.activeSelf), 300));
+        Assert.Same(ship.gameObject, Engine.Get(gunner.activeAIModule, "target"));
+        Assert.Equal(4, Sent(m, "RpcFireCannon")); // both its cannons
+        Use(pc, gunner, above);
+        Assert.Null(gunner.user);
+        Assert.Equal(2, Sent(m, "RpcMountTurret"));
         Assert.Empty(Engine.Exceptions);
     }
 }
