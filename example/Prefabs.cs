@@ -320,7 +320,8 @@ public static class Prefabs
         ds.drones = new[] { Drone(ds, 0), Drone(ds, 1) };
     }
 
-    // What a crew mans besides the helm: a turret whose head carries a cannon each side.
+    // What a crew mans besides the helm: a turret whose head carries a cannon each side, a sail (its boom turns, its
+    // canvas furls).
     static void CrewParts()
     {
         turret tu = Part(Turret, "Turret", 300, 1f, typeof(turret)).battlePF.GetComponent<turret>();
@@ -334,6 +335,11 @@ public static class Prefabs
         Engine.Set(tu, "aiModule", ai);
         tu.leftCannons = new[] { TurretCannon(tu, "Left Cannon", -0.5f) };
         tu.rightCannons = new[] { TurretCannon(tu, "Right Cannon", 0.5f) };
+
+        Sail sail = Part(Sail, "Sail", 150, 0.3f, typeof(Sail)).battlePF.GetComponent<Sail>();
+        sail.activateText = "Hold E: Trim Sail";
+        sail.boom = Child(sail.gameObject, "Boom", Vector3.zero);
+        sail.canvas = Child(sail.boom.gameObject, "Canvas", Vector3.zero);
     }
 
     // A turret's cannon: a slave part of the turret on its head, fired along the head's forward when its
@@ -597,12 +603,13 @@ public static class Prefabs
     }
 
     // The small airship fitted out for its crew: a second mount beside the first (one group), a ladder,
-    // a recon pod, a cargo pad with a hopper and a bailer (aft group) beside it, a turret at the bow.
+    // a recon pod, a cargo pad with a hopper and a bailer (aft group) beside it, a turret at the bow, a sail over the deck.
     public static SaveData3 StationShip()
     {
         SaveData3 s = SmallShip();
         var extra = new[] { (Mount, new Vector3(1, 1, 2), -1), (Ladder, new Vector3(-2, 0, -2), -1), (ReconPod, new Vector3(1, 1, 1), -1),
-            (Pad, new Vector3(-1, 1, 1), -1), (Hopper, new Vector3(-2, 1, 1), -1), (Bailer, new Vector3(-1, 1, 2), 3), (Turret, new Vector3(0, 1, 3), -1) };
+            (Pad, new Vector3(-1, 1, 1), -1), (Hopper, new Vector3(-2, 1, 1), -1), (Bailer, new Vector3(-1, 1, 2), 3), (Turret, new Vector3(0, 1, 3), -1),
+            (Sail, new Vector3(0, 2, 0), -1) };
         s.objID = s.objID.Concat(extra.Select(e => e.Item1)).ToArray();
         s.position = s.position.Concat(extra.Select(e => e.Item2)).ToArray();
         s.rotation = s.rotation.Concat(extra.Select(_ => Quaternion.identity)).ToArray();

@@ -385,4 +385,41 @@ public class StationTests : EngineTest
         Assert.Equal(2, Sent(m, "RpcMountTurret"));
         Assert.Empty(Engine.Exceptions);
     }
+
+    // J59: holding activate on the sail, D turns it and S furls it (30 degrees, half furled in a second); letting go
+    // sends the trim (RpcSetSailTrim). A wind (the ship root's, which no code sets) moves the ship further with the
+    // sail out than with it furled by the second player (CmdSetSailTrim).
+    [Fact]
+    public void SailTrimsByHoldingUseAndTheWindPushesItWhenOut()
+    {
+        MatchScene.Match m = Start();
+        shipManager ship = m.HostShip;
+        Sail sail = ship.GetComponentInChildren<Sail>();
+        Key(UniversalControl.moveHorizontal).Set(1f);
+        Key(UniversalControl.moveForward).Set(-1f);
+        Use(m.host.pc, sail, behind, 50);
+        Key(UniversalControl.moveHorizontal).Set(0f);
+        Key(UniversalControl.moveForward).Set(0f);
+        NetworkReader trim = MatchScene.Sent(m, "RpcSetSailTrim").Single().args;
+        trim.ReadGameObject();
+        trim.ReadPackedUInt32();
+        Assert.Equal((30f, 0.5f), ((float)System.Math.Round(trim.ReadSingle(), 2), (float)System.Math.Round(trim.ReadSingle(), 2)));
+        Engine.RunFrames(50);
+        Assert.Equal((30f, 0.5f), ((float)System.Math.Round(sail.boom.localEulerAngles.y, 2), (float)System.Math.Round(sail.canvas.localScale.y, 2)));
+
+        float Drift(float folded)
+        {
+            Part(m, "CmdSetSailTrim", sail, w => { w.Write(0f); w.Write(folded); });
+            Engine.RunFrames(100);
+            ship.wind = ship.transform.forward * 5f;
+            ship.rb.velocity = Vector3.zero;
+            Vector3 start = ship.transform.position;
+            Engine.RunFrames(100);
+            ship.wind = Vector3.zero;
+            return Vector3.Dot(ship.transform.position - start, ship.transform.forward);
+        }
+        Assert.True(Drift(0f) > 5f * Drift(1f));
+        Assert.Equal(3, Sent(m, "RpcSetSailTrim"));
+        Assert.Empty(Engine.Exceptions);
+    }
 }
