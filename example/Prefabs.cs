@@ -321,7 +321,7 @@ public static class Prefabs
     }
 
     // What a crew mans besides the helm: a turret whose head carries a cannon each side, a sail (its boom turns, its
-    // canvas furls).
+    // canvas furls), a spotlight on a mount.
     static void CrewParts()
     {
         turret tu = Part(Turret, "Turret", 300, 1f, typeof(turret)).battlePF.GetComponent<turret>();
@@ -340,6 +340,22 @@ public static class Prefabs
         sail.activateText = "Hold E: Trim Sail";
         sail.boom = Child(sail.gameObject, "Boom", Vector3.zero);
         sail.canvas = Child(sail.boom.gameObject, "Canvas", Vector3.zero);
+
+        TurnableSpotlight spot = Part(Spotlight, "Spotlight", 100, 0.3f, typeof(Turnable)).battlePF.AddComponent<TurnableSpotlight>();
+        Turnable lamp = spot.GetComponent<Turnable>();
+        lamp.channelled = true;
+        lamp.activateText = "E: Turn Spotlight";
+        Engine.Set(lamp, "channelingNote", "Turning");
+        // Its turn stops a quarter turn each way, its tilt 45 degrees down and up; the light on the tilt, off.
+        foreach (var (field, parent, euler) in new[] { ("turnTransform", "", 0f), ("turnTransform0", "", -90f), ("turnTransform1", "", 90f),
+            ("tiltTransform", "turnTransform", 0f), ("tiltTransform0", "turnTransform", 45f), ("tiltTransform1", "turnTransform", -45f) })
+        {
+            GameObject on = parent == "" ? spot.gameObject : ((Transform)Engine.Get(lamp, parent)).gameObject;
+            Engine.Set(lamp, field, Child(on, field, field.StartsWith("turn") ? new Vector3(0f, euler, 0f) : new Vector3(euler, 0f, 0f)));
+        }
+        spot.lightObject = Child(((Transform)Engine.Get(lamp, "tiltTransform")).gameObject, "Light", Vector3.zero).gameObject;
+        spot.lightObject.AddComponent<Light>();
+        spot.lightObject.SetActive(false);
     }
 
     // A turret's cannon: a slave part of the turret on its head, fired along the head's forward when its
@@ -603,13 +619,13 @@ public static class Prefabs
     }
 
     // The small airship fitted out for its crew: a second mount beside the first (one group), a ladder,
-    // a recon pod, a cargo pad with a hopper and a bailer (aft group) beside it, a turret at the bow, a sail over the deck.
+    // a recon pod, a cargo pad with a hopper and a bailer (aft group) beside it, a turret and a spotlight at the bow, a sail over the deck.
     public static SaveData3 StationShip()
     {
         SaveData3 s = SmallShip();
         var extra = new[] { (Mount, new Vector3(1, 1, 2), -1), (Ladder, new Vector3(-2, 0, -2), -1), (ReconPod, new Vector3(1, 1, 1), -1),
             (Pad, new Vector3(-1, 1, 1), -1), (Hopper, new Vector3(-2, 1, 1), -1), (Bailer, new Vector3(-1, 1, 2), 3), (Turret, new Vector3(0, 1, 3), -1),
-            (Sail, new Vector3(0, 2, 0), -1) };
+            (Sail, new Vector3(0, 2, 0), -1), (Spotlight, new Vector3(-1, 1, 3), -1) };
         s.objID = s.objID.Concat(extra.Select(e => e.Item1)).ToArray();
         s.position = s.position.Concat(extra.Select(e => e.Item2)).ToArray();
         s.rotation = s.rotation.Concat(extra.Select(_ => Quaternion.identity)).ToArray();

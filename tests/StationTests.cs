@@ -422,4 +422,28 @@ public class StationTests : EngineTest
         Assert.Equal(3, Sent(m, "RpcSetSailTrim"));
         Assert.Empty(Engine.Exceptions);
     }
+
+    // J60: while the host holds activate on the spotlight's mount, LMB switches its light on and off again, and the
+    // second player gets each state (RpcSendLightState); the second player's own command switches it for the host.
+    [Fact]
+    public void SpotlightSwitchesByLeftClickForBothPlayers()
+    {
+        MatchScene.Match m = Start();
+        TurnableSpotlight spot = m.HostShip.GetComponentInChildren<TurnableSpotlight>();
+        Look(m.host.pc, spot, above);
+        Assert.Contains("; Crosshair \"E: Turn Spotlight\"", MenuScene.Shown());
+        Key(UniversalControl.activate).Press();
+        Engine.RunFrames(1);
+        Hold(UniversalControl.leftClick);
+        Assert.True(spot.on && spot.lightObject.activeSelf);
+        Hold(UniversalControl.leftClick);
+        Key(UniversalControl.activate).Release();
+        Engine.RunFrames(1);
+        Assert.False(spot.on || spot.lightObject.activeSelf);
+        Part(m, "CmdSendLightState", spot, w => w.Write(true));
+        Engine.RunFrames(1);
+        Assert.True(spot.lightObject.activeSelf);
+        Assert.Equal(new[] { true, false, true }, MatchScene.Sent(m, "RpcSendLightState").Select(s => { s.args.ReadGameObject(); s.args.ReadPackedUInt32(); return s.args.ReadBoolean(); }));
+        Assert.Empty(Engine.Exceptions);
+    }
 }
