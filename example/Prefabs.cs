@@ -321,7 +321,7 @@ public static class Prefabs
     }
 
     // What a crew mans besides the helm: a turret whose head carries a cannon each side, a sail (its boom turns, its
-    // canvas furls), a spotlight on a mount.
+    // canvas furls), a spotlight on a mount, a seat.
     static void CrewParts()
     {
         turret tu = Part(Turret, "Turret", 300, 1f, typeof(turret)).battlePF.GetComponent<turret>();
@@ -356,6 +356,18 @@ public static class Prefabs
         spot.lightObject = Child(((Transform)Engine.Get(lamp, "tiltTransform")).gameObject, "Light", Vector3.zero).gameObject;
         spot.lightObject.AddComponent<Light>();
         spot.lightObject.SetActive(false);
+
+        Rideable seat = Part(Seat, "Seat", 100, 0.2f, typeof(Rideable)).battlePF.GetComponent<Rideable>();
+        seat.activateText = "E: Sit";
+        seat.bodyAnchor = Child(seat.gameObject, "Body Anchor", Vector3.zero);
+        seat.bodyAnchor.localPosition = new Vector3(0f, 0.5f, 0f);
+        // The helm's own seat holds its pilot where mounting puts them, swaying with the ship.
+        controlStation helm = parts[Helm].GetComponent<cubeProps>().battlePF.GetComponent<controlStation>();
+        Rideable wheelSeat = helm.gameObject.AddComponent<Rideable>();
+        wheelSeat.bodyAnchor = Child(helm.gameObject, "Body Anchor", Vector3.zero);
+        wheelSeat.bodyAnchor.localPosition = new Vector3(0f, 0.9f, 0.75f);
+        Engine.Set(helm, "rideable", wheelSeat);
+        Engine.Set(helm, "swaySoftener", new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f)));
     }
 
     // A turret's cannon: a slave part of the turret on its head, fired along the head's forward when its
@@ -619,17 +631,22 @@ public static class Prefabs
     }
 
     // The small airship fitted out for its crew: a second mount beside the first (one group), a ladder,
-    // a recon pod, a cargo pad with a hopper and a bailer (aft group) beside it, a turret and a spotlight at the bow, a sail over the deck.
-    public static SaveData3 StationShip()
+    // a recon pod, a cargo pad with a hopper and a bailer (aft group) beside it.
+    public static SaveData3 StationShip() => With(SmallShip(), (Mount, new Vector3(1, 1, 2), -1), (Ladder, new Vector3(-2, 0, -2), -1),
+        (ReconPod, new Vector3(1, 1, 1), -1), (Pad, new Vector3(-1, 1, 1), -1), (Hopper, new Vector3(-2, 1, 1), -1), (Bailer, new Vector3(-1, 1, 2), 3));
+
+    // The station ship with what else its crew mans: a turret, a spotlight and a seat at the bow, a sail over the
+    // deck.
+    public static SaveData3 CrewShip() => With(StationShip(), (Turret, new Vector3(0, 1, 3), -1), (Spotlight, new Vector3(-1, 1, 3), -1),
+        (Seat, new Vector3(1, 1, 3), -1), (Sail, new Vector3(0, 2, 0), -1));
+
+    // The layout with more parts (id, place, group).
+    static SaveData3 With(SaveData3 s, params (int id, Vector3 at, int group)[] extra)
     {
-        SaveData3 s = SmallShip();
-        var extra = new[] { (Mount, new Vector3(1, 1, 2), -1), (Ladder, new Vector3(-2, 0, -2), -1), (ReconPod, new Vector3(1, 1, 1), -1),
-            (Pad, new Vector3(-1, 1, 1), -1), (Hopper, new Vector3(-2, 1, 1), -1), (Bailer, new Vector3(-1, 1, 2), 3), (Turret, new Vector3(0, 1, 3), -1),
-            (Sail, new Vector3(0, 2, 0), -1), (Spotlight, new Vector3(-1, 1, 3), -1) };
-        s.objID = s.objID.Concat(extra.Select(e => e.Item1)).ToArray();
-        s.position = s.position.Concat(extra.Select(e => e.Item2)).ToArray();
+        s.objID = s.objID.Concat(extra.Select(e => e.id)).ToArray();
+        s.position = s.position.Concat(extra.Select(e => e.at)).ToArray();
         s.rotation = s.rotation.Concat(extra.Select(_ => Quaternion.identity)).ToArray();
-        s.groupNum = s.groupNum.Concat(extra.Select(e => e.Item3)).ToArray();
+        s.groupNum = s.groupNum.Concat(extra.Select(e => e.group)).ToArray();
         return s;
     }
 

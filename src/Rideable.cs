@@ -11,8 +11,10 @@ public class Rideable : Activatable
     public Transform bodyAnchor;
     [System.NonSerialized] public playercontrol rider;
     [System.NonSerialized] public bool handsFree;
-    // The local rider got on through this seat's own mount, so the seat also lets them off.
+    // The local rider got on through this seat's own mount, so the seat also lets them off and takes
+    // their later presses of activate (the player's brain passes none while they ride).
     bool seated;
+    int seatedFrame;
 
     public override void Awake()
     {
@@ -87,6 +89,7 @@ public class Rideable : Activatable
         if (pc == playercontrol.localPC)
         {
             seated = true;
+            seatedFrame = Time.frameCount;
             pc.movementOverride = true;
             MountLocalPlayer();
         }
@@ -139,6 +142,10 @@ public class Rideable : Activatable
 
     void Update()
     {
+        if (seated && Time.frameCount != seatedFrame && UniversalInput.currentInput.GetButtonDown(UniversalControl.activate))
+        {
+            Activate(rider);
+        }
         if (seated && UniversalInput.currentInput.GetButtonDown(UniversalControl.dismount))
         {
             rider.cmds.CallCmdDismountRideable(sm.gameObject, sp.partNum);

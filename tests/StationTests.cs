@@ -6,17 +6,17 @@ using Unity;
 using Xunit;
 
 // The stations and cargo parts a player uses (J36-J40), on the host's ship built as the game builds it
-// (Prefabs.StationShip), used through the player's brain: the host's player looks at the part and presses
+// (Prefabs.StationShip, or CrewShip for the parts its crew mans), used through the player's brain: the host's player looks at the part and presses
 // or holds the activate key; the second player's client sends its commands (MatchScene.Send) and reads
 // what the server sent it (MatchScene.Sent).
 public class StationTests : EngineTest
 {
     static InputAction Key(UniversalControl c) => UniversalInput.currentInput.inputCallbacks[(int)c];
 
-    static MatchScene.Match Start(bool secondIsCaptain = false)
+    static MatchScene.Match Start(bool secondIsCaptain = false, SaveData3 ship = null)
     {
         MatchScene.Register();
-        MatchScene.Match m = MatchScene.Host(secondIsCaptain, Prefabs.StationShip());
+        MatchScene.Match m = MatchScene.Host(secondIsCaptain, ship ?? Prefabs.StationShip());
         Engine.RunUntil(() => !m.host.pc.hpModule.dead, 500);
         return m;
     }
@@ -343,7 +343,7 @@ public class StationTests : EngineTest
     [Fact]
     public void TurretMountsAimsSpoolsItsCannonsAndAnAIShipsGunnerMansIt()
     {
-        MatchScene.Match m = Start();
+        MatchScene.Match m = Start(ship: Prefabs.CrewShip());
         shipManager ship = m.HostShip;
         playercontrol pc = m.host.pc;
         turret t = ship.GetComponentInChildren<turret>();
@@ -374,7 +374,7 @@ public class StationTests : EngineTest
         Assert.False(pc.movementOverride);
         Assert.Equal(1, Sent(m, "RpcDismountTurret"));
 
-        shipManager ai = MatchScene.SpawnShip(Prefabs.StationShip(), ship.transform.position + ship.transform.forward * 100f, 1);
+        shipManager ai = MatchScene.SpawnShip(Prefabs.CrewShip(), ship.transform.position + ship.transform.forward * 100f, 1);
         turret gunner = ai.GetComponentInChildren<turret>();
         Assert.True(gunner.isAI && gunner.activeAIModule.enabled);
         Assert.True(Engine.RunUntil(() => gunner.leftCannons[0].pArray.Any(p => p.gameObject.activeSelf), 300));
@@ -392,7 +392,7 @@ public class StationTests : EngineTest
     [Fact]
     public void SailTrimsByHoldingUseAndTheWindPushesItWhenOut()
     {
-        MatchScene.Match m = Start();
+        MatchScene.Match m = Start(ship: Prefabs.CrewShip());
         shipManager ship = m.HostShip;
         Sail sail = ship.GetComponentInChildren<Sail>();
         Key(UniversalControl.moveHorizontal).Set(1f);
@@ -428,7 +428,7 @@ public class StationTests : EngineTest
     [Fact]
     public void SpotlightSwitchesByLeftClickForBothPlayers()
     {
-        MatchScene.Match m = Start();
+        MatchScene.Match m = Start(ship: Prefabs.CrewShip());
         TurnableSpotlight spot = m.HostShip.GetComponentInChildren<TurnableSpotlight>();
         Look(m.host.pc, spot, above);
         Assert.Contains("; Crosshair \"E: Turn Spotlight\"", MenuScene.Shown());
@@ -444,6 +444,43 @@ public class StationTests : EngineTest
         Engine.RunFrames(1);
         Assert.True(spot.lightObject.activeSelf);
         Assert.Equal(new[] { true, false, true }, MatchScene.Sent(m, "RpcSendLightState").Select(s => { s.args.ReadGameObject(); s.args.ReadPackedUInt32(); return s.args.ReadBoolean(); }));
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    // J61: activate on the seat mounts the host (RpcMountRideable) and holds them at its anchor; activate again rides
+    // hands-free (RpcToggleHandsFreeRideable; Rideable.cs mended, as the brain passes no press while riding) and the
+    // dismount key gets off (RpcDismountRideable). The second player's commands do the same on the host's copy. The
+    // helm's own seat holds its pilot.
+    [Fact]
+    public void SeatMountsRidesHandsFreeAndDismountsForBothPlayers()
+    {
+        MatchScene.Match m = Start(ship: Prefabs.CrewShip());
+        playercontrol pc = m.host.pc;
+        Rideable seat = m.HostShip.GetComponentsInChildren<Rideable>().Single(r => !r.GetComponent<controlStation>());
+        Use(pc, seat, above);
+        Assert.Same(pc, seat.rider);
+        Assert.Equal(seat.bodyAnchor.position, pc.transform.position);
+        Assert.Equal("E: Hands Free", seat.GetNote());
+        Hold(UniversalControl.activate);
+        Assert.True(seat.handsFree);
+        Hold(UniversalControl.dismount);
+        Assert.Null(seat.rider);
+        Assert.False(pc.movementOverride);
+        Assert.Equal((1, 1, 1), (Sent(m, "RpcMountRideable"), Sent(m, "RpcToggleHandsFreeRideable"), Sent(m, "RpcDismountRideable")));
+
+        Part(m, "CmdMountRideable", seat);
+        Part(m, "CmdToggleHandsFreeRideable", seat, w => w.Write(true));
+        Assert.Same(m.second.pc, seat.rider);
+        Assert.True(seat.handsFree);
+        Assert.Equal("Occupied", seat.GetNote());
+        Part(m, "CmdDismountRideable", seat);
+        Assert.Null(seat.rider);
+        Assert.Equal((2, 2, 2), (Sent(m, "RpcMountRideable"), Sent(m, "RpcToggleHandsFreeRideable"), Sent(m, "RpcDismountRideable")));
+
+        controlStation helm = m.HostShip.sProps.controlStations[0];
+        Use(pc, helm, behind);
+        Assert.Same(pc, helm.GetComponent<Rideable>().rider);
+        Assert.Equal(helm.GetComponent<Rideable>().bodyAnchor.position, pc.transform.position);
         Assert.Empty(Engine.Exceptions);
     }
 }
