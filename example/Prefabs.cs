@@ -321,7 +321,7 @@ public static class Prefabs
     }
 
     // What a crew mans besides the helm: a turret whose head carries a cannon each side, a sail (its boom turns, its
-    // canvas furls), a spotlight on a mount, a seat.
+    // canvas furls), a spotlight on a mount, a seat, a sub vehicle's dock and clamp.
     static void CrewParts()
     {
         turret tu = Part(Turret, "Turret", 300, 1f, typeof(turret)).battlePF.GetComponent<turret>();
@@ -368,6 +368,13 @@ public static class Prefabs
         wheelSeat.bodyAnchor.localPosition = new Vector3(0f, 0.9f, 0.75f);
         Engine.Set(helm, "rideable", wheelSeat);
         Engine.Set(helm, "swaySoftener", new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f)));
+
+        // A dock holding its sub vehicle three metres out and one down, and the part that makes a ship one.
+        SubVehicleDock dock = Part(SubDock, "Sub Vehicle Dock", 200, 0.5f, typeof(SubVehicleDock)).battlePF.GetComponent<SubVehicleDock>();
+        dock.activateText = "E: Dock";
+        dock.dockPoint = Child(dock.gameObject, "Dock Point", Vector3.zero);
+        dock.dockPoint.localPosition = new Vector3(3f, -1f, 0f);
+        Part(SubVehicle, "Sub Vehicle Clamp", 100, 0.3f, typeof(SubVehicle));
     }
 
     // A turret's cannon: a slave part of the turret on its head, fired along the head's forward when its
@@ -636,9 +643,15 @@ public static class Prefabs
         (ReconPod, new Vector3(1, 1, 1), -1), (Pad, new Vector3(-1, 1, 1), -1), (Hopper, new Vector3(-2, 1, 1), -1), (Bailer, new Vector3(-1, 1, 2), 3));
 
     // The station ship with what else its crew mans: a turret, a spotlight and a seat at the bow, a sail over the
-    // deck.
+    // deck, a sub vehicle's dock aft.
     public static SaveData3 CrewShip() => With(StationShip(), (Turret, new Vector3(0, 1, 3), -1), (Spotlight, new Vector3(-1, 1, 3), -1),
-        (Seat, new Vector3(1, 1, 3), -1), (Sail, new Vector3(0, 2, 0), -1));
+        (Seat, new Vector3(1, 1, 3), -1), (Sail, new Vector3(0, 2, 0), -1), (SubDock, new Vector3(2, 1, -2), -1));
+
+    // A sub vehicle: a small ship of its own, its clamp beside the helm, as heavy as its balloon lifts.
+    public static SaveData3 SubShip() => With(new SaveData3 { objID = new int[0], position = new Vector3[0], rotation = new Quaternion[0], groupNum = new int[0] },
+        (Hull, new Vector3(0, 0, 0), -1), (Hull, new Vector3(0, 0, -1), -1), (Hull, new Vector3(0, 0, 1), -1), (Hull, new Vector3(-1, 0, 0), -1),
+        (Hull, new Vector3(1, 0, 0), -1), (Helm, new Vector3(0, 1, -1), -1), (Balloon, new Vector3(0, 1, 0), -1), (Propellor, new Vector3(0, 1, 1), -1),
+        (EngineBlock, new Vector3(-1, 1, 0), -1), (SubVehicle, new Vector3(1, 1, 0), -1));
 
     // The layout with more parts (id, place, group).
     static SaveData3 With(SaveData3 s, params (int id, Vector3 at, int group)[] extra)

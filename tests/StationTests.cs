@@ -483,4 +483,45 @@ public class StationTests : EngineTest
         Assert.Equal(helm.GetComponent<Rideable>().bodyAnchor.position, pc.transform.position);
         Assert.Empty(Engine.Exceptions);
     }
+
+    // J62: the sub vehicle (a small ship of its own, spawned by the server at the dock) docks when the host uses the
+    // dock and launches on the next use (RpcDockSubVehicle each time). Its pilot's client sends its position: the
+    // host's reaches the second player (RpcSendSubVehiclePostion), the second player's (CmdSendSubVehiclePosition)
+    // moves the host's copy. Out of range the dock takes nothing; within range it docks it again.
+    [Fact]
+    public void SubVehicleLaunchesSendsItsPilotsPositionAndDocksWithinRange()
+    {
+        MatchScene.Match m = Start(ship: Prefabs.CrewShip());
+        playercontrol pc = m.host.pc;
+        SubVehicleDock dock = m.HostShip.GetComponentInChildren<SubVehicleDock>();
+        shipManager sub = MatchScene.SpawnShip(Prefabs.SubShip(), dock.dockPoint.position, 0, false);
+        SubVehicle v = sub.GetComponentInChildren<SubVehicle>();
+        Use(pc, dock, above);
+        Assert.Same(v, dock.dockedVehicle);
+        Assert.Equal("E: Launch", dock.GetNote());
+        Use(pc, dock, above);
+        Assert.Null(v.dock);
+        Assert.Equal(2, Sent(m, "RpcDockSubVehicle"));
+
+        controlStation helm = sub.sProps.controlStations[0];
+        Use(pc, helm, behind);
+        Engine.RunFrames(50);
+        Assert.Same(m.host, v.lastUser);
+        Assert.InRange(Sent(m, "RpcSendSubVehiclePostion"), 7, 9); // about every tenth of a second
+        Hold(UniversalControl.activate);
+
+        Part(m, "CmdWheelMountRequest", helm);
+        void Report(Vector3 at) => MatchScene.Send(m, "CmdSendSubVehiclePosition", w => GeneratedNetworkCode._WriteSubVehiclePositionMessage_SubVehicle(w,
+            new SubVehicle.SubVehiclePositionMessage { ship = sub.gameObject, partNum = v.sp.partNum, position = at }));
+        Engine.RunFrames(1);
+        Report(dock.dockPoint.position + Vector3.right * 50f);
+        Assert.Equal(dock.dockPoint.position + Vector3.right * 50f, sub.transform.position);
+        Use(pc, dock, above);
+        Assert.Null(dock.dockedVehicle);
+        Report(dock.dockPoint.position + Vector3.right * 5f);
+        Use(pc, dock, above);
+        Assert.Same(v, dock.dockedVehicle);
+        Assert.Equal(3, Sent(m, "RpcDockSubVehicle"));
+        Assert.Empty(Engine.Exceptions);
+    }
 }
