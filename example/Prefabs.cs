@@ -321,10 +321,10 @@ public static class Prefabs
     }
 
     // What a crew mans besides the helm: a turret whose head carries a cannon each side, a sail (its boom turns, its
-    // canvas furls), a spotlight on a mount, a seat, a sub vehicle's dock and clamp.
+    // canvas furls), a spotlight on a mount, a seat, a sub vehicle's dock and clamp, a refinery, a tool cabinet.
     static void CrewParts()
     {
-        turret tu = Part(Turret, "Turret", 300, 1f, typeof(turret)).battlePF.GetComponent<turret>();
+        turret tu = Part(Turret, "Turret", 300, 2f, typeof(turret)).battlePF.GetComponent<turret>();
         tu.activateText = "E: Man Turret";
         tu.head = Child(tu.gameObject, "Head", Vector3.zero);
         tu.head.localPosition = new Vector3(0f, 0.5f, 0f);
@@ -375,6 +375,15 @@ public static class Prefabs
         dock.dockPoint = Child(dock.gameObject, "Dock Point", Vector3.zero);
         dock.dockPoint.localPosition = new Vector3(3f, -1f, 0f);
         Part(SubVehicle, "Sub Vehicle Clamp", 100, 0.3f, typeof(SubVehicle));
+
+        // A refinery smelting food into dried apples (what the outposts' refining contracts load), and a cabinet
+        // of two of the tool the players' inventories hold at 0.
+        ResourceRefiner refinery = Part(Refinery, "Refinery", 300, 4f, typeof(ResourceRefiner)).battlePF.GetComponent<ResourceRefiner>();
+        refinery.acceptsResource = CargoParcel.CargoItem.food;
+        refinery.returnsResource = CargoParcel.CargoItem.driedapples;
+        toolCabinent cabinet = Part(ToolCabinet, "Tool Cabinet", 100, 0.5f, typeof(toolCabinent)).battlePF.GetComponent<toolCabinent>();
+        cabinet.activateText = "E: Take Tool";
+        cabinet.toolCount = 2;
     }
 
     // A turret's cannon: a slave part of the turret on its head, fired along the head's forward when its
@@ -643,9 +652,11 @@ public static class Prefabs
         (ReconPod, new Vector3(1, 1, 1), -1), (Pad, new Vector3(-1, 1, 1), -1), (Hopper, new Vector3(-2, 1, 1), -1), (Bailer, new Vector3(-1, 1, 2), 3));
 
     // The station ship with what else its crew mans: a turret, a spotlight and a seat at the bow, a sail over the
-    // deck, a sub vehicle's dock aft.
+    // deck between a refinery and a balloon that carries them all (a little less than their weight, as a sail would
+    // tip a rising ship over), a sub vehicle's dock aft and a tool cabinet on the port side.
     public static SaveData3 CrewShip() => With(StationShip(), (Turret, new Vector3(0, 1, 3), -1), (Spotlight, new Vector3(-1, 1, 3), -1),
-        (Seat, new Vector3(1, 1, 3), -1), (Sail, new Vector3(0, 2, 0), -1), (SubDock, new Vector3(2, 1, -2), -1));
+        (Seat, new Vector3(1, 1, 3), -1), (Sail, new Vector3(0, 2, 0), -1), (SubDock, new Vector3(2, 1, -2), -1), (Refinery, new Vector3(0, 2, 1), -1),
+        (ToolCabinet, new Vector3(-2, 1, -1), -1), (Balloon, new Vector3(0, 2, -1), -1));
 
     // A sub vehicle: a small ship of its own, its clamp beside the helm, as heavy as its balloon lifts.
     public static SaveData3 SubShip() => With(new SaveData3 { objID = new int[0], position = new Vector3[0], rotation = new Quaternion[0], groupNum = new int[0] },
@@ -714,6 +725,8 @@ public static class Prefabs
         cargo.toolID = (int)Tool.cargo;
         player.GetComponent<playerInventory>().toolPrefabs = new toolBase[(int)Tool.cargo + 1];
         player.GetComponent<playerInventory>().toolPrefabs[(int)Tool.cargo] = cargo;
+        // Tool 0, which the ships' tool cabinets hold.
+        player.GetComponent<playerInventory>().toolPrefabs[0] = Engine.Prefab("Tool", typeof(toolBase)).GetComponent<toolBase>();
         return player;
     }
 

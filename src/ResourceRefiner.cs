@@ -100,7 +100,7 @@ public class ResourceRefiner : Activatable
         if (smeltTimer >= smeltTime)
         {
             smeltSent = true;
-            commands.cmds.CallCmdFinishSmelt(sm.gameObject, sp.partNum);
+            playercontrol.localPC.cmds.CallCmdFinishSmelt(sm.gameObject, sp.partNum);
         }
     }
 }

@@ -397,7 +397,7 @@ public class StationTests : EngineTest
         Sail sail = ship.GetComponentInChildren<Sail>();
         Key(UniversalControl.moveHorizontal).Set(1f);
         Key(UniversalControl.moveForward).Set(-1f);
-        Use(m.host.pc, sail, behind, 50);
+        Use(m.host.pc, sail, above, 50);
         Key(UniversalControl.moveHorizontal).Set(0f);
         Key(UniversalControl.moveForward).Set(0f);
         NetworkReader trim = MatchScene.Sent(m, "RpcSetSailTrim").Single().args;
@@ -522,6 +522,93 @@ public class StationTests : EngineTest
         Use(pc, dock, above);
         Assert.Same(v, dock.dockedVehicle);
         Assert.Equal(3, Sent(m, "RpcDockSubVehicle"));
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    // The host's player uses the home island's outpost console of a menu; the HUD shows that menu.
+    static HUDContractSelector Outpost(playercontrol pc, string console)
+    {
+        Use(pc, CellManager.cellManager.GetCellData(0, 0).GetComponentsInChildren<Activatable>().Single(a => a.name == console + " Console"), behind);
+        return UI_HUDManager.HUDCanvas.contractContainer;
+    }
+
+    static void Click(Component menu, string button) => menu.GetComponentsInChildren<UnityEngine.UI.Button>().First(b => b.name == button).Click();
+
+    // J63, J56: the outpost's refining contract, taken, advances as its food waits beside the ship. A food parcel taken
+    // from the pad goes into the refinery (RpcAddRefineryParcel), a wood parcel stays in hand; 30 s later
+    // (RpcFinishSmelt once; ResourceRefiner.cs mended) the host takes out a parcel of dried apples (RpcGiveRefineryParcel).
+    [Fact]
+    public void RefinerySmeltsTheFoodOfARefiningContract()
+    {
+        MatchScene.Match m = Start(ship: Prefabs.CrewShip());
+        shipManager ship = m.HostShip;
+        playercontrol pc = m.host.pc;
+        QuestManager.qm.resourceStockpile.resources[0] = 10;
+        HUDContractSelector menu = Outpost(pc, "Contracts");
+        Click(menu.GetComponentsInChildren<ContractSelector>()[6], "Select");
+        Engine.RunFrames(5);
+        menu.CloseMenu();
+        Assert.True(pc.inventory.GetContract(0).completed);
+        Assert.Equal(1, Sent(m, "RpcSetContractProgress"));
+
+        CargoHopper hopper = ship.GetComponentInChildren<CargoHopper>();
+        CargoParcel food = GMData.GMDataScript.allParcels.First(p => p && p.cargoType == CargoParcel.CargoItem.food);
+        m.host.CallCmdRequestParcel(hopper.transform.position, (int)CargoParcel.CargoItem.wood);
+        CargoParcel wood = GMData.GMDataScript.allParcels.Single(p => p && p.cargoType == CargoParcel.CargoItem.wood);
+        foreach (CargoParcel p in new[] { food, wood })
+            Engine.Call(hopper, "OnTriggerEnter", p.GetComponent<Collider>());
+        CargoOnPad slot = ship.GetComponentInChildren<CargoOnPad>();
+        ResourceRefiner refinery = ship.GetComponentInChildren<ResourceRefiner>();
+        Use(pc, slot, new Vector3(0f, 1.5f, -0.3f), 30);
+        Use(pc, refinery, above);
+        Assert.Equal((1, "E: Add food parcel (1/3)"), (refinery.parcels, refinery.GetNote()));
+        Assert.Null(pc.activeTool);
+        Use(pc, slot, new Vector3(0f, 1.5f, -0.3f), 30);
+        Use(pc, refinery, above);
+        Assert.Same(wood, pc.activeTool.GetComponent<InventoryCargo>().cargoParcel);
+        Assert.Equal(1, refinery.parcels);
+        Use(pc, slot, new Vector3(0f, 1.5f, -0.3f));
+
+        Engine.RunFrames(1450);
+        Assert.Equal(0, refinery.readyParcels);
+        Engine.RunFrames(50);
+        Assert.Equal((0, 1, "E: Take driedapples parcel"), (refinery.parcels, refinery.readyParcels, refinery.GetNote()));
+        Use(pc, refinery, above);
+        Assert.Equal(CargoParcel.CargoItem.driedapples, pc.activeTool.GetComponent<InventoryCargo>().cargoParcel.cargoType);
+        Assert.Equal(0, refinery.readyParcels);
+        Assert.Equal((1, 1, 1), (Sent(m, "RpcAddRefineryParcel"), Sent(m, "RpcFinishSmelt"), Sent(m, "RpcGiveRefineryParcel")));
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    // J64: the cabinet's note counts its tools; activate takes one into the host's hand (RpcDecrementToolCount) and,
+    // holding it, puts it back (RpcIncrementToolCount); the second player takes both, and the empty cabinet gives none.
+    // The outpost's tool refill fills it again, its count sent to the second player in a sync batch.
+    [Fact]
+    public void ToolCabinetHandsOutToolsAndTheOutpostRefillsIt()
+    {
+        MatchScene.Match m = Start(ship: Prefabs.CrewShip());
+        playercontrol pc = m.host.pc;
+        toolCabinent cabinet = m.HostShip.GetComponentInChildren<toolCabinent>();
+        Look(pc, cabinet, above);
+        Assert.Contains("; Crosshair \"E: Take Tool (2)\"", MenuScene.Shown());
+        Hold(UniversalControl.activate);
+        Assert.Equal((0, 1), (pc.activeTool.toolID, cabinet.toolCount));
+        Hold(UniversalControl.activate);
+        Assert.Null(pc.activeTool);
+        Assert.Equal(2, cabinet.toolCount);
+        Part(m, "CmdDecrementToolCount", cabinet);
+        Part(m, "CmdDecrementToolCount", cabinet);
+        Assert.Equal((0, "Empty"), (cabinet.toolCount, cabinet.GetNote()));
+        Hold(UniversalControl.activate);
+        Assert.Null(pc.activeTool);
+        Assert.Equal((3, 1), (Sent(m, "RpcDecrementToolCount"), Sent(m, "RpcIncrementToolCount")));
+
+        QuestManager.qm.resourceStockpile.resources[0] = 10;
+        Click(Outpost(pc, "Resupply"), "toolRefill");
+        Engine.RunFrames(60);
+        Assert.Equal(2, cabinet.toolCount);
+        shipPart.SyncMessage sync = GeneratedNetworkCode._ReadSyncMessage_shipPart(MatchScene.Sent(m, "RpcSendSyncBatch").Last().args);
+        Assert.Equal((cabinet.GetComponent<shipPart>().partNum, (ushort)1, 2u), (sync.partNumbers.Single(), sync.operations.Single(), sync.values.Single()));
         Assert.Empty(Engine.Exceptions);
     }
 }
