@@ -219,6 +219,51 @@ public class ShipTests : EngineTest
         Assert.Empty(Engine.Exceptions);
     }
 
+    // J29: the entries of the crew's parts (a turret's gunner, a sail's furl, a lit spotlight, a seat's rider riding
+    // hands-free, the refinery's smelting and ready parcels, a cabinet's count, a sub vehicle's last pilot and dock)
+    // written on the host's ships reach the same fields of other copies.
+    [Fact]
+    public void CrewPartStateSyncReachesTheOtherCopy()
+    {
+        MatchScene.Register();
+        MatchScene.Match m = MatchScene.Host(false, Prefabs.CrewShip());
+        shipManager sm = m.HostShip;
+        SubVehicleDock dock = sm.GetComponentInChildren<SubVehicleDock>();
+        shipManager sub = MatchScene.SpawnShip(Prefabs.SubShip(), dock.dockPoint.position, 0, false);
+        shipManager copy = MatchScene.SpawnShip(sm.sProps.buildInstructions.save, sm.transform.position + Vector3.right * 50f, 0, false);
+        shipManager subCopy = MatchScene.SpawnShip(Prefabs.SubShip(), sm.transform.position + Vector3.left * 50f, 0, false);
+        Part(sm, Prefabs.Turret).GetComponent<turret>().MountRemoteUser(m.second.gameObject);
+        Part(sm, Prefabs.Sail).GetComponent<Sail>().SetTrim(0f, 0.25f);
+        Part(sm, Prefabs.Spotlight).GetComponent<TurnableSpotlight>().Toggle(true);
+        Rideable seat = Part(sm, Prefabs.Seat).GetComponent<Rideable>();
+        seat.MountRemotePlayer(m.second.pc);
+        seat.EnableHandsFree();
+        ResourceRefiner refinery = Part(sm, Prefabs.Refinery).GetComponent<ResourceRefiner>();
+        refinery.AddParcel(false);
+        refinery.ReadyParcelToTake();
+        refinery.AddParcel(false);
+        Part(sm, Prefabs.ToolCabinet).GetComponent<toolCabinent>().toolCount = 1;
+        dock.DockVehicle(sub.GetComponentInChildren<SubVehicle>());
+        sub.GetComponentInChildren<SubVehicle>().SyncLastUser(m.host);
+
+        foreach (var (from, to) in new[] { (sm, copy), (sub, subCopy) })
+        {
+            var message = new shipPart.BuildableSyncMessage(to.gameObject, commands.cmds);
+            foreach (shipPart p in from.sProps.parts)
+                p.syncState?.Invoke(message);
+            commands.cmds.RpcSendSyncBatch(message.GetFinal());
+        }
+        Assert.Same(m.second.pc, Part(copy, Prefabs.Turret).GetComponent<turret>().user);
+        Assert.Equal(0.25f, Part(copy, Prefabs.Sail).GetComponent<Sail>().desiredFolded);
+        Assert.True(Part(copy, Prefabs.Spotlight).GetComponent<TurnableSpotlight>().lightObject.activeSelf);
+        Assert.Equal((m.second.pc, true), (Part(copy, Prefabs.Seat).GetComponent<Rideable>().rider, Part(copy, Prefabs.Seat).GetComponent<Rideable>().handsFree));
+        Assert.Equal((1, 1), (Part(copy, Prefabs.Refinery).GetComponent<ResourceRefiner>().parcels, Part(copy, Prefabs.Refinery).GetComponent<ResourceRefiner>().readyParcels));
+        Assert.Equal(1, Part(copy, Prefabs.ToolCabinet).GetComponent<toolCabinent>().toolCount);
+        SubVehicle docked = subCopy.GetComponentInChildren<SubVehicle>();
+        Assert.Equal((m.host, dock), (docked.lastUser, docked.dock)); // the dock its ship's netId names
+        Assert.Empty(Engine.Exceptions);
+    }
+
     // J30: balloons lift the ship (centre of lift between them) and a hit balloon loses lift, so
     // the ship sinks; with the holder's group on, ballast holds the altitude it had.
     [Fact]
