@@ -17,6 +17,7 @@ public static class Prefabs
     public const int Ladder = 21, ReconPod = 22, Pad = 23, Bailer = 24, Hopper = 25, Teleporter = 26;
     public const int RailGun = 27, MissileLauncher = 28, Harpoon = 29, DroneSwarm = 30;
     public const int FlakCannon = 31, RocketTurret = 32, SeekerLauncher = 33, ShardLauncher = 34, HunterSwarm = 35, ShardSwarm = 36, DivingSwarm = 37;
+    public const int Turret = 38, Sail = 39, Spotlight = 40, Seat = 41, SubDock = 42, SubVehicle = 43, Refinery = 44, ToolCabinet = 45;
     public const string Map = "Maps/Test Expedition";
     public const int MapSize = 12;
     public static readonly Vector2Int[] Islands = { new Vector2Int(0, 0), new Vector2Int(1, 0), new Vector2Int(0, 1), new Vector2Int(1, 1) };
@@ -54,7 +55,7 @@ public static class Prefabs
     {
         if (parts != null)
             return parts;
-        parts = new GameObject[DivingSwarm + 1];
+        parts = new GameObject[ToolCabinet + 1];
         cubeProps cp = Part(Helm, "Helm", 200, 0.5f, typeof(controlStation));
         cp.controlStation = true;
         controlStation helm = cp.battlePF.GetComponent<controlStation>();
@@ -131,6 +132,7 @@ public static class Prefabs
         Part(SiegeConsole, "Siege Console", 300, 1f, typeof(SiegeStarter));
         StationParts();
         WeaponParts();
+        CrewParts();
         WeaponKinds();
         // A part of no kind a kill counts for has an empty list, as the editor serializes it.
         foreach (shipPart sp in parts.Where(p => p).SelectMany(p => p.GetComponent<cubeProps>().battlePF.GetComponentsInChildren<shipPart>(true)))
@@ -434,8 +436,100 @@ public static class Prefabs
         Kinds(Balloon, Category.Lift);
         Kinds(Propellor, Category.Propulsion, Category.Rudder);
         Kinds(RocketTurret, Category.Weapon, Category.Turret);
+        Kinds(Turret, Category.Weapon, Category.Turret);
         foreach (int id in new[] { Cannon, RailGun, MissileLauncher, Harpoon, DroneSwarm, FlakCannon, SeekerLauncher, ShardLauncher, HunterSwarm, ShardSwarm, DivingSwarm })
             Kinds(id, Category.Weapon);
+    }
+
+    // What a crew mans besides the helm: a turret whose head carries a cannon each side, a sail (its boom turns, its
+    // canvas furls), a spotlight on a mount, a seat, a sub vehicle's dock and clamp, a refinery, a tool cabinet.
+    static void CrewParts()
+    {
+        turret tu = Part(Turret, "Turret", 300, 2f, typeof(turret)).battlePF.GetComponent<turret>();
+        tu.activateText = "E: Man Turret";
+        tu.head = Child(tu.gameObject, "Head", Vector3.zero);
+        tu.head.localPosition = new Vector3(0f, 0.5f, 0f);
+        tu.seat = Child(tu.gameObject, "Seat", Vector3.zero);
+        tu.seat.localPosition = new Vector3(0f, 0f, -1f);
+        turretAI ai = tu.gameObject.AddComponent<turretAI>();
+        ai.t = tu;
+        Engine.Set(tu, "aiModule", ai);
+        tu.leftCannons = new[] { TurretCannon(tu, "Left Cannon", -0.5f) };
+        tu.rightCannons = new[] { TurretCannon(tu, "Right Cannon", 0.5f) };
+
+        Sail sail = Part(Sail, "Sail", 150, 0.3f, typeof(Sail)).battlePF.GetComponent<Sail>();
+        sail.activateText = "Hold E: Trim Sail";
+        sail.boom = Child(sail.gameObject, "Boom", Vector3.zero);
+        sail.canvas = Child(sail.boom.gameObject, "Canvas", Vector3.zero);
+
+        TurnableSpotlight spot = Part(Spotlight, "Spotlight", 100, 0.3f, typeof(Turnable)).battlePF.AddComponent<TurnableSpotlight>();
+        Turnable lamp = spot.GetComponent<Turnable>();
+        lamp.channelled = true;
+        lamp.activateText = "E: Turn Spotlight";
+        Engine.Set(lamp, "channelingNote", "Turning");
+        // Its turn stops a quarter turn each way, its tilt 45 degrees down and up; the light on the tilt, off.
+        foreach (var (field, parent, euler) in new[] { ("turnTransform", "", 0f), ("turnTransform0", "", -90f), ("turnTransform1", "", 90f),
+            ("tiltTransform", "turnTransform", 0f), ("tiltTransform0", "turnTransform", 45f), ("tiltTransform1", "turnTransform", -45f) })
+        {
+            GameObject on = parent == "" ? spot.gameObject : ((Transform)Engine.Get(lamp, parent)).gameObject;
+            Engine.Set(lamp, field, Child(on, field, field.StartsWith("turn") ? new Vector3(0f, euler, 0f) : new Vector3(euler, 0f, 0f)));
+        }
+        spot.lightObject = Child(((Transform)Engine.Get(lamp, "tiltTransform")).gameObject, "Light", Vector3.zero).gameObject;
+        spot.lightObject.AddComponent<Light>();
+        spot.lightObject.SetActive(false);
+
+        Rideable seat = Part(Seat, "Seat", 100, 0.2f, typeof(Rideable)).battlePF.GetComponent<Rideable>();
+        seat.activateText = "E: Sit";
+        seat.bodyAnchor = Child(seat.gameObject, "Body Anchor", Vector3.zero);
+        seat.bodyAnchor.localPosition = new Vector3(0f, 0.5f, 0f);
+        // The helm's own seat holds its pilot where mounting puts them, swaying with the ship.
+        controlStation helm = parts[Helm].GetComponent<cubeProps>().battlePF.GetComponent<controlStation>();
+        Rideable wheelSeat = helm.gameObject.AddComponent<Rideable>();
+        wheelSeat.bodyAnchor = Child(helm.gameObject, "Body Anchor", Vector3.zero);
+        wheelSeat.bodyAnchor.localPosition = new Vector3(0f, 0.9f, 0.75f);
+        Engine.Set(helm, "rideable", wheelSeat);
+        Engine.Set(helm, "swaySoftener", new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f)));
+
+        // A dock holding its sub vehicle three metres out and one down, and the part that makes a ship one.
+        SubVehicleDock dock = Part(SubDock, "Sub Vehicle Dock", 200, 0.5f, typeof(SubVehicleDock)).battlePF.GetComponent<SubVehicleDock>();
+        dock.activateText = "E: Dock";
+        dock.dockPoint = Child(dock.gameObject, "Dock Point", Vector3.zero);
+        dock.dockPoint.localPosition = new Vector3(3f, -1f, 0f);
+        Part(SubVehicle, "Sub Vehicle Clamp", 100, 0.3f, typeof(SubVehicle));
+
+        // A refinery smelting food into dried apples (what the outposts' refining contracts load), and a cabinet
+        // of two of the tool the players' inventories hold at 0.
+        ResourceRefiner refinery = Part(Refinery, "Refinery", 300, 4f, typeof(ResourceRefiner)).battlePF.GetComponent<ResourceRefiner>();
+        refinery.acceptsResource = CargoParcel.CargoItem.food;
+        refinery.returnsResource = CargoParcel.CargoItem.driedapples;
+        toolCabinent cabinet = Part(ToolCabinet, "Tool Cabinet", 100, 0.5f, typeof(toolCabinent)).battlePF.GetComponent<toolCabinent>();
+        cabinet.activateText = "E: Take Tool";
+        cabinet.toolCount = 2;
+    }
+
+    // A turret's cannon: a slave part of the turret on its head, fired along the head's forward when its
+    // master spools it, with its own fire and reload sounds.
+    static fixedCannon TurretCannon(turret master, string name, float x)
+    {
+        GameObject go = Child(master.head.gameObject, name, Vector3.zero).gameObject;
+        go.transform.localPosition = new Vector3(x, 0f, 0f);
+        shipPart sp = Slave(master.GetComponent<shipPart>(), go, 100);
+        sp.standalone = false;
+        fixedCannon fc = go.AddComponent<fixedCannon>();
+        fc.slaveMode = true;
+        fc.master = master;
+        fc.sp = sp;
+        fc.barrel = Child(go, "Barrel", new Vector3(0f, 180f, 0f)).gameObject;
+        fc.projSpawnPosition = Child(fc.barrel, "Muzzle", Vector3.zero);
+        fc.projSpawnPosition.localPosition = new Vector3(0f, 0f, -0.8f);
+        fc.pArray = new[] { Shell<projectile>(fc, 0, 150f, 2f, 60), Shell<projectile>(fc, 1, 150f, 2f, 60) };
+        Engine.Set(fc, "pCount", 2u);
+        fc.baseAccuracy = 1f;
+        go.AddComponent<AudioSource>();
+        fc.reloadAudioGO = Child(go, "Reload Sound", Vector3.zero).gameObject;
+        fc.reloadAudioGO.AddComponent<AudioSource>();
+        Reloads(fc);
+        return fc;
     }
 
     // A bow weapon part with its barrel turned about (shots leave along -barrel.forward, the part's forward), its
@@ -675,15 +769,29 @@ public static class Prefabs
 
     // The small airship fitted out for its crew: a second mount beside the first (one group), a ladder,
     // a recon pod, a cargo pad with a hopper and a bailer (aft group) beside it.
-    public static SaveData3 StationShip()
+    public static SaveData3 StationShip() => With(SmallShip(), (Mount, new Vector3(1, 1, 2), -1), (Ladder, new Vector3(-2, 0, -2), -1),
+        (ReconPod, new Vector3(1, 1, 1), -1), (Pad, new Vector3(-1, 1, 1), -1), (Hopper, new Vector3(-2, 1, 1), -1), (Bailer, new Vector3(-1, 1, 2), 3));
+
+    // The station ship with what else its crew mans: a turret, a spotlight and a seat at the bow, a sail over the
+    // deck between a refinery and a balloon that carries them all (a little less than their weight, as a sail would
+    // tip a rising ship over), a sub vehicle's dock aft and a tool cabinet on the port side.
+    public static SaveData3 CrewShip() => With(StationShip(), (Turret, new Vector3(0, 1, 3), -1), (Spotlight, new Vector3(-1, 1, 3), -1),
+        (Seat, new Vector3(1, 1, 3), -1), (Sail, new Vector3(0, 2, 0), -1), (SubDock, new Vector3(2, 1, -2), -1), (Refinery, new Vector3(0, 2, 1), -1),
+        (ToolCabinet, new Vector3(-2, 1, -1), -1), (Balloon, new Vector3(0, 2, -1), -1));
+
+    // A sub vehicle: a small ship of its own, its clamp beside the helm, as heavy as its balloon lifts.
+    public static SaveData3 SubShip() => With(new SaveData3 { objID = new int[0], position = new Vector3[0], rotation = new Quaternion[0], groupNum = new int[0] },
+        (Hull, new Vector3(0, 0, 0), -1), (Hull, new Vector3(0, 0, -1), -1), (Hull, new Vector3(0, 0, 1), -1), (Hull, new Vector3(-1, 0, 0), -1),
+        (Hull, new Vector3(1, 0, 0), -1), (Helm, new Vector3(0, 1, -1), -1), (Balloon, new Vector3(0, 1, 0), -1), (Propellor, new Vector3(0, 1, 1), -1),
+        (EngineBlock, new Vector3(-1, 1, 0), -1), (SubVehicle, new Vector3(1, 1, 0), -1));
+
+    // The layout with more parts (id, place, group).
+    static SaveData3 With(SaveData3 s, params (int id, Vector3 at, int group)[] extra)
     {
-        SaveData3 s = SmallShip();
-        var extra = new[] { (Mount, new Vector3(1, 1, 2), -1), (Ladder, new Vector3(-2, 0, -2), -1), (ReconPod, new Vector3(1, 1, 1), -1),
-            (Pad, new Vector3(-1, 1, 1), -1), (Hopper, new Vector3(-2, 1, 1), -1), (Bailer, new Vector3(-1, 1, 2), 3) };
-        s.objID = s.objID.Concat(extra.Select(e => e.Item1)).ToArray();
-        s.position = s.position.Concat(extra.Select(e => e.Item2)).ToArray();
+        s.objID = s.objID.Concat(extra.Select(e => e.id)).ToArray();
+        s.position = s.position.Concat(extra.Select(e => e.at)).ToArray();
         s.rotation = s.rotation.Concat(extra.Select(_ => Quaternion.identity)).ToArray();
-        s.groupNum = s.groupNum.Concat(extra.Select(e => e.Item3)).ToArray();
+        s.groupNum = s.groupNum.Concat(extra.Select(e => e.group)).ToArray();
         return s;
     }
 
@@ -738,6 +846,8 @@ public static class Prefabs
         cargo.toolID = (int)Tool.cargo;
         player.GetComponent<playerInventory>().toolPrefabs = new toolBase[(int)Tool.cargo + 1];
         player.GetComponent<playerInventory>().toolPrefabs[(int)Tool.cargo] = cargo;
+        // Tool 0, which the ships' tool cabinets hold.
+        player.GetComponent<playerInventory>().toolPrefabs[0] = Engine.Prefab("Tool", typeof(toolBase)).GetComponent<toolBase>();
         return player;
     }
 

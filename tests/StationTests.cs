@@ -6,17 +6,17 @@ using Unity;
 using Xunit;
 
 // The stations and cargo parts a player uses (J36-J40), on the host's ship built as the game builds it
-// (Prefabs.StationShip), used through the player's brain: the host's player looks at the part and presses
+// (Prefabs.StationShip, or CrewShip for the parts its crew mans), used through the player's brain: the host's player looks at the part and presses
 // or holds the activate key; the second player's client sends its commands (MatchScene.Send) and reads
 // what the server sent it (MatchScene.Sent).
 public class StationTests : EngineTest
 {
     static InputAction Key(UniversalControl c) => UniversalInput.currentInput.inputCallbacks[(int)c];
 
-    static MatchScene.Match Start(bool secondIsCaptain = false)
+    static MatchScene.Match Start(bool secondIsCaptain = false, SaveData3 ship = null)
     {
         MatchScene.Register();
-        MatchScene.Match m = MatchScene.Host(secondIsCaptain, Prefabs.StationShip());
+        MatchScene.Match m = MatchScene.Host(secondIsCaptain, ship ?? Prefabs.StationShip());
         Engine.RunUntil(() => !m.host.pc.hpModule.dead, 500);
         return m;
     }
@@ -24,11 +24,16 @@ public class StationTests : EngineTest
     // The host's player stands off the part (from, in the ship's axes), looks at it and holds activate.
     static void Use(playercontrol pc, Component part, Vector3 from, int frames = 1)
     {
+        Look(pc, part, from);
+        Hold(UniversalControl.activate, frames);
+    }
+
+    static void Look(playercontrol pc, Component part, Vector3 from)
+    {
         Vector3 eye = part.transform.position + part.transform.root.TransformDirection(from);
         pc.transform.rotation = Quaternion.LookRotation(part.transform.position - eye);
         pc.SnapToPosition(eye - pc.transform.rotation * pc.camCon.eyeOffset, part.transform.root);
         Engine.RunFrames(1);
-        Hold(UniversalControl.activate, frames);
     }
 
     static void Hold(UniversalControl c, int frames = 1)
@@ -328,6 +333,282 @@ public class StationTests : EngineTest
         Assert.True(parcels[1].transform.position.y < chute.position.y - 1f);
         Assert.Null(pad.GetCargoInSlot(0));
         Assert.Equal(2, Sent(m, "RpcMoveParcel"));
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    // J58: the turret shows its note; activate mounts the host (RpcMountTurret to the second player) and its view
+    // turns the head; LMB and RMB spool the left and right cannons (RpcSpoolLeft/Right), which fire through their
+    // master (RpcFireCannon), and again stop them; the dismount key leaves it (RpcDismountTurret). An AI ship's
+    // turret is manned by its AI gunner (turret.cs, turretAI.cs mended), which fires on the host's ship and keeps it.
+    [Fact]
+    public void TurretMountsAimsSpoolsItsCannonsAndAnAIShipsGunnerMansIt()
+    {
+        MatchScene.Match m = Start(ship: Prefabs.CrewShip());
+        shipManager ship = m.HostShip;
+        playercontrol pc = m.host.pc;
+        turret t = ship.GetComponentInChildren<turret>();
+        Look(pc, t, above);
+        Assert.Contains("; Crosshair \"E: Man Turret\"", MenuScene.Shown());
+        Hold(UniversalControl.activate);
+        Engine.RunFrames(1);
+        Assert.Same(pc, t.user);
+        Assert.True(pc.movementOverride);
+        Assert.Equal(1, Sent(m, "RpcMountTurret"));
+
+        pc.transform.rotation = ship.transform.rotation * Quaternion.Euler(0f, 60f, 0f); // the player looks 60 degrees right
+        pc.GetPlatformRelativePosition();
+        Engine.RunFrames(50);
+        Assert.Equal(60f, t.head.localEulerAngles.y, 0);
+        Hold(UniversalControl.leftClick);
+        Engine.RunFrames(10);
+        Hold(UniversalControl.rightClick);
+        Engine.RunFrames(10);
+        Assert.True(t.g1On && t.g2On);
+        Assert.All(t.leftCannons.Concat(t.rightCannons), c => Assert.Contains(c.pArray, p => p.gameObject.activeSelf));
+        Hold(UniversalControl.leftClick);
+        Hold(UniversalControl.rightClick);
+        Assert.False(t.g1On || t.g2On);
+        Assert.Equal((2, 2, 2), (Sent(m, "RpcSpoolLeft"), Sent(m, "RpcSpoolRight"), Sent(m, "RpcFireCannon")));
+        Hold(UniversalControl.dismount);
+        Assert.Null(t.user);
+        Assert.False(pc.movementOverride);
+        Assert.Equal(1, Sent(m, "RpcDismountTurret"));
+
+        shipManager ai = MatchScene.SpawnShip(Prefabs.CrewShip(), ship.transform.position + ship.transform.forward * 100f, 1);
+        turret gunner = ai.GetComponentInChildren<turret>();
+        Assert.True(gunner.isAI && gunner.activeAIModule.enabled);
+        Assert.True(Engine.RunUntil(() => gunner.leftCannons[0].pArray.Any(p => p.gameObject.activeSelf), 300));
+        Assert.Same(ship.gameObject, Engine.Get(gunner.activeAIModule, "target"));
+        Assert.Equal(4, Sent(m, "RpcFireCannon")); // both its cannons
+        Use(pc, gunner, above);
+        Assert.Null(gunner.user);
+        Assert.Equal(2, Sent(m, "RpcMountTurret"));
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    // J59: holding activate on the sail, D turns it and S furls it (30 degrees, half furled in a second); letting go
+    // sends the trim (RpcSetSailTrim). A wind (the ship root's, which no code sets) moves the ship further with the
+    // sail out than with it furled by the second player (CmdSetSailTrim).
+    [Fact]
+    public void SailTrimsByHoldingUseAndTheWindPushesItWhenOut()
+    {
+        MatchScene.Match m = Start(ship: Prefabs.CrewShip());
+        shipManager ship = m.HostShip;
+        Sail sail = ship.GetComponentInChildren<Sail>();
+        Key(UniversalControl.moveHorizontal).Set(1f);
+        Key(UniversalControl.moveForward).Set(-1f);
+        Use(m.host.pc, sail, above, 50);
+        Key(UniversalControl.moveHorizontal).Set(0f);
+        Key(UniversalControl.moveForward).Set(0f);
+        NetworkReader trim = MatchScene.Sent(m, "RpcSetSailTrim").Single().args;
+        trim.ReadGameObject();
+        trim.ReadPackedUInt32();
+        Assert.Equal((30f, 0.5f), ((float)System.Math.Round(trim.ReadSingle(), 2), (float)System.Math.Round(trim.ReadSingle(), 2)));
+        Engine.RunFrames(50);
+        Assert.Equal((30f, 0.5f), ((float)System.Math.Round(sail.boom.localEulerAngles.y, 2), (float)System.Math.Round(sail.canvas.localScale.y, 2)));
+
+        float Drift(float folded)
+        {
+            Part(m, "CmdSetSailTrim", sail, w => { w.Write(0f); w.Write(folded); });
+            Engine.RunFrames(100);
+            ship.wind = ship.transform.forward * 5f;
+            ship.rb.velocity = Vector3.zero;
+            Vector3 start = ship.transform.position;
+            Engine.RunFrames(100);
+            ship.wind = Vector3.zero;
+            return Vector3.Dot(ship.transform.position - start, ship.transform.forward);
+        }
+        Assert.True(Drift(0f) > 5f * Drift(1f));
+        Assert.Equal(3, Sent(m, "RpcSetSailTrim"));
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    // J60: while the host holds activate on the spotlight's mount, LMB switches its light on and off again, and the
+    // second player gets each state (RpcSendLightState); the second player's own command switches it for the host.
+    [Fact]
+    public void SpotlightSwitchesByLeftClickForBothPlayers()
+    {
+        MatchScene.Match m = Start(ship: Prefabs.CrewShip());
+        TurnableSpotlight spot = m.HostShip.GetComponentInChildren<TurnableSpotlight>();
+        Look(m.host.pc, spot, above);
+        Assert.Contains("; Crosshair \"E: Turn Spotlight\"", MenuScene.Shown());
+        Key(UniversalControl.activate).Press();
+        Engine.RunFrames(1);
+        Hold(UniversalControl.leftClick);
+        Assert.True(spot.on && spot.lightObject.activeSelf);
+        Hold(UniversalControl.leftClick);
+        Key(UniversalControl.activate).Release();
+        Engine.RunFrames(1);
+        Assert.False(spot.on || spot.lightObject.activeSelf);
+        Part(m, "CmdSendLightState", spot, w => w.Write(true));
+        Engine.RunFrames(1);
+        Assert.True(spot.lightObject.activeSelf);
+        Assert.Equal(new[] { true, false, true }, MatchScene.Sent(m, "RpcSendLightState").Select(s => { s.args.ReadGameObject(); s.args.ReadPackedUInt32(); return s.args.ReadBoolean(); }));
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    // J61: activate on the seat mounts the host (RpcMountRideable) and holds them at its anchor; activate again rides
+    // hands-free (RpcToggleHandsFreeRideable; Rideable.cs mended, as the brain passes no press while riding) and the
+    // dismount key gets off (RpcDismountRideable). The second player's commands do the same on the host's copy. The
+    // helm's own seat holds its pilot.
+    [Fact]
+    public void SeatMountsRidesHandsFreeAndDismountsForBothPlayers()
+    {
+        MatchScene.Match m = Start(ship: Prefabs.CrewShip());
+        playercontrol pc = m.host.pc;
+        Rideable seat = m.HostShip.GetComponentsInChildren<Rideable>().Single(r => !r.GetComponent<controlStation>());
+        Use(pc, seat, above);
+        Assert.Same(pc, seat.rider);
+        Assert.Equal(seat.bodyAnchor.position, pc.transform.position);
+        Assert.Equal("E: Hands Free", seat.GetNote());
+        Hold(UniversalControl.activate);
+        Assert.True(seat.handsFree);
+        Hold(UniversalControl.dismount);
+        Assert.Null(seat.rider);
+        Assert.False(pc.movementOverride);
+        Assert.Equal((1, 1, 1), (Sent(m, "RpcMountRideable"), Sent(m, "RpcToggleHandsFreeRideable"), Sent(m, "RpcDismountRideable")));
+
+        Part(m, "CmdMountRideable", seat);
+        Part(m, "CmdToggleHandsFreeRideable", seat, w => w.Write(true));
+        Assert.Same(m.second.pc, seat.rider);
+        Assert.True(seat.handsFree);
+        Assert.Equal("Occupied", seat.GetNote());
+        Part(m, "CmdDismountRideable", seat);
+        Assert.Null(seat.rider);
+        Assert.Equal((2, 2, 2), (Sent(m, "RpcMountRideable"), Sent(m, "RpcToggleHandsFreeRideable"), Sent(m, "RpcDismountRideable")));
+
+        controlStation helm = m.HostShip.sProps.controlStations[0];
+        Use(pc, helm, behind);
+        Assert.Same(pc, helm.GetComponent<Rideable>().rider);
+        Assert.Equal(helm.GetComponent<Rideable>().bodyAnchor.position, pc.transform.position);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    // J62: the sub vehicle (a small ship of its own, spawned by the server at the dock) docks when the host uses the
+    // dock and launches on the next use (RpcDockSubVehicle each time). Its pilot's client sends its position: the
+    // host's reaches the second player (RpcSendSubVehiclePostion), the second player's (CmdSendSubVehiclePosition)
+    // moves the host's copy. Out of range the dock takes nothing; within range it docks it again.
+    [Fact]
+    public void SubVehicleLaunchesSendsItsPilotsPositionAndDocksWithinRange()
+    {
+        MatchScene.Match m = Start(ship: Prefabs.CrewShip());
+        playercontrol pc = m.host.pc;
+        SubVehicleDock dock = m.HostShip.GetComponentInChildren<SubVehicleDock>();
+        shipManager sub = MatchScene.SpawnShip(Prefabs.SubShip(), dock.dockPoint.position, 0, false);
+        SubVehicle v = sub.GetComponentInChildren<SubVehicle>();
+        Use(pc, dock, above);
+        Assert.Same(v, dock.dockedVehicle);
+        Assert.Equal("E: Launch", dock.GetNote());
+        Use(pc, dock, above);
+        Assert.Null(v.dock);
+        Assert.Equal(2, Sent(m, "RpcDockSubVehicle"));
+
+        controlStation helm = sub.sProps.controlStations[0];
+        Use(pc, helm, behind);
+        Engine.RunFrames(50);
+        Assert.Same(m.host, v.lastUser);
+        Assert.InRange(Sent(m, "RpcSendSubVehiclePostion"), 7, 9); // about every tenth of a second
+        Hold(UniversalControl.activate);
+
+        Part(m, "CmdWheelMountRequest", helm);
+        void Report(Vector3 at) => MatchScene.Send(m, "CmdSendSubVehiclePosition", w => GeneratedNetworkCode._WriteSubVehiclePositionMessage_SubVehicle(w,
+            new SubVehicle.SubVehiclePositionMessage { ship = sub.gameObject, partNum = v.sp.partNum, position = at }));
+        Engine.RunFrames(1);
+        Report(dock.dockPoint.position + Vector3.right * 50f);
+        Assert.Equal(dock.dockPoint.position + Vector3.right * 50f, sub.transform.position);
+        Use(pc, dock, above);
+        Assert.Null(dock.dockedVehicle);
+        Report(dock.dockPoint.position + Vector3.right * 5f);
+        Use(pc, dock, above);
+        Assert.Same(v, dock.dockedVehicle);
+        Assert.Equal(3, Sent(m, "RpcDockSubVehicle"));
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    // The host's player uses the home island's outpost console of a menu; the HUD shows that menu.
+    static HUDContractSelector Outpost(playercontrol pc, string console)
+    {
+        Use(pc, CellManager.cellManager.GetCellData(0, 0).GetComponentsInChildren<Activatable>().Single(a => a.name == console + " Console"), behind);
+        return UI_HUDManager.HUDCanvas.contractContainer;
+    }
+
+    static void Click(Component menu, string button) => menu.GetComponentsInChildren<UnityEngine.UI.Button>().First(b => b.name == button).Click();
+
+    // J63, J56: the outpost's refining contract, taken, advances as its food waits beside the ship. A food parcel taken
+    // from the pad goes into the refinery (RpcAddRefineryParcel), a wood parcel stays in hand; 30 s later
+    // (RpcFinishSmelt once; ResourceRefiner.cs mended) the host takes out a parcel of dried apples (RpcGiveRefineryParcel).
+    [Fact]
+    public void RefinerySmeltsTheFoodOfARefiningContract()
+    {
+        MatchScene.Match m = Start(ship: Prefabs.CrewShip());
+        shipManager ship = m.HostShip;
+        playercontrol pc = m.host.pc;
+        QuestManager.qm.resourceStockpile.resources[0] = 10;
+        HUDContractSelector menu = Outpost(pc, "Contracts");
+        Click(menu.GetComponentsInChildren<ContractSelector>()[6], "Select");
+        Engine.RunFrames(5);
+        menu.CloseMenu();
+        Assert.True(pc.inventory.GetContract(0).completed);
+        Assert.Equal(1, Sent(m, "RpcSetContractProgress"));
+
+        CargoHopper hopper = ship.GetComponentInChildren<CargoHopper>();
+        CargoParcel food = GMData.GMDataScript.allParcels.First(p => p && p.cargoType == CargoParcel.CargoItem.food);
+        m.host.CallCmdRequestParcel(hopper.transform.position, (int)CargoParcel.CargoItem.wood);
+        CargoParcel wood = GMData.GMDataScript.allParcels.Single(p => p && p.cargoType == CargoParcel.CargoItem.wood);
+        foreach (CargoParcel p in new[] { food, wood })
+            Engine.Call(hopper, "OnTriggerEnter", p.GetComponent<Collider>());
+        CargoOnPad slot = ship.GetComponentInChildren<CargoOnPad>();
+        ResourceRefiner refinery = ship.GetComponentInChildren<ResourceRefiner>();
+        Use(pc, slot, new Vector3(0f, 1.5f, -0.3f), 30);
+        Use(pc, refinery, above);
+        Assert.Equal((1, "E: Add food parcel (1/3)"), (refinery.parcels, refinery.GetNote()));
+        Assert.Null(pc.activeTool);
+        Use(pc, slot, new Vector3(0f, 1.5f, -0.3f), 30);
+        Use(pc, refinery, above);
+        Assert.Same(wood, pc.activeTool.GetComponent<InventoryCargo>().cargoParcel);
+        Assert.Equal(1, refinery.parcels);
+        Use(pc, slot, new Vector3(0f, 1.5f, -0.3f));
+
+        Engine.RunFrames(1450);
+        Assert.Equal(0, refinery.readyParcels);
+        Engine.RunFrames(50);
+        Assert.Equal((0, 1, "E: Take driedapples parcel"), (refinery.parcels, refinery.readyParcels, refinery.GetNote()));
+        Use(pc, refinery, above);
+        Assert.Equal(CargoParcel.CargoItem.driedapples, pc.activeTool.GetComponent<InventoryCargo>().cargoParcel.cargoType);
+        Assert.Equal(0, refinery.readyParcels);
+        Assert.Equal((1, 1, 1), (Sent(m, "RpcAddRefineryParcel"), Sent(m, "RpcFinishSmelt"), Sent(m, "RpcGiveRefineryParcel")));
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    // J64: the cabinet's note counts its tools; activate takes one into the host's hand (RpcDecrementToolCount) and,
+    // holding it, puts it back (RpcIncrementToolCount); the second player takes both, and the empty cabinet gives none.
+    // The outpost's tool refill fills it again, its count sent to the second player in a sync batch.
+    [Fact]
+    public void ToolCabinetHandsOutToolsAndTheOutpostRefillsIt()
+    {
+        MatchScene.Match m = Start(ship: Prefabs.CrewShip());
+        playercontrol pc = m.host.pc;
+        toolCabinent cabinet = m.HostShip.GetComponentInChildren<toolCabinent>();
+        Look(pc, cabinet, above);
+        Assert.Contains("; Crosshair \"E: Take Tool (2)\"", MenuScene.Shown());
+        Hold(UniversalControl.activate);
+        Assert.Equal((0, 1), (pc.activeTool.toolID, cabinet.toolCount));
+        Hold(UniversalControl.activate);
+        Assert.Null(pc.activeTool);
+        Assert.Equal(2, cabinet.toolCount);
+        Part(m, "CmdDecrementToolCount", cabinet);
+        Part(m, "CmdDecrementToolCount", cabinet);
+        Assert.Equal((0, "Empty"), (cabinet.toolCount, cabinet.GetNote()));
+        Hold(UniversalControl.activate);
+        Assert.Null(pc.activeTool);
+        Assert.Equal((3, 1), (Sent(m, "RpcDecrementToolCount"), Sent(m, "RpcIncrementToolCount")));
+
+        QuestManager.qm.resourceStockpile.resources[0] = 10;
+        Click(Outpost(pc, "Resupply"), "toolRefill");
+        Engine.RunFrames(60);
+        Assert.Equal(2, cabinet.toolCount);
+        shipPart.SyncMessage sync = GeneratedNetworkCode._ReadSyncMessage_shipPart(MatchScene.Sent(m, "RpcSendSyncBatch").Last().args);
+        Assert.Equal((cabinet.GetComponent<shipPart>().partNum, (ushort)1, 2u), (sync.partNumbers.Single(), sync.operations.Single(), sync.values.Single()));
         Assert.Empty(Engine.Exceptions);
     }
 }
