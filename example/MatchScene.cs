@@ -268,6 +268,28 @@ public static class MatchScene
         MenuScene.AddInput();
     }
 
+    // The sandbox ("battle", build index 1), reached from the hangar: the battle's scene in sand mode (no lobby, so
+    // GMData keeps mode 0), built on the map the hangar chose (PlayerPrefs "sandboxMap"), a host whose player
+    // captains the garage's ship from the bottle, on its deck where the map's first region spawns ships.
+    public static void Sandbox()
+    {
+        Battle();
+        MapData map = Object.Instantiate(Resources.Load<GameObject>(Prefabs.SandboxMaps[PlayerPrefs.GetInt("sandboxMap")])).GetComponent<MapData>();
+        map.BuildMap();
+        ExpeditionMapData md = GMData.GMDataScript.md = map.GetComponent<ExpeditionMapData>();
+        NetworkConnection host = NetworkServer.StartHost();
+        commands server = Object.FindObjectsOfType<commands>().Single();
+        NetworkServer.Spawn(server.gameObject);
+        playercontrol pc = Object.Instantiate(Prefabs.Player()).GetComponent<playercontrol>();
+        NetworkServer.AddPlayerForConnection(host, pc.gameObject);
+        pc.hpModule.SetTeam(0, 0, true, false);
+        GMData.GMDataScript.teamData[0].AddPlayerToTeam(pc.hpModule);
+        Vector3 at = md.regionalSpawnLocations[0].redployLocations[0].GetGlobalPosition();
+        pc.homeShip = pc.originalHomeShip = AirshipGenerator.AsyncFileToShip(localPlayer.localBottle.shipFile, at, Quaternion.identity, server,
+            (int)AirshipGenerator.AirshipType.PlayerHome, 0).GetComponent<shipManager>();
+        pc.SnapToPosition(at + Vector3.up * 2f, pc.homeShip.transform);
+    }
+
     // The player's progress the menu keeps: one explored-map entry per cell of the map; the palette and
     // its colour swaps.
     public static void Quests()

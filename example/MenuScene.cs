@@ -59,7 +59,7 @@ public static class MenuScene
 		g.fc = fc;
 		g.shipCamera = Node("ShipCamera", hangar.transform, false).AddComponent<Camera>();
 		GameObject ship = Node("Ship", hangar.transform, false);
-		int[] design = { 0, 1, 2, 1 };
+		int[] design = { Prefabs.Helm, Prefabs.Hull, Prefabs.Balloon, Prefabs.Pad };
 		for (int i = 0; i < design.Length; i++)
 		{
 			var part = Object.Instantiate(bpf.prefabs[design[i]], new Vector3(0, i, 0), Quaternion.identity, ship.transform).GetComponent<cubeProps>();

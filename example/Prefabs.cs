@@ -16,6 +16,8 @@ public static class Prefabs
     public const int Ladder = 21, ReconPod = 22, Pad = 23, Bailer = 24, Hopper = 25, Teleporter = 26;
     public const int RailGun = 27, MissileLauncher = 28, Harpoon = 29, DroneSwarm = 30;
     public const string Map = "Maps/Test Expedition";
+    // The sandbox's maps, as the hangar offers them (PlayerPrefs "sandboxMap"): the expedition's cells by day, at dusk, in fog.
+    public static readonly string[] SandboxMaps = { Map, "Maps/Sandbox Dusk", "Maps/Sandbox Fog" };
     public const int MapSize = 12;
     public static readonly Vector2Int[] Islands = { new Vector2Int(0, 0), new Vector2Int(1, 0), new Vector2Int(0, 1), new Vector2Int(1, 1) };
 
@@ -28,7 +30,10 @@ public static class Prefabs
         parts = null;
         Engine.RegisterResource(AirshipGenerator.shipBase, ShipBase());
         Engine.RegisterResource("CargoDatas", CargoDatas());
-        Engine.RegisterResource(Map, ExpeditionMap());
+        GameObject map = ExpeditionMap();
+        Engine.RegisterResource(Map, map);
+        Engine.RegisterResource(SandboxMaps[1], SandboxMap(map, SandboxMaps[1], new Color(1f, 0.5f, 0.3f), 3000f));
+        Engine.RegisterResource(SandboxMaps[2], SandboxMap(map, SandboxMaps[2], Color.gray, 600f));
     }
 
     // The hangar's and the battle's part table (a scene object, as buildPrefabs is in each scene).
@@ -762,6 +767,17 @@ public static class Prefabs
         return md.gameObject;
     }
 
+    // The expedition map's cells and spawn regions under another light.
+    static GameObject SandboxMap(GameObject of, string name, Color light, float fogEnd)
+    {
+        ExpeditionMapData md = Engine.Prefab(name, typeof(ExpeditionMapData)).GetComponent<ExpeditionMapData>(), from = of.GetComponent<ExpeditionMapData>();
+        md.metersAcross = from.metersAcross;
+        md.cellManager = from.cellManager;
+        md.regionalSpawnLocations = from.regionalSpawnLocations;
+        md.lightingData = new MapData.LightingData { lightColor = light, fogEnd = fogEnd };
+        return md.gameObject;
+    }
+
     static GameObject CellManagerPrefab()
     {
         CellManager cm = Engine.Prefab("Cell Manager", typeof(CellManager)).GetComponent<CellManager>();
@@ -794,7 +810,7 @@ public static class Prefabs
     }
 
     // The AI's airship (the small ship) as the spawn lists hold it, a saved ship file.
-    static CellData.ShipSpawn[] AiShips() => new[] { new CellData.ShipSpawn { airship = new TextAsset(System.Text.Encoding.UTF8.GetBytes(JsonUtility.ToJson(SmallShip()))), spawnOdds = 1 } };
+    static CellData.ShipSpawn[] AiShips() => new[] { new CellData.ShipSpawn { airship = new TextAsset(System.Text.Encoding.UTF8.GetBytes(JsonUtility.ToJson(SmallShip()))) { name = "Skiff" }, spawnOdds = 1 } };
 
     static CellData.SpawnSet SpawnSet(GameObject cell, params Vector3[] points)
     {

@@ -51,7 +51,7 @@ public static class Scenes
 	public static void Register(bool demo = false)
 	{
 		Engine.RegisterScene(0, "build", () => MenuScene.Build(demo));
-		Engine.RegisterScene(1, "battle", () => MenuScene.AddInput());
+		Engine.RegisterScene(1, "battle", MatchScene.Sandbox);
 		MatchScene.Register();
 	}
 }

@@ -112,7 +112,7 @@ public class ChatTests : EngineTest
 		Chat.stopTheSteal = true;
 		Chat.KidnapChat(shop);
 		Assert.Same(home, Chat.chatContainer.transform.parent);
-		SceneManager.LoadScene("battle");
+		garage.garageObj.sandboxMTB.EnterBattle("battle"); // the sandbox, as the hangar leaves for it
 		Engine.RunFrames(1);
 		Assert.Same(shop, Chat.chatContainer.transform.parent);
 		Assert.Equal(12, panel.anchoredPosition.x);

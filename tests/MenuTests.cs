@@ -133,7 +133,7 @@ public class MenuTests : EngineTest
 		Assert.Equal("multiplayerLobby", SceneManager.GetActiveScene().name);
 		Assert.Equal("Skylark", PlayerPrefs.GetString("lastShip"));
 		var ship = JsonUtility.FromJson<SaveData3>(File.ReadAllText(garage.SaveFolder + "autosave.ship"));
-		Assert.Equal(new[] { 0, 1, 2, 1 }, ship.objID);
+		Assert.Equal(new[] { Prefabs.Helm, Prefabs.Hull, Prefabs.Balloon, Prefabs.Pad }, ship.objID);
 		Assert.True(File.Exists(garage.SaveFolder + "autosave.png") && localPlayer.localBottle && !localPlayer.localBottle.instantSiege);
 		Assert.Contains("Autosave ship updated!", MenuScene.Shown());
 		Assert.Contains("Lobby UI [Host] [Join] [Launch] [Hangar]", MenuScene.Shown());
