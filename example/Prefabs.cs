@@ -868,9 +868,17 @@ public static class Prefabs
             Transform fort = Child(cd.gameObject, "Fort Spawn", Vector3.zero), ship = Child(cd.gameObject, "Ship Spawn", Vector3.zero);
             fort.localPosition = new Vector3(0f, 50f, 0f);
             ship.localPosition = new Vector3(200f, 80f, 0f);
-            // Its siege: the fort and where it spawns; the first wave sends no ships.
-            cd.expeditionSieges = new[] { new CellData.ExpeditionSiege { fortress = AiShips()[0], fortressSpawn = fort, shipSpawn = ship,
-                waveSpawns = new[] { new CellData.SpawnSet { shipSpawns = new CellData.ShipSpawn[0], spawnPoints = new Transform[0] } } } };
+            // Its siege: the fort (the small airship with the Siege Console) and where it spawns; three waves, one per
+            // SiegeStarter reward: the first sends no ships, the second one AI ship, the third two, 400 m off.
+            SaveData3 siegeFort = SmallShip();
+            siegeFort.objID = siegeFort.objID.Append(SiegeConsole).ToArray();
+            siegeFort.position = siegeFort.position.Append(new Vector3(-1, 1, 1)).ToArray();
+            siegeFort.rotation = siegeFort.rotation.Append(Quaternion.identity).ToArray();
+            siegeFort.groupNum = siegeFort.groupNum.Append(-1).ToArray();
+            cd.expeditionSieges = new[] { new CellData.ExpeditionSiege { fortressSpawn = fort, shipSpawn = ship,
+                fortress = new CellData.ShipSpawn { airship = new TextAsset(System.Text.Encoding.UTF8.GetBytes(JsonUtility.ToJson(siegeFort))) { name = "Siege Fort" }, spawnOdds = 1 },
+                waveSpawns = new[] { new CellData.SpawnSet { shipSpawns = new CellData.ShipSpawn[0], spawnPoints = new Transform[0] },
+                    SpawnSet(cd.gameObject, new Vector3(400f, 80f, 0f)), SpawnSet(cd.gameObject, new Vector3(-400f, 80f, 0f), new Vector3(0f, 80f, 400f)) } } };
             // Its installation, guarded as (1, 0)'s from the next cell east, (2, 1), away from the spawn regions on (0, 0) and (0, 3).
             cd.hasInstallation = true;
             cd.installationSpawnSets = new[] { SpawnSet(cd.gameObject, new Vector3(700f, 80f, 0f)) };

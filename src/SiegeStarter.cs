@@ -61,7 +61,7 @@ public class SiegeStarter : Activatable
             SaveData3 save = CellData.ShipSpawn.RollOnSpawnSet(set.shipSpawns, out _);
             if (save != null)
             {
-                GameObject ship = AirshipGenerator.AsyncFileToShip(save, point.position, point.rotation, commands.cmds, 7, team, true);
+                GameObject ship = AirshipGenerator.AsyncFileToShip(save, point.position, point.rotation, commands.cmds, 7, GMData.GMDataScript.teamData.Length - 1, true);
                 attackersLeft++;
                 ship.GetComponent<shipManager>().shipDestroyedCallback += (shipManager s) =>
                 {

@@ -196,7 +196,7 @@ public class PlayerTests : EngineTest
         Assert.Empty(Engine.Exceptions);
     }
 
-    // J23: weather, time of day, an early end, a race and a siege wave, started on the server, reach
+    // J23: weather, time of day, an early end and a race, started on the server, reach
     // the host's copy and the second's client; a player without rights gets no admin command; a client
     // asks for the match time.
     [Fact]
@@ -230,18 +230,52 @@ public class PlayerTests : EngineTest
         Assert.Contains("Your crew won the race!", Chat());
         Assert.Equal(0u, MatchScene.Sent(m, "RpcEndRace").Single().args.ReadPackedUInt32());
 
-        // A siege wave started from the fort's console on the siege island; it sends no ships, so it
-        // ends at once and pays the team.
-        SaveData3 fort = Prefabs.SmallShip();
-        fort.objID[0] = Prefabs.SiegeConsole;
-        shipManager sm = MatchScene.SpawnShip(fort, new Vector3(1124f, 150f, 1124f), 0, false);
-        sm.sProps.parts[0].GetComponent<SiegeStarter>().TryActivate(m.host.pc);
-        Engine.RunFrames(2);
-        Assert.Equal((1, false), (sm.sProps.parts[0].GetComponent<SiegeStarter>().wave, sm.sProps.parts[0].GetComponent<SiegeStarter>().waveActive));
-        Assert.Equal(100, QuestManager.qm.resourceStockpile.resources[0]);
-        Assert.Single(MatchScene.Sent(m, "RpcStartSiege"));
-        Assert.Single(MatchScene.Sent(m, "RpcFinishSiegeWave"));
-        Assert.Equal(m.second.onlyThisUser.gameObject, MatchScene.Sent(m, "RpcSendSiegeReward").Single().to);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    // J23, J48: in siege mode ("/siege" in the lobby) the captain starts on the siege fort of island (1, 1). Its
+    // console, used, starts wave 1, which the second player hears of; each wave's end (its AI ships sunk) pays
+    // the team, the next follows, and the third's end is the siege win.
+    [Fact]
+    public void TheFortsConsoleRunsTheSiegesThreeWavesToTheWin()
+    {
+        MatchScene.Register();
+        MatchScene.Match m = MatchScene.JoinLobby();
+        ChatTests.Say("/siege");
+        DMTeamManager.DMTM.SmartRegisterCaptain(0, m.hostLobby, m.hostLobby.playerShip);
+        DMTeamManager.DMTM.ServerJoinCrew(m.secondLobby, 0, 0);
+        MatchScene.Launch(m);
+        Assert.Equal(new Vector2Int(1, 1), m.HostShip.currentCell);
+        SiegeStarter console = m.HostShip.GetComponentInChildren<SiegeStarter>();
+        playercontrol pc = m.host.pc;
+        int[] stockpile = { 100, 300, 700 };
+        for (int wave = 0; wave < 3; wave++)
+        {
+            Engine.RunUntil(() => !pc.hpModule.dead, 300);
+            Vector3 eye = console.transform.position + m.HostShip.transform.TransformDirection(new Vector3(0f, 2f, -0.3f));
+            pc.transform.rotation = Quaternion.LookRotation(console.transform.position - eye);
+            pc.SnapToPosition(eye - pc.transform.rotation * pc.camCon.eyeOffset, m.HostShip.transform);
+            Engine.RunFrames(1);
+            Assert.Equal("E: Start siege wave " + (wave + 1), CrosshairManager.crosshair.actText.text);
+            shipManager[] before = GMData.GMDataScript.allAirships.ToArray();
+            UniversalInput.currentInput.iam.FindAction("activate").Press();
+            Engine.RunFrames(1);
+            UniversalInput.currentInput.iam.FindAction("activate").Release();
+            Engine.RunFrames(2);
+            Assert.Equal(wave + 1, MatchScene.Sent(m, "RpcStartSiege").Count);
+            shipManager[] attackers = GMData.GMDataScript.allAirships.Except(before).ToArray();
+            Assert.Equal(Enumerable.Repeat(2, wave), attackers.Select(s => s.team)); // the AI's
+            Engine.RunUntil(() => attackers.All(s => s.IsDone()), 100);
+            foreach (shipManager sm in attackers)
+                foreach (shipPart p in sm.sProps.parts.TakeWhile(_ => !sm.sProps.destroyed).ToArray())
+                    m.host.CallCmdDamageStandalonePart(p.GetDamageMessage(1000));
+            Engine.RunFrames(2);
+            Assert.Equal((wave + 1, false), (console.wave, console.waveActive));
+            Assert.Equal(stockpile[wave], QuestManager.qm.resourceStockpile.resources[0]);
+        }
+        Assert.Equal("Siege complete", console.GetNote());
+        Assert.Equal(3, MatchScene.Sent(m, "RpcSendSiegeReward").Count(s => s.to == m.second.onlyThisUser.gameObject));
+        Assert.Equal(1, Challenge(QuestManager.Challenge.siegeWins));
         Assert.Empty(Engine.Exceptions);
     }
 
