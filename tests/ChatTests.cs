@@ -195,6 +195,34 @@ public class ChatTests : EngineTest
 		Assert.Equal(new[] { "3", "12.5", "0" }, Engine.Logs.TakeLast(3));
 	}
 
+	// J65: "/sandbox" in the hangar loads the sandbox on the map chosen there (1, the dusk light), in sand mode, the
+	// player captaining the garage's ship; its commands set the time of day, fill the hold and spawn the AI's ship
+	// by name. A name not known is answered; a command without its argument throws in the game's own parse.
+	[Fact]
+	public void TheSandboxTakesTheGaragesShipAndRunsItsCommands()
+	{
+		PlayerPrefs.SetInt("sandboxMap", 1);
+		LoadHangar();
+		Say("/sandbox");
+		playercontrol pc = playercontrol.localPC;
+		Assert.True(Engine.RunUntil(() => pc.homeShip.IsDone(), 100));
+		Assert.Equal(("battle", 0, new Color(1f, 0.5f, 0.3f)), (SceneManager.GetActiveScene().name, GMData.GMDataScript.GameMode, GMData.GMDataScript.mainLight.color));
+		Assert.Equal(new[] { Prefabs.Helm, Prefabs.Hull, Prefabs.Balloon, Prefabs.Pad }, pc.homeShip.sProps.parts.Select(p => p.buildGO.GetComponent<cubeProps>().objID));
+		Assert.Same(pc.homeShip.transform, pc.activePlatform);
+
+		Say("/tod 0.5");
+		Say("/cargo 1");
+		int ships = GMData.GMDataScript.allAirships.Count;
+		Say("/spawn Skiff");
+		Say("/spawn Nobody");
+		Say("/tod");
+		Assert.Equal(0.5f, GMData.GMDataScript.GetTimeOfDay(), 2);
+		Assert.Equal(2, Object.FindObjectsOfType<CargoParcel>().Length); // the pad's two slots
+		Assert.Equal(ships + 1, GMData.GMDataScript.allAirships.Count);
+		Assert.Equal("No ship named Nobody", Lines(1)[0]);
+		Assert.IsType<System.IndexOutOfRangeException>(Engine.Exceptions.Single());
+	}
+
 	// J14: muting a player who spoke drops their lines and saves the list, which the next start reads back;
 	// unmuting takes them off it.
 	[Fact]
