@@ -291,7 +291,7 @@ public static class MatchScene
     }
 
     // The player's progress the menu keeps: one explored-map entry per cell of the map; the palette and
-    // its colour swaps.
+    // its colour swaps; the quests.
     public static void Quests()
     {
         GameObject go = new GameObject("Quest Manager");
@@ -300,6 +300,7 @@ public static class MatchScene
         qm.explorationProgress.mapsToExplore = Enumerable.Range(0, Prefabs.Islands.Length).Select(_ => new QuestManager.MapToExplore()).ToArray();
         qm.resourceStockpile.resources = new int[5];
         MenuScene.Palette(qm);
+        MenuScene.Quests(qm);
         go.SetActive(true);
     }
 

@@ -36,10 +36,10 @@ public static class MenuScene
 		qm.tutorialMenu = Panel("Tutorials", qmRoot.transform, false);
 		qm.questMenu = Panel("Quests", qmRoot.transform, false).transform;
 		qm.challengePopupText = Label(Panel("Challenge popup", qmRoot.transform, false).transform, "");
-		qm.quests = new[] { new QuestManager.Quest { title = "First flight", goals = new[] { 1 } } };
 		qm.explorationProgress.mapsToExplore = Prefabs.Islands.Select(_ => new QuestManager.MapToExplore()).ToArray();
 		qm.resourceStockpile.resources = new int[5];
 		Palette(qm);
+		Quests(qm);
 		foreach (var back in new[] { qm.researchMenu, qm.challengeMenu, qm.cosmeticMenu, qm.stockpileMenu, qm.tutorialMenu, qm.questMenu.gameObject })
 			Button(back.transform, "Back", () => Object.FindObjectOfType<menu>().SetMenuMode((int)menu.MenuMode.splashMenu));
 		// The screen switch leaves the tutorials panel to its own Back.
@@ -167,6 +167,16 @@ public static class MenuScene
 	{
 		qm.shipColorPaletteBase = new Texture2D(4, 4);
 		qm.colorSwapOptions = new[] { new QuestManager.ColorSwap { requiredCosmetic = (QuestManager.Cosmetic)4, palleteLocation = new Vector2Int(8, 12), newColor = Color.red } };
+	}
+
+	// The quests, the ones the game advances by index among them: 1 (objective 0) a captain's extraction, 8 (its third
+	// objective) a cache claimed.
+	public static void Quests(QuestManager qm)
+	{
+		qm.quests = Enumerable.Range(0, 9).Select(i => new QuestManager.Quest { title = "Quest " + i, goals = new[] { 1 } }).ToArray();
+		qm.quests[0].title = "First flight";
+		qm.quests[1].title = "Extract as a captain";
+		qm.quests[8] = new QuestManager.Quest { title = "Treasure hunter", goals = new[] { 1, 1, 1 } };
 	}
 
 	// The notification pop-ups (a text each, shown for 4 s) under the canvas given, or at the scene's root: five on show, five more waiting.

@@ -350,9 +350,9 @@ public class PlayerTests : EngineTest
         Assert.Empty(Engine.Exceptions);
     }
 
-    // J25: extracting the team's ship (not another team's) hands each crew member their share of the
+    // J25, J66: extracting the team's ship (not another team's) hands each crew member their share of the
     // bounty, the captain the rest and the ship's refund, posts the game's stats to Steam and takes
-    // the host back to the hangar.
+    // the host back to the hangar, which shows quest 1's reward ready.
     [Fact]
     public void ExtractingTheShipPaysTheCrewAndGoesBackToTheHangar()
     {
@@ -389,11 +389,14 @@ public class PlayerTests : EngineTest
         Assert.True(SteamUserStats.GetStat("ExpLength", out float length) && length > 0f);
         Assert.Equal("build", SceneManager.GetActiveScene().name);
         Assert.False(NetworkServer.active);
+        // The captain's extraction is quest 1's objective: the hangar shows its reward ready.
+        Assert.Equal(new[] { 1 }, qm.quests[1].progress);
+        Assert.Contains("Claimable quests \"A quest reward is ready to claim.\"", MenuScene.Shown());
         Assert.Empty(Engine.Exceptions);
     }
 
-    // J25: only the player who made a fort extracts it; a skull bounty claimed while captain of the
-    // pirate king's ship counts for that challenge (commands.6.cs:741).
+    // J25, J66: only the player who made a fort extracts it; a skull bounty claimed while captain of the
+    // pirate king's ship counts for that challenge (commands.6.cs:741); a cache claimed, for quest 8.
     [Fact]
     public void OnlyItsMakerExtractsAFortAndAKingsClaimCounts()
     {
@@ -415,6 +418,9 @@ public class PlayerTests : EngineTest
         Assert.Equal(1, Challenge(QuestManager.Challenge.skullBountiesClaimedAsKing));
         Assert.Equal("Skull Bounty Claimed", UI_HUDManager.HUDCanvas.popupTitle.text);
         Assert.Equal(5, QuestManager.qm.lastHaul[1]);
+        m.host.onlyThisUser.CallRpcSendCargoHaul(new int[5], (int)CargoParcel.CargoDestroyType.cacheClaimed, 0, 0);
+        Engine.RunFrames(2);
+        Assert.Equal(new[] { 0, 0, 1 }, QuestManager.qm.quests[8].progress); // a cache claimed: quest 8's third objective
         Assert.Empty(Engine.Exceptions);
     }
 }
