@@ -356,7 +356,8 @@ public static class MatchScene
     }
 
     // The map screen: an 800 px square in the middle of the screen showing what the map camera,
-    // square and looking straight down, sees; the note under the cursor, the cell's name, owner and influence.
+    // square and looking straight down, sees; the note under the cursor, the cell's name, owner and influence;
+    // the buttons that clear the pings.
     static void Map(GameObject panel)
     {
         GameObject go = new GameObject("Map", typeof(RectTransform));
@@ -378,6 +379,9 @@ public static class MatchScene
         flag.transform.SetParent(go.transform, false);
         Engine.Set(map, "ownerImage", flag);
         Engine.Set(map, "mapCamera", cam);
+        // Its buttons that take the captain's and the crew's pings away.
+        UIButton(go, "Clear Captain Ping").onClick.AddListener(map.RemoveCaptainMarker);
+        UIButton(go, "Clear Crew Ping").onClick.AddListener(map.RemoveCrewMarker);
         go.SetActive(true);
     }
 

@@ -156,7 +156,7 @@ public class PlayerTests : EngineTest
 
     // J22: on the map screen (tab opens it, cancel leaves it) a left click pings the spot for the team (the
     // captain's marker); a second click within the second is not sent; a crew member's ping brings its marker
-    // and a chat line; the captain's marker is taken away again.
+    // and a chat line; the map's buttons take the captain's and the crew's markers away again, for the second too.
     [Fact]
     public void AMapClickPingsTheTeam()
     {
@@ -186,10 +186,14 @@ public class PlayerTests : EngineTest
         Assert.Equal(18, UI_HUDManager.HUDCanvas.markers[Team(0).crewPingIndex].type);
         Assert.Contains("Second has issued a ping!", Chat());
 
-        Object.FindObjectOfType<MapCasting>().RemoveCaptainMarker();
+        Object.FindObjectsOfType<UnityEngine.UI.Button>().Single(b => b.name == "Clear Captain Ping").Click();
         Engine.RunFrames(1);
         Assert.False(Team(0).captainPingPlaced);
         Assert.Equal(4, UI_HUDManager.HUDCanvas.markers.Count); // the extraction beacon's, the crew's and the two island defenders'
+        Object.FindObjectsOfType<UnityEngine.UI.Button>().Single(b => b.name == "Clear Crew Ping").Click();
+        Engine.RunFrames(1);
+        Assert.Equal((false, 3), (Team(0).crewPingPlaced, UI_HUDManager.HUDCanvas.markers.Count));
+        Assert.Equal(new[] { 0u, 1u, uint.MaxValue, uint.MaxValue - 1 }, MatchScene.Sent(m, "RpcIssuePing").Select(s => { s.args.ReadVector3(); return s.args.ReadPackedUInt32(); }));
         input.FindAction("cancel").Press(); // back to play, the cursor locked again
         Engine.RunFrames(1);
         Assert.Equal((UI_HUDManager.HudState.hud, false), (UI_HUDManager.HUDCanvas.huds, Cursor.visible));
