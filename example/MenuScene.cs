@@ -83,6 +83,8 @@ public static class MenuScene
 		Button(splash.transform, "Expedition", () => m.EnterServerBrowser(true));
 		foreach (var mode in new[] { menu.MenuMode.settings, menu.MenuMode.research, menu.MenuMode.challenges, menu.MenuMode.cosmetics, menu.MenuMode.quests, menu.MenuMode.stockpile, menu.MenuMode.tutorials })
 			Button(splash.transform, mode.ToString(), () => m.SetMenuMode((int)mode));
+		// The demo build's main menu opens its intro.
+		if (demo) Button(splash.transform, "Demo intro", () => DemoManager.DMM.ShowIntro());
 		GameObject welcome = Panel("Welcome", canvas.transform, false);
 		Label(welcome.transform, "Welcome to the hangar!");
 		Button(welcome.transform, "OK", () => welcome.SetActive(false));

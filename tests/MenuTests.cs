@@ -174,7 +174,7 @@ public class MenuTests : EngineTest
 	{
 		Load(demo: true);
 		DemoManager first = DemoManager.DMM;
-		first.ShowIntro();
+		Click("Demo intro");
 		Assert.True(Shown("Demo") && focus.menuTog);
 		Click("Close");
 		Assert.False(Shown("Demo") || focus.menuTog);
