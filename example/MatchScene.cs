@@ -290,14 +290,13 @@ public static class MatchScene
         pc.SnapToPosition(at + Vector3.up * 2f, pc.homeShip.transform);
     }
 
-    // The player's progress the menu keeps: one explored-map entry per cell of the map; the palette and
-    // its colour swaps; the quests.
+    // The player's progress the menu keeps: the palette and its colour swaps; the quests and one explored-map
+    // entry per cell of the map.
     public static void Quests()
     {
         GameObject go = new GameObject("Quest Manager");
         go.SetActive(false);
         QuestManager qm = go.AddComponent<QuestManager>();
-        qm.explorationProgress.mapsToExplore = Enumerable.Range(0, Prefabs.Islands.Length).Select(_ => new QuestManager.MapToExplore()).ToArray();
         qm.resourceStockpile.resources = new int[5];
         MenuScene.Palette(qm);
         MenuScene.Quests(qm);

@@ -36,7 +36,6 @@ public static class MenuScene
 		qm.tutorialMenu = Panel("Tutorials", qmRoot.transform, false);
 		qm.questMenu = Panel("Quests", qmRoot.transform, false).transform;
 		qm.challengePopupText = Label(Panel("Challenge popup", qmRoot.transform, false).transform, "");
-		qm.explorationProgress.mapsToExplore = Prefabs.Islands.Select(_ => new QuestManager.MapToExplore()).ToArray();
 		qm.resourceStockpile.resources = new int[5];
 		Palette(qm);
 		Quests(qm);
@@ -172,9 +171,11 @@ public static class MenuScene
 	}
 
 	// The quests, the ones the game advances by index among them: 1 (objective 0) a captain's extraction, 8 (its third
-	// objective) a cache claimed.
+	// objective) a cache claimed. The maps to explore, one per island in the map's order: its resources to discover
+	// (stockpile indices), wood known from the start, dragon crystal not.
 	public static void Quests(QuestManager qm)
 	{
+		qm.explorationProgress.mapsToExplore = Prefabs.Islands.Select(_ => new QuestManager.MapToExplore { resourcesToDiscover = new[] { 1, 2 }, resourceDiscorvered = new[] { true, false } }).ToArray();
 		qm.quests = Enumerable.Range(0, 9).Select(i => new QuestManager.Quest { title = "Quest " + i, goals = new[] { 1 } }).ToArray();
 		qm.quests[0].title = "First flight";
 		qm.quests[1].title = "Extract as a captain";

@@ -862,7 +862,10 @@ public static class Prefabs
             cd.genericSafeSpawnPoint.localPosition = new Vector3(-200f, 60f, 200f);
         }
         if (at == Islands[2])
+        {
             cd.treasureCaches.Add(Child(cd.gameObject, "Treasure", Vector3.zero).gameObject.AddComponent<CargoDump>());
+            cd.discoveryChallenge = QuestManager.Challenge.spookeningMatchPlayed; // finding the treasure island counts for the event's challenge
+        }
         if (at == Islands[3])
         {
             Transform fort = Child(cd.gameObject, "Fort Spawn", Vector3.zero), ship = Child(cd.gameObject, "Ship Spawn", Vector3.zero);

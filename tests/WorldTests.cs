@@ -30,7 +30,7 @@ public class WorldTests : EngineTest
     static IEnumerable<NetworkReader> Sent(MatchScene.Match m, string rpc) => MatchScene.Sent(m, rpc).Select(s => s.args);
 
     // J9, J47: the map built as the match loads; the player crossing into the next cell shifts the world back by a
-    // cell, discovers the island there and sets each island's detail by its distance.
+    // cell, discovers the island there (its resources listed, its challenge advanced) and sets each island's detail by its distance.
     [Fact]
     public void CrossingIntoTheNextCellRecentresTheWorldOnThePlayer()
     {
@@ -89,6 +89,7 @@ public class WorldTests : EngineTest
         Assert.Equal(("Island 1 0", 500f), (Cell(1, 0).mapMarker.GetComponent<Note>().note, Cell(1, 0).mapMarker.transform.localScale.x));
         Engine.RunUntil(() => UI_HUDManager.HUDCanvas.popupText.text == "Island 1 0", 500);
         Assert.Equal("Discovered Island", UI_HUDManager.HUDCanvas.popupTitle.text);
+        Assert.Equal("wood\n????\n", UI_HUDManager.HUDCanvas.popupSubText.text); // its resources, the one not yet known hidden
 
         // The cell maths, around the new centre.
         Assert.Equal(new Vector2Int(-1, 0), Cells.GetCurrentCellOffset(new Vector3(-1000f, 0f, 400f)));
@@ -106,6 +107,11 @@ public class WorldTests : EngineTest
         MoveTo(m.host, -3000f, 150f, -1000f);
         Assert.Equal(new Vector2Int(1, 0), Cells.currentCell);
         Assert.True(Cell(0, 0).gameObject.activeSelf && Cell(0, 0).lc.enabled && Cell(0, 0).lc.treeContainer.gameObject.activeSelf);
+
+        // The treasure island's discovery advances its challenge.
+        MoveTo(m.host, -1024f, 150f, 1024f);
+        Assert.Equal(new Vector2Int(0, 1), Cells.currentCell);
+        Assert.Equal(1, ((int[])Engine.Get(QuestManager.qm, "challengeProgress"))[(int)QuestManager.Challenge.spookeningMatchPlayed]);
         Assert.Empty(Engine.Exceptions);
     }
 
