@@ -80,13 +80,13 @@ public class ShipTests : EngineTest
         focus f = garage.garageObj.fc;
         cubeProps[] parts = garage.garageObj.partsThatExist.ToArray();
         Material Shade(int i) => parts[i].GetComponent<Renderer>().sharedMaterial;
-        Material own = Shade(1);
+        Material own = Shade(1), pad = Shade(3); // a hull block's and the cargo pad's own
         Collider ghost = f.ghostCube.GetComponent<Collider>();
 
         Engine.Call(parts[1], "OnTriggerEnter", ghost);
         Engine.Call(parts[3], "OnTriggerEnter", new GameObject("Crate").AddComponent<BoxCollider>());
         Assert.Same(f.invalidMaterial, Shade(1));
-        Assert.Same(own, Shade(3));
+        Assert.Same(pad, Shade(3));
         f.MoveGhost(Vector3.up * 9f);
         Assert.Same(own, Shade(1));
         f.ghostCube.hidden = true;
@@ -96,7 +96,7 @@ public class ShipTests : EngineTest
         parts[2].autohammered = true;
         ChatManager.chatManager.ParseLocalCommand("showautohammered");
         Assert.Same(f.coveredByAutoHammerMaterial, Shade(2));
-        Assert.Same(own, Shade(3));
+        Assert.Same(pad, Shade(3));
         Assert.Empty(Engine.Exceptions);
     }
 
