@@ -747,8 +747,8 @@ public static class Prefabs
     }
 
     // The expedition map on the cell grid (12 cells a side, as CellManager.CellOnMap counts it): four
-    // islands under "Cells/<name>" near the corner, and two spawn regions three cells apart, so a
-    // ship in one is not near the other.
+    // islands under "Cells/<name>" near the corner, and two spawn rows three cells apart, so a ship in
+    // one is not near the other; a third region on the jet stream's island (0, 1).
     static GameObject ExpeditionMap()
     {
         ExpeditionMapData md = Engine.Prefab("Test Expedition", typeof(ExpeditionMapData)).GetComponent<ExpeditionMapData>();
@@ -756,12 +756,12 @@ public static class Prefabs
         md.allowEdgeExtraction = true;
         md.lightingData = new MapData.LightingData { sunAngle = 35f, lightColor = new Color(1f, 0.9f, 0.8f), ambientIntensity = 1.2f, fogColor = new Color(0.5f, 0.6f, 0.7f), fogStart = 200f, fogEnd = 2500f };
         md.cellManager = CellManagerPrefab();
-        md.regionalSpawnLocations = new ExpeditionMapData.SpawnRegion[2];
-        for (int y = 0; y < 2; y++)
+        md.regionalSpawnLocations = new ExpeditionMapData.SpawnRegion[3];
+        for (int y = 0; y < 3; y++)
             md.regionalSpawnLocations[y] = new ExpeditionMapData.SpawnRegion
             {
-                regionName = "Row " + y,
-                redployLocations = new[] { new ExpeditionMapData.ShipSpawnLocation { cell = new Vector2Int(0, 3 * y), subLocation = new Vector3(100f, 150f, 100f) } }
+                regionName = y < 2 ? "Row " + y : "Jet Stream",
+                redployLocations = new[] { new ExpeditionMapData.ShipSpawnLocation { cell = new Vector2Int(0, y < 2 ? 3 * y : 1), subLocation = new Vector3(100f, 150f, 100f) } }
             };
         md.fortSpawnLocations = new[] { new ExpeditionMapData.ShipSpawnLocation { cell = new Vector2Int(1, 1), subLocation = new Vector3(0f, 50f, 0f), safeForLand = true } };
         return md.gameObject;
@@ -865,6 +865,11 @@ public static class Prefabs
         {
             cd.treasureCaches.Add(Child(cd.gameObject, "Treasure", Vector3.zero).gameObject.AddComponent<CargoDump>());
             cd.discoveryChallenge = QuestManager.Challenge.spookeningMatchPlayed; // finding the treasure island counts for the event's challenge
+            // A jet stream blowing east high over the island's south side (clear of where ships spawn in its region):
+            // a captain spawned in this cell takes its heading.
+            Transform stream = Child(cd.gameObject, "Jet Stream", new Vector3(0f, 90f, 0f));
+            stream.localPosition = new Vector3(0f, 200f, -400f);
+            stream.gameObject.AddComponent<CFJetStream>();
         }
         if (at == Islands[3])
         {

@@ -197,14 +197,14 @@ public class ContractTests : EngineTest
         Assert.Null(Slots(m.host)[0]);
 
         OpenMenu(m, "Redeploy");
-        Assert.Equal("extraction changeShip abandonShip refresh: Select a region to redeploy. Redeploying completes your expedition and starts a new one. (0 cards, 2 regions)", View());
+        Assert.Equal("extraction changeShip abandonShip refresh: Select a region to redeploy. Redeploying completes your expedition and starts a new one. (0 cards, 3 regions)", View());
         Assert.Equal("Row 1 | Low | Airships | ", Texts(menu.GetComponentsInChildren<RedeploySelector>()[1]));
         menu.GetComponentsInChildren<RedeploySelector>()[1].button.Click();
         Engine.RunFrames(1);
         Assert.Matches("Next redeploy available in: 4:[0-9]{2}", Chat());
         menu.OpenForSpawnSelect();
         Assert.True(m.host.thinkingAboutInitialSpawnLocation);
-        Assert.Equal("refresh: Select a region to deploy. If the selected region is unavailable, a random region will be selected. (0 cards, 2 regions)", View());
+        Assert.Equal("refresh: Select a region to deploy. If the selected region is unavailable, a random region will be selected. (0 cards, 3 regions)", View());
         menu.GetComponentsInChildren<RedeploySelector>()[1].button.Click();
         Assert.Equal(1, m.host.requestedRedeployRegion);
         Assert.Equal(UI_HUDManager.HudState.hud, UI_HUDManager.HUDCanvas.huds);

@@ -330,7 +330,7 @@ public class PlayerTests : EngineTest
     }
 
     // J24: a redeploy once the cooldown is out takes the ship home, tells each crew member, builds a
-    // new ship in the region asked for and puts the crew on it.
+    // new ship in the region asked for (on the jet stream's heading there) and puts the crew on it.
     [Fact]
     public void ARedeployMovesTheCrewToANewShipInTheRegion()
     {
@@ -338,15 +338,18 @@ public class PlayerTests : EngineTest
         MatchScene.Match m = MatchScene.Host();
         shipManager old = m.HostShip;
         Team(0).lastRedeployTime = GMData.GMDataScript.matchTime - 300f;
-        m.second.CallCmdRequestRedeploy(1);
+        m.second.CallCmdRequestRedeploy(2);
         Assert.True(old);
-        m.host.CallCmdRequestRedeploy(1);
+        m.host.CallCmdRequestRedeploy(2);
         Engine.RunUntil(() => m.host.pc.homeShip != old && m.second.pc.homeShip == m.HostShip && m.HostShip.IsDone(), 1000);
 
         Assert.False(old);
         Assert.Contains("Starting redeploy...", Chat());
         Assert.Single(MatchScene.Sent(m, "RpcRedeployAccepted"), s => s.to == m.second.onlyThisUser.gameObject);
-        Assert.Equal(new Vector2Int(0, 3), m.HostShip.currentCell);
+        // The region's cell (0, 1) has a jet stream blowing east: the ship takes its heading, 20 m along it.
+        Assert.Equal(new Vector2Int(0, 1), m.HostShip.currentCell);
+        Assert.Equal(90f, m.HostShip.transform.eulerAngles.y, 0);
+        Assert.Equal(120f, m.HostShip.transform.position.x, 0);
         Assert.Same(m.HostShip, Team(0).flagShip);
         m.host.CallCmdRequestRedeploy(0);
         Engine.RunFrames(1);
