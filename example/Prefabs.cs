@@ -860,6 +860,13 @@ public static class Prefabs
             cd.resourceCaches = new[] { Child(cd.gameObject, "Cache", Vector3.zero).gameObject.AddComponent<ResourceCache>() };
             cd.genericSafeSpawnPoint = Child(cd.gameObject, "Safe Spawn", Vector3.zero);
             cd.genericSafeSpawnPoint.localPosition = new Vector3(-200f, 60f, 200f);
+            // Its extra props, loaded on a player's client while the island shows, with the high and low detail clouds.
+            GameObject props = Engine.Prefab("Extra Props", typeof(ExtraPropsLinker));
+            props.GetComponent<ExtraPropsLinker>().hqCloudContainer = Child(props, "HQ Clouds", Vector3.zero).gameObject;
+            props.GetComponent<ExtraPropsLinker>().lqCloudContainer = Child(props, "LQ Clouds", Vector3.zero).gameObject;
+            cd.hasExtraProps = true;
+            Engine.Set(cd, "extraPropsAddress", "Cells/" + cd.cellName + " Props");
+            Engine.RegisterResource("Cells/" + cd.cellName + " Props", props);
         }
         if (at == Islands[2])
         {

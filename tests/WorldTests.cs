@@ -30,7 +30,8 @@ public class WorldTests : EngineTest
     static IEnumerable<NetworkReader> Sent(MatchScene.Match m, string rpc) => MatchScene.Sent(m, rpc).Select(s => s.args);
 
     // J9, J47: the map built as the match loads; the player crossing into the next cell shifts the world back by a
-    // cell, discovers the island there (its resources listed, its challenge advanced) and sets each island's detail by its distance.
+    // cell, discovers the island there (its resources listed, its challenge advanced) and sets each island's detail by its distance,
+    // its extra props with it.
     [Fact]
     public void CrossingIntoTheNextCellRecentresTheWorldOnThePlayer()
     {
@@ -98,15 +99,22 @@ public class WorldTests : EngineTest
         Assert.Same(Cell(1, 1).lc, Cells.GetNearestLayerCake(new Vector3(100f, 0f, 900f)));
         Assert.False(CellManager.CellOnMap(new Vector2Int(12, 0)));
 
-        // Four cells off an island hides it, three shows it plain (no trees), and close again it is whole.
+        // Four cells off an island hides it, three shows it plain (no trees), and close again it is whole. The
+        // island (1, 0) loads its extra props while it shows, their high or low detail clouds by its detail.
+        (bool, bool) Clouds() => (Cell(1, 0).lc.hqCloudContainer.activeSelf, Cell(1, 0).lc.lqCloudContainer.activeSelf);
+        Assert.Equal((true, false), Clouds());
         MoveTo(m.host, 2600f, 150f, 1000f);
         Assert.Equal(new Vector2Int(4, 1), Cells.currentCell);
         Assert.False(Cell(0, 0).gameObject.activeSelf);
         Assert.True(Cell(1, 0).gameObject.activeSelf);
         Assert.False(Cell(1, 0).lc.treeContainer.gameObject.activeSelf);
-        MoveTo(m.host, -3000f, 150f, -1000f);
+        Assert.Equal((false, true), Clouds());
+        MoveTo(m.host, 1100f, 150f, 0f);
+        Assert.Equal((false, false, null), (Cell(1, 0).gameObject.activeSelf, Cell(1, 0).extraPropsLoaded, Cell(1, 0).lc.hqCloudContainer));
+        MoveTo(m.host, -4024f, 150f, -1000f);
         Assert.Equal(new Vector2Int(1, 0), Cells.currentCell);
         Assert.True(Cell(0, 0).gameObject.activeSelf && Cell(0, 0).lc.enabled && Cell(0, 0).lc.treeContainer.gameObject.activeSelf);
+        Assert.Equal((true, false), Clouds());
 
         // The treasure island's discovery advances its challenge.
         MoveTo(m.host, -1024f, 150f, 1024f);
