@@ -44,7 +44,7 @@ public static class Prefabs
         buildPrefabs bpf = go.AddComponent<buildPrefabs>();
         bpf.prefabs = Parts();
         Engine.Set(bpf, "resourceStockpileCaps", new[] { 9999, 9999, 9999, 9999, 9999 });
-        Engine.Set(bpf, "resourceCostDeductions", new int[0]);
+        Engine.Set(bpf, "resourceCostDeductions", new[] { 0, 10 }); // 10 wood off every ship
         Engine.Set(bpf, "deliverableCargo", new[] { CargoParcel.CargoItem.wood, CargoParcel.CargoItem.food });
         Engine.Set(bpf, "rewardCargo", new[] { CargoParcel.CargoItem.gold });
         Engine.Set(bpf, "cargoShipCargo", new[] { CargoParcel.CargoItem.supplies, CargoParcel.CargoItem.wood });

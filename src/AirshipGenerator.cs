@@ -319,7 +319,8 @@ public static class AirshipGenerator
     }
 
     /// <summary>
-    /// The build cost of the ship's living parts, per acquirable cargo slot, when refunded.
+    /// The build cost of the ship's living parts, per acquirable cargo slot, when refunded, less the
+    /// deductions its cost was charged with.
     /// </summary>
     public static int[] DismantleShip(shipManager sm, bool refund)
     {
@@ -333,6 +334,8 @@ public static class AirshipGenerator
                     sp.buildGO.GetComponent<cubeProps>().partCost.AddToTotal(total, 1);
                 }
             }
+            for (int i = 0; i < total.Length; i++)
+                total[i] = Mathf.Max(0, total[i] - buildPrefabs.bpf.GetCostDeduction(CargoItemExtensions.TransformIndexToCargo(i)));
         }
         return total;
     }

@@ -376,7 +376,7 @@ public class PlayerTests : EngineTest
         DMTeamManager.DMTM.ServerJoinCrew(m.secondLobby, 0, 0);
         MatchScene.Launch(m);
         QuestManager qm = QuestManager.qm;
-        Assert.Equal(-112, qm.resourceStockpile.resources[1]); // half of the ship's 223 wood, at the cost picked
+        Assert.Equal(-106, qm.resourceStockpile.resources[1]); // half of the ship's 213 wood (223 less the deduction), at the cost picked
 
         shipManager enemy = MatchScene.SpawnShip(Prefabs.SmallShip(), new Vector3(300f, 150f, 300f), 2);
         m.host.CallCmdExtractWithShip(enemy.gameObject);

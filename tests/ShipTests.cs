@@ -45,10 +45,8 @@ public class ShipTests : EngineTest
         SaveData3 design = Prefabs.SmallShip();
         shipManager sm = Host(design);
         buildPrefabs bpf = buildPrefabs.bpf;
-        Assert.Equal(new[] { 0, 223, 0, 0, 0 }, sm.sProps.shipCost);
+        Assert.Equal(new[] { 0, 213, 0, 0, 0 }, sm.sProps.shipCost); // its 223 wood less the scene's deduction of 10
         Assert.Equal(22.3f, bpf.GetMassFromSave(design), 3);
-        Engine.Set(bpf, "resourceCostDeductions", new[] { 0, 23 });
-        Assert.Equal(new[] { 0, 200, 0, 0, 0 }, bpf.GetShipCostFromSave(design));
         Engine.Set(bpf, "resourceCostDeductions", new[] { 5, 500 });
         Assert.Equal(new[] { 0, 0, 0, 0, 0 }, bpf.GetShipCostFromSave(design));
 
