@@ -285,16 +285,38 @@ public static class MatchScene
         }).ToArray() };
     }
 
-    // The player's progress the menu keeps: one explored-map entry per cell of the map; the palette and
-    // its colour swaps.
+    // The sandbox ("battle", build index 1), reached from the hangar: the battle's scene in sand mode (no lobby, so
+    // GMData keeps mode 0), built on the map the hangar chose (PlayerPrefs "sandboxMap"), a host whose player
+    // captains the garage's ship from the bottle, on its deck where the map's first region spawns ships.
+    public static void Sandbox()
+    {
+        Battle();
+        MapData map = Object.Instantiate(Resources.Load<GameObject>(Prefabs.SandboxMaps[PlayerPrefs.GetInt("sandboxMap")])).GetComponent<MapData>();
+        map.BuildMap();
+        ExpeditionMapData md = GMData.GMDataScript.md = map.GetComponent<ExpeditionMapData>();
+        NetworkConnection host = NetworkServer.StartHost();
+        commands server = Object.FindObjectsOfType<commands>().Single();
+        NetworkServer.Spawn(server.gameObject);
+        playercontrol pc = Object.Instantiate(Prefabs.Player()).GetComponent<playercontrol>();
+        NetworkServer.AddPlayerForConnection(host, pc.gameObject);
+        pc.hpModule.SetTeam(0, 0, true, false);
+        GMData.GMDataScript.teamData[0].AddPlayerToTeam(pc.hpModule);
+        Vector3 at = md.regionalSpawnLocations[0].redployLocations[0].GetGlobalPosition();
+        pc.homeShip = pc.originalHomeShip = AirshipGenerator.AsyncFileToShip(localPlayer.localBottle.shipFile, at, Quaternion.identity, server,
+            (int)AirshipGenerator.AirshipType.PlayerHome, 0).GetComponent<shipManager>();
+        pc.SnapToPosition(at + Vector3.up * 2f, pc.homeShip.transform);
+    }
+
+    // The player's progress the menu keeps: the palette and its colour swaps; the quests and one explored-map
+    // entry per cell of the map.
     public static void Quests()
     {
         GameObject go = new GameObject("Quest Manager");
         go.SetActive(false);
         QuestManager qm = go.AddComponent<QuestManager>();
-        qm.explorationProgress.mapsToExplore = Enumerable.Range(0, Prefabs.Islands.Length).Select(_ => new QuestManager.MapToExplore()).ToArray();
         qm.resourceStockpile.resources = new int[5];
         MenuScene.Palette(qm);
+        MenuScene.Quests(qm);
         go.SetActive(true);
     }
 
@@ -350,7 +372,8 @@ public static class MatchScene
     }
 
     // The map screen: an 800 px square in the middle of the screen showing what the map camera,
-    // square and looking straight down, sees; the note under the cursor, the cell's name, owner and influence.
+    // square and looking straight down, sees; the note under the cursor, the cell's name, owner and influence;
+    // the buttons that clear the pings.
     static void Map(GameObject panel)
     {
         GameObject go = new GameObject("Map", typeof(RectTransform));
@@ -372,6 +395,9 @@ public static class MatchScene
         flag.transform.SetParent(go.transform, false);
         Engine.Set(map, "ownerImage", flag);
         Engine.Set(map, "mapCamera", cam);
+        // Its buttons that take the captain's and the crew's pings away.
+        UIButton(go, "Clear Captain Ping").onClick.AddListener(map.RemoveCaptainMarker);
+        UIButton(go, "Clear Crew Ping").onClick.AddListener(map.RemoveCrewMarker);
         go.SetActive(true);
     }
 

@@ -36,10 +36,9 @@ public static class MenuScene
 		qm.tutorialMenu = Panel("Tutorials", qmRoot.transform, false);
 		qm.questMenu = Panel("Quests", qmRoot.transform, false).transform;
 		qm.challengePopupText = Label(Panel("Challenge popup", qmRoot.transform, false).transform, "");
-		qm.quests = new[] { new QuestManager.Quest { title = "First flight", goals = new[] { 1 } } };
-		qm.explorationProgress.mapsToExplore = Prefabs.Islands.Select(_ => new QuestManager.MapToExplore()).ToArray();
 		qm.resourceStockpile.resources = new int[5];
 		Palette(qm);
+		Quests(qm);
 		foreach (var back in new[] { qm.researchMenu, qm.challengeMenu, qm.cosmeticMenu, qm.stockpileMenu, qm.tutorialMenu, qm.questMenu.gameObject })
 			Button(back.transform, "Back", () => Object.FindObjectOfType<menu>().SetMenuMode((int)menu.MenuMode.splashMenu));
 		// The screen switch leaves the tutorials panel to its own Back.
@@ -59,7 +58,7 @@ public static class MenuScene
 		g.fc = fc;
 		g.shipCamera = Node("ShipCamera", hangar.transform, false).AddComponent<Camera>();
 		GameObject ship = Node("Ship", hangar.transform, false);
-		int[] design = { 0, 1, 2, 1 };
+		int[] design = { Prefabs.Helm, Prefabs.Hull, Prefabs.Balloon, Prefabs.Pad };
 		for (int i = 0; i < design.Length; i++)
 		{
 			var part = Object.Instantiate(bpf.prefabs[design[i]], new Vector3(0, i, 0), Quaternion.identity, ship.transform).GetComponent<cubeProps>();
@@ -83,6 +82,8 @@ public static class MenuScene
 		Button(splash.transform, "Expedition", () => m.EnterServerBrowser(true));
 		foreach (var mode in new[] { menu.MenuMode.settings, menu.MenuMode.research, menu.MenuMode.challenges, menu.MenuMode.cosmetics, menu.MenuMode.quests, menu.MenuMode.stockpile, menu.MenuMode.tutorials })
 			Button(splash.transform, mode.ToString(), () => m.SetMenuMode((int)mode));
+		// The demo build's main menu opens its intro.
+		if (demo) Button(splash.transform, "Demo intro", () => DemoManager.DMM.ShowIntro());
 		GameObject welcome = Panel("Welcome", canvas.transform, false);
 		Label(welcome.transform, "Welcome to the hangar!");
 		Button(welcome.transform, "OK", () => welcome.SetActive(false));
@@ -167,6 +168,18 @@ public static class MenuScene
 	{
 		qm.shipColorPaletteBase = new Texture2D(4, 4);
 		qm.colorSwapOptions = new[] { new QuestManager.ColorSwap { requiredCosmetic = (QuestManager.Cosmetic)4, palleteLocation = new Vector2Int(8, 12), newColor = Color.red } };
+	}
+
+	// The quests, the ones the game advances by index among them: 1 (objective 0) a captain's extraction, 8 (its third
+	// objective) a cache claimed. The maps to explore, one per island in the map's order: its resources to discover
+	// (stockpile indices), wood known from the start, dragon crystal not.
+	public static void Quests(QuestManager qm)
+	{
+		qm.explorationProgress.mapsToExplore = Prefabs.Islands.Select(_ => new QuestManager.MapToExplore { resourcesToDiscover = new[] { 1, 2 }, resourceDiscorvered = new[] { true, false } }).ToArray();
+		qm.quests = Enumerable.Range(0, 9).Select(i => new QuestManager.Quest { title = "Quest " + i, goals = new[] { 1 } }).ToArray();
+		qm.quests[0].title = "First flight";
+		qm.quests[1].title = "Extract as a captain";
+		qm.quests[8] = new QuestManager.Quest { title = "Treasure hunter", goals = new[] { 1, 1, 1 } };
 	}
 
 	// The notification pop-ups (a text each, shown for 4 s) under the canvas given, or at the scene's root: five on show, five more waiting.

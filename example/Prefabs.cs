@@ -19,6 +19,8 @@ public static class Prefabs
     public const int FlakCannon = 31, RocketTurret = 32, SeekerLauncher = 33, ShardLauncher = 34, HunterSwarm = 35, ShardSwarm = 36, DivingSwarm = 37;
     public const int Turret = 38, Sail = 39, Spotlight = 40, Seat = 41, SubDock = 42, SubVehicle = 43, Refinery = 44, ToolCabinet = 45;
     public const string Map = "Maps/Test Expedition";
+    // The sandbox's maps, as the hangar offers them (PlayerPrefs "sandboxMap"): the expedition's cells by day, at dusk, in fog.
+    public static readonly string[] SandboxMaps = { Map, "Maps/Sandbox Dusk", "Maps/Sandbox Fog" };
     public const int MapSize = 12;
     public static readonly Vector2Int[] Islands = { new Vector2Int(0, 0), new Vector2Int(1, 0), new Vector2Int(0, 1), new Vector2Int(1, 1) };
 
@@ -31,7 +33,10 @@ public static class Prefabs
         parts = null;
         Engine.RegisterResource(AirshipGenerator.shipBase, ShipBase());
         Engine.RegisterResource("CargoDatas", CargoDatas());
-        Engine.RegisterResource(Map, ExpeditionMap());
+        GameObject map = ExpeditionMap();
+        Engine.RegisterResource(Map, map);
+        Engine.RegisterResource(SandboxMaps[1], SandboxMap(map, SandboxMaps[1], new Color(1f, 0.5f, 0.3f), 3000f));
+        Engine.RegisterResource(SandboxMaps[2], SandboxMap(map, SandboxMaps[2], Color.gray, 600f));
     }
 
     // The hangar's and the battle's part table (a scene object, as buildPrefabs is in each scene).
@@ -42,7 +47,7 @@ public static class Prefabs
         buildPrefabs bpf = go.AddComponent<buildPrefabs>();
         bpf.prefabs = Parts();
         Engine.Set(bpf, "resourceStockpileCaps", new[] { 9999, 9999, 9999, 9999, 9999 });
-        Engine.Set(bpf, "resourceCostDeductions", new int[0]);
+        Engine.Set(bpf, "resourceCostDeductions", new[] { 0, 10 }); // 10 wood off every ship
         Engine.Set(bpf, "deliverableCargo", new[] { CargoParcel.CargoItem.wood, CargoParcel.CargoItem.food });
         Engine.Set(bpf, "rewardCargo", new[] { CargoParcel.CargoItem.gold });
         Engine.Set(bpf, "cargoShipCargo", new[] { CargoParcel.CargoItem.supplies, CargoParcel.CargoItem.wood });
@@ -972,8 +977,8 @@ public static class Prefabs
     }
 
     // The expedition map on the cell grid (12 cells a side, as CellManager.CellOnMap counts it): four
-    // islands under "Cells/<name>" near the corner, and two spawn regions three cells apart, so a
-    // ship in one is not near the other.
+    // islands under "Cells/<name>" near the corner, and two spawn rows three cells apart, so a ship in
+    // one is not near the other; a third region on the jet stream's island (0, 1).
     static GameObject ExpeditionMap()
     {
         ExpeditionMapData md = Engine.Prefab("Test Expedition", typeof(ExpeditionMapData)).GetComponent<ExpeditionMapData>();
@@ -981,14 +986,25 @@ public static class Prefabs
         md.allowEdgeExtraction = true;
         md.lightingData = new MapData.LightingData { sunAngle = 35f, lightColor = new Color(1f, 0.9f, 0.8f), ambientIntensity = 1.2f, fogColor = new Color(0.5f, 0.6f, 0.7f), fogStart = 200f, fogEnd = 2500f };
         md.cellManager = CellManagerPrefab();
-        md.regionalSpawnLocations = new ExpeditionMapData.SpawnRegion[2];
-        for (int y = 0; y < 2; y++)
+        md.regionalSpawnLocations = new ExpeditionMapData.SpawnRegion[3];
+        for (int y = 0; y < 3; y++)
             md.regionalSpawnLocations[y] = new ExpeditionMapData.SpawnRegion
             {
-                regionName = "Row " + y,
-                redployLocations = new[] { new ExpeditionMapData.ShipSpawnLocation { cell = new Vector2Int(0, 3 * y), subLocation = new Vector3(100f, 150f, 100f) } }
+                regionName = y < 2 ? "Row " + y : "Jet Stream",
+                redployLocations = new[] { new ExpeditionMapData.ShipSpawnLocation { cell = new Vector2Int(0, y < 2 ? 3 * y : 1), subLocation = new Vector3(100f, 150f, 100f) } }
             };
         md.fortSpawnLocations = new[] { new ExpeditionMapData.ShipSpawnLocation { cell = new Vector2Int(1, 1), subLocation = new Vector3(0f, 50f, 0f), safeForLand = true } };
+        return md.gameObject;
+    }
+
+    // The expedition map's cells and spawn regions under another light.
+    static GameObject SandboxMap(GameObject of, string name, Color light, float fogEnd)
+    {
+        ExpeditionMapData md = Engine.Prefab(name, typeof(ExpeditionMapData)).GetComponent<ExpeditionMapData>(), from = of.GetComponent<ExpeditionMapData>();
+        md.metersAcross = from.metersAcross;
+        md.cellManager = from.cellManager;
+        md.regionalSpawnLocations = from.regionalSpawnLocations;
+        md.lightingData = new MapData.LightingData { lightColor = light, fogEnd = fogEnd };
         return md.gameObject;
     }
 
@@ -1027,7 +1043,7 @@ public static class Prefabs
     }
 
     // The AI's airship (the small ship) as the spawn lists hold it, a saved ship file.
-    static CellData.ShipSpawn[] AiShips() => new[] { new CellData.ShipSpawn { airship = new TextAsset(System.Text.Encoding.UTF8.GetBytes(JsonUtility.ToJson(SmallShip()))), spawnOdds = 1 } };
+    static CellData.ShipSpawn[] AiShips() => new[] { new CellData.ShipSpawn { airship = new TextAsset(System.Text.Encoding.UTF8.GetBytes(JsonUtility.ToJson(SmallShip()))) { name = "Skiff" }, spawnOdds = 1 } };
 
     static CellData.SpawnSet SpawnSet(GameObject cell, params Vector3[] points)
     {
@@ -1077,17 +1093,40 @@ public static class Prefabs
             cd.resourceCaches = new[] { Child(cd.gameObject, "Cache", Vector3.zero).gameObject.AddComponent<ResourceCache>() };
             cd.genericSafeSpawnPoint = Child(cd.gameObject, "Safe Spawn", Vector3.zero);
             cd.genericSafeSpawnPoint.localPosition = new Vector3(-200f, 60f, 200f);
+            // Its extra props, loaded on a player's client while the island shows, with the high and low detail clouds.
+            GameObject props = Engine.Prefab("Extra Props", typeof(ExtraPropsLinker));
+            props.GetComponent<ExtraPropsLinker>().hqCloudContainer = Child(props, "HQ Clouds", Vector3.zero).gameObject;
+            props.GetComponent<ExtraPropsLinker>().lqCloudContainer = Child(props, "LQ Clouds", Vector3.zero).gameObject;
+            cd.hasExtraProps = true;
+            Engine.Set(cd, "extraPropsAddress", "Cells/" + cd.cellName + " Props");
+            Engine.RegisterResource("Cells/" + cd.cellName + " Props", props);
         }
         if (at == Islands[2])
+        {
             cd.treasureCaches.Add(Child(cd.gameObject, "Treasure", Vector3.zero).gameObject.AddComponent<CargoDump>());
+            cd.discoveryChallenge = QuestManager.Challenge.spookeningMatchPlayed; // finding the treasure island counts for the event's challenge
+            // A jet stream blowing east high over the island's south side (clear of where ships spawn in its region):
+            // a captain spawned in this cell takes its heading.
+            Transform stream = Child(cd.gameObject, "Jet Stream", new Vector3(0f, 90f, 0f));
+            stream.localPosition = new Vector3(0f, 200f, -400f);
+            stream.gameObject.AddComponent<CFJetStream>();
+        }
         if (at == Islands[3])
         {
             Transform fort = Child(cd.gameObject, "Fort Spawn", Vector3.zero), ship = Child(cd.gameObject, "Ship Spawn", Vector3.zero);
             fort.localPosition = new Vector3(0f, 50f, 0f);
             ship.localPosition = new Vector3(200f, 80f, 0f);
-            // Its siege: the fort and where it spawns; the first wave sends no ships.
-            cd.expeditionSieges = new[] { new CellData.ExpeditionSiege { fortress = AiShips()[0], fortressSpawn = fort, shipSpawn = ship,
-                waveSpawns = new[] { new CellData.SpawnSet { shipSpawns = new CellData.ShipSpawn[0], spawnPoints = new Transform[0] } } } };
+            // Its siege: the fort (the small airship with the Siege Console) and where it spawns; three waves, one per
+            // SiegeStarter reward: the first sends no ships, the second one AI ship, the third two, 400 m off.
+            SaveData3 siegeFort = SmallShip();
+            siegeFort.objID = siegeFort.objID.Append(SiegeConsole).ToArray();
+            siegeFort.position = siegeFort.position.Append(new Vector3(-1, 1, 1)).ToArray();
+            siegeFort.rotation = siegeFort.rotation.Append(Quaternion.identity).ToArray();
+            siegeFort.groupNum = siegeFort.groupNum.Append(-1).ToArray();
+            cd.expeditionSieges = new[] { new CellData.ExpeditionSiege { fortressSpawn = fort, shipSpawn = ship,
+                fortress = new CellData.ShipSpawn { airship = new TextAsset(System.Text.Encoding.UTF8.GetBytes(JsonUtility.ToJson(siegeFort))) { name = "Siege Fort" }, spawnOdds = 1 },
+                waveSpawns = new[] { new CellData.SpawnSet { shipSpawns = new CellData.ShipSpawn[0], spawnPoints = new Transform[0] },
+                    SpawnSet(cd.gameObject, new Vector3(400f, 80f, 0f)), SpawnSet(cd.gameObject, new Vector3(-400f, 80f, 0f), new Vector3(0f, 80f, 400f)) } } };
             // Its installation, guarded as (1, 0)'s from the next cell east, (2, 1), away from the spawn regions on (0, 0) and (0, 3).
             cd.hasInstallation = true;
             cd.installationSpawnSets = new[] { SpawnSet(cd.gameObject, new Vector3(700f, 80f, 0f)) };

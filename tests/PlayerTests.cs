@@ -156,7 +156,7 @@ public class PlayerTests : EngineTest
 
     // J22: on the map screen (tab opens it, cancel leaves it) a left click pings the spot for the team (the
     // captain's marker); a second click within the second is not sent; a crew member's ping brings its marker
-    // and a chat line; the captain's marker is taken away again.
+    // and a chat line; the map's buttons take the captain's and the crew's markers away again, for the second too.
     [Fact]
     public void AMapClickPingsTheTeam()
     {
@@ -186,17 +186,21 @@ public class PlayerTests : EngineTest
         Assert.Equal(18, UI_HUDManager.HUDCanvas.markers[Team(0).crewPingIndex].type);
         Assert.Contains("Second has issued a ping!", Chat());
 
-        Object.FindObjectOfType<MapCasting>().RemoveCaptainMarker();
+        Object.FindObjectsOfType<UnityEngine.UI.Button>().Single(b => b.name == "Clear Captain Ping").Click();
         Engine.RunFrames(1);
         Assert.False(Team(0).captainPingPlaced);
         Assert.Equal(4, UI_HUDManager.HUDCanvas.markers.Count); // the extraction beacon's, the crew's and the two island defenders'
+        Object.FindObjectsOfType<UnityEngine.UI.Button>().Single(b => b.name == "Clear Crew Ping").Click();
+        Engine.RunFrames(1);
+        Assert.Equal((false, 3), (Team(0).crewPingPlaced, UI_HUDManager.HUDCanvas.markers.Count));
+        Assert.Equal(new[] { 0u, 1u, uint.MaxValue, uint.MaxValue - 1 }, MatchScene.Sent(m, "RpcIssuePing").Select(s => { s.args.ReadVector3(); return s.args.ReadPackedUInt32(); }));
         input.FindAction("cancel").Press(); // back to play, the cursor locked again
         Engine.RunFrames(1);
         Assert.Equal((UI_HUDManager.HudState.hud, false), (UI_HUDManager.HUDCanvas.huds, Cursor.visible));
         Assert.Empty(Engine.Exceptions);
     }
 
-    // J23: weather, time of day, an early end, a race and a siege wave, started on the server, reach
+    // J23: weather, time of day, an early end and a race, started on the server, reach
     // the host's copy and the second's client; a player without rights gets no admin command; a client
     // asks for the match time.
     [Fact]
@@ -251,18 +255,52 @@ public class PlayerTests : EngineTest
         Assert.Equal(0u, MatchScene.Sent(m, "RpcSyncRaceRoute").Last().args.ReadPackedUInt32());
         m.HostShip.rb.isKinematic = false;
 
-        // A siege wave started from the fort's console on the siege island; it sends no ships, so it
-        // ends at once and pays the team.
-        SaveData3 fort = Prefabs.SmallShip();
-        fort.objID[0] = Prefabs.SiegeConsole;
-        shipManager sm = MatchScene.SpawnShip(fort, new Vector3(1124f, 150f, 1124f), 0, false);
-        sm.sProps.parts[0].GetComponent<SiegeStarter>().TryActivate(m.host.pc);
-        Engine.RunFrames(2);
-        Assert.Equal((1, false), (sm.sProps.parts[0].GetComponent<SiegeStarter>().wave, sm.sProps.parts[0].GetComponent<SiegeStarter>().waveActive));
-        Assert.Equal(100, QuestManager.qm.resourceStockpile.resources[0]);
-        Assert.Single(MatchScene.Sent(m, "RpcStartSiege"));
-        Assert.Single(MatchScene.Sent(m, "RpcFinishSiegeWave"));
-        Assert.Equal(m.second.onlyThisUser.gameObject, MatchScene.Sent(m, "RpcSendSiegeReward").Single().to);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    // J23, J48: in siege mode ("/siege" in the lobby) the captain starts on the siege fort of island (1, 1). Its
+    // console, used, starts wave 1, which the second player hears of; each wave's end (its AI ships sunk) pays
+    // the team, the next follows, and the third's end is the siege win.
+    [Fact]
+    public void TheFortsConsoleRunsTheSiegesThreeWavesToTheWin()
+    {
+        MatchScene.Register();
+        MatchScene.Match m = MatchScene.JoinLobby();
+        ChatTests.Say("/siege");
+        DMTeamManager.DMTM.SmartRegisterCaptain(0, m.hostLobby, m.hostLobby.playerShip);
+        DMTeamManager.DMTM.ServerJoinCrew(m.secondLobby, 0, 0);
+        MatchScene.Launch(m);
+        Assert.Equal(new Vector2Int(1, 1), m.HostShip.currentCell);
+        SiegeStarter console = m.HostShip.GetComponentInChildren<SiegeStarter>();
+        playercontrol pc = m.host.pc;
+        int[] stockpile = { 100, 300, 700 };
+        for (int wave = 0; wave < 3; wave++)
+        {
+            Engine.RunUntil(() => !pc.hpModule.dead, 300);
+            Vector3 eye = console.transform.position + m.HostShip.transform.TransformDirection(new Vector3(0f, 2f, -0.3f));
+            pc.transform.rotation = Quaternion.LookRotation(console.transform.position - eye);
+            pc.SnapToPosition(eye - pc.transform.rotation * pc.camCon.eyeOffset, m.HostShip.transform);
+            Engine.RunFrames(1);
+            Assert.Equal("E: Start siege wave " + (wave + 1), CrosshairManager.crosshair.actText.text);
+            shipManager[] before = GMData.GMDataScript.allAirships.ToArray();
+            UniversalInput.currentInput.iam.FindAction("activate").Press();
+            Engine.RunFrames(1);
+            UniversalInput.currentInput.iam.FindAction("activate").Release();
+            Engine.RunFrames(2);
+            Assert.Equal(wave + 1, MatchScene.Sent(m, "RpcStartSiege").Count);
+            shipManager[] attackers = GMData.GMDataScript.allAirships.Except(before).ToArray();
+            Assert.Equal(Enumerable.Repeat(2, wave), attackers.Select(s => s.team)); // the AI's
+            Engine.RunUntil(() => attackers.All(s => s.IsDone()), 100);
+            foreach (shipManager sm in attackers)
+                foreach (shipPart p in sm.sProps.parts.TakeWhile(_ => !sm.sProps.destroyed).ToArray())
+                    m.host.CallCmdDamageStandalonePart(p.GetDamageMessage(1000));
+            Engine.RunFrames(2);
+            Assert.Equal((wave + 1, false), (console.wave, console.waveActive));
+            Assert.Equal(stockpile[wave], QuestManager.qm.resourceStockpile.resources[0]);
+        }
+        Assert.Equal("Siege complete", console.GetNote());
+        Assert.Equal(3, MatchScene.Sent(m, "RpcSendSiegeReward").Count(s => s.to == m.second.onlyThisUser.gameObject));
+        Assert.Equal(1, Challenge(QuestManager.Challenge.siegeWins));
         Assert.Empty(Engine.Exceptions);
     }
 
@@ -313,7 +351,7 @@ public class PlayerTests : EngineTest
     }
 
     // J24: a redeploy once the cooldown is out takes the ship home, tells each crew member, builds a
-    // new ship in the region asked for and puts the crew on it.
+    // new ship in the region asked for (on the jet stream's heading there) and puts the crew on it.
     [Fact]
     public void ARedeployMovesTheCrewToANewShipInTheRegion()
     {
@@ -321,15 +359,18 @@ public class PlayerTests : EngineTest
         MatchScene.Match m = MatchScene.Host();
         shipManager old = m.HostShip;
         Team(0).lastRedeployTime = GMData.GMDataScript.matchTime - 300f;
-        m.second.CallCmdRequestRedeploy(1);
+        m.second.CallCmdRequestRedeploy(2);
         Assert.True(old);
-        m.host.CallCmdRequestRedeploy(1);
+        m.host.CallCmdRequestRedeploy(2);
         Engine.RunUntil(() => m.host.pc.homeShip != old && m.second.pc.homeShip == m.HostShip && m.HostShip.IsDone(), 1000);
 
         Assert.False(old);
         Assert.Contains("Starting redeploy...", Chat());
         Assert.Single(MatchScene.Sent(m, "RpcRedeployAccepted"), s => s.to == m.second.onlyThisUser.gameObject);
-        Assert.Equal(new Vector2Int(0, 3), m.HostShip.currentCell);
+        // The region's cell (0, 1) has a jet stream blowing east: the ship takes its heading, 20 m along it.
+        Assert.Equal(new Vector2Int(0, 1), m.HostShip.currentCell);
+        Assert.Equal(90f, m.HostShip.transform.eulerAngles.y, 0);
+        Assert.Equal(120f, m.HostShip.transform.position.x, 0);
         Assert.Same(m.HostShip, Team(0).flagShip);
         m.host.CallCmdRequestRedeploy(0);
         Engine.RunFrames(1);
@@ -337,9 +378,9 @@ public class PlayerTests : EngineTest
         Assert.Empty(Engine.Exceptions);
     }
 
-    // J25: extracting the team's ship (not another team's) hands each crew member their share of the
+    // J25, J66: extracting the team's ship (not another team's) hands each crew member their share of the
     // bounty, the captain the rest and the ship's refund, posts the game's stats to Steam and takes
-    // the host back to the hangar.
+    // the host back to the hangar, which shows quest 1's reward ready.
     [Fact]
     public void ExtractingTheShipPaysTheCrewAndGoesBackToTheHangar()
     {
@@ -356,7 +397,7 @@ public class PlayerTests : EngineTest
         DMTeamManager.DMTM.ServerJoinCrew(m.secondLobby, 0, 0);
         MatchScene.Launch(m);
         QuestManager qm = QuestManager.qm;
-        Assert.Equal(-112, qm.resourceStockpile.resources[1]); // half of the ship's 223 wood, at the cost picked
+        Assert.Equal(-106, qm.resourceStockpile.resources[1]); // half of the ship's 213 wood (223 less the deduction), at the cost picked
 
         shipManager enemy = MatchScene.SpawnShip(Prefabs.SmallShip(), new Vector3(300f, 150f, 300f), 2);
         m.host.CallCmdExtractWithShip(enemy.gameObject);
@@ -376,11 +417,14 @@ public class PlayerTests : EngineTest
         Assert.True(SteamUserStats.GetStat("ExpLength", out float length) && length > 0f);
         Assert.Equal("build", SceneManager.GetActiveScene().name);
         Assert.False(NetworkServer.active);
+        // The captain's extraction is quest 1's objective: the hangar shows its reward ready.
+        Assert.Equal(new[] { 1 }, qm.quests[1].progress);
+        Assert.Contains("Claimable quests \"A quest reward is ready to claim.\"", MenuScene.Shown());
         Assert.Empty(Engine.Exceptions);
     }
 
-    // J25: only the player who made a fort extracts it; a skull bounty claimed while captain of the
-    // pirate king's ship counts for that challenge (commands.6.cs:741).
+    // J25, J66: only the player who made a fort extracts it; a skull bounty claimed while captain of the
+    // pirate king's ship counts for that challenge (commands.6.cs:741); a cache claimed, for quest 8.
     [Fact]
     public void OnlyItsMakerExtractsAFortAndAKingsClaimCounts()
     {
@@ -402,6 +446,9 @@ public class PlayerTests : EngineTest
         Assert.Equal(1, Challenge(QuestManager.Challenge.skullBountiesClaimedAsKing));
         Assert.Equal("Skull Bounty Claimed", UI_HUDManager.HUDCanvas.popupTitle.text);
         Assert.Equal(5, QuestManager.qm.lastHaul[1]);
+        m.host.onlyThisUser.CallRpcSendCargoHaul(new int[5], (int)CargoParcel.CargoDestroyType.cacheClaimed, 0, 0);
+        Engine.RunFrames(2);
+        Assert.Equal(new[] { 0, 0, 1 }, QuestManager.qm.quests[8].progress); // a cache claimed: quest 8's third objective
         Assert.Empty(Engine.Exceptions);
     }
 }
