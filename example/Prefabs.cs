@@ -55,6 +55,7 @@ public static class Prefabs
         parts = new GameObject[31];
         cubeProps cp = Part(Helm, "Helm", 200, 0.5f, typeof(controlStation));
         cp.controlStation = true;
+        cp.battlePF.GetComponent<shipPart>().root = true; // a part no longer joined to the helm through living parts falls
         controlStation helm = cp.battlePF.GetComponent<controlStation>();
         helm.wheel = Child(helm.gameObject, "Wheel", Vector3.zero);
         Engine.Set(helm, "windDirectionIndicator", Child(helm.gameObject, "Wind Arrow", Vector3.zero));

@@ -236,7 +236,10 @@ public static class damageManager
         }
         while (open.Count > 0)
         {
-            foreach (int n in open.Dequeue().props.neighbors)
+            shipPart held = open.Dequeue();
+            // A part's slaves (a crow's nest on its mast) hang on it.
+            reached.UnionWith(held.hasSlaves ? held.slaves : new shipPart[0]);
+            foreach (int n in held.props.neighbors)
             {
                 shipPart p = parts[n];
                 if (p && p.alive && reached.Add(p))

@@ -156,14 +156,33 @@ public class ShipTests : EngineTest
 
         shipManager ai = MatchScene.SpawnShip(Prefabs.SmallShip(), sm.transform.position + Vector3.right * 50f, 2);
         Assert.Equal(150, ai.sProps.parts[0].hp);
-        foreach (shipPart p in ai.sProps.parts.Take(23))
+        int[] kept = { 15, 5, 0, 1, 10 }; // the helm (the root) and hull joined to it
+        foreach (shipPart p in ai.sProps.parts.Where(p => !kept.Contains(p.partNum)))
             commands.cmds.DamagePart(p, 1000);
         Assert.Equal(5, ai.livingParts);
         Assert.False(ai.sProps.destroyed);
-        commands.cmds.DamagePart(ai.sProps.parts[23], 1000);
+        commands.cmds.DamagePart(ai.sProps.parts[1], 1000);
         Assert.True(ai.sProps.destroyed);
         Engine.RunFrames(1);
         Assert.False(ai);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    // J28: the helm is the ship's root: a part no longer joined to it through living parts dies with the part it
+    // stood on, by a hit (the port cannon's hull block) or by many-part damage (the starboard one's), and the
+    // second player is told which parts died.
+    [Fact]
+    public void PartsCutOffFromTheHelmDie()
+    {
+        MatchScene.Register();
+        MatchScene.Match m = MatchScene.Host(false, Prefabs.SmallShip());
+        shipManager sm = m.HostShip;
+        Hit(sm.sProps.parts[2], 1000);
+        m.host.CallCmdDamageManyParts(sm.gameObject, new[] { 12 }, 1000, 0);
+        Engine.RunFrames(1);
+        Assert.Equal(new[] { 2, 12, 24, 25 }, sm.sProps.parts.Where(p => !p.alive).Select(p => (int)p.partNum));
+        Assert.Equal(24, sm.livingParts);
+        Assert.Equal(new[] { "2,24", "12,25" }, MatchScene.Sent(m, "RpcPropagateDamage").Select(r => string.Join(",", Unity.GeneratedNetworkCode._ReadArrayInt32_None(r.args))));
         Assert.Empty(Engine.Exceptions);
     }
 
