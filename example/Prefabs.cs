@@ -180,7 +180,10 @@ public static class Prefabs
         Engine.Set(splinters, "sp", drop.GetComponent<shipPart>());
         Engine.Set(splinters, "debris", Engine.Prefab("Crate Splinters"));
 
-        Part(Armour, "Broadside Armour", 300, 2f, typeof(BroadsideBuff)).battlePF.GetComponent<shipPart>().debris = Engine.Prefab("Armour Debris");
+        cubeProps plate = Part(Armour, "Broadside Armour", 300, 2f, typeof(BroadsideBuff));
+        plate.battlePF.GetComponent<shipPart>().debris = Engine.Prefab("Armour Debris");
+        plate.damageReduction = 50; // percent, less the shot's penetration
+        plate.blastResist = true; // a blast is shared among the armour it reaches
 
         PirateFlag flag = Part(Flag, "Pirate Flag", 50, 0.1f, typeof(PirateFlag)).battlePF.GetComponent<PirateFlag>();
         Engine.Set(flag, "cloth", Child(flag.gameObject, "Cloth", Vector3.zero).gameObject.AddComponent<Cloth>());

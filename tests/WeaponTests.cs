@@ -254,6 +254,31 @@ public class WeaponTests : EngineTest
         Assert.Empty(Engine.Exceptions);
     }
 
+    // J41, J43 armour: a shell's 60 loses the armour's 50% less its penetration (10) on an armour plate, and a missile's
+    // blast (80) is shared among the plates it reaches, while the launcher between them takes it whole.
+    [Fact]
+    public void ArmourTakesLessFromAShellAndSharesABlast()
+    {
+        Match(Prefabs.Warship(Prefabs.MissileLauncher, Prefabs.Armour, Prefabs.Armour));
+        Place(enemy, new Vector3(99f, 200f, 70f));
+        shipPart[] plates = enemy.sProps.parts.Where(p => p.name.StartsWith("Broadside Armour")).OrderBy(p => p.transform.position.x).ToArray();
+        host.playerInputFirePort = true;
+        Engine.RunUntil(() => plates[0].hp < 300, 60);
+        host.playerInputFirePort = false;
+        Assert.Equal(300 - 36, plates[0].hp);
+
+        Place(host, new Vector3(100f, 200f, 100f));
+        Place(enemy, new Vector3(100f, 200f, 200f), 180f);
+        fixedCannon launcher = host.sProps.fixedCannons.Single(c => c.pArray[0] is Missile);
+        host.playerInputFireStarboard = true;
+        Engine.RunUntil(() => launcher.activeShots > 0, 10);
+        host.playerInputFireStarboard = false;
+        Engine.RunUntil(() => launcher.activeShots == 0, 300);
+        Assert.Equal((300 - 36 - 24, 300 - 24), (plates[0].hp, plates[1].hp));
+        Assert.Equal(200 - 80, enemy.sProps.fixedCannons.Single(c => c.pArray[0] is Missile).sp.hp);
+        Assert.Empty(Engine.Exceptions);
+    }
+
     // J43 harpoons: the harpoon hits the enemy (30 damage, the hit quest), attaches and rides with the ship; a double
     // toggle of its group detaches it for everyone. Reloaded, it attaches to the island's tree; one through the
     // second player hurts it and never attaches.
