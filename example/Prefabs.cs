@@ -113,14 +113,27 @@ public static class Prefabs
         t.activateText = "E: Turn Mount";
         Engine.Set(t, "channelingNote", "Turning");
         Engine.Set(t, "connect", true);
+        // Its barrel points out of the back of its pivots, as the weapons' barrels do (the camera's aim is read so):
+        // from 45 degrees left through straight ahead to 45 right, from 10 down to 30 up.
         Transform turn = Child(t.gameObject, "Turn", Vector3.zero), tilt = Child(turn.gameObject, "Tilt", Vector3.zero);
         Engine.Set(t, "turnTransform", turn);
-        Engine.Set(t, "turnTransform0", Child(t.gameObject, "Turn Left", new Vector3(0f, -90f, 0f)));
-        Engine.Set(t, "turnTransform1", Child(t.gameObject, "Turn Right", new Vector3(0f, 90f, 0f)));
+        Engine.Set(t, "turnTransform0", Child(t.gameObject, "Turn Left", new Vector3(0f, 135f, 0f)));
+        Engine.Set(t, "turnTransform1", Child(t.gameObject, "Turn Right", new Vector3(0f, 225f, 0f)));
         Engine.Set(t, "tiltTransform", tilt);
-        Engine.Set(t, "tiltTransform0", Child(turn.gameObject, "Tilt Down", new Vector3(10f, 0f, 0f)));
-        Engine.Set(t, "tiltTransform1", Child(turn.gameObject, "Tilt Up", new Vector3(-30f, 0f, 0f)));
+        Engine.Set(t, "tiltTransform0", Child(turn.gameObject, "Tilt Down", new Vector3(-10f, 0f, 0f)));
+        Engine.Set(t, "tiltTransform1", Child(turn.gameObject, "Tilt Up", new Vector3(30f, 0f, 0f)));
         Engine.Set(t, "canFireGroup", true);
+        // Held RMB aims it at the crosshair's target, raised for the drop of the cannons' shells (speed 150, drop 5); a
+        // turn that would swing its barrel into something stops.
+        Engine.Set(t, "cameraControlled", true);
+        t.projectileSpeed = 150f;
+        t.dropRate = 5f;
+        BoxCollider barrel = Child(tilt.gameObject, "Barrel", Vector3.zero).gameObject.AddComponent<BoxCollider>();
+        barrel.center = new Vector3(0f, 0.65f, -0.75f); // over the block, clear of the blocks beside it
+        barrel.size = new Vector3(0.2f, 0.2f, 0.5f);
+        Engine.Set(t, "checkCollisions", true);
+        Engine.Set(t, "collidersToCheck", new[] { barrel });
+        Engine.Set(t, "collidersToHide", new Collider[] { t.GetComponent<BoxCollider>(), barrel });
 
         Door door = Part(Door, "Door", 100, 0.2f, typeof(Door)).battlePF.GetComponent<Door>();
         door.a = door.gameObject.AddComponent<Animator>();

@@ -158,7 +158,7 @@ public class StationTests : EngineTest
         foreach (Turnable t in mounts)
         {
             Assert.Equal((1f, 1f), (t.turn, t.tilt));
-            Assert.Equal(0f, Quaternion.Angle(Quaternion.Euler(330f, 90f, 0f), ((Transform)Engine.Get(t, "turnTransform")).localRotation), 2);
+            Assert.Equal(0f, Quaternion.Angle(Quaternion.Euler(30f, 225f, 0f), ((Transform)Engine.Get(t, "turnTransform")).localRotation), 2); // barrel out of its back: 45 right, 30 up
         }
         var batches = MatchScene.Sent(m, "RpcSetTurnableBatch");
         Assert.InRange(batches.Count, 10, 12);
@@ -179,6 +179,50 @@ public class StationTests : EngineTest
         Assert.All(mounts, t => Assert.Equal((0.25f, 0.25f), (t.turn, t.tilt)));
         Engine.RunFrames(200); // the tip goes 5 s after it came
         Assert.DoesNotContain("Hold W/S", MenuScene.Shown());
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    // J37: a mount whose barrel would meet something (a crate on deck) stops there while the rest of its group turns
+    // on; holding RMB instead aims each mount of the group at what the crosshair is on, a little above it for the
+    // shells' drop, as its tip says.
+    [Fact]
+    public void MountStopsAtWhatItWouldHitAndAimsItsGroupAtTheCrosshair()
+    {
+        MatchScene.Match m = Start();
+        shipManager ship = m.HostShip;
+        playercontrol pc = m.host.pc;
+        Turnable[] mounts = ship.GetComponentsInChildren<Turnable>().OrderBy(t => t.transform.localPosition.x).ToArray();
+        GameObject crate = new GameObject("Crate", typeof(BoxCollider));
+        crate.transform.SetParent(ship.transform, false);
+        crate.transform.localPosition = new Vector3(1.4f, 1.75f, 2.75f); // right ahead of the right mount's barrel
+        crate.transform.localScale = Vector3.one * 0.3f;
+        Key(UniversalControl.moveHorizontal).Set(1f);
+        Use(pc, mounts[0], above);
+        Key(UniversalControl.activate).Press();
+        Engine.RunFrames(60);
+        Assert.Equal(1f, mounts[0].turn);
+        Assert.InRange(mounts[1].turn, 0.55f, 0.7f);
+        Assert.Contains("Hold RMB: Aim", MenuScene.Shown());
+        Key(UniversalControl.moveHorizontal).Set(0f);
+
+        shipManager other = MatchScene.SpawnShip(Prefabs.SmallShip(), ship.transform.TransformPoint(new Vector3(-25f, 5f, 40f)), 2, false);
+        Key(UniversalControl.rightClick).Press();
+        for (int i = 0; i < 60; i++) // the player keeps the crosshair on it
+        {
+            pc.transform.rotation = Quaternion.LookRotation(other.transform.position - pc.camCon.transform.position);
+            pc.SnapToPosition(pc.transform.position, ship.transform);
+            Engine.RunFrames(1);
+        }
+        Vector3 aimed = pc.camCon.GetNearestTargetUnderCrosshair(ship.transform);
+        foreach (Turnable t in mounts)
+        {
+            Vector3 barrel = -((Transform)Engine.Get(t, "turnTransform")).forward, line = aimed - ((Transform)Engine.Get(t, "tiltTransform")).position;
+            Assert.InRange(Vector3.Angle(barrel, line), 0f, 1f);
+            Assert.True(barrel.y > line.normalized.y);
+        }
+        Key(UniversalControl.rightClick).Release();
+        Key(UniversalControl.activate).Release();
+        Engine.RunFrames(1);
         Assert.Empty(Engine.Exceptions);
     }
 
