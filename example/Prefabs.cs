@@ -15,6 +15,7 @@ public static class Prefabs
     public const int SiegeConsole = 20;
     public const int Ladder = 21, ReconPod = 22, Pad = 23, Bailer = 24, Hopper = 25, Teleporter = 26;
     public const int RailGun = 27, MissileLauncher = 28, Harpoon = 29, DroneSwarm = 30;
+    public const int RiggedHelm = 31;
     public const string Map = "Maps/Test Expedition";
     public const int MapSize = 12;
     public static readonly Vector2Int[] Islands = { new Vector2Int(0, 0), new Vector2Int(1, 0), new Vector2Int(0, 1), new Vector2Int(1, 1) };
@@ -52,7 +53,7 @@ public static class Prefabs
     {
         if (parts != null)
             return parts;
-        parts = new GameObject[31];
+        parts = new GameObject[RiggedHelm + 1];
         cubeProps cp = Part(Helm, "Helm", 200, 0.5f, typeof(controlStation));
         cp.controlStation = true;
         cp.battlePF.GetComponent<shipPart>().root = true; // a part no longer joined to the helm through living parts falls
@@ -113,15 +114,7 @@ public static class Prefabs
         t.activateText = "E: Turn Mount";
         Engine.Set(t, "channelingNote", "Turning");
         Engine.Set(t, "connect", true);
-        // Its barrel points out of the back of its pivots, as the weapons' barrels do (the camera's aim is read so):
-        // from 45 degrees left through straight ahead to 45 right, from 10 down to 30 up.
-        Transform turn = Child(t.gameObject, "Turn", Vector3.zero), tilt = Child(turn.gameObject, "Tilt", Vector3.zero);
-        Engine.Set(t, "turnTransform", turn);
-        Engine.Set(t, "turnTransform0", Child(t.gameObject, "Turn Left", new Vector3(0f, 135f, 0f)));
-        Engine.Set(t, "turnTransform1", Child(t.gameObject, "Turn Right", new Vector3(0f, 225f, 0f)));
-        Engine.Set(t, "tiltTransform", tilt);
-        Engine.Set(t, "tiltTransform0", Child(turn.gameObject, "Tilt Down", new Vector3(-10f, 0f, 0f)));
-        Engine.Set(t, "tiltTransform1", Child(turn.gameObject, "Tilt Up", new Vector3(30f, 0f, 0f)));
+        Transform tilt = Pivots(t);
         Engine.Set(t, "canFireGroup", true);
         // Held RMB aims it at the crosshair's target, raised for the drop of the cannons' shells (speed 150, drop 5); a
         // turn that would swing its barrel into something stops.
@@ -135,6 +128,8 @@ public static class Prefabs
         Engine.Set(t, "collidersToCheck", new[] { barrel });
         Engine.Set(t, "collidersToHide", new Collider[] { t.GetComponent<BoxCollider>(), barrel });
 
+        HelmParts();
+
         Door door = Part(Door, "Door", 100, 0.2f, typeof(Door)).battlePF.GetComponent<Door>();
         door.a = door.gameObject.AddComponent<Animator>();
         ShipJobParts();
@@ -144,6 +139,43 @@ public static class Prefabs
         StationParts();
         WeaponParts();
         return parts;
+    }
+
+    // A turnable's pivots, its barrel pointing out of their back as the weapons' barrels do (the camera's aim is read
+    // so): from 45 degrees left through straight ahead to 45 right, from 10 down to 30 up. Returns the tilt pivot.
+    static Transform Pivots(Turnable t)
+    {
+        Transform turn = Child(t.gameObject, "Turn", Vector3.zero), tilt = Child(turn.gameObject, "Tilt", Vector3.zero);
+        Engine.Set(t, "turnTransform", turn);
+        Engine.Set(t, "turnTransform0", Child(t.gameObject, "Turn Left", new Vector3(0f, 135f, 0f)));
+        Engine.Set(t, "turnTransform1", Child(t.gameObject, "Turn Right", new Vector3(0f, 225f, 0f)));
+        Engine.Set(t, "tiltTransform", tilt);
+        Engine.Set(t, "tiltTransform0", Child(turn.gameObject, "Tilt Down", new Vector3(-10f, 0f, 0f)));
+        Engine.Set(t, "tiltTransform1", Child(turn.gameObject, "Tilt Up", new Vector3(30f, 0f, 0f)));
+        return tilt;
+    }
+
+    // A second helm, a root as the first: its pilot's throttle, turn and lift step while the keys are held
+    // (incremental steering); LMB fires its weapon group, RMB takes the mount rigged to it, a turnable of no type of
+    // its own (-1) that joins the mounts beside it and aims their group at the crosshair while RMB is held.
+    static void HelmParts()
+    {
+        cubeProps cp = Part(RiggedHelm, "Rigged Helm", 200, 0.5f, typeof(controlStation));
+        cp.controlStation = true;
+        cp.battlePF.GetComponent<shipPart>().root = true;
+        controlStation helm = cp.battlePF.GetComponent<controlStation>();
+        helm.wheel = Child(helm.gameObject, "Wheel", Vector3.zero);
+        Engine.Set(helm, "windDirectionIndicator", Child(helm.gameObject, "Wind Arrow", Vector3.zero));
+        helm.a = helm.gameObject.AddComponent<Animator>();
+        Engine.Set(helm, "wheelAnim", helm.wheel.gameObject.AddComponent<Animator>());
+        Engine.Set(helm, "steeringMode", System.Enum.Parse(typeof(controlStation).GetNestedType("SteeringMode", System.Reflection.BindingFlags.NonPublic), "incremental"));
+        Turnable rig = helm.gameObject.AddComponent<Turnable>(); // after the helm, so the player uses the helm
+        rig.turnableType = -1;
+        rig.channelled = true;
+        Engine.Set(rig, "connect", true);
+        Engine.Set(rig, "cameraControlled", true);
+        Pivots(rig);
+        Engine.Set(helm, "riggedTurnable", rig);
     }
 
     // Parts that hold altitude, show pressure, repair, launch, repulse, ram, spill cargo, armour a
@@ -462,6 +494,17 @@ public static class Prefabs
             s.rotation[n + i] = Quaternion.identity;
             s.groupNum[n + i] = 1;
         }
+        return s;
+    }
+
+    // The small ship with the rigged helm beside its mount, both in the cannons' group (0).
+    public static SaveData3 RiggedShip()
+    {
+        SaveData3 s = Warship();
+        s.objID = s.objID.Append(RiggedHelm).ToArray();
+        s.position = s.position.Append(new Vector3(1, 1, 2)).ToArray();
+        s.rotation = s.rotation.Append(Quaternion.identity).ToArray();
+        s.groupNum = s.groupNum.Append(0).ToArray();
         return s;
     }
 

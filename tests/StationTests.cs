@@ -102,6 +102,66 @@ public class StationTests : EngineTest
         Assert.Empty(Engine.Exceptions);
     }
 
+    // J36: the rigged helm steers incrementally: the throttle steps a quarter a second while the key is held, stays
+    // when it is let go and stops at zero on the way back. LMB fires its group while held; RMB takes the mount rigged to
+    // it, joined to the mount beside it, and aims that group at the crosshair until it is let go or the pilot dismounts.
+    [Fact]
+    public void RiggedHelmStepsItsThrottleFiresItsGroupAndAimsItsMount()
+    {
+        MatchScene.Register();
+        MatchScene.Match m = MatchScene.Host(false, Prefabs.RiggedShip());
+        Engine.RunUntil(() => !m.host.pc.hpModule.dead, 500);
+        shipManager ship = m.HostShip;
+        playercontrol pc = m.host.pc;
+        controlStation helm = ship.sProps.controlStations[1];
+        Turnable rig = helm.GetComponent<Turnable>();
+        Assert.Equal(2, rig.connectedTurnables.Count);
+        Use(pc, helm, above);
+        Assert.Same(pc, helm.user);
+
+        Key(UniversalControl.pilotForward).Press();
+        Engine.RunFrames(50);
+        Key(UniversalControl.pilotForward).Release();
+        Engine.RunFrames(10);
+        Assert.Equal(0.25f, ship.fThrust, 2);
+        Key(UniversalControl.pilotReverse).Press();
+        Engine.RunFrames(100);
+        Key(UniversalControl.pilotReverse).Release();
+        Assert.Equal(0f, ship.fThrust);
+
+        Key(UniversalControl.leftClick).Press();
+        Engine.RunFrames(3);
+        Assert.True(ship.firePort);
+        Assert.All(ship.sProps.fixedCannons, c => Assert.Equal(1, c.pArray.Count(p => p.gameObject.activeSelf)));
+        Key(UniversalControl.leftClick).Release();
+        Engine.RunFrames(2);
+        Assert.False(ship.firePort);
+
+        shipManager other = MatchScene.SpawnShip(Prefabs.SmallShip(), ship.transform.TransformPoint(new Vector3(15f, 3f, 40f)), 2, false);
+        Key(UniversalControl.rightClick).Press();
+        for (int i = 0; i < 60; i++)
+        {
+            pc.transform.rotation = Quaternion.LookRotation(other.transform.position - pc.camCon.transform.position);
+            pc.SnapToPosition(pc.transform.position, ship.transform);
+            Engine.RunFrames(1);
+        }
+        Assert.True(rig.channelling);
+        Assert.All(rig.connectedTurnables, t => Assert.True(t.IsPlayerUser(pc.hpModule)));
+        Vector3 aimed = pc.camCon.GetNearestTargetUnderCrosshair(ship.transform);
+        Assert.All(rig.connectedTurnables, t => Assert.InRange(Vector3.Angle(-((Transform)Engine.Get(t, "turnTransform")).forward, aimed - ((Transform)Engine.Get(t, "tiltTransform")).position), 0f, 2f));
+        Key(UniversalControl.rightClick).Release();
+        Engine.RunFrames(1);
+        Assert.False(rig.channelling);
+        Assert.All(rig.connectedTurnables, t => Assert.False(t.IsPlayerUser(pc.hpModule)));
+        Key(UniversalControl.rightClick).Press(); // taken again, then the pilot dismounts
+        Engine.RunFrames(2);
+        Assert.True(rig.channelling);
+        Hold(UniversalControl.activate);
+        Assert.False(rig.channelling || helm.user);
+        Key(UniversalControl.rightClick).Release();
+        Assert.Empty(Engine.Exceptions);
+    }
+
     // J36: a crewmate's request is refused while the wheel is taken; with the wheel free the server mounts
     // them and tells every client; the captain's request forces them off.
     [Fact]
