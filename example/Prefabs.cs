@@ -107,6 +107,7 @@ public static class Prefabs
         Engine.Set(fc, "tempGain", 2f);
         fc.baseAccuracy = 1f;
         Reloads(fc);
+        Engine.Set(fc, "reloadable", true); // the pilot's double toggle of its group reloads it early
 
         cp = Part(Mount, "Turnable Mount", 200, 0.8f, typeof(Turnable));
         Turnable t = cp.battlePF.GetComponent<Turnable>();
@@ -344,6 +345,7 @@ public static class Prefabs
             Engine.Set(mi, "maxTurn", 45f);
             Engine.Set(mi, "blastRadius", 2f);
             Engine.Set(mi, "sphereDetection", true);
+            Engine.Set(mi, "destructable", true); // a double toggle of the launcher's group blows it up in flight
             Engine.Set(mi, "col", mi.gameObject.AddComponent<BoxCollider>());
             Engine.Set(mi, "col2", mi.gameObject.AddComponent<SphereCollider>());
         }

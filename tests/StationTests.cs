@@ -162,6 +162,27 @@ public class StationTests : EngineTest
         Assert.Empty(Engine.Exceptions);
     }
 
+    // J36, J42: while the second player mans the mount of the cannons' group (so they fire them), the pilot's double
+    // toggle of that group reloads its loaded cannons early (the long reload), here and for the other player.
+    [Fact]
+    public void PilotsDoubleToggleReloadsAMannedGroupEarly()
+    {
+        MatchScene.Register();
+        MatchScene.Match m = MatchScene.Host(false, Prefabs.Warship());
+        Engine.RunUntil(() => !m.host.pc.hpModule.dead, 500);
+        shipManager ship = m.HostShip;
+        Part(m, "CmdMountTurnable", ship.GetComponentInChildren<Turnable>());
+        Use(m.host.pc, ship.sProps.controlStations[0], behind);
+        Hold(UniversalControl.group1);
+        Hold(UniversalControl.group1);
+        Assert.All(ship.sProps.fixedCannons, c => Assert.True(!c.cloaded && c.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsTag("longReloading")));
+        Assert.All(ship.sProps.fixedCannons, c => Assert.DoesNotContain(c.pArray, p => p.gameObject.activeSelf));
+        Assert.Equal(2, Sent(m, "RpcEarlyReloadOne"));
+        Engine.RunFrames(110);
+        Assert.All(ship.sProps.fixedCannons, c => Assert.True(c.cloaded));
+        Assert.Empty(Engine.Exceptions);
+    }
+
     // J36: a crewmate's request is refused while the wheel is taken; with the wheel free the server mounts
     // them and tells every client; the captain's request forces them off.
     [Fact]

@@ -254,6 +254,31 @@ public class WeaponTests : EngineTest
         Assert.Empty(Engine.Exceptions);
     }
 
+    // J43: a primed missile blows up where it is when its launcher's group is toggled twice within a quarter second,
+    // for both players.
+    [Fact]
+    public void DoubleToggleDetonatesAMissileInFlight()
+    {
+        Match(Prefabs.Warship(Prefabs.MissileLauncher));
+        Place(enemy, new Vector3(100f, 200f, -900f));
+        fixedCannon launcher = host.sProps.fixedCannons.Single(c => c.pArray[0] is Missile);
+        host.playerInputFireStarboard = true;
+        Engine.RunUntil(() => launcher.activeShots > 0, 10);
+        host.playerInputFireStarboard = false;
+        Missile missile = (Missile)launcher.pArray.First(p => p.gameObject.activeSelf);
+        Engine.RunFrames(30);
+        int sent = m.secondConnection.outbox.Count;
+        host.playerInputFireStarboard = true;
+        Engine.RunFrames(3);
+        host.playerInputFireStarboard = false;
+        Engine.RunFrames(3);
+        Assert.False(missile.gameObject.activeSelf);
+        Assert.InRange((missile.transform.position - host.transform.position).magnitude, 20f, 40f);
+        Assert.Equal(0, launcher.activeShots);
+        Assert.Contains("RpcDetonateCannonShot", Rpcs(sent));
+        Assert.Empty(Engine.Exceptions);
+    }
+
     // J41, J43 armour: a shell's 60 loses the armour's 50% less its penetration (10) on an armour plate, and a missile's
     // blast (80) is shared among the plates it reaches, while the launcher between them takes it whole.
     [Fact]
