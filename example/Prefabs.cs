@@ -337,6 +337,12 @@ public static class Prefabs
         // As many missiles as the launcher lets fly at once.
         ml.pArray = Enumerable.Range(0, (int)Engine.Get(ml, "maxActiveShots")).Select(i => (projectile)Shell<Missile>(ml, (ushort)i, 0f, 8f, 80)).ToArray();
         Engine.Set(ml, "pCount", (uint)ml.pArray.Length);
+        // It blows up when it dies, with its missiles' blast, hurting players too.
+        Engine.Set(ml, "explodeOnDeath", true);
+        Engine.Set(ml, "deathExplosionRadius", 2f);
+        Engine.Set(ml, "deathExplosionDamage", 80);
+        Engine.Set(ml, "deathExplosionPen", 10);
+        Engine.Set(ml, "deathExplosionHitPlayers", true);
         foreach (Missile mi in ml.pArray)
         {
             Engine.Set(mi, "speedOverLifeTime", new AnimationCurve(new Keyframe(0f, 0.5f), new Keyframe(1f, 1f)));
@@ -472,6 +478,7 @@ public static class Prefabs
         Engine.Set(d, "beamTransform", Child(go, "Beam Scale", Vector3.zero));
         Engine.Set(d, "hitPS", Child(go, "Beam Hit", Vector3.zero));
         Engine.Set(d, "detonationPS", Engine.Prefab("Drone Explosion", typeof(ParticleSystem)));
+        Engine.Set(d, "explodeOnDeath", true); // its end blasts what is within its attack range
         AudioSource sound = go.AddComponent<AudioSource>();
         sound.clip = AudioClip.Create("Beam", 44100, 1, 44100, false);
         Engine.Set(d, "firingAudioSource", sound);

@@ -112,6 +112,7 @@ public static class damageManager
         if (playercontrol.localPC)
         {
             playercontrol.localPC.cmds.CallCmdSendPlayerDamage(damage, p.gameObject);
+            p.hp -= damage; // the sender's own copy, as a shell's hit does (the command leaves it to the sender)
         }
         else
         {

@@ -254,6 +254,26 @@ public class WeaponTests : EngineTest
         Assert.Empty(Engine.Exceptions);
     }
 
+    // J42: the missile launcher blows up when it dies, with its missiles' blast (80 within 2 m): the parts around it and
+    // the player beside it are hurt, the parts further off are not.
+    [Fact]
+    public void MissileLauncherBlowsUpWhenItDies()
+    {
+        Match(Prefabs.Warship(Prefabs.MissileLauncher));
+        shipPart launcher = host.sProps.fixedCannons.Single(c => c.pArray[0] is Missile).sp;
+        playerHP second = m.second.pc.hpModule;
+        second.transform.position = launcher.transform.position + launcher.transform.right * 1.5f;
+        MatchScene.Send(m, "CmdDamageManyParts", w => { w.Write(host.gameObject); Unity.GeneratedNetworkCode._WriteArrayInt32_None(w, new[] { (int)launcher.partNum }); w.WritePackedUInt32(1000); w.WritePackedUInt32(0); });
+        Engine.RunFrames(2);
+        Assert.False(launcher.alive);
+        shipPart[] hurt = host.sProps.parts.Where(p => p.alive && p.hp < p.props.maxHp).ToArray();
+        Assert.Contains(hurt, p => p.transform.localPosition == new Vector3(0f, 0f, 2f)); // the hull block behind it
+        Assert.All(hurt, p => Assert.Equal(p.props.maxHp - 80, p.hp));
+        Assert.All(hurt, p => Assert.InRange((p.transform.position - launcher.transform.position).magnitude, 0.9f, 2.5f));
+        Assert.Equal(20, second.hp);
+        Assert.Empty(Engine.Exceptions);
+    }
+
     // J43: a primed missile blows up where it is when its launcher's group is toggled twice within a quarter second,
     // for both players.
     [Fact]
@@ -407,8 +427,8 @@ public class WeaponTests : EngineTest
 
     // J45, J46 drones: with its group on, the swarm picks the enemy ahead (its engine the subtarget) and launches a
     // drone, which registers in the nine cells around its own; it orbits the enemy and fires its beam (50 into the
-    // part it hits). When its own ship leaves it 600 behind the drone self-destructs, back in the swarm's pool and
-    // out of those cells. A deploy command for a drone the swarm lacks is ignored.
+    // part it hits). When its own ship leaves it 600 behind the drone self-destructs, its blast taking 50 from every
+    // part of the enemy around it, back in the swarm's pool and out of those cells. A deploy command for a drone the swarm lacks is ignored.
     [Fact]
     public void DroneSwarmLaunchesDronesThatOrbitFireAndSelfDestruct()
     {
@@ -432,9 +452,12 @@ public class WeaponTests : EngineTest
         Assert.Contains("RpcFireDrone", Rpcs(sent));
 
         host.playerInputFireStarboard = false;
+        int[] before = enemy.sProps.parts.Select(p => p.hp).ToArray();
         Place(host, new Vector3(100f, 200f, -600f));
         Engine.RunUntil(() => !drone.gameObject.activeSelf, 10);
         Assert.False(drone.sp.alive);
+        Engine.RunFrames(1);
+        Assert.All(enemy.sProps.parts.Where(p => p.alive && !p.standalone), p => Assert.Equal(before[p.partNum] - 50, p.hp));
         Assert.Equal(0, (int)Engine.Get(swarm, "activeDrones"));
         Assert.All(near, c => Assert.DoesNotContain(drone.GetComponent<DeployableTarget>(), c.deployableTargets));
 
