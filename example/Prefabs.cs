@@ -856,10 +856,21 @@ public static class Prefabs
             cd.lc = cd.GetComponent<LayerCake>(); // on the root: a cell hidden when far comes back with it
             ContractSites(cd);
             IslandLife(cd);
+            Ground(cd);
             cm.cellAddresses[i] = "Cells/" + cd.cellName;
             Engine.RegisterResource(cm.cellAddresses[i], cd.gameObject);
         }
         return cm.gameObject;
+    }
+
+    // An island's ground, under its trees, 200 by 160 m and level with the sea: its root is terrain, where a harpoon
+    // anchors.
+    static void Ground(CellData cd)
+    {
+        cd.gameObject.tag = "terrain";
+        Transform ground = Child(cd.gameObject, "Ground", Vector3.zero);
+        ground.localPosition = new Vector3(0f, -10f, 0f);
+        ground.gameObject.AddComponent<BoxCollider>().size = new Vector3(200f, 20f, 160f);
     }
 
     // The AI's airship (the small ship) as the spawn lists hold it, a saved ship file.

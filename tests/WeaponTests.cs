@@ -326,7 +326,7 @@ public class WeaponTests : EngineTest
 
     // J43 harpoons: the harpoon hits the enemy (30 damage, the hit quest), attaches and rides with the ship; a double
     // toggle of its group detaches it for everyone. Reloaded, it attaches to the island's tree; one through the
-    // second player hurts it and never attaches.
+    // second player hurts it and never attaches; one into the island's ground anchors there.
     [Fact]
     public void HarpoonAttachesToAShipAndATreeAndDetaches()
     {
@@ -376,6 +376,22 @@ public class WeaponTests : EngineTest
         Engine.RunFrames(1);
         Assert.Equal(70, second.hp);
         Assert.False(poon.pooned);
+
+        // Fired down into the island, it anchors in its ground where it struck, for both players.
+        int attached = MatchScene.Sent(m, "RpcAttachHarpoon2").Count;
+        Engine.RunUntil(() =>
+        {
+            Place(host, new Vector3(20f, 8f, -40f));
+            host.transform.rotation = host.positionSync.netRotation = Quaternion.Euler(30f, 0f, 0f);
+            return poon.pooned;
+        }, 200);
+        Assert.Equal(1, poon.lastTargetType);
+        Assert.Null(poon.transform.parent);
+        Assert.Equal(0f, poon.choke.position.y, 2);
+        (GameObject to, NetworkReader args) rpc = MatchScene.Sent(m, "RpcAttachHarpoon2").Skip(attached).Single();
+        rpc.args.ReadGameObject();
+        rpc.args.ReadPackedUInt32();
+        Assert.Null(rpc.args.ReadGameObject());
         Assert.Empty(Engine.Exceptions);
     }
 
