@@ -15,7 +15,7 @@ public static class Prefabs
     public const int SiegeConsole = 20;
     public const int Ladder = 21, ReconPod = 22, Pad = 23, Bailer = 24, Hopper = 25, Teleporter = 26;
     public const int RailGun = 27, MissileLauncher = 28, Harpoon = 29, DroneSwarm = 30;
-    public const int RiggedHelm = 31;
+    public const int RiggedHelm = 31, Float = 32;
     public const string Map = "Maps/Test Expedition";
     public const int MapSize = 12;
     public static readonly Vector2Int[] Islands = { new Vector2Int(0, 0), new Vector2Int(1, 0), new Vector2Int(0, 1), new Vector2Int(1, 1) };
@@ -53,7 +53,7 @@ public static class Prefabs
     {
         if (parts != null)
             return parts;
-        parts = new GameObject[RiggedHelm + 1];
+        parts = new GameObject[Float + 1];
         cubeProps cp = Part(Helm, "Helm", 200, 0.5f, typeof(controlStation));
         cp.controlStation = true;
         cp.battlePF.GetComponent<shipPart>().root = true; // a part no longer joined to the helm through living parts falls
@@ -73,6 +73,15 @@ public static class Prefabs
         Engine.Set(bl, "dragCoefficient", 1000f);
 
         Part(Ballast, "Ballast", 150, 0.5f, typeof(ballast)).battlePF.GetComponent<ballast>().lift = 2;
+
+        // A float holds up 10 t a metre under water (a ship of floats and no balloons is a watercraft); a tenth of it
+        // holds under water too (submersible), less as the float is hurt.
+        cp = Part(Float, "Float", 150, 0.3f, typeof(balloon));
+        cp.buoyancy = 10;
+        balloon fl = cp.battlePF.GetComponent<balloon>();
+        fl.partData = fl.GetComponent<shipPart>();
+        fl.buoyancy = 10f;
+        fl.submersible = true;
 
         cp = Part(Propellor, "Propellor", 100, 0.4f, typeof(propellor));
         cp.pressureDraw = 10;
@@ -609,6 +618,14 @@ public static class Prefabs
             rotation = pos.ConvertAll(_ => Quaternion.identity).ToArray(),
             groupNum = ids.ConvertAll(id => id == Cannon ? 0 : -1).ToArray()
         };
+    }
+
+    // The small ship as a boat: floats in place of its balloons.
+    public static SaveData3 Boat()
+    {
+        SaveData3 s = SmallShip();
+        s.objID = s.objID.Select(id => id == Balloon ? Float : id).ToArray();
+        return s;
     }
 
     // The small airship with two cargo pads (two parcels each) at the bow.

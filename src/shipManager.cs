@@ -420,6 +420,8 @@ public class shipManager : NetworkBehaviour
         if (depth > 0)
         {
             rb.AddForce(Vector3.up * (g * (sProps.startBuoyancy * Mathf.Min(depth, 1f) + submersibleBuoyancy)));
+            // The water holds back a hull's rise and fall (a second's worth of its buoyancy), so it comes to rest.
+            rb.AddForce(Vector3.down * (rb.velocity.y * g * sProps.startBuoyancy * Mathf.Min(depth, 1f)));
         }
 
         // Drag works against the air, so the wind carries the ship along.

@@ -268,6 +268,29 @@ public class ShipTests : EngineTest
         Assert.Empty(Engine.Exceptions);
     }
 
+    // J30: a boat (floats for balloons) is a watercraft, as the server's check of a ship a player sends also finds; it
+    // comes to rest on the water with its centre of mass as deep as its mass less the floats' submerged share (a tenth
+    // of their buoyancy) over their buoyancy per metre; a hurt float gives less of that share and the boat settles deeper.
+    [Fact]
+    public void FloatsHoldABoatAtRestOnTheWater()
+    {
+        MatchScene.Register();
+        MatchScene.Match m = MatchScene.Host(false, Prefabs.SmallShip());
+        MatchScene.Send(m, "CmdSendShip", w => Unity.GeneratedNetworkCode._WriteSaveData3_None(w, Prefabs.Boat()));
+        Engine.RunFrames(2);
+        Assert.True(m.secondLobby.waterCraft && !m.secondLobby.airship);
+        shipManager boat = MatchScene.SpawnShip(Prefabs.Boat(), new Vector3(150f, 0f, 150f), 0, false);
+        Assert.True(boat.waterCraft);
+        float Depth() => -boat.transform.TransformPoint(boat.rb.centerOfMass).y;
+        Engine.RunFrames(250);
+        Assert.Equal((22.3f - 3f) / 30f, Depth(), 2);
+        Assert.Equal(0f, boat.rb.velocity.y, 2);
+        Hit(Part(boat, Prefabs.Float), 100);
+        Engine.RunFrames(250);
+        Assert.Equal((22.3f - 3f + 1f / 3f) / 30f, Depth(), 2);
+        Assert.Empty(Engine.Exceptions);
+    }
+
     // J31: props spool to the throttle and push the ship forward; the engine's pressure covers their
     // draw (the gauge and smoke show the demand), a drained capacitor fills from the surplus and
     // covers a hit engine's shortfall until it runs dry; an exhaust under water gives no pressure;
