@@ -226,6 +226,12 @@ public static class Prefabs
         Engine.Set(ram, "p", shell.gameObject.AddComponent<projectile>());
         Engine.Set(ram, "noDamageDirection", Vector3.right);
         Engine.Set(ram, "damageProfiles", new[] { new Ram.RamDamageProfile { freeDamage = 50, velocityThreshhold = 2f, momentumMultiplier = 10f, ramDirection = Vector3.forward } });
+        // Its spike, a metre out of the block: a second collider whose hits count for the ram.
+        Transform spike = Child(ram.gameObject, "Ram Spike", Vector3.zero);
+        spike.gameObject.layer = 8;
+        spike.localPosition = new Vector3(0f, 0f, 1f);
+        spike.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.4f, 0.4f, 1f);
+        spike.gameObject.AddComponent<subPart>().rootPart = ram.gameObject;
 
         DropParcelWhenDamaged drop = Part(Crate, "Cargo Crate", 400, 0.5f, typeof(DropParcelWhenDamaged)).battlePF.GetComponent<DropParcelWhenDamaged>();
         Engine.Set(drop, "sp", drop.GetComponent<shipPart>());

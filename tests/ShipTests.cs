@@ -403,7 +403,8 @@ public class ShipTests : EngineTest
     }
 
     // J34: a ram moving into another ship's part damages it by its speed (capped), once per part,
-    // and the ship cools down for 10 s; a glancing or slow contact deals nothing.
+    // and the ship cools down for 10 s; a glancing or slow contact deals nothing; a hit on another ram's
+    // spike counts for that ram.
     [Fact]
     public void RamDamagesWhatItHitsThenCoolsDown()
     {
@@ -431,6 +432,13 @@ public class ShipTests : EngineTest
         Engine.RunFrames(1);
         Assert.False(other.sProps.parts[12].alive);
         Assert.Equal(3000, ram.speedInDamage);
+
+        shipManager rammer = MatchScene.SpawnShip(Ship((Prefabs.RamBow, 0, 0, 3, 180, -1)), sm.transform.position + Vector3.forward * 10f, 2, false);
+        shipPart theirs = Part(rammer, Prefabs.RamBow);
+        sm.rb.velocity = new Vector3(0f, 0f, 3f);
+        Engine.Call(ram, "OnTriggerEnter", theirs.GetComponentInChildren<subPart>().GetComponent<Collider>());
+        Engine.RunFrames(1);
+        Assert.Equal(400 - (int)ram.speedInDamage, theirs.hp);
         Assert.Empty(Engine.Exceptions);
     }
 
