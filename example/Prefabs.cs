@@ -104,6 +104,7 @@ public static class Prefabs
         Capacitor c = cp.battlePF.GetComponent<Capacitor>();
         c.partData = c.GetComponent<shipPart>();
         c.pressureMax = 100;
+        Engine.Set(c, "smokeScreenPrefab", Engine.Get(e, "smokeScreenPrefab")); // the engine's, left where it dies
 
         cp = Part(Cannon, "Fixed Cannon", 200, 0.8f, typeof(fixedCannon));
         cp.firepower = 100;
@@ -586,7 +587,7 @@ public static class Prefabs
         shipManager sm = ship.GetComponent<shipManager>();
         sm.propSpin = ship.AddComponent<AudioSource>();
         sm.autoRepairSound = ship.AddComponent<AudioSource>();
-        sm.engineDestroyedSound = ship.AddComponent<AudioSource>();
+        sm.engineDestroyedSound = Child(ship, "Part Destroyed Sound", Vector3.zero).gameObject.AddComponent<AudioSource>(); // moved to where a part dies
         sm.universalPartMaterial = new Material(Shader.Find("Standard"));
         // Each weapon group's fire and reload sounds, and the sounds lent to parts.
         shipManager.AudioSet Sounds(string name) => new shipManager.AudioSet

@@ -294,7 +294,7 @@ public class ShipTests : EngineTest
     // J31: props spool to the throttle and push the ship forward; the engine's pressure covers their
     // draw (the gauge and smoke show the demand), a drained capacitor fills from the surplus and
     // covers a hit engine's shortfall until it runs dry; an exhaust under water gives no pressure;
-    // the last engine lost leaves a smoke screen and beats the ship.
+    // the last engine lost leaves a smoke screen and beats the ship; a capacitor lost leaves one too.
     [Fact]
     public void PropsPushEnginesSupplyPressureCapacitorsStoreIt()
     {
@@ -330,6 +330,9 @@ public class ShipTests : EngineTest
         Assert.Equal(16, sm.pressureMax);
         Hit(eng.partData, 50);
         Assert.Equal((1, true), (Count("Smoke Screen"), sm.sProps.defeated));
+        Hit(cap.partData, 150);
+        Assert.Equal(2, Count("Smoke Screen"));
+        Assert.Contains(Object.FindObjectsOfType<Transform>(), t => t.name.StartsWith("Smoke Screen") && (t.position - cap.transform.position).magnitude < 0.5f); // where it died
         Assert.Empty(Engine.Exceptions);
     }
 
