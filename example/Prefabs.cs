@@ -18,6 +18,7 @@ public static class Prefabs
     public const int RailGun = 27, MissileLauncher = 28, Harpoon = 29, DroneSwarm = 30;
     public const int FlakCannon = 31, RocketTurret = 32, SeekerLauncher = 33, ShardLauncher = 34, HunterSwarm = 35, ShardSwarm = 36, DivingSwarm = 37;
     public const int Turret = 38, Sail = 39, Spotlight = 40, Seat = 41, SubDock = 42, SubVehicle = 43, Refinery = 44, ToolCabinet = 45;
+    public const int RiggedHelm = 46, Float = 47;
     public const string Map = "Maps/Test Expedition";
     // The sandbox's maps, as the hangar offers them (PlayerPrefs "sandboxMap"): the expedition's cells by day, at dusk, in fog.
     public static readonly string[] SandboxMaps = { Map, "Maps/Sandbox Dusk", "Maps/Sandbox Fog" };
@@ -60,9 +61,10 @@ public static class Prefabs
     {
         if (parts != null)
             return parts;
-        parts = new GameObject[ToolCabinet + 1];
+        parts = new GameObject[Float + 1];
         cubeProps cp = Part(Helm, "Helm", 200, 0.5f, typeof(controlStation));
         cp.controlStation = true;
+        cp.battlePF.GetComponent<shipPart>().root = true; // a part no longer joined to the helm through living parts falls
         controlStation helm = cp.battlePF.GetComponent<controlStation>();
         helm.wheel = Child(helm.gameObject, "Wheel", Vector3.zero);
         Engine.Set(helm, "windDirectionIndicator", Child(helm.gameObject, "Wind Arrow", Vector3.zero));
@@ -79,6 +81,15 @@ public static class Prefabs
         Engine.Set(bl, "dragCoefficient", 1000f);
 
         Part(Ballast, "Ballast", 150, 0.5f, typeof(ballast)).battlePF.GetComponent<ballast>().lift = 2;
+
+        // A float holds up 10 t a metre under water (a ship of floats and no balloons is a watercraft); a tenth of it
+        // holds under water too (submersible), less as the float is hurt.
+        cp = Part(Float, "Float", 150, 0.3f, typeof(balloon));
+        cp.buoyancy = 10;
+        balloon fl = cp.battlePF.GetComponent<balloon>();
+        fl.partData = fl.GetComponent<shipPart>();
+        fl.buoyancy = 10f;
+        fl.submersible = true;
 
         cp = Part(Propellor, "Propellor", 100, 0.4f, typeof(propellor));
         cp.pressureDraw = 10;
@@ -101,6 +112,7 @@ public static class Prefabs
         Capacitor c = cp.battlePF.GetComponent<Capacitor>();
         c.partData = c.GetComponent<shipPart>();
         c.pressureMax = 100;
+        Engine.Set(c, "smokeScreenPrefab", Engine.Get(e, "smokeScreenPrefab")); // the engine's, left where it dies
 
         cp = Part(Cannon, "Fixed Cannon", 200, 0.8f, typeof(fixedCannon));
         cp.firepower = 100;
@@ -113,6 +125,7 @@ public static class Prefabs
         Engine.Set(fc, "tempGain", 2f);
         fc.baseAccuracy = 1f;
         Reloads(fc);
+        Engine.Set(fc, "reloadable", true); // the pilot's double toggle of its group reloads it early
 
         cp = Part(Mount, "Turnable Mount", 200, 0.8f, typeof(Turnable));
         Turnable t = cp.battlePF.GetComponent<Turnable>();
@@ -120,14 +133,21 @@ public static class Prefabs
         t.activateText = "E: Turn Mount";
         Engine.Set(t, "channelingNote", "Turning");
         Engine.Set(t, "connect", true);
-        Transform turn = Child(t.gameObject, "Turn", Vector3.zero), tilt = Child(turn.gameObject, "Tilt", Vector3.zero);
-        Engine.Set(t, "turnTransform", turn);
-        Engine.Set(t, "turnTransform0", Child(t.gameObject, "Turn Left", new Vector3(0f, -90f, 0f)));
-        Engine.Set(t, "turnTransform1", Child(t.gameObject, "Turn Right", new Vector3(0f, 90f, 0f)));
-        Engine.Set(t, "tiltTransform", tilt);
-        Engine.Set(t, "tiltTransform0", Child(turn.gameObject, "Tilt Down", new Vector3(10f, 0f, 0f)));
-        Engine.Set(t, "tiltTransform1", Child(turn.gameObject, "Tilt Up", new Vector3(-30f, 0f, 0f)));
+        Transform tilt = Pivots(t);
         Engine.Set(t, "canFireGroup", true);
+        // Held RMB aims it at the crosshair's target, raised for the drop of the cannons' shells (speed 150, drop 5); a
+        // turn that would swing its barrel into something stops.
+        Engine.Set(t, "cameraControlled", true);
+        t.projectileSpeed = 150f;
+        t.dropRate = 5f;
+        BoxCollider barrel = Child(tilt.gameObject, "Barrel", Vector3.zero).gameObject.AddComponent<BoxCollider>();
+        barrel.center = new Vector3(0f, 0.65f, -0.75f); // over the block, clear of the blocks beside it
+        barrel.size = new Vector3(0.2f, 0.2f, 0.5f);
+        Engine.Set(t, "checkCollisions", true);
+        Engine.Set(t, "collidersToCheck", new[] { barrel });
+        Engine.Set(t, "collidersToHide", new Collider[] { t.GetComponent<BoxCollider>(), barrel });
+
+        HelmParts();
 
         Door door = Part(Door, "Door", 100, 0.2f, typeof(Door)).battlePF.GetComponent<Door>();
         door.a = door.gameObject.AddComponent<Animator>();
@@ -143,6 +163,43 @@ public static class Prefabs
         foreach (shipPart sp in parts.Where(p => p).SelectMany(p => p.GetComponent<cubeProps>().battlePF.GetComponentsInChildren<shipPart>(true)))
             sp.partTypes ??= new Category[0];
         return parts;
+    }
+
+    // A turnable's pivots, its barrel pointing out of their back as the weapons' barrels do (the camera's aim is read
+    // so): from 45 degrees left through straight ahead to 45 right, from 10 down to 30 up. Returns the tilt pivot.
+    static Transform Pivots(Turnable t)
+    {
+        Transform turn = Child(t.gameObject, "Turn", Vector3.zero), tilt = Child(turn.gameObject, "Tilt", Vector3.zero);
+        Engine.Set(t, "turnTransform", turn);
+        Engine.Set(t, "turnTransform0", Child(t.gameObject, "Turn Left", new Vector3(0f, 135f, 0f)));
+        Engine.Set(t, "turnTransform1", Child(t.gameObject, "Turn Right", new Vector3(0f, 225f, 0f)));
+        Engine.Set(t, "tiltTransform", tilt);
+        Engine.Set(t, "tiltTransform0", Child(turn.gameObject, "Tilt Down", new Vector3(-10f, 0f, 0f)));
+        Engine.Set(t, "tiltTransform1", Child(turn.gameObject, "Tilt Up", new Vector3(30f, 0f, 0f)));
+        return tilt;
+    }
+
+    // A second helm, a root as the first: its pilot's throttle, turn and lift step while the keys are held
+    // (incremental steering); LMB fires its weapon group, RMB takes the mount rigged to it, a turnable of no type of
+    // its own (-1) that joins the mounts beside it and aims their group at the crosshair while RMB is held.
+    static void HelmParts()
+    {
+        cubeProps cp = Part(RiggedHelm, "Rigged Helm", 200, 0.5f, typeof(controlStation));
+        cp.controlStation = true;
+        cp.battlePF.GetComponent<shipPart>().root = true;
+        controlStation helm = cp.battlePF.GetComponent<controlStation>();
+        helm.wheel = Child(helm.gameObject, "Wheel", Vector3.zero);
+        Engine.Set(helm, "windDirectionIndicator", Child(helm.gameObject, "Wind Arrow", Vector3.zero));
+        helm.a = helm.gameObject.AddComponent<Animator>();
+        Engine.Set(helm, "wheelAnim", helm.wheel.gameObject.AddComponent<Animator>());
+        Engine.Set(helm, "steeringMode", System.Enum.Parse(typeof(controlStation).GetNestedType("SteeringMode", System.Reflection.BindingFlags.NonPublic), "incremental"));
+        Turnable rig = helm.gameObject.AddComponent<Turnable>(); // after the helm, so the player uses the helm
+        rig.turnableType = -1;
+        rig.channelled = true;
+        Engine.Set(rig, "connect", true);
+        Engine.Set(rig, "cameraControlled", true);
+        Pivots(rig);
+        Engine.Set(helm, "riggedTurnable", rig);
     }
 
     // Parts that hold altitude, show pressure, repair, launch, repulse, ram, spill cargo, armour a
@@ -183,6 +240,12 @@ public static class Prefabs
         Engine.Set(ram, "p", shell.gameObject.AddComponent<projectile>());
         Engine.Set(ram, "noDamageDirection", Vector3.right);
         Engine.Set(ram, "damageProfiles", new[] { new Ram.RamDamageProfile { freeDamage = 50, velocityThreshhold = 2f, momentumMultiplier = 10f, ramDirection = Vector3.forward } });
+        // Its spike, a metre out of the block: a second collider whose hits count for the ram.
+        Transform spike = Child(ram.gameObject, "Ram Spike", Vector3.zero);
+        spike.gameObject.layer = 8;
+        spike.localPosition = new Vector3(0f, 0f, 1f);
+        spike.gameObject.AddComponent<BoxCollider>().size = new Vector3(0.4f, 0.4f, 1f);
+        spike.gameObject.AddComponent<subPart>().rootPart = ram.gameObject;
 
         DropParcelWhenDamaged drop = Part(Crate, "Cargo Crate", 400, 0.5f, typeof(DropParcelWhenDamaged)).battlePF.GetComponent<DropParcelWhenDamaged>();
         Engine.Set(drop, "sp", drop.GetComponent<shipPart>());
@@ -192,7 +255,10 @@ public static class Prefabs
         Engine.Set(splinters, "sp", drop.GetComponent<shipPart>());
         Engine.Set(splinters, "debris", Engine.Prefab("Crate Splinters"));
 
-        Part(Armour, "Broadside Armour", 300, 2f, typeof(BroadsideBuff)).battlePF.GetComponent<shipPart>().debris = Engine.Prefab("Armour Debris");
+        cubeProps plate = Part(Armour, "Broadside Armour", 300, 2f, typeof(BroadsideBuff));
+        plate.battlePF.GetComponent<shipPart>().debris = Engine.Prefab("Armour Debris");
+        plate.damageReduction = 50; // percent, less the shot's penetration
+        plate.blastResist = true; // a blast is shared among the armour it reaches
 
         PirateFlag flag = Part(Flag, "Pirate Flag", 50, 0.1f, typeof(PirateFlag)).battlePF.GetComponent<PirateFlag>();
         Engine.Set(flag, "cloth", Child(flag.gameObject, "Cloth", Vector3.zero).gameObject.AddComponent<Cloth>());
@@ -300,6 +366,12 @@ public static class Prefabs
         // As many missiles as the launcher lets fly at once.
         ml.pArray = Enumerable.Range(0, (int)Engine.Get(ml, "maxActiveShots")).Select(i => (projectile)Shell<Missile>(ml, (ushort)i, 0f, 8f, 80)).ToArray();
         Engine.Set(ml, "pCount", (uint)ml.pArray.Length);
+        // It blows up when it dies, with its missiles' blast, hurting players too.
+        Engine.Set(ml, "explodeOnDeath", true);
+        Engine.Set(ml, "deathExplosionRadius", 2f);
+        Engine.Set(ml, "deathExplosionDamage", 80);
+        Engine.Set(ml, "deathExplosionPen", 10);
+        Engine.Set(ml, "deathExplosionHitPlayers", true);
         foreach (Missile mi in ml.pArray)
         {
             Engine.Set(mi, "speedOverLifeTime", new AnimationCurve(new Keyframe(0f, 0.5f), new Keyframe(1f, 1f)));
@@ -308,6 +380,7 @@ public static class Prefabs
             Engine.Set(mi, "maxTurn", 45f);
             Engine.Set(mi, "blastRadius", 2f);
             Engine.Set(mi, "sphereDetection", true);
+            Engine.Set(mi, "destructable", true); // a double toggle of the launcher's group blows it up in flight
             Engine.Set(mi, "col", mi.gameObject.AddComponent<BoxCollider>());
             Engine.Set(mi, "col2", mi.gameObject.AddComponent<SphereCollider>());
         }
@@ -640,6 +713,7 @@ public static class Prefabs
         Engine.Set(d, "beamTransform", Child(go, "Beam Scale", Vector3.zero));
         Engine.Set(d, "hitPS", Child(go, "Beam Hit", Vector3.zero));
         Engine.Set(d, "detonationPS", Engine.Prefab("Drone Explosion", typeof(ParticleSystem)));
+        Engine.Set(d, "explodeOnDeath", true); // its end blasts what is within its attack range
         AudioSource sound = go.AddComponent<AudioSource>();
         sound.clip = AudioClip.Create("Beam", 44100, 1, 44100, false);
         Engine.Set(d, "firingAudioSource", sound);
@@ -664,6 +738,17 @@ public static class Prefabs
             s.rotation[n + i] = Quaternion.identity;
             s.groupNum[n + i] = 1;
         }
+        return s;
+    }
+
+    // The small ship with the rigged helm beside its mount, both in the cannons' group (0).
+    public static SaveData3 RiggedShip()
+    {
+        SaveData3 s = Warship();
+        s.objID = s.objID.Append(RiggedHelm).ToArray();
+        s.position = s.position.Append(new Vector3(1, 1, 2)).ToArray();
+        s.rotation = s.rotation.Append(Quaternion.identity).ToArray();
+        s.groupNum = s.groupNum.Append(0).ToArray();
         return s;
     }
 
@@ -721,7 +806,7 @@ public static class Prefabs
         shipManager sm = ship.GetComponent<shipManager>();
         sm.propSpin = ship.AddComponent<AudioSource>();
         sm.autoRepairSound = ship.AddComponent<AudioSource>();
-        sm.engineDestroyedSound = ship.AddComponent<AudioSource>();
+        sm.engineDestroyedSound = Child(ship, "Part Destroyed Sound", Vector3.zero).gameObject.AddComponent<AudioSource>(); // moved to where a part dies
         sm.universalPartMaterial = new Material(Shader.Find("Standard"));
         // Each weapon group's fire and reload sounds, and the sounds lent to parts.
         shipManager.AudioSet Sounds(string name) => new shipManager.AudioSet
@@ -759,6 +844,14 @@ public static class Prefabs
             rotation = pos.ConvertAll(_ => Quaternion.identity).ToArray(),
             groupNum = ids.ConvertAll(id => id == Cannon ? 0 : -1).ToArray()
         };
+    }
+
+    // The small ship as a boat: floats in place of its balloons.
+    public static SaveData3 Boat()
+    {
+        SaveData3 s = SmallShip();
+        s.objID = s.objID.Select(id => id == Balloon ? Float : id).ToArray();
+        return s;
     }
 
     // The small airship with two cargo pads (two parcels each) at the bow.
@@ -1036,10 +1129,21 @@ public static class Prefabs
             ContractSites(cd);
             IslandLife(cd);
             Encounters(cd);
+            Ground(cd);
             cm.cellAddresses[i] = "Cells/" + cd.cellName;
             Engine.RegisterResource(cm.cellAddresses[i], cd.gameObject);
         }
         return cm.gameObject;
+    }
+
+    // An island's ground, under its trees, 200 by 160 m and level with the sea: its root is terrain, where a harpoon
+    // anchors.
+    static void Ground(CellData cd)
+    {
+        cd.gameObject.tag = "terrain";
+        Transform ground = Child(cd.gameObject, "Ground", Vector3.zero);
+        ground.localPosition = new Vector3(0f, -10f, 0f);
+        ground.gameObject.AddComponent<BoxCollider>().size = new Vector3(200f, 20f, 160f);
     }
 
     // The AI's airship (the small ship) as the spawn lists hold it, a saved ship file.

@@ -154,14 +154,33 @@ public class ShipTests : EngineTest
 
         shipManager ai = MatchScene.SpawnShip(Prefabs.SmallShip(), sm.transform.position + Vector3.right * 50f, 2);
         Assert.Equal(150, ai.sProps.parts[0].hp);
-        foreach (shipPart p in ai.sProps.parts.Take(23))
+        int[] kept = { 15, 5, 0, 1, 10 }; // the helm (the root) and hull joined to it
+        foreach (shipPart p in ai.sProps.parts.Where(p => !kept.Contains(p.partNum)))
             commands.cmds.DamagePart(p, 1000);
         Assert.Equal(5, ai.livingParts);
         Assert.False(ai.sProps.destroyed);
-        commands.cmds.DamagePart(ai.sProps.parts[23], 1000);
+        commands.cmds.DamagePart(ai.sProps.parts[1], 1000);
         Assert.True(ai.sProps.destroyed);
         Engine.RunFrames(1);
         Assert.False(ai);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    // J28: the helm is the ship's root: a part no longer joined to it through living parts dies with the part it
+    // stood on, by a hit (the port cannon's hull block) or by many-part damage (the starboard one's), and the
+    // second player is told which parts died.
+    [Fact]
+    public void PartsCutOffFromTheHelmDie()
+    {
+        MatchScene.Register();
+        MatchScene.Match m = MatchScene.Host(false, Prefabs.SmallShip());
+        shipManager sm = m.HostShip;
+        Hit(sm.sProps.parts[2], 1000);
+        m.host.CallCmdDamageManyParts(sm.gameObject, new[] { 12 }, 1000, 0);
+        Engine.RunFrames(1);
+        Assert.Equal(new[] { 2, 12, 24, 25 }, sm.sProps.parts.Where(p => !p.alive).Select(p => (int)p.partNum));
+        Assert.Equal(24, sm.livingParts);
+        Assert.Equal(new[] { "2,24", "12,25" }, MatchScene.Sent(m, "RpcPropagateDamage").Select(r => string.Join(",", Unity.GeneratedNetworkCode._ReadArrayInt32_None(r.args))));
         Assert.Empty(Engine.Exceptions);
     }
 
@@ -292,10 +311,33 @@ public class ShipTests : EngineTest
         Assert.Empty(Engine.Exceptions);
     }
 
+    // J30: a boat (floats for balloons) is a watercraft, as the server's check of a ship a player sends also finds; it
+    // comes to rest on the water with its centre of mass as deep as its mass less the floats' submerged share (a tenth
+    // of their buoyancy) over their buoyancy per metre; a hurt float gives less of that share and the boat settles deeper.
+    [Fact]
+    public void FloatsHoldABoatAtRestOnTheWater()
+    {
+        MatchScene.Register();
+        MatchScene.Match m = MatchScene.Host(false, Prefabs.SmallShip());
+        MatchScene.Send(m, "CmdSendShip", w => Unity.GeneratedNetworkCode._WriteSaveData3_None(w, Prefabs.Boat()));
+        Engine.RunFrames(2);
+        Assert.True(m.secondLobby.waterCraft && !m.secondLobby.airship);
+        shipManager boat = MatchScene.SpawnShip(Prefabs.Boat(), new Vector3(150f, 0f, 150f), 0, false);
+        Assert.True(boat.waterCraft);
+        float Depth() => -boat.transform.TransformPoint(boat.rb.centerOfMass).y;
+        Engine.RunFrames(250);
+        Assert.Equal((22.3f - 3f) / 30f, Depth(), 2);
+        Assert.Equal(0f, boat.rb.velocity.y, 2);
+        Hit(Part(boat, Prefabs.Float), 100);
+        Engine.RunFrames(250);
+        Assert.Equal((22.3f - 3f + 1f / 3f) / 30f, Depth(), 2);
+        Assert.Empty(Engine.Exceptions);
+    }
+
     // J31: props spool to the throttle and push the ship forward; the engine's pressure covers their
     // draw (the gauge and smoke show the demand), a drained capacitor fills from the surplus and
     // covers a hit engine's shortfall until it runs dry; an exhaust under water gives no pressure;
-    // the last engine lost leaves a smoke screen and beats the ship.
+    // the last engine lost leaves a smoke screen and beats the ship; a capacitor lost leaves one too.
     [Fact]
     public void PropsPushEnginesSupplyPressureCapacitorsStoreIt()
     {
@@ -331,6 +373,9 @@ public class ShipTests : EngineTest
         Assert.Equal(16, sm.pressureMax);
         Hit(eng.partData, 50);
         Assert.Equal((1, true), (Count("Smoke Screen"), sm.sProps.defeated));
+        Hit(cap.partData, 150);
+        Assert.Equal(2, Count("Smoke Screen"));
+        Assert.Contains(Object.FindObjectsOfType<Transform>(), t => t.name.StartsWith("Smoke Screen") && (t.position - cap.transform.position).magnitude < 0.5f); // where it died
         Assert.Empty(Engine.Exceptions);
     }
 
@@ -404,7 +449,8 @@ public class ShipTests : EngineTest
     }
 
     // J34: a ram moving into another ship's part damages it by its speed (capped), once per part,
-    // and the ship cools down for 10 s; a glancing or slow contact deals nothing.
+    // and the ship cools down for 10 s; a glancing or slow contact deals nothing; a hit on another ram's
+    // spike counts for that ram.
     [Fact]
     public void RamDamagesWhatItHitsThenCoolsDown()
     {
@@ -432,6 +478,13 @@ public class ShipTests : EngineTest
         Engine.RunFrames(1);
         Assert.False(other.sProps.parts[12].alive);
         Assert.Equal(3000, ram.speedInDamage);
+
+        shipManager rammer = MatchScene.SpawnShip(Ship((Prefabs.RamBow, 0, 0, 3, 180, -1)), sm.transform.position + Vector3.forward * 10f, 2, false);
+        shipPart theirs = Part(rammer, Prefabs.RamBow);
+        sm.rb.velocity = new Vector3(0f, 0f, 3f);
+        Engine.Call(ram, "OnTriggerEnter", theirs.GetComponentInChildren<subPart>().GetComponent<Collider>());
+        Engine.RunFrames(1);
+        Assert.Equal(400 - (int)ram.speedInDamage, theirs.hp);
         Assert.Empty(Engine.Exceptions);
     }
 

@@ -107,6 +107,87 @@ public class StationTests : EngineTest
         Assert.Empty(Engine.Exceptions);
     }
 
+    // J36: the rigged helm steers incrementally: the throttle steps a quarter a second while the key is held, stays
+    // when it is let go and stops at zero on the way back. LMB fires its group while held; RMB takes the mount rigged to
+    // it, joined to the mount beside it, and aims that group at the crosshair until it is let go or the pilot dismounts.
+    [Fact]
+    public void RiggedHelmStepsItsThrottleFiresItsGroupAndAimsItsMount()
+    {
+        MatchScene.Register();
+        MatchScene.Match m = MatchScene.Host(false, Prefabs.RiggedShip());
+        Engine.RunUntil(() => !m.host.pc.hpModule.dead, 500);
+        shipManager ship = m.HostShip;
+        playercontrol pc = m.host.pc;
+        controlStation helm = ship.sProps.controlStations[1];
+        Turnable rig = helm.GetComponent<Turnable>();
+        Assert.Equal(2, rig.connectedTurnables.Count);
+        Use(pc, helm, above);
+        Assert.Same(pc, helm.user);
+
+        Key(UniversalControl.pilotForward).Press();
+        Engine.RunFrames(50);
+        Key(UniversalControl.pilotForward).Release();
+        Engine.RunFrames(10);
+        Assert.Equal(0.25f, ship.fThrust, 2);
+        Key(UniversalControl.pilotReverse).Press();
+        Engine.RunFrames(100);
+        Key(UniversalControl.pilotReverse).Release();
+        Assert.Equal(0f, ship.fThrust);
+
+        Key(UniversalControl.leftClick).Press();
+        Engine.RunFrames(3);
+        Assert.True(ship.firePort);
+        Assert.All(ship.sProps.fixedCannons, c => Assert.Equal(1, c.pArray.Count(p => p.gameObject.activeSelf)));
+        Key(UniversalControl.leftClick).Release();
+        Engine.RunFrames(2);
+        Assert.False(ship.firePort);
+
+        shipManager other = MatchScene.SpawnShip(Prefabs.SmallShip(), ship.transform.TransformPoint(new Vector3(15f, 3f, 40f)), 2, false);
+        Key(UniversalControl.rightClick).Press();
+        for (int i = 0; i < 60; i++)
+        {
+            pc.transform.rotation = Quaternion.LookRotation(other.transform.position - pc.camCon.transform.position);
+            pc.SnapToPosition(pc.transform.position, ship.transform);
+            Engine.RunFrames(1);
+        }
+        Assert.True(rig.channelling);
+        Assert.All(rig.connectedTurnables, t => Assert.True(t.IsPlayerUser(pc.hpModule)));
+        Vector3 aimed = pc.camCon.GetNearestTargetUnderCrosshair(ship.transform);
+        Assert.All(rig.connectedTurnables, t => Assert.InRange(Vector3.Angle(-((Transform)Engine.Get(t, "turnTransform")).forward, aimed - ((Transform)Engine.Get(t, "tiltTransform")).position), 0f, 2f));
+        Key(UniversalControl.rightClick).Release();
+        Engine.RunFrames(1);
+        Assert.False(rig.channelling);
+        Assert.All(rig.connectedTurnables, t => Assert.False(t.IsPlayerUser(pc.hpModule)));
+        Key(UniversalControl.rightClick).Press(); // taken again, then the pilot dismounts
+        Engine.RunFrames(2);
+        Assert.True(rig.channelling);
+        Hold(UniversalControl.activate);
+        Assert.False(rig.channelling || helm.user);
+        Key(UniversalControl.rightClick).Release();
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    // J36, J42: while the second player mans the mount of the cannons' group (so they fire them), the pilot's double
+    // toggle of that group reloads its loaded cannons early (the long reload), here and for the other player.
+    [Fact]
+    public void PilotsDoubleToggleReloadsAMannedGroupEarly()
+    {
+        MatchScene.Register();
+        MatchScene.Match m = MatchScene.Host(false, Prefabs.Warship());
+        Engine.RunUntil(() => !m.host.pc.hpModule.dead, 500);
+        shipManager ship = m.HostShip;
+        Part(m, "CmdMountTurnable", ship.GetComponentInChildren<Turnable>());
+        Use(m.host.pc, ship.sProps.controlStations[0], behind);
+        Hold(UniversalControl.group1);
+        Hold(UniversalControl.group1);
+        Assert.All(ship.sProps.fixedCannons, c => Assert.True(!c.cloaded && c.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsTag("longReloading")));
+        Assert.All(ship.sProps.fixedCannons, c => Assert.DoesNotContain(c.pArray, p => p.gameObject.activeSelf));
+        Assert.Equal(2, Sent(m, "RpcEarlyReloadOne"));
+        Engine.RunFrames(110);
+        Assert.All(ship.sProps.fixedCannons, c => Assert.True(c.cloaded));
+        Assert.Empty(Engine.Exceptions);
+    }
+
     // J36: a crewmate's request is refused while the wheel is taken; with the wheel free the server mounts
     // them and tells every client; the captain's request forces them off.
     [Fact]
@@ -163,7 +244,7 @@ public class StationTests : EngineTest
         foreach (Turnable t in mounts)
         {
             Assert.Equal((1f, 1f), (t.turn, t.tilt));
-            Assert.Equal(0f, Quaternion.Angle(Quaternion.Euler(330f, 90f, 0f), ((Transform)Engine.Get(t, "turnTransform")).localRotation), 2);
+            Assert.Equal(0f, Quaternion.Angle(Quaternion.Euler(30f, 225f, 0f), ((Transform)Engine.Get(t, "turnTransform")).localRotation), 2); // barrel out of its back: 45 right, 30 up
         }
         var batches = MatchScene.Sent(m, "RpcSetTurnableBatch");
         Assert.InRange(batches.Count, 10, 12);
@@ -184,6 +265,50 @@ public class StationTests : EngineTest
         Assert.All(mounts, t => Assert.Equal((0.25f, 0.25f), (t.turn, t.tilt)));
         Engine.RunFrames(200); // the tip goes 5 s after it came
         Assert.DoesNotContain("Hold W/S", MenuScene.Shown());
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    // J37: a mount whose barrel would meet something (a crate on deck) stops there while the rest of its group turns
+    // on; holding RMB instead aims each mount of the group at what the crosshair is on, a little above it for the
+    // shells' drop, as its tip says.
+    [Fact]
+    public void MountStopsAtWhatItWouldHitAndAimsItsGroupAtTheCrosshair()
+    {
+        MatchScene.Match m = Start();
+        shipManager ship = m.HostShip;
+        playercontrol pc = m.host.pc;
+        Turnable[] mounts = ship.GetComponentsInChildren<Turnable>().OrderBy(t => t.transform.localPosition.x).ToArray();
+        GameObject crate = new GameObject("Crate", typeof(BoxCollider));
+        crate.transform.SetParent(ship.transform, false);
+        crate.transform.localPosition = new Vector3(1.4f, 1.75f, 2.75f); // right ahead of the right mount's barrel
+        crate.transform.localScale = Vector3.one * 0.3f;
+        Key(UniversalControl.moveHorizontal).Set(1f);
+        Use(pc, mounts[0], above);
+        Key(UniversalControl.activate).Press();
+        Engine.RunFrames(60);
+        Assert.Equal(1f, mounts[0].turn);
+        Assert.InRange(mounts[1].turn, 0.55f, 0.7f);
+        Assert.Contains("Hold RMB: Aim", MenuScene.Shown());
+        Key(UniversalControl.moveHorizontal).Set(0f);
+
+        shipManager other = MatchScene.SpawnShip(Prefabs.SmallShip(), ship.transform.TransformPoint(new Vector3(-25f, 5f, 40f)), 2, false);
+        Key(UniversalControl.rightClick).Press();
+        for (int i = 0; i < 60; i++) // the player keeps the crosshair on it
+        {
+            pc.transform.rotation = Quaternion.LookRotation(other.transform.position - pc.camCon.transform.position);
+            pc.SnapToPosition(pc.transform.position, ship.transform);
+            Engine.RunFrames(1);
+        }
+        Vector3 aimed = pc.camCon.GetNearestTargetUnderCrosshair(ship.transform);
+        foreach (Turnable t in mounts)
+        {
+            Vector3 barrel = -((Transform)Engine.Get(t, "turnTransform")).forward, line = aimed - ((Transform)Engine.Get(t, "tiltTransform")).position;
+            Assert.InRange(Vector3.Angle(barrel, line), 0f, 1f);
+            Assert.True(barrel.y > line.normalized.y);
+        }
+        Key(UniversalControl.rightClick).Release();
+        Key(UniversalControl.activate).Release();
+        Engine.RunFrames(1);
         Assert.Empty(Engine.Exceptions);
     }
 

@@ -416,9 +416,79 @@ public class WeaponTests : EngineTest
         Assert.Empty(Engine.Exceptions);
     }
 
+    // J42: the missile launcher blows up when it dies, with its missiles' blast (80 within 2 m): the parts around it and
+    // the player beside it are hurt, the parts further off are not.
+    [Fact]
+    public void MissileLauncherBlowsUpWhenItDies()
+    {
+        Match(Prefabs.Warship(Prefabs.MissileLauncher));
+        shipPart launcher = host.sProps.fixedCannons.Single(c => c.pArray[0] is Missile).sp;
+        playerHP second = m.second.pc.hpModule;
+        second.transform.position = launcher.transform.position + launcher.transform.right * 1.5f;
+        MatchScene.Send(m, "CmdDamageManyParts", w => { w.Write(host.gameObject); Unity.GeneratedNetworkCode._WriteArrayInt32_None(w, new[] { (int)launcher.partNum }); w.WritePackedUInt32(1000); w.WritePackedUInt32(0); });
+        Engine.RunFrames(2);
+        Assert.False(launcher.alive);
+        shipPart[] hurt = host.sProps.parts.Where(p => p.alive && p.hp < p.props.maxHp).ToArray();
+        Assert.Contains(hurt, p => p.transform.localPosition == new Vector3(0f, 0f, 2f)); // the hull block behind it
+        Assert.All(hurt, p => Assert.Equal(p.props.maxHp - 80, p.hp));
+        Assert.All(hurt, p => Assert.InRange((p.transform.position - launcher.transform.position).magnitude, 0.9f, 2.5f));
+        Assert.Equal(20, second.hp);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    // J43: a primed missile blows up where it is when its launcher's group is toggled twice within a quarter second,
+    // for both players.
+    [Fact]
+    public void DoubleToggleDetonatesAMissileInFlight()
+    {
+        Match(Prefabs.Warship(Prefabs.MissileLauncher));
+        Place(enemy, new Vector3(100f, 200f, -900f));
+        fixedCannon launcher = host.sProps.fixedCannons.Single(c => c.pArray[0] is Missile);
+        host.playerInputFireStarboard = true;
+        Engine.RunUntil(() => launcher.activeShots > 0, 10);
+        host.playerInputFireStarboard = false;
+        Missile missile = (Missile)launcher.pArray.First(p => p.gameObject.activeSelf);
+        Engine.RunFrames(30);
+        int sent = m.secondConnection.outbox.Count;
+        host.playerInputFireStarboard = true;
+        Engine.RunFrames(3);
+        host.playerInputFireStarboard = false;
+        Engine.RunFrames(3);
+        Assert.False(missile.gameObject.activeSelf);
+        Assert.InRange((missile.transform.position - host.transform.position).magnitude, 20f, 40f);
+        Assert.Equal(0, launcher.activeShots);
+        Assert.Contains("RpcDetonateCannonShot", Rpcs(sent));
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    // J41, J43 armour: a shell's 60 loses the armour's 50% less its penetration (10) on an armour plate, and a missile's
+    // blast (80) is shared among the plates it reaches, while the launcher between them takes it whole.
+    [Fact]
+    public void ArmourTakesLessFromAShellAndSharesABlast()
+    {
+        Match(Prefabs.Warship(Prefabs.MissileLauncher, Prefabs.Armour, Prefabs.Armour));
+        Place(enemy, new Vector3(99f, 200f, 70f));
+        shipPart[] plates = enemy.sProps.parts.Where(p => p.name.StartsWith("Broadside Armour")).OrderBy(p => p.transform.position.x).ToArray();
+        host.playerInputFirePort = true;
+        Engine.RunUntil(() => plates[0].hp < 300, 60);
+        host.playerInputFirePort = false;
+        Assert.Equal(300 - 36, plates[0].hp);
+
+        Place(host, new Vector3(100f, 200f, 100f));
+        Place(enemy, new Vector3(100f, 200f, 200f), 180f);
+        fixedCannon launcher = host.sProps.fixedCannons.Single(c => c.pArray[0] is Missile);
+        host.playerInputFireStarboard = true;
+        Engine.RunUntil(() => launcher.activeShots > 0, 10);
+        host.playerInputFireStarboard = false;
+        Engine.RunUntil(() => launcher.activeShots == 0, 300);
+        Assert.Equal((300 - 36 - 24, 300 - 24), (plates[0].hp, plates[1].hp));
+        Assert.Equal(200 - 80, enemy.sProps.fixedCannons.Single(c => c.pArray[0] is Missile).sp.hp);
+        Assert.Empty(Engine.Exceptions);
+    }
+
     // J43 harpoons: the harpoon hits the enemy (30 damage, the hit quest), attaches and rides with the ship; a double
     // toggle of its group detaches it for everyone. Reloaded, it attaches to the island's tree; one through the
-    // second player hurts it and never attaches.
+    // second player hurts it and never attaches; one into the island's ground anchors there.
     [Fact]
     public void HarpoonAttachesToAShipAndATreeAndDetaches()
     {
@@ -468,6 +538,22 @@ public class WeaponTests : EngineTest
         Engine.RunFrames(1);
         Assert.Equal(70, second.hp);
         Assert.False(poon.pooned);
+
+        // Fired down into the island, it anchors in its ground where it struck, for both players.
+        int attached = MatchScene.Sent(m, "RpcAttachHarpoon2").Count;
+        Engine.RunUntil(() =>
+        {
+            Place(host, new Vector3(20f, 8f, -40f));
+            host.transform.rotation = host.positionSync.netRotation = Quaternion.Euler(30f, 0f, 0f);
+            return poon.pooned;
+        }, 200);
+        Assert.Equal(1, poon.lastTargetType);
+        Assert.Null(poon.transform.parent);
+        Assert.Equal(0f, poon.choke.position.y, 2);
+        (GameObject to, NetworkReader args) rpc = MatchScene.Sent(m, "RpcAttachHarpoon2").Skip(attached).Single();
+        rpc.args.ReadGameObject();
+        rpc.args.ReadPackedUInt32();
+        Assert.Null(rpc.args.ReadGameObject());
         Assert.Empty(Engine.Exceptions);
     }
 
@@ -519,8 +605,8 @@ public class WeaponTests : EngineTest
 
     // J45, J46 drones: with its group on, the swarm picks the enemy ahead (its engine the subtarget) and launches a
     // drone, which registers in the nine cells around its own; it orbits the enemy and fires its beam (50 into the
-    // part it hits). When its own ship leaves it 600 behind the drone self-destructs, back in the swarm's pool and
-    // out of those cells. A deploy command for a drone the swarm lacks is ignored.
+    // part it hits). When its own ship leaves it 600 behind the drone self-destructs, its blast taking 50 from every
+    // part of the enemy around it, back in the swarm's pool and out of those cells. A deploy command for a drone the swarm lacks is ignored.
     [Fact]
     public void DroneSwarmLaunchesDronesThatOrbitFireAndSelfDestruct()
     {
@@ -544,9 +630,12 @@ public class WeaponTests : EngineTest
         Assert.Contains("RpcFireDrone", Rpcs(sent));
 
         host.playerInputFireStarboard = false;
+        int[] before = enemy.sProps.parts.Select(p => p.hp).ToArray();
         Place(host, new Vector3(100f, 200f, -600f));
         Engine.RunUntil(() => !drone.gameObject.activeSelf, 10);
         Assert.False(drone.sp.alive);
+        Engine.RunFrames(1);
+        Assert.All(enemy.sProps.parts.Where(p => p.alive && !p.standalone), p => Assert.Equal(before[p.partNum] - 50, p.hp));
         Assert.Equal(0, (int)Engine.Get(swarm, "activeDrones"));
         Assert.All(near, c => Assert.DoesNotContain(drone.GetComponent<DeployableTarget>(), c.deployableTargets));
 
