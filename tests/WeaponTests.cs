@@ -680,7 +680,8 @@ public class WeaponTests : EngineTest
 
     // J43, J45 shards: with its group on, the shard swarm's drone charges straight at its subtarget, the enemy's engine,
     // and detonates on it. The shard launcher (in the forward group), fired as the drone nears, picks that drone, its own
-    // side's shard, over the enemy ship ahead and follows it onto the engine, where its blast damages the ship.
+    // side's shard, over the enemy ship ahead and follows it onto the engine, where its blast (80) damages the ship on top
+    // of the drone's own death blast (50 to every part within its 30 m attack range).
     [Fact]
     public void ShardMissileFollowsItsSidesChargingDroneOntoTheEnemy()
     {
@@ -710,7 +711,7 @@ public class WeaponTests : EngineTest
         Assert.True((missile.transform.position - engine.position).magnitude < 5f);
         Assert.True(Run(() => { closest = Mathf.Min(closest, (drone.transform.position - engine.position).magnitude); return !drone.gameObject.activeSelf; }));
         Assert.InRange(closest, 0f, 2f); // an orbit keeps 0.7 berth (4.2) from the ship's pivot, 1.4 from the engine
-        Assert.Contains(enemy.sProps.parts, p => p.hp == p.props.maxHp - 80);
+        Assert.Contains(enemy.sProps.parts, p => p.hp == p.props.maxHp - 80 - 50);
         Assert.Empty(Engine.Exceptions);
     }
 
