@@ -362,10 +362,7 @@ public static class Prefabs
         charge.length = 1.5f;
         charge.events.AddRange(new[] { (0f, "StartChargeEffects"), (1f, "EndChargeEffects"), (1f, "StartRecoil"), (1.05f, "TryToDealDamage"), (1.4f, "FinishRecoil") });
 
-        fixedCannon ml = Weapon<fixedCannon>(MissileLauncher, "Missile Launcher");
-        // As many missiles as the launcher lets fly at once.
-        ml.pArray = Enumerable.Range(0, (int)Engine.Get(ml, "maxActiveShots")).Select(i => (projectile)Shell<Missile>(ml, (ushort)i, 0f, 8f, 80)).ToArray();
-        Engine.Set(ml, "pCount", (uint)ml.pArray.Length);
+        fixedCannon ml = Launcher(MissileLauncher, "Missile Launcher");
         // It blows up when it dies, with its missiles' blast, hurting players too.
         Engine.Set(ml, "explodeOnDeath", true);
         Engine.Set(ml, "deathExplosionRadius", 2f);
@@ -373,17 +370,7 @@ public static class Prefabs
         Engine.Set(ml, "deathExplosionPen", 10);
         Engine.Set(ml, "deathExplosionHitPlayers", true);
         foreach (Missile mi in ml.pArray)
-        {
-            Engine.Set(mi, "speedOverLifeTime", new AnimationCurve(new Keyframe(0f, 0.5f), new Keyframe(1f, 1f)));
-            Engine.Set(mi, "primeTime", 0.5f);
-            Engine.Set(mi, "turnSpeed", 2f);
-            Engine.Set(mi, "maxTurn", 45f);
-            Engine.Set(mi, "blastRadius", 2f);
-            Engine.Set(mi, "sphereDetection", true);
             Engine.Set(mi, "destructable", true); // a double toggle of the launcher's group blows it up in flight
-            Engine.Set(mi, "col", mi.gameObject.AddComponent<BoxCollider>());
-            Engine.Set(mi, "col2", mi.gameObject.AddComponent<SphereCollider>());
-        }
 
         fixedCannon hc = Weapon<fixedCannon>(Harpoon, "Harpoon");
         AttachingProjectile poon = Shell<AttachingProjectile>(hc, 0, 100f, 2f, 30);
@@ -394,7 +381,13 @@ public static class Prefabs
         Engine.Set(poon, "drop", 0f);
         hc.pArray = new projectile[] { poon };
 
-        DroneSwarm ds = Part(DroneSwarm, "Drone Swarm", 150, 0.6f, typeof(DroneSwarm)).battlePF.GetComponent<DroneSwarm>();
+        Swarm(DroneSwarm, "Drone Swarm", global::Drone.DroneMovementStyle.circle);
+    }
+
+    // A drone swarm: two drones of a movement style, launched a second apart from its deploy point 2 m ahead.
+    static DroneSwarm Swarm(int id, string name, global::Drone.DroneMovementStyle style)
+    {
+        DroneSwarm ds = Part(id, name, 150, 0.6f, typeof(DroneSwarm)).battlePF.GetComponent<DroneSwarm>();
         ds.sp = ds.GetComponent<shipPart>();
         ds.deployPoint = Child(ds.gameObject, "Deploy Point", Vector3.zero);
         ds.deployPoint.localPosition = new Vector3(0f, 0f, 2f);
@@ -402,6 +395,9 @@ public static class Prefabs
         Engine.Set(ds, "timeBetweenDeploys", 1f);
         Engine.Set(ds, "droneCount", 2);
         ds.drones = new[] { Drone(ds, 0), Drone(ds, 1) };
+        foreach (global::Drone d in ds.drones)
+            Engine.Set(d, "droneMovementStyle", style);
+        return ds;
     }
 
     // The other kinds of weapon that the shell, missile and drone code tell apart. First a flak cannon, whose shells
@@ -466,19 +462,8 @@ public static class Prefabs
         // target for the rest of its life; the seeker's leads the ship as it moves (a shard has no ship to lead).
         foreach (var (id, name, priority) in new[] { (SeekerLauncher, "Seeker Launcher", Missile.TargetPriority.distance), (ShardLauncher, "Shard Launcher", Missile.TargetPriority.shards) })
         {
-            fixedCannon sl = Weapon<fixedCannon>(id, name);
-            sl.pArray = Enumerable.Range(0, (int)Engine.Get(sl, "maxActiveShots")).Select(i => (projectile)Shell<Missile>(sl, (ushort)i, 0f, 8f, 80)).ToArray();
-            Engine.Set(sl, "pCount", (uint)sl.pArray.Length);
-            foreach (Missile mi in sl.pArray)
+            foreach (Missile mi in Launcher(id, name).pArray)
             {
-                Engine.Set(mi, "speedOverLifeTime", new AnimationCurve(new Keyframe(0f, 0.5f), new Keyframe(1f, 1f)));
-                Engine.Set(mi, "primeTime", 0.5f);
-                Engine.Set(mi, "turnSpeed", 2f);
-                Engine.Set(mi, "maxTurn", 45f);
-                Engine.Set(mi, "blastRadius", 2f);
-                Engine.Set(mi, "sphereDetection", true);
-                Engine.Set(mi, "col", mi.gameObject.AddComponent<BoxCollider>());
-                Engine.Set(mi, "col2", mi.gameObject.AddComponent<SphereCollider>());
                 Engine.Set(mi, "targetPriority", priority);
                 Engine.Set(mi, "speedOnLockOn", true);
                 Engine.Set(mi, "lockOnSpeed", 20f);
@@ -489,20 +474,6 @@ public static class Prefabs
         // Drone swarms of the other kinds: a hunter swarm, whose drones circle above an enemy player and fire on them, a
         // shard swarm, whose drones charge the enemy ship's engine and are shards for the shard launcher, and a diving
         // swarm, whose drones' orbit swings in through the enemy ship and out again.
-        global::DroneSwarm Swarm(int id, string name, global::Drone.DroneMovementStyle style)
-        {
-            global::DroneSwarm ds = Part(id, name, 150, 0.6f, typeof(global::DroneSwarm)).battlePF.GetComponent<global::DroneSwarm>();
-            ds.sp = ds.GetComponent<shipPart>();
-            ds.deployPoint = Child(ds.gameObject, "Deploy Point", Vector3.zero);
-            ds.deployPoint.localPosition = new Vector3(0f, 0f, 2f);
-            Engine.Set(ds, "deployPS", ds.deployPoint.gameObject.AddComponent<ParticleSystem>());
-            Engine.Set(ds, "timeBetweenDeploys", 1f);
-            Engine.Set(ds, "droneCount", 2);
-            ds.drones = new[] { Drone(ds, 0), Drone(ds, 1) };
-            foreach (global::Drone d in ds.drones)
-                Engine.Set(d, "droneMovementStyle", style);
-            return ds;
-        }
         Swarm(HunterSwarm, "Hunter Swarm", global::Drone.DroneMovementStyle.circleAbove).targetType = global::DroneSwarm.DroneSwarmTargetType.airmen;
         foreach (global::Drone d in Swarm(ShardSwarm, "Shard Swarm", global::Drone.DroneMovementStyle.charge).drones)
             d.GetComponent<DeployableTarget>().tagMask = 1;
@@ -608,6 +579,27 @@ public static class Prefabs
         fc.reloadAudioGO.AddComponent<AudioSource>();
         Reloads(fc);
         return fc;
+    }
+
+    // A missile launcher (a bow weapon) pooling as many missiles as it lets fly at once, each picking up speed, turning
+    // toward its target once primed and blasting what is within 2 m of it.
+    static fixedCannon Launcher(int id, string name)
+    {
+        fixedCannon ml = Weapon<fixedCannon>(id, name);
+        ml.pArray = Enumerable.Range(0, (int)Engine.Get(ml, "maxActiveShots")).Select(i => (projectile)Shell<Missile>(ml, (ushort)i, 0f, 8f, 80)).ToArray();
+        Engine.Set(ml, "pCount", (uint)ml.pArray.Length);
+        foreach (Missile mi in ml.pArray)
+        {
+            Engine.Set(mi, "speedOverLifeTime", new AnimationCurve(new Keyframe(0f, 0.5f), new Keyframe(1f, 1f)));
+            Engine.Set(mi, "primeTime", 0.5f);
+            Engine.Set(mi, "turnSpeed", 2f);
+            Engine.Set(mi, "maxTurn", 45f);
+            Engine.Set(mi, "blastRadius", 2f);
+            Engine.Set(mi, "sphereDetection", true);
+            Engine.Set(mi, "col", mi.gameObject.AddComponent<BoxCollider>());
+            Engine.Set(mi, "col2", mi.gameObject.AddComponent<SphereCollider>());
+        }
+        return ml;
     }
 
     // A bow weapon part with its barrel turned about (shots leave along -barrel.forward, the part's forward), its
