@@ -1200,7 +1200,7 @@ public static class Prefabs
         if (at == Islands[2])
         {
             cd.treasureCaches.Add(Child(cd.gameObject, "Treasure", Vector3.zero).gameObject.AddComponent<CargoDump>());
-            cd.discoveryChallenge = QuestManager.Challenge.spookeningMatchPlayed; // finding the treasure island counts for the event's challenge
+            cd.discoveryChallenge = QuestManager.Challenge.treasureIslandDiscovered;
             // A jet stream blowing east high over the island's south side (clear of where ships spawn in its region):
             // a captain spawned in this cell takes its heading.
             Transform stream = Child(cd.gameObject, "Jet Stream", new Vector3(0f, 90f, 0f));

@@ -21,9 +21,9 @@ public class QuestManager : MonoBehaviour
         defeatTaintedMeat, defeatUnstableMeat, defeatVanillaMeat, distancePiloted, dutchmanDestroyer, escortWins,
         ghostShipHunter, pirateKing, pirateLord, sharksDefeated, siegeWins, skullBountiesClaimedAsKing,
         snowyMatchPlayed, snowyVictory, spookeningMatchPlayed, spookeningMatchWin, spookeningUndying, waterCraftVictory,
-        // What a shell's quest hooks and a part's reverse engineering advance (projectile, shipPart).
+        // What a shell's quest hooks, a part's reverse engineering and an island's discovery advance (projectile, shipPart, CellData).
         enginesDestroyed, weaponsDestroyed, turretsDestroyed, propsDestroyed, ruddersDestroyed, balloonsDestroyed, playersKilled,
-        rocketTurretReverseEngineered
+        rocketTurretReverseEngineered, treasureIslandDiscovered
     }
 
     // Cosmetic ids; the items themselves are set up on the player dummies.

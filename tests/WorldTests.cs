@@ -119,7 +119,7 @@ public class WorldTests : EngineTest
         // The treasure island's discovery advances its challenge.
         MoveTo(m.host, -1024f, 150f, 1024f);
         Assert.Equal(new Vector2Int(0, 1), Cells.currentCell);
-        Assert.Equal(1, ((int[])Engine.Get(QuestManager.qm, "challengeProgress"))[(int)QuestManager.Challenge.spookeningMatchPlayed]);
+        Assert.Equal(1, ((int[])Engine.Get(QuestManager.qm, "challengeProgress"))[(int)QuestManager.Challenge.treasureIslandDiscovered]);
         Assert.Empty(Engine.Exceptions);
     }
 
