@@ -62,17 +62,10 @@ public static class Prefabs
         if (parts != null)
             return parts;
         parts = new GameObject[Float + 1];
-        cubeProps cp = Part(Helm, "Helm", 200, 0.5f, typeof(controlStation));
-        cp.controlStation = true;
-        cp.battlePF.GetComponent<shipPart>().root = true; // a part no longer joined to the helm through living parts falls
-        controlStation helm = cp.battlePF.GetComponent<controlStation>();
-        helm.wheel = Child(helm.gameObject, "Wheel", Vector3.zero);
-        Engine.Set(helm, "windDirectionIndicator", Child(helm.gameObject, "Wind Arrow", Vector3.zero));
-        helm.a = helm.gameObject.AddComponent<Animator>();
-        Engine.Set(helm, "wheelAnim", helm.wheel.gameObject.AddComponent<Animator>());
+        Station(Helm, "Helm");
         Part(Hull, "Hull Block", 300, 1f);
 
-        cp = Part(Balloon, "Balloon", 150, 0.3f, typeof(balloon));
+        cubeProps cp = Part(Balloon, "Balloon", 150, 0.3f, typeof(balloon));
         cp.isBalloon = true;
         balloon bl = cp.battlePF.GetComponent<balloon>();
         bl.partData = bl.GetComponent<shipPart>();
@@ -179,12 +172,11 @@ public static class Prefabs
         return tilt;
     }
 
-    // A second helm, a root as the first: its pilot's throttle, turn and lift step while the keys are held
-    // (incremental steering); LMB fires its weapon group, RMB takes the mount rigged to it, a turnable of no type of
-    // its own (-1) that joins the mounts beside it and aims their group at the crosshair while RMB is held.
-    static void HelmParts()
+    // A helm: its wheel, the wind's arrow and their animators; the ship's root (a part no longer joined to a helm
+    // through living parts falls).
+    static controlStation Station(int id, string name)
     {
-        cubeProps cp = Part(RiggedHelm, "Rigged Helm", 200, 0.5f, typeof(controlStation));
+        cubeProps cp = Part(id, name, 200, 0.5f, typeof(controlStation));
         cp.controlStation = true;
         cp.battlePF.GetComponent<shipPart>().root = true;
         controlStation helm = cp.battlePF.GetComponent<controlStation>();
@@ -192,6 +184,15 @@ public static class Prefabs
         Engine.Set(helm, "windDirectionIndicator", Child(helm.gameObject, "Wind Arrow", Vector3.zero));
         helm.a = helm.gameObject.AddComponent<Animator>();
         Engine.Set(helm, "wheelAnim", helm.wheel.gameObject.AddComponent<Animator>());
+        return helm;
+    }
+
+    // A second helm, a root as the first: its pilot's throttle, turn and lift step while the keys are held
+    // (incremental steering); LMB fires its weapon group, RMB takes the mount rigged to it, a turnable of no type of
+    // its own (-1) that joins the mounts beside it and aims their group at the crosshair while RMB is held.
+    static void HelmParts()
+    {
+        controlStation helm = Station(RiggedHelm, "Rigged Helm");
         Engine.Set(helm, "steeringMode", System.Enum.Parse(typeof(controlStation).GetNestedType("SteeringMode", System.Reflection.BindingFlags.NonPublic), "incremental"));
         Turnable rig = helm.gameObject.AddComponent<Turnable>(); // after the helm, so the player uses the helm
         rig.turnableType = -1;
@@ -734,15 +735,7 @@ public static class Prefabs
     }
 
     // The small ship with the rigged helm beside its mount, both in the cannons' group (0).
-    public static SaveData3 RiggedShip()
-    {
-        SaveData3 s = Warship();
-        s.objID = s.objID.Append(RiggedHelm).ToArray();
-        s.position = s.position.Append(new Vector3(1, 1, 2)).ToArray();
-        s.rotation = s.rotation.Append(Quaternion.identity).ToArray();
-        s.groupNum = s.groupNum.Append(0).ToArray();
-        return s;
-    }
+    public static SaveData3 RiggedShip() => With(Warship(), (RiggedHelm, new Vector3(1, 1, 2), 0));
 
     // A build part and its battle prefab: shipPart plus the part's own script, on the ship parts' layer (8:
     // weapons hit it, a missile's sight does not stop at it).
@@ -847,15 +840,7 @@ public static class Prefabs
     }
 
     // The small airship with two cargo pads (two parcels each) at the bow.
-    public static SaveData3 CargoShip()
-    {
-        SaveData3 s = SmallShip();
-        s.objID = s.objID.Concat(new[] { Pad, Pad }).ToArray();
-        s.position = s.position.Concat(new[] { new Vector3(-1, 1, 2), new Vector3(1, 1, 2) }).ToArray();
-        s.rotation = s.rotation.Concat(new[] { Quaternion.identity, Quaternion.identity }).ToArray();
-        s.groupNum = s.groupNum.Concat(new[] { -1, -1 }).ToArray();
-        return s;
-    }
+    public static SaveData3 CargoShip() => With(SmallShip(), (Pad, new Vector3(-1, 1, 2), -1), (Pad, new Vector3(1, 1, 2), -1));
 
     // The small airship fitted out for its crew: a second mount beside the first (one group), a ladder,
     // a recon pod, a cargo pad with a hopper and a bailer (aft group) beside it.
@@ -1139,7 +1124,11 @@ public static class Prefabs
     }
 
     // The AI's airship (the small ship) as the spawn lists hold it, a saved ship file.
-    static CellData.ShipSpawn[] AiShips() => new[] { new CellData.ShipSpawn { airship = new TextAsset(System.Text.Encoding.UTF8.GetBytes(JsonUtility.ToJson(SmallShip()))) { name = "Skiff" }, spawnOdds = 1 } };
+    static CellData.ShipSpawn[] AiShips() => new[] { ShipFile(SmallShip(), "Skiff") };
+
+    // A spawn list's entry: the saved ship file, under its name.
+    static CellData.ShipSpawn ShipFile(SaveData3 ship, string name) =>
+        new CellData.ShipSpawn { airship = new TextAsset(System.Text.Encoding.UTF8.GetBytes(JsonUtility.ToJson(ship))) { name = name }, spawnOdds = 1 };
 
     static CellData.SpawnSet SpawnSet(GameObject cell, params Vector3[] points)
     {
@@ -1214,13 +1203,8 @@ public static class Prefabs
             ship.localPosition = new Vector3(200f, 80f, 0f);
             // Its siege: the fort (the small airship with the Siege Console) and where it spawns; three waves, one per
             // SiegeStarter reward: the first sends no ships, the second one AI ship, the third two, 400 m off.
-            SaveData3 siegeFort = SmallShip();
-            siegeFort.objID = siegeFort.objID.Append(SiegeConsole).ToArray();
-            siegeFort.position = siegeFort.position.Append(new Vector3(-1, 1, 1)).ToArray();
-            siegeFort.rotation = siegeFort.rotation.Append(Quaternion.identity).ToArray();
-            siegeFort.groupNum = siegeFort.groupNum.Append(-1).ToArray();
             cd.expeditionSieges = new[] { new CellData.ExpeditionSiege { fortressSpawn = fort, shipSpawn = ship,
-                fortress = new CellData.ShipSpawn { airship = new TextAsset(System.Text.Encoding.UTF8.GetBytes(JsonUtility.ToJson(siegeFort))) { name = "Siege Fort" }, spawnOdds = 1 },
+                fortress = ShipFile(With(SmallShip(), (SiegeConsole, new Vector3(-1, 1, 1), -1)), "Siege Fort"),
                 waveSpawns = new[] { new CellData.SpawnSet { shipSpawns = new CellData.ShipSpawn[0], spawnPoints = new Transform[0] },
                     SpawnSet(cd.gameObject, new Vector3(400f, 80f, 0f)), SpawnSet(cd.gameObject, new Vector3(-400f, 80f, 0f), new Vector3(0f, 80f, 400f)) } } };
             // Its installation, guarded as (1, 0)'s from the next cell east, (2, 1), away from the spawn regions on (0, 0) and (0, 3).
