@@ -462,12 +462,13 @@ public class GMData : MonoBehaviour
 
     public void SyncPirateKing(GameObject ship) => pirateKing = ship ? ship.GetComponent<shipManager>() : null;
 
-    // Player ships left without a pilot by a team that has nobody left in the match.
+    // Player ships left without a pilot by a team that has nobody left in the match; the AI's team (the last, whose
+    // open-water cargo ships sail without a pilot) is not a player team.
     public void CleanUpAbandonedAirships(shipManager keep)
     {
         foreach (shipManager s in allAirships.ToArray())
             if (s && s != keep && !s.isAI && !s.pilot && !s.captainSpawningIn && !s.sProps.destroyed
-                && (s.spawnedOnTeam < 0 || s.spawnedOnTeam >= teamData.Length || teamData[s.spawnedOnTeam].playersOnTeam == 0))
+                && (s.spawnedOnTeam < 0 || s.spawnedOnTeam < teamData.Length - 1 && teamData[s.spawnedOnTeam].playersOnTeam == 0))
                 damageManager.DestroyShip(s);
     }
 

@@ -159,7 +159,7 @@ public class WorldTests : EngineTest
 
         MoveTo(m.host, 6000f, 150f, 6000f);
         Assert.All(Cells.cellsOnMap, c => Assert.Empty(c.nearbyPlayers));
-        Assert.Equal(5, Cells.offMapCells.Count); // off the map's edge now only by the ship in (0, 0)
+        Assert.Equal(11, Cells.offMapCells.Count); // off the map's edge now by the ship in (0, 0) and the cargo ship in (0, -2)
         Assert.DoesNotContain(gm.allAirships, s => s.isAI); // a cargo ship (no AI) may sail the open water about the player
 
         // Back to two cells off (0, 0) and (0, 1), one off (1, 0) and (1, 1): the player is there again.
@@ -247,10 +247,12 @@ public class WorldTests : EngineTest
 
         Fly(m, 4, 4);
         Assert.Equal(Cell(1, 0).transform.position, gm.escortArtifact.transform.position);
-        Assert.Contains(gm.allAirships, s => s.team == gm.teamData.Length - 1 && !s.isAI && !Prefabs.Islands.Contains(Cells.GetCellOfPosition(s.transform.position))
+        shipManager cargo = gm.allAirships.Last(s => s.team == gm.teamData.Length - 1 && !s.isAI && !Prefabs.Islands.Contains(Cells.GetCellOfPosition(s.transform.position))
             && (s.transform.position - Cells.WorldPositionOfCell(Cells.GetCellOfPosition(s.transform.position)) - Vector3.up * 30f).magnitude < 5f);
+        shipManager abandoned = MatchScene.SpawnShip(Prefabs.SmallShip(), new Vector3(0f, 150f, 300f), 1, false); // team 1 has nobody
 
         Fly(m, 1, 1);
+        Assert.True(abandoned.sProps.destroyed);
         CaptureSynthesizer synth = Cell(0, 1).synthesizer;
         Assert.Same(synth, gm.activeSynthesizer);
         Assert.True(synth.activeEffect.activeSelf);
@@ -262,6 +264,7 @@ public class WorldTests : EngineTest
         Assert.DoesNotContain(gm.allAirships, s => s.sProps.installationShip);
         Fly(m, 5, 5);
         Fly(m, 0, 1);
+        Assert.Contains(cargo, gm.allAirships); // the players' cell changes leave the AI team's cargo ship on the open water
         shipManager guard = gm.allAirships.Single(s => s.sProps.installationShip);
         Assert.Equal(Cell(1, 1).installationSpawnSets[0].spawnPoints[0].position, guard.transform.position, new Near(10f));
         Assert.Equal(m.HostShip.gameObject, MatchScene.Sent(m, "RpcSetSynthesizerController").Last().args.ReadGameObject());
