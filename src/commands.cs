@@ -398,7 +398,9 @@ public partial class commands : NetworkBehaviour
 	public void NetworkDamagePlayer(int damage, GameObject target)
 	{
 		playerHP player = target.GetComponent<playerHP>();
-		if(player.hp >= player.hpMax && damage < 0)
+		if(damage < 0 && target != gameObject) //A player heals only itself (its respawn), never another
+			return;
+		if(damage < 0)
 			damage = Mathf.Max(damage, Mathf.Min(player.hp - player.hpMax, 0));
 
 		int newHp = player.hp - damage;

@@ -44,18 +44,21 @@ public class PlayerTests : EngineTest
 
     // J20: the second player's hits lower the host's hp on the server and are sent on; the kill
     // scores for the second and puts a first bounty on its team's ship; the host respawns and every
-    // copy hears of the full hp. Healing stops at full hp.
+    // copy hears of the full hp. A player heals only itself, up to full hp.
     [Fact]
     public void AnotherPlayersHitsKillScoreAndPayABounty()
     {
         MatchScene.Register();
         MatchScene.Match m = MatchScene.Host(secondIsCaptain: true);
-        playerHP host = m.host.pc.hpModule;
-        void Hit(int damage) => MatchScene.Send(m, "CmdSendPlayerDamage", w => { w.WritePackedUInt32((uint)damage); w.Write(m.host.gameObject); });
+        playerHP host = m.host.pc.hpModule, second = m.second.pc.hpModule;
+        void Hit(int damage, playerHP target = null) => MatchScene.Send(m, "CmdSendPlayerDamage", w => { w.WritePackedUInt32((uint)damage); w.Write((target ?? host).gameObject); });
 
-        Hit(-50);
-        Assert.Equal(100, host.hp);
+        second.hp = 40;
+        Hit(-100, second);
+        Assert.Equal(100, second.hp);
         Hit(30);
+        Assert.Equal(70, host.hp);
+        Hit(-50);
         Assert.Equal(70, host.hp);
         Assert.Same(m.second.pc.hpModule, host.lastDamagedBy);
         Assert.Equal(0, m.second.scp.kills);
