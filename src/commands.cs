@@ -206,7 +206,10 @@ public partial class commands : NetworkBehaviour
 	[Command]
 	public void CmdRequestCargoExtraction(GameObject ship, float efficiency) //Exctract cargo, efficiency is the % of extracted cargo that is kept
 	{
-		shipManager sm = ship.GetComponent<shipManager>(); //Get the ship
+		shipManager sm = ship ? ship.GetComponent<shipManager>() : null; //Get the ship
+		if(!CanExtractShip(sm)) //Only the sender's team's ship, or the one it pilots
+			return;
+		efficiency = Mathf.Clamp01(efficiency);
 		int[] cargoData = new int[CargoParcel.allCargoDatas.acquireableCargoCount]; //Store the cargo to be extracted 
 
 		playercontrol captainPC = null;

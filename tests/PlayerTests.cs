@@ -426,6 +426,28 @@ public class PlayerTests : EngineTest
         Assert.Empty(Engine.Exceptions);
     }
 
+    // J25: cargo extracted from a ship of the sender's team pays its cargo, no more, to the captain (here the only
+    // one of the crew); another team's ship is not the sender's to extract.
+    [Fact]
+    public void ExtractingCargoPaysForTheTeamsOwnShip()
+    {
+        MatchScene.Register();
+        MatchScene.Match m = MatchScene.Host(secondIsCaptain: true, ship: Prefabs.CargoShip());
+        shipManager theirs = m.second.pc.homeShip;
+        foreach (shipManager sm in new[] { m.HostShip, theirs })
+            sm.sProps.cargoPads[0].ForceAddCargo(CargoParcel.GetParcel(CargoParcel.SpawnParcel(CargoParcel.CargoItem.wood, sm.transform.position)));
+        void Extract(shipManager sm, float efficiency) => MatchScene.Send(m, "CmdRequestCargoExtraction", w => { w.Write(sm.gameObject); w.Write(efficiency); });
+
+        Extract(m.HostShip, 1f);
+        Assert.Empty(MatchScene.Sent(m, "RpcSendCargoHaul"));
+        Assert.True(m.HostShip.sProps.cargoPads[0].SlotOccupied(0));
+        Extract(theirs, 5f);
+        int[] haul = Unity.GeneratedNetworkCode._ReadArrayInt32_None(MatchScene.Sent(m, "RpcSendCargoHaul").Single().args);
+        Assert.Equal(buildPrefabs.bpf.UnboxParcel(CargoParcel.CargoItem.wood, out int wood), haul[CargoItemExtensions.CargoToIndex(wood)]);
+        Assert.False(theirs.sProps.cargoPads[0].SlotOccupied(0));
+        Assert.Empty(Engine.Exceptions);
+    }
+
     // J25, J66: only the player who made a fort extracts it; a skull bounty claimed while captain of the
     // pirate king's ship counts for that challenge (commands.6.cs:741); a cache claimed, for quest 8.
     [Fact]
