@@ -567,11 +567,13 @@ public partial class commands : NetworkBehaviour {
             return;
         }
 
+        bool offered = false; //Its giver must offer its type and difficulty: a provider's slot, or else a board's display in the giver's cell
         if(baseContract.providerIndex > -1){
             CellData targetCell = CellManager.cellManager.GetCellDataSafe(baseContract.givenByX, baseContract.givenByY);
             if (targetCell)
             {
                 ContractProvider cp = targetCell.GetContractProvider(baseContract.providerIndex);
+                offered = cp.serverManagedContracts || System.Array.Exists(cp.availableContracts, ac => ac.IsAvailable() && ac.contractData.contractType == baseContract.contractType && ac.contractData.difficulty == baseContract.difficulty);
                 if (cp.serverManagedContracts)
                 {
                     if (cp.RemoveContract(baseContract) == false)
@@ -581,6 +583,16 @@ public partial class commands : NetworkBehaviour {
                     }
                 }
             }
+        }
+        else foreach (ContractBoard board in FindObjectsOfType<ContractBoard>())
+        {
+            foreach (ContractWorldDisplay d in board.GetComponentsInChildren<ContractWorldDisplay>(true))
+                offered |= board.cell == new Vector2Int(baseContract.givenByX, baseContract.givenByY) && (int)d.contractType == baseContract.contractType && d.difficulty == baseContract.difficulty;
+        }
+        if (!offered)
+        {
+            onlyThisUser.CallRpcSendChatMessage("Contract no longer available.", null, -1);
+            return;
         }
 
         onlyThisUser.ServerBuildAndAssignContract(baseContract, ship? ship.GetComponent<shipManager>() : null, true);

@@ -103,16 +103,19 @@ public class ContractTests : EngineTest
             "Refining | Small | 2 Cargo Capacity\n1 Gold | 2 Refined food Parcels | Island 0 0 | Load 2 food at Island 0 0 and refine them. Unrefined resources have no value and must be unloaded at the nearby cargo cache."
         }, cards.Select(Texts));
 
-        // The second crew's client takes the hunt first; the host's card of it is out of date.
+        // The second crew's client takes the hunt first; the host's card of it is out of date. A contract that
+        // no outpost or board offers is refused.
+        void Request(Contracts.QuickContract q)
+        {
+            NetworkWriter w = MatchScene.Command(m.second, (int)Engine.Get(m.second, "kCmdCmdRequestContract"));
+            Unity.GeneratedNetworkCode._WriteQuickContract_Contracts(w, q);
+            w.Write(m.second.pc.homeShip.gameObject);
+            m.secondConnection.Receive(w.ToArray());
+        }
+        Request(new Contracts.QuickContract { contractType = (int)Kind.hunt, difficulty = 9 });
+        Assert.All(Slots(m.second), Assert.Null);
         Contracts.QuickContract hunt = outpost.availableContracts[1].contractData;
-        NetworkWriter w = new NetworkWriter();
-        w.Write((short)0);
-        w.Write((short)5);
-        w.WritePackedUInt32((uint)(int)Engine.Get(m.second, "kCmdCmdRequestContract"));
-        w.Write(m.second.GetComponent<NetworkIdentity>().netId);
-        Unity.GeneratedNetworkCode._WriteQuickContract_Contracts(w, hunt);
-        w.Write(m.second.pc.homeShip.gameObject);
-        m.secondConnection.Receive(w.ToArray());
+        Request(hunt);
         Assert.Equal(Kind.hunt, Slots(m.second)[0]);
         Select(cards[1]);
         Engine.RunFrames(1);
