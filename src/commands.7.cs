@@ -711,10 +711,8 @@ public partial class commands : NetworkBehaviour {
                         }
                         else
                         {
-                            shipsChecked = i - 1;
-                            checkId++;
+                            shipsChecked = i;   //a late reply to an earlier check: wait for the reply to the last one sent
                             syncLastSentShip = false;
-                            CallRpcDoYouHaveThisShip(sm.gameObject, checkId);
                         }
                     }
                     resendTimer += Time.fixedDeltaTime;

@@ -80,6 +80,19 @@ public class MatchTests : EngineTest
         Assert.True(m.hostLobby.launched && m.secondLobby.launched && m.host.reconnectCompleted && m.second.reconnectCompleted);
         Assert.False(UI_HUDManager.HUDCanvas.reconnectOverlay.activeSelf);
         Assert.Contains(ChatManager.chatManager.chatMessages, t => t.text == "Sync complete!");
+
+        // Asked for a ship update, the server checks each ship with the client in turn; a check unanswered for 10 s
+        // is sent again, and the late reply to the first is passed over for the reply to the second.
+        int LastCheck() { var s = MatchScene.Sent(m, "RpcDoYouHaveThisShip").Last(); s.args.ReadGameObject(); return (int)s.args.ReadPackedUInt32(); }
+        void CheckIn(int id) => MatchScene.Send(m, "CmdShipCheckIn", w => { w.Write(false); w.WritePackedUInt32((uint)id); });
+        MatchScene.Send(m, "CmdRequestShipUpdate", w => w.Write(NetworkInstanceId.Invalid));
+        Assert.True(Engine.RunUntil(() => LastCheck() == 1, 1000));
+        CheckIn(0);
+        Engine.RunFrames(2);
+        int answered = 1;
+        CheckIn(answered);
+        Assert.True(Engine.RunUntil(() => { if (LastCheck() > answered) CheckIn(answered = LastCheck()); return Engine.Logs.Contains("Finished update request"); }, 1000));
+        Assert.Equal(GMData.GMDataScript.allAirships.Count, answered);
         Assert.Empty(Engine.Exceptions);
     }
 
