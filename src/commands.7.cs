@@ -493,7 +493,6 @@ public partial class commands : NetworkBehaviour {
             }
         }else
         {
-            slot = pc.inventory.AssignContract(contract);
             CallRpcAssignContract(baseContract, sm ? sm.gameObject : null, slot);
         }
     }
