@@ -866,7 +866,7 @@ public partial class commands : NetworkBehaviour {
             incodeHPCheck++;
         }
 
-        int theRest = hps.Length;
+        int theRest = sp.parts.Length;
         for (int i = shipPartCount; i < theRest; i++)
         {
             if (sp.parts[i])
