@@ -926,7 +926,7 @@ public partial class commands : NetworkBehaviour {
                 if (foundShip)
                 {
                     pc.cmds.positionSync.SnapToPosition(foundShip.transform.localPosition, Quaternion.identity);
-                    if (!isClient)
+                    if (!pc.isLocalPlayer)  //for the host, the snap above has moved its player
                     {
                         CallRpcSummonPlayer(foundShip.transform.localPosition);
                     }

@@ -72,7 +72,7 @@ public class MatchTests : EngineTest
         GameObject solo = m.second.onlyThisUser.gameObject;
         string[] progress = MatchScene.Sent(m, "RpcSetSyncProgress").Where(s => s.to == solo).Select(s => s.args.ReadString()).Where(t => t != "").Distinct().ToArray();
         Assert.Equal(new[] { "Building Ships", "Syncing Players", "Syncing  Map State", "Joining Crew" }, progress);
-        foreach (string rpc in new[] { "RpcStartResync", "RpcGenericConfirmation", "RpcSyncAllies", "RpcSyncWeather", "RpcSyncIslandOwners" })
+        foreach (string rpc in new[] { "RpcStartResync", "RpcGenericConfirmation", "RpcSyncAllies", "RpcSyncWeather", "RpcSyncIslandOwners", "RpcSummonPlayer" })
             Assert.Contains(MatchScene.Sent(m, rpc), s => s.to == solo);
         var finish = MatchScene.Sent(m, "RpcFinishResync").Single(s => s.to == solo);
         Assert.Equal(m.HostShip.gameObject, finish.args.ReadGameObject());
