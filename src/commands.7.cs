@@ -493,7 +493,6 @@ public partial class commands : NetworkBehaviour {
             }
         }else
         {
-            slot = pc.inventory.AssignContract(contract);
             CallRpcAssignContract(baseContract, sm ? sm.gameObject : null, slot);
         }
     }
@@ -567,11 +566,13 @@ public partial class commands : NetworkBehaviour {
             return;
         }
 
+        bool offered = false; //Its giver must offer its type and difficulty: a provider's slot, or else a board's display in the giver's cell
         if(baseContract.providerIndex > -1){
             CellData targetCell = CellManager.cellManager.GetCellDataSafe(baseContract.givenByX, baseContract.givenByY);
             if (targetCell)
             {
                 ContractProvider cp = targetCell.GetContractProvider(baseContract.providerIndex);
+                offered = cp.serverManagedContracts || System.Array.Exists(cp.availableContracts, ac => ac.IsAvailable() && ac.contractData.contractType == baseContract.contractType && ac.contractData.difficulty == baseContract.difficulty);
                 if (cp.serverManagedContracts)
                 {
                     if (cp.RemoveContract(baseContract) == false)
@@ -581,6 +582,16 @@ public partial class commands : NetworkBehaviour {
                     }
                 }
             }
+        }
+        else foreach (ContractBoard board in FindObjectsOfType<ContractBoard>())
+        {
+            foreach (ContractWorldDisplay d in board.GetComponentsInChildren<ContractWorldDisplay>(true))
+                offered |= board.cell == new Vector2Int(baseContract.givenByX, baseContract.givenByY) && (int)d.contractType == baseContract.contractType && d.difficulty == baseContract.difficulty;
+        }
+        if (!offered)
+        {
+            onlyThisUser.CallRpcSendChatMessage("Contract no longer available.", null, -1);
+            return;
         }
 
         onlyThisUser.ServerBuildAndAssignContract(baseContract, ship? ship.GetComponent<shipManager>() : null, true);
@@ -699,10 +710,8 @@ public partial class commands : NetworkBehaviour {
                         }
                         else
                         {
-                            shipsChecked = i - 1;
-                            checkId++;
+                            shipsChecked = i;   //a late reply to an earlier check: wait for the reply to the last one sent
                             syncLastSentShip = false;
-                            CallRpcDoYouHaveThisShip(sm.gameObject, checkId);
                         }
                     }
                     resendTimer += Time.fixedDeltaTime;
@@ -857,7 +866,7 @@ public partial class commands : NetworkBehaviour {
             incodeHPCheck++;
         }
 
-        int theRest = hps.Length;
+        int theRest = sp.parts.Length;
         for (int i = shipPartCount; i < theRest; i++)
         {
             if (sp.parts[i])
@@ -917,7 +926,7 @@ public partial class commands : NetworkBehaviour {
                 if (foundShip)
                 {
                     pc.cmds.positionSync.SnapToPosition(foundShip.transform.localPosition, Quaternion.identity);
-                    if (!isClient)
+                    if (!pc.isLocalPlayer)  //for the host, the snap above has moved its player
                     {
                         CallRpcSummonPlayer(foundShip.transform.localPosition);
                     }

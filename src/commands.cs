@@ -206,7 +206,10 @@ public partial class commands : NetworkBehaviour
 	[Command]
 	public void CmdRequestCargoExtraction(GameObject ship, float efficiency) //Exctract cargo, efficiency is the % of extracted cargo that is kept
 	{
-		shipManager sm = ship.GetComponent<shipManager>(); //Get the ship
+		shipManager sm = ship ? ship.GetComponent<shipManager>() : null; //Get the ship
+		if(!CanExtractShip(sm)) //Only the sender's team's ship, or the one it pilots
+			return;
+		efficiency = Mathf.Clamp01(efficiency);
 		int[] cargoData = new int[CargoParcel.allCargoDatas.acquireableCargoCount]; //Store the cargo to be extracted 
 
 		playercontrol captainPC = null;
@@ -398,7 +401,9 @@ public partial class commands : NetworkBehaviour
 	public void NetworkDamagePlayer(int damage, GameObject target)
 	{
 		playerHP player = target.GetComponent<playerHP>();
-		if(player.hp >= player.hpMax && damage < 0)
+		if(damage < 0 && target != gameObject) //A player heals only itself (its respawn), never another
+			return;
+		if(damage < 0)
 			damage = Mathf.Max(damage, Mathf.Min(player.hp - player.hpMax, 0));
 
 		int newHp = player.hp - damage;

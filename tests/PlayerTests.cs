@@ -44,18 +44,21 @@ public class PlayerTests : EngineTest
 
     // J20: the second player's hits lower the host's hp on the server and are sent on; the kill
     // scores for the second and puts a first bounty on its team's ship; the host respawns and every
-    // copy hears of the full hp. Healing stops at full hp.
+    // copy hears of the full hp. A player heals only itself, up to full hp.
     [Fact]
     public void AnotherPlayersHitsKillScoreAndPayABounty()
     {
         MatchScene.Register();
         MatchScene.Match m = MatchScene.Host(secondIsCaptain: true);
-        playerHP host = m.host.pc.hpModule;
-        void Hit(int damage) => MatchScene.Send(m, "CmdSendPlayerDamage", w => { w.WritePackedUInt32((uint)damage); w.Write(m.host.gameObject); });
+        playerHP host = m.host.pc.hpModule, second = m.second.pc.hpModule;
+        void Hit(int damage, playerHP target = null) => MatchScene.Send(m, "CmdSendPlayerDamage", w => { w.WritePackedUInt32((uint)damage); w.Write((target ?? host).gameObject); });
 
-        Hit(-50);
-        Assert.Equal(100, host.hp);
+        second.hp = 40;
+        Hit(-100, second);
+        Assert.Equal(100, second.hp);
         Hit(30);
+        Assert.Equal(70, host.hp);
+        Hit(-50);
         Assert.Equal(70, host.hp);
         Assert.Same(m.second.pc.hpModule, host.lastDamagedBy);
         Assert.Equal(0, m.second.scp.kills);
@@ -420,6 +423,28 @@ public class PlayerTests : EngineTest
         // The captain's extraction is quest 1's objective: the hangar shows its reward ready.
         Assert.Equal(new[] { 1 }, qm.quests[1].progress);
         Assert.Contains("Claimable quests \"A quest reward is ready to claim.\"", MenuScene.Shown());
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    // J25: cargo extracted from a ship of the sender's team pays its cargo, no more, to the captain (here the only
+    // one of the crew); another team's ship is not the sender's to extract.
+    [Fact]
+    public void ExtractingCargoPaysForTheTeamsOwnShip()
+    {
+        MatchScene.Register();
+        MatchScene.Match m = MatchScene.Host(secondIsCaptain: true, ship: Prefabs.CargoShip());
+        shipManager theirs = m.second.pc.homeShip;
+        foreach (shipManager sm in new[] { m.HostShip, theirs })
+            sm.sProps.cargoPads[0].ForceAddCargo(CargoParcel.GetParcel(CargoParcel.SpawnParcel(CargoParcel.CargoItem.wood, sm.transform.position)));
+        void Extract(shipManager sm, float efficiency) => MatchScene.Send(m, "CmdRequestCargoExtraction", w => { w.Write(sm.gameObject); w.Write(efficiency); });
+
+        Extract(m.HostShip, 1f);
+        Assert.Empty(MatchScene.Sent(m, "RpcSendCargoHaul"));
+        Assert.True(m.HostShip.sProps.cargoPads[0].SlotOccupied(0));
+        Extract(theirs, 5f);
+        int[] haul = Unity.GeneratedNetworkCode._ReadArrayInt32_None(MatchScene.Sent(m, "RpcSendCargoHaul").Single().args);
+        Assert.Equal(buildPrefabs.bpf.UnboxParcel(CargoParcel.CargoItem.wood, out int wood), haul[CargoItemExtensions.CargoToIndex(wood)]);
+        Assert.False(theirs.sProps.cargoPads[0].SlotOccupied(0));
         Assert.Empty(Engine.Exceptions);
     }
 
