@@ -395,6 +395,9 @@ public partial class commands : NetworkBehaviour
     public void CmdAbandonShip(GameObject ship)
     {
         shipManager sm = ship.GetComponent<shipManager>();
+        // Only a captain abandons, and only a ship of their own team (the HUD asks for the captain's home ship).
+        if (sm.team != pc.hpModule.team || !pc.hpModule.isCaptain)
+            return;
         if (sm.IsRecentlyDamaged())
         {
             float diff = GMData.GMDataScript.matchTime - sm.timeLastDamaged;

@@ -327,6 +327,24 @@ public class PlayerTests : EngineTest
         Assert.Empty(Engine.Exceptions);
     }
 
+    // Abandoning (the HUD's, for the captain's home ship): a command naming another team's ship, or a crew
+    // member's, leaves the ship; the captain's own goes.
+    [Fact]
+    public void ACaptainAbandonsOnlyTheirOwnTeamsShip()
+    {
+        MatchScene.Register();
+        MatchScene.Match m = MatchScene.Host();
+        shipManager ship = m.HostShip, other = MatchScene.SpawnShip(Prefabs.SmallShip(), new Vector3(300f, 150f, 300f), 2);
+        m.host.CallCmdAbandonShip(other.gameObject);
+        MatchScene.Send(m, "CmdAbandonShip", w => w.Write(ship.gameObject));
+        Engine.RunFrames(1);
+        Assert.True(other && ship);
+        m.host.CallCmdAbandonShip(ship.gameObject);
+        Engine.RunFrames(1);
+        Assert.False(ship);
+        Assert.Empty(Engine.Exceptions);
+    }
+
     // J24: each captain's ship is built where its choice of region lies (the host's region 0, the
     // second's 1); a region with an enemy ship near is refused, and so is a redeploy before its
     // cooldown is out.
