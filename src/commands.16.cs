@@ -343,18 +343,16 @@ public partial class commands : NetworkBehaviour
                             if (lpm.playerTeamNum > -1 && pc.originalHomeShip)
                             {
                                 yield return new WaitForSeconds(1f);
-                                // The home ship can be lost during the one second wait. Disconnect
-                                // does not leave this coroutine, so the next line still runs with
-                                // whatever originalHomeShip holds.
-                                if (!pc.originalHomeShip) { pc.connectionToClient.Disconnect(); }
+                                // The home ship can be lost during the one second wait, while it is
+                                // built or before the check-in: the player is disconnected.
+                                if (!pc.originalHomeShip) { pc.connectionToClient.Disconnect(); yield break; }
                                 shipManager crewShip = pc.originalHomeShip.GetComponent<shipManager>();
-                                // This also ends if the ship is destroyed, so crewShip can be null
-                                // when the confirmation request is sent.
                                 yield return new WaitUntil(() => !crewShip || crewShip.IsDone());
+                                if (!crewShip) { pc.connectionToClient.Disconnect(); yield break; }
                                 CallRpcRequestAirshipCompleteConfirmation(crewShip.gameObject);
                                 yield return WaitForCheckIn();
 
-                                if (!pc.originalHomeShip) { pc.connectionToClient.Disconnect(); }
+                                if (!pc.originalHomeShip) { pc.connectionToClient.Disconnect(); yield break; }
                                 crewShip.RemoveAIGunner();
 
                                 if (GMData.GMDataScript.allowExtraction)
@@ -384,15 +382,15 @@ public partial class commands : NetworkBehaviour
                         if (lpm.playerTeamNum > -1 && pc.originalHomeShip)
                         {
                             yield return new WaitForSeconds(1f);
-                            // Same guard as in squad mode: Disconnect does not stop the code that
-                            // follows.
-                            if (!pc.originalHomeShip) { pc.connectionToClient.Disconnect(); }
+                            // Same guard as in squad mode.
+                            if (!pc.originalHomeShip) { pc.connectionToClient.Disconnect(); yield break; }
                             shipManager crewShip = pc.originalHomeShip.GetComponent<shipManager>();
                             yield return new WaitUntil(() => !crewShip || crewShip.IsDone());
+                            if (!crewShip) { pc.connectionToClient.Disconnect(); yield break; }
                             CallRpcRequestAirshipCompleteConfirmation(crewShip.gameObject);
                             yield return WaitForCheckIn();
 
-                            if (!pc.originalHomeShip) { pc.connectionToClient.Disconnect(); }
+                            if (!pc.originalHomeShip) { pc.connectionToClient.Disconnect(); yield break; }
                             crewShip.RemoveAIGunner();
                         }
                     }

@@ -549,15 +549,16 @@ public partial class commands : NetworkBehaviour
             if (lpm.playerTeamNum > -1 && pc.originalHomeShip)
             {
                 yield return new WaitForSeconds(1);
-                if (!pc.originalHomeShip) pc.connectionToClient.Disconnect();
+                if (!pc.originalHomeShip) { pc.connectionToClient.Disconnect(); yield break; }
                 shipManager sm = pc.originalHomeShip.GetComponent<shipManager>();
 
                 yield return new WaitUntil(() => !sm || sm.IsDone());
+                if (!sm) { pc.connectionToClient.Disconnect(); yield break; }
 
                 CallRpcRequestAirshipCompleteConfirmation(sm.gameObject);
                 yield return WaitForCheckIn();
 
-                if (!pc.originalHomeShip) pc.connectionToClient.Disconnect();
+                if (!pc.originalHomeShip) { pc.connectionToClient.Disconnect(); yield break; }
                 sm.RemoveAIGunner();
             }
         }

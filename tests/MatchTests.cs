@@ -106,8 +106,33 @@ public class MatchTests : EngineTest
         Assert.Empty(Engine.Exceptions);
     }
 
-    // A third player connecting to the running match, asking its client for the host's crew, run until it is in.
-    public static MatchScene.Match JoinRunningMatch(out lobbyPlayerManager lpm)
+    // J18: a joining crew member whose ship is lost on the way (here while the captain's redeployed ship is still
+    // being built) is disconnected.
+    [Fact]
+    public void AJoiningCrewMemberWhoseShipIsLostIsDisconnected()
+    {
+        MatchScene.Register();
+        SaveData3 big = Prefabs.SmallShip(); // with a deck of 2500 blocks below, built over 100 frames
+        var deck = Enumerable.Range(0, 2500).Select(i => new Vector3(i % 50 - 25, -1f, i / 50 - 25)).ToArray();
+        (big.objID, big.position) = (big.objID.Concat(deck.Select(_ => Prefabs.Hull)).ToArray(), big.position.Concat(deck).ToArray());
+        (big.rotation, big.groupNum) = (big.objID.Select(_ => Quaternion.identity).ToArray(), big.groupNum.Concat(deck.Select(_ => -1)).ToArray());
+        MatchScene.Match m = MatchScene.Host(ship: big);
+        int redeploy = Time.frameCount + 100; // while the next joiner is brought up to date
+        MatchScene.Match third = JoinRunningMatch(out _, c => Time.frameCount > redeploy);
+        GMData.GMDataScript.teamData[0].lastRedeployTime = GMData.GMDataScript.matchTime - 300f;
+        m.host.CallCmdRequestRedeploy(0);
+        Engine.RunUntil(() => MatchScene.SecondClient(third) && third.second.pc.originalHomeShip, 1000);
+        Engine.RunFrames(52);
+        Assert.False(m.HostShip.IsDone());
+        damageManager.DestroyShip(m.HostShip);
+        Engine.RunFrames(5);
+        Assert.False(third.second);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    // A third player connecting to the running match, asking its client for the host's crew, run until it is in
+    // (or until it holds).
+    public static MatchScene.Match JoinRunningMatch(out lobbyPlayerManager lpm, System.Func<commands, bool> until = null)
     {
         MatchScene.Match third = new MatchScene.Match { secondConnection = NetworkServer.AddRemoteConnection() };
         NetworkManager.singleton.OnServerAddPlayer(third.secondConnection, 0);
@@ -115,7 +140,7 @@ public class MatchTests : EngineTest
         lpm = third.secondConnection.playerControllers[1].gameObject.GetComponent<lobbyPlayerManager>();
         MatchScene.SendProfile(third, lpm, "Third", 3);
         MatchScene.Send(third, "CmdSendCrewRequest", w => { w.WritePackedUInt32(0); w.WritePackedUInt32(0); }, lpm);
-        Engine.RunUntil(() => MatchScene.SecondClient(third) && (!third.second || third.second.completelyLoadedIn), 3000);
+        Engine.RunUntil(() => MatchScene.SecondClient(third) && (!third.second || (until ?? (c => c.completelyLoadedIn))(third.second)), 3000);
         return third;
     }
 
