@@ -93,7 +93,7 @@ public partial class commands : NetworkBehaviour
         
         if (isCaptain && DMTeamManager.DMTM != null)
             DMTeamManager.DMTM.PromoteCaptain(pc.hpModule, pc.hpModule.team, pc.hpModule.crew);
-        else
+        else if (DMTeamManager.DMTM != null)
             DMTeamManager.DMTM.DemoteCaptain(pc.hpModule, pc.hpModule.team, pc.hpModule.crew);
 
         GMData.GMDataScript.ResortScoreboard();

@@ -209,6 +209,9 @@ public class ChatTests : EngineTest
 		Assert.Equal(("battle", 0, new Color(1f, 0.5f, 0.3f)), (SceneManager.GetActiveScene().name, GMData.GMDataScript.GameMode, GMData.GMDataScript.mainLight.color));
 		Assert.Equal(new[] { Prefabs.Helm, Prefabs.Hull, Prefabs.Balloon, Prefabs.Pad }, pc.homeShip.sProps.parts.Select(p => p.buildGO.GetComponent<cubeProps>().objID));
 		Assert.Same(pc.homeShip.transform, pc.activePlatform);
+		DMTeamManager.DMTM = null; // no lobby was joined (an earlier test's may linger)
+		pc.cmds.RpcMakeCaptain(true);
+		Assert.True(pc.hpModule.isCaptain);
 
 		Say("/tod 0.5");
 		Say("/cargo 1");
