@@ -654,7 +654,7 @@ public partial class commands : NetworkBehaviour {
 
     [ClientRpc]
     public void RpcActivateFromClient(GameObject ship, ushort p) {
-        if (isLocalPlayer) {
+        if (isLocalPlayer || isServer) {
             return;
         }
         GetPartFromShip(ship, p).GetComponent<Activatable>().Activate(pc);

@@ -265,6 +265,12 @@ public class StationTests : EngineTest
         Assert.All(mounts, t => Assert.Equal((0.25f, 0.25f), (t.turn, t.tilt)));
         Engine.RunFrames(200); // the tip goes 5 s after it came
         Assert.DoesNotContain("Hold W/S", MenuScene.Shown());
+
+        int used = 0; // activated from the second player's client, the mount activates once on the host
+        mounts[0].onActivate.AddListener(() => used++);
+        Part(m, "CmdActivateFromClient", mounts[0]);
+        Engine.RunFrames(1);
+        Assert.Equal(1, used);
         Assert.Empty(Engine.Exceptions);
     }
 
