@@ -290,7 +290,7 @@ public partial class commands : NetworkBehaviour {
 	[Command]
 	public void CmdDetonateCannonShot(GameObject ship, ushort pnum, Vector3 p, ushort i, GameObject onTarget) {
 		CallRpcDetonateCannonShot(ship, pnum, p, i, onTarget);
-		p = ApplyCellShift(p);
+		if (!onTarget) p = ApplyCellShift(p); // a point on a target is local to it
 		fixedCannon fc = GetPartFromShip(ship, pnum).GetComponent<fixedCannon>();
 		if (i < 0 || i >= fc.pArray.Length) {
 			return;

@@ -263,6 +263,11 @@ public class WeaponTests : EngineTest
         MatchScene.Send(m, "CmdDetonateCannonShot", w => { w.Write(enemy.gameObject); w.WritePackedUInt32(24); w.Write(hit); w.WritePackedUInt32(1); w.Write((GameObject)null); });
         Assert.False(shell.gameObject.activeSelf);
         Assert.Equal(hit, shell.transform.position);
+        // From a client a cell east, a point on a target is the target's own and takes no cell shift.
+        m.second.cell = new Vector2Int(1, 0);
+        MatchScene.Send(m, "CmdDetonateCannonShot", w => { w.Write(enemy.gameObject); w.WritePackedUInt32(24); w.Write(Vector3.up); w.WritePackedUInt32(0); w.Write(host.gameObject); });
+        Assert.Equal(host.transform.TransformPoint(Vector3.up), port.pArray[0].transform.position);
+        m.second.cell = Vector2Int.zero;
 
         // A ship of 1024 hull blocks and a cannon (part 1024), spawned for the world.
         SaveData3 big = Prefabs.SmallShip();
