@@ -605,7 +605,7 @@ public partial class commands : NetworkBehaviour
 	public void RpcDecrementToolCount(GameObject ship, ushort p)
 	{
 		if (ship == null) {
-			CallCmdRequestShipUpdate(NetworkInstanceId.Invalid);
+			playercontrol.localPC.cmds.CallCmdRequestShipUpdate(NetworkInstanceId.Invalid);
 			return;
 		}
 		if (isServer || isLocalPlayer)
@@ -629,7 +629,7 @@ public partial class commands : NetworkBehaviour
 	public void RpcIncrementToolCount(GameObject ship, ushort p)
 	{
 		if(ship == null) {
-			CallCmdRequestShipUpdate(NetworkInstanceId.Invalid);
+			playercontrol.localPC.cmds.CallCmdRequestShipUpdate(NetworkInstanceId.Invalid);
 			return; }
 		if (isServer || isLocalPlayer)
 		{

@@ -282,7 +282,7 @@ public partial class commands : NetworkBehaviour {
     [ClientRpc]
     public void RpcSpoolLeft(GameObject ship, ushort p, bool state) {
         if (!ship) {
-            CallCmdRequestShipUpdate(NetworkInstanceId.Invalid);
+            playercontrol.localPC.cmds.CallCmdRequestShipUpdate(NetworkInstanceId.Invalid);
             return;
         }
         if (!isServer) {

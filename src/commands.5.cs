@@ -69,10 +69,12 @@ public partial class commands : NetworkBehaviour {
 	
 	[Command(channel = 1)]
 	public void CmdSyncTurretPlayerTarget(GameObject ship, ushort p, GameObject target) {
-		if (!isLocalPlayer) {
+		if (!isLocalPlayer && ship) {
 			shipPart sp = GetPartFromShip(ship, p);
 			turret pd = sp.GetComponent<turret>();
-			pd.activeAIModule.ForceTarget(target, null);
+			if (pd.activeAIModule) {
+				pd.activeAIModule.ForceTarget(target, null);
+			}
 		}
 		
 		CallRpcSyncTurretPlayerTarget(ship, p, target);
@@ -702,7 +704,7 @@ public partial class commands : NetworkBehaviour {
 	[ClientRpc]
 	public void RpcSetShipTeam(GameObject ship) {
 		if (!ship) {
-			CallCmdRequestShipUpdate(NetworkInstanceId.Invalid);
+			playercontrol.localPC.cmds.CallCmdRequestShipUpdate(NetworkInstanceId.Invalid);
 			return;
 		}
 		shipManager sm = ship.GetComponent<shipManager>();

@@ -629,10 +629,10 @@ public partial class commands : NetworkBehaviour
             totalAirshipCount = 1;
 
         for (int i = 0; i < cargo.Length; i++)
-            sharedCargo[i] = cargo[i] / totalAirshipCount * crewShares;
+            sharedCargo[i] = cargo[i] * crewShares / totalAirshipCount;
 
-        sharedCollectedBounty = totalCollectedBounty / totalAirshipCount * crewShares;
-        sharedAcquiredBounty = totalAcquiredBounty / totalAirshipCount * crewShares;
+        sharedCollectedBounty = totalCollectedBounty * crewShares / totalAirshipCount;
+        sharedAcquiredBounty = totalAcquiredBounty * crewShares / totalAirshipCount;
 
         foreach (playerHP hp in GMData.GMDataScript.teamData[pc.hpModule.team].livingPlayers)
         {

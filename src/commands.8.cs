@@ -214,7 +214,7 @@ public partial class commands : NetworkBehaviour {
 
     [ClientRpc]
     void RpcFireDrone(GameObject ship, ushort p, int droneIndex, Vector3 hitPoint) {
-        if (isLocalPlayer) {
+        if (isLocalPlayer || isServer) {
             return;
         }
         if (!ship) {
@@ -454,7 +454,7 @@ public partial class commands : NetworkBehaviour {
                 NotificationCenter.Notify(alias + " has joined your crew.");
             }
         }
-        if (player == playercontrol.localPC.gameObject) {
+        if (playercontrol.localPC && player == playercontrol.localPC.gameObject) {
             DMManager.mainMenu.GetComponent<DMManager>().configureForBattle();
         }
     }
