@@ -69,10 +69,12 @@ public partial class commands : NetworkBehaviour {
 	
 	[Command(channel = 1)]
 	public void CmdSyncTurretPlayerTarget(GameObject ship, ushort p, GameObject target) {
-		if (!isLocalPlayer) {
+		if (!isLocalPlayer && ship) {
 			shipPart sp = GetPartFromShip(ship, p);
 			turret pd = sp.GetComponent<turret>();
-			pd.activeAIModule.ForceTarget(target, null);
+			if (pd.activeAIModule) {
+				pd.activeAIModule.ForceTarget(target, null);
+			}
 		}
 		
 		CallRpcSyncTurretPlayerTarget(ship, p, target);
@@ -290,7 +292,7 @@ public partial class commands : NetworkBehaviour {
 	[Command]
 	public void CmdDetonateCannonShot(GameObject ship, ushort pnum, Vector3 p, ushort i, GameObject onTarget) {
 		CallRpcDetonateCannonShot(ship, pnum, p, i, onTarget);
-		p = ApplyCellShift(p);
+		if (!onTarget) p = ApplyCellShift(p); // a point on a target is local to it
 		fixedCannon fc = GetPartFromShip(ship, pnum).GetComponent<fixedCannon>();
 		if (i < 0 || i >= fc.pArray.Length) {
 			return;
@@ -702,7 +704,7 @@ public partial class commands : NetworkBehaviour {
 	[ClientRpc]
 	public void RpcSetShipTeam(GameObject ship) {
 		if (!ship) {
-			CallCmdRequestShipUpdate(NetworkInstanceId.Invalid);
+			playercontrol.localPC.cmds.CallCmdRequestShipUpdate(NetworkInstanceId.Invalid);
 			return;
 		}
 		shipManager sm = ship.GetComponent<shipManager>();

@@ -93,7 +93,7 @@ public partial class commands : NetworkBehaviour
         
         if (isCaptain && DMTeamManager.DMTM != null)
             DMTeamManager.DMTM.PromoteCaptain(pc.hpModule, pc.hpModule.team, pc.hpModule.crew);
-        else
+        else if (DMTeamManager.DMTM != null)
             DMTeamManager.DMTM.DemoteCaptain(pc.hpModule, pc.hpModule.team, pc.hpModule.crew);
 
         GMData.GMDataScript.ResortScoreboard();
@@ -395,6 +395,9 @@ public partial class commands : NetworkBehaviour
     public void CmdAbandonShip(GameObject ship)
     {
         shipManager sm = ship.GetComponent<shipManager>();
+        // Only a captain abandons, and only a ship of their own team (the HUD asks for the captain's home ship).
+        if (sm.team != pc.hpModule.team || !pc.hpModule.isCaptain)
+            return;
         if (sm.IsRecentlyDamaged())
         {
             float diff = GMData.GMDataScript.matchTime - sm.timeLastDamaged;
@@ -546,15 +549,16 @@ public partial class commands : NetworkBehaviour
             if (lpm.playerTeamNum > -1 && pc.originalHomeShip)
             {
                 yield return new WaitForSeconds(1);
-                if (!pc.originalHomeShip) pc.connectionToClient.Disconnect();
+                if (!pc.originalHomeShip) { pc.connectionToClient.Disconnect(); yield break; }
                 shipManager sm = pc.originalHomeShip.GetComponent<shipManager>();
 
                 yield return new WaitUntil(() => !sm || sm.IsDone());
+                if (!sm) { pc.connectionToClient.Disconnect(); yield break; }
 
                 CallRpcRequestAirshipCompleteConfirmation(sm.gameObject);
                 yield return WaitForCheckIn();
 
-                if (!pc.originalHomeShip) pc.connectionToClient.Disconnect();
+                if (!pc.originalHomeShip) { pc.connectionToClient.Disconnect(); yield break; }
                 sm.RemoveAIGunner();
             }
         }
@@ -625,10 +629,10 @@ public partial class commands : NetworkBehaviour
             totalAirshipCount = 1;
 
         for (int i = 0; i < cargo.Length; i++)
-            sharedCargo[i] = cargo[i] / totalAirshipCount * crewShares;
+            sharedCargo[i] = cargo[i] * crewShares / totalAirshipCount;
 
-        sharedCollectedBounty = totalCollectedBounty / totalAirshipCount * crewShares;
-        sharedAcquiredBounty = totalAcquiredBounty / totalAirshipCount * crewShares;
+        sharedCollectedBounty = totalCollectedBounty * crewShares / totalAirshipCount;
+        sharedAcquiredBounty = totalAcquiredBounty * crewShares / totalAirshipCount;
 
         foreach (playerHP hp in GMData.GMDataScript.teamData[pc.hpModule.team].livingPlayers)
         {
