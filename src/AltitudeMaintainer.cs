@@ -65,7 +65,7 @@ public class AltitudeMaintainer : MonoBehaviour
             float dragFactor = sm.rb.drag / sm.sProps.ballastThrust;
             eTotal += e * dragFactor * iGain;
             // Clamped so the integral term alone never exceeds ±1, the full output range.
-            eTotal = Mathf.Clamp(eTotal, -1f / iGain / dragFactor, 1f / iGain / dragFactor);
+            eTotal = Mathf.Clamp(eTotal, -1f, 1f);
 
             sm.altitudeMaintainLift = Mathf.Clamp(e * pGain * dragFactor + eTotal, -1f, 1f);
         }

@@ -282,7 +282,7 @@ public class ShipTests : EngineTest
     }
 
     // J30: balloons lift the ship (centre of lift between them) and a hit balloon loses lift, so
-    // the ship sinks; with the holder's group on, ballast holds the altitude it had.
+    // the ship sinks; with the holder's group on, ballast holds the altitude it had, without windup.
     [Fact]
     public void BalloonsLiftAndTheHolderKeepsAltitude()
     {
@@ -301,8 +301,22 @@ public class ShipTests : EngineTest
         Engine.RunFrames(800);
         Assert.InRange(sm.transform.position.y, held - 5f, held + 5f);
         Assert.True(sm.maintainAltitude);
+        // Kept 20 m under it for 8 s, the holder pushes down again a metre above it (the integral stays within ±1).
+        void Pin(float at, int frames)
+        {
+            for (int i = 0; i < frames; i++)
+            {
+                sm.transform.position = new Vector3(sm.transform.position.x, at, sm.transform.position.z);
+                sm.rb.velocity = Vector3.zero;
+                Engine.RunFrames(1);
+            }
+        }
+        Pin(held - 20f, 400);
+        Assert.True(Engine.RunUntil(() => sm.transform.position.y > held + 1f));
+        Assert.Equal(-1f, sm.altitudeMaintainLift);
 
         sm.playerInputFireAft = false;
+        Pin(held, 1);
         Hit(sm.sProps.parts[16], 120);
         Assert.Equal(19, sm.totalLift);
         y = sm.transform.position.y;
