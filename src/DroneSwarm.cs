@@ -396,7 +396,8 @@ public class DroneSwarm : MonoBehaviour
         if (sm.HasAuthority())
         {
             FindDroneShipTargets();
-            if (target)
+            // FindDroneShipTargets has already launched one if it found a ship.
+            if (target && !targetShip)
             {
                 DeployDrones();
             }

@@ -606,7 +606,8 @@ public class WeaponTests : EngineTest
     // J45, J46 drones: with its group on, the swarm picks the enemy ahead (its engine the subtarget) and launches a
     // drone, which registers in the nine cells around its own; it orbits the enemy and fires its beam (50 into the
     // part it hits). When its own ship leaves it 600 behind the drone self-destructs, its blast taking 50 from every
-    // part of the enemy around it, back in the swarm's pool and out of those cells. A deploy command for a drone the swarm lacks is ignored.
+    // part of the enemy around it, back in the swarm's pool and out of those cells. A spooky teleporter's use launches
+    // one drone at the enemy in range. A deploy command for a drone the swarm lacks is ignored.
     [Fact]
     public void DroneSwarmLaunchesDronesThatOrbitFireAndSelfDestruct()
     {
@@ -638,6 +639,12 @@ public class WeaponTests : EngineTest
         Assert.All(enemy.sProps.parts.Where(p => p.alive && !p.standalone), p => Assert.Equal(before[p.partNum] - 50, p.hp));
         Assert.Equal(0, (int)Engine.Get(swarm, "activeDrones"));
         Assert.All(near, c => Assert.DoesNotContain(drone.GetComponent<DeployableTarget>(), c.deployableTargets));
+
+        Place(host, new Vector3(100f, 200f, 100f));
+        m.host.CallCmdSpookyTeleporterUsed(host.gameObject, swarm.sp.partNum);
+        Engine.RunFrames(2);
+        Assert.Equal(1, (int)Engine.Get(swarm, "activeDrones"));
+        Assert.Single(swarm.drones, d => d.gameObject.activeSelf);
 
         DroneSwarm theirs = enemy.GetComponentInChildren<DroneSwarm>();
         MatchScene.Send(m, "CmdDeployDrone", w => { w.Write(enemy.gameObject); w.WritePackedUInt32(theirs.sp.partNum); w.WritePackedUInt32(5); w.Write(Vector3.up); });
