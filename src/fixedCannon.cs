@@ -581,25 +581,28 @@ public class fixedCannon : MonoBehaviour
             }
             if (a != null)
             {
+                ushort first = 0;
                 if ((bool)firer)
                 {
                     for (int i = 0; i < projectilesPerShot; i++)
                     {
                         GetProjectile().fire();
+                        if (i == 0) { first = indexer; }
                     }
-                    // The local projectile is fired first, and then the pool index in indexer is
-                    // sent so the other peers fire the same slot.
-                    playercontrol.localPC.cmds.CallCmdFireCannon(shipMan.gameObject, (ushort)(sp.partNum + (indexer << MaskPart)));
+                    // The local projectiles are fired first, and then the pool index of the first
+                    // is sent so the other peers fire the same slots from it.
+                    playercontrol.localPC.cmds.CallCmdFireCannon(shipMan.gameObject, (ushort)(sp.partNum + (first << MaskPart)));
                 }
                 else
                 {
                     for (int j = 0; j < projectilesPerShot; j++)
                     {
                         GetProjectile().fire();
+                        if (j == 0) { first = indexer; }
                     }
                     // With no firing owner, the command is sent as an RPC through commands.cmds
                     // rather than a player's own commands.
-                    commands.cmds.CallRpcFireCannon(shipMan.gameObject, (ushort)(sp.partNum + (indexer << MaskPart)));
+                    commands.cmds.CallRpcFireCannon(shipMan.gameObject, (ushort)(sp.partNum + (first << MaskPart)));
                 }
                 StartRecoil();
             }
@@ -622,11 +625,13 @@ public class fixedCannon : MonoBehaviour
             {
                 return false;
             }
+            ushort first = 0;
             for (int i = 0; i < projectilesPerShot; i++)
             {
                 GetProjectile().fire();
+                if (i == 0) { first = indexer; }
             }
-            pc.cmds.CallCmdFireCannon(shipMan.gameObject, (ushort)(sp.partNum + (indexer << MaskPart)));
+            pc.cmds.CallCmdFireCannon(shipMan.gameObject, (ushort)(sp.partNum + (first << MaskPart)));
             StartRecoil();
             return true;
         }

@@ -282,6 +282,26 @@ public class WeaponTests : EngineTest
         Assert.Empty(Engine.Exceptions);
     }
 
+    // J42 two shells a shot: the port cannon sends the first slot it fired, so a peer, firing its copy from that slot
+    // on, gives each slot the spread the shooter gave it (the same part number seeds both ships' cannons).
+    [Fact]
+    public void CannonFiringTwoShellsAShotSendsItsFirstSlot()
+    {
+        Match();
+        Place(enemy, new Vector3(100f, 200f, 1000f));
+        fixedCannon ours = host.sProps.fixedCannons.First(c => c.sp.partNum == 24), theirs = enemy.sProps.fixedCannons.First(c => c.sp.partNum == 24);
+        Engine.Set(ours, "projectilesPerShot", 2);
+        Engine.Set(theirs, "projectilesPerShot", 2);
+        int sent = m.secondConnection.outbox.Count;
+        host.playerInputFirePort = true;
+        Engine.RunUntil(() => ours.pArray.All(p => p.gameObject.activeSelf), 10);
+        NetworkReader r = new NetworkReader(m.secondConnection.outbox[sent + Array.IndexOf(Rpcs(sent), "RpcFireCannon")].bytes);
+        r.ReadInt16(); r.ReadInt16(); r.ReadPackedUInt32(); r.ReadPackedUInt32(); r.ReadPackedUInt32();
+        theirs.NetFire((ushort)(r.ReadPackedUInt32() >> 11), true);
+        Assert.All(new[] { 0, 1 }, k => Assert.True(Vector3.Angle(ours.pArray[k].transform.forward, theirs.pArray[k].transform.forward) < 0.1f));
+        Assert.Empty(Engine.Exceptions);
+    }
+
     // J42 rail gun: with its group on, an idle gun charges (trigger Fire); its animator plays the charge and its events,
     // and the beam damages the enemy's parts along its line up to the first blocker plus the penetration, never the
     // own ship's. Only the group's owner deals beam damage; the second player's gun charges and fires on its command.
