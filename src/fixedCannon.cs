@@ -777,7 +777,8 @@ public class fixedCannon : MonoBehaviour
                 else if (waitingForDouble)
                 {
                     EarlyReload(false);
-                    shipMan.pilot.GetComponent<commands>().CallCmdEarlyReloadOne(shipMan.gameObject, sp.partNum);
+                    // A pilotless AI ship's server sends it through commands.cmds.
+                    (shipMan.pilot ? shipMan.pilot.GetComponent<commands>() : commands.cmds).CallCmdEarlyReloadOne(shipMan.gameObject, sp.partNum);
                     return;
                 }
             }

@@ -185,6 +185,15 @@ public class StationTests : EngineTest
         Assert.Equal(2, Sent(m, "RpcEarlyReloadOne"));
         Engine.RunFrames(110);
         Assert.All(ship.sProps.fixedCannons, c => Assert.True(c.cloaded));
+
+        // An AI ship with no pilot: its brain turns its port group on and off within 0.2 s as the host's ship passes
+        // its port side and leaves its range, and the host reloads that group early, for the other player too.
+        shipManager ai = MatchScene.SpawnShip(Prefabs.Warship(), new Vector3(500f, 200f, 500f), 1);
+        void Put(Vector3 at) { ship.transform.position = at; ship.rb.velocity = Vector3.zero; Engine.RunFrames(5); }
+        Put(ai.transform.position - ai.transform.right * 100f);
+        Put(ai.transform.position + Vector3.right * 2000f);
+        Assert.All(ai.sProps.fixedCannons.Where(c => c.sp.groupNum == 0), c => Assert.False(c.cloaded));
+        Assert.Equal(4, Sent(m, "RpcEarlyReloadOne"));
         Assert.Empty(Engine.Exceptions);
     }
 
