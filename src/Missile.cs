@@ -345,11 +345,11 @@ public class Missile : projectile
             if (lastCheckedTarget == 0)
                 potentialTargets = GMData.GMDataScript.allAirships.ToArray();
 
-            lastCheckedTarget++;
-            lastCheckedTarget %= potentialTargets.Length;
-
             if (potentialTargets.Length == 0)
                 return;
+
+            lastCheckedTarget++;
+            lastCheckedTarget %= potentialTargets.Length;
 
             //Rotate through ships, one per FU
             shipManager sm = potentialTargets[Mathf.Clamp(lastCheckedTarget, 0, potentialTargets.Length - 1)];

@@ -457,13 +457,14 @@ public class WeaponTests : EngineTest
     }
 
     // J43: a primed missile blows up where it is when its launcher's group is toggled twice within a quarter second,
-    // for both players.
+    // for both players. Its search for a ship, with no ship in the list, finds none and it flies on.
     [Fact]
     public void DoubleToggleDetonatesAMissileInFlight()
     {
         Match(Prefabs.Warship(Prefabs.MissileLauncher));
         Place(enemy, new Vector3(100f, 200f, -900f));
         fixedCannon launcher = host.sProps.fixedCannons.Single(c => c.pArray[0] is Missile);
+        GMData.GMDataScript.allAirships.Clear();
         host.playerInputFireStarboard = true;
         Engine.RunUntil(() => launcher.activeShots > 0, 10);
         host.playerInputFireStarboard = false;
