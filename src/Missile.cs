@@ -509,7 +509,8 @@ public class Missile : projectile
 
             err = targetPosition - transform.position;
 
-            if (predictTargetDestination)
+            // Only a ship target has a rigidbody to lead; a drone target (shards) is chased.
+            if (predictTargetDestination && targetSM)
             {
                 float selfSpeed = newSpeed.magnitude;
                 

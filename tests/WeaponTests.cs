@@ -709,7 +709,8 @@ public class WeaponTests : EngineTest
     // J43, J45 shards: with its group on, the shard swarm's drone charges straight at its subtarget, the enemy's engine,
     // and detonates on it. The shard launcher (in the forward group), fired as the drone nears, picks that drone, its own
     // side's shard, over the enemy ship ahead and follows it onto the engine, where its blast (80) damages the ship on top
-    // of the drone's own death blast (50 to every part within its 30 m attack range).
+    // of the drone's own death blast (50 to every part within its 30 m attack range). Set to lead its target, it leads
+    // a ship only: a drone has no rigidbody.
     [Fact]
     public void ShardMissileFollowsItsSidesChargingDroneOntoTheEnemy()
     {
@@ -718,6 +719,7 @@ public class WeaponTests : EngineTest
         Match(ship);
         DroneSwarm swarm = host.GetComponentInChildren<DroneSwarm>();
         fixedCannon launcher = host.sProps.fixedCannons.Single(c => c.pArray[0] is Missile);
+        foreach (projectile p in launcher.pArray) Engine.Set(p, "predictTargetDestination", true); // it leads ships only
         Drone drone = swarm.drones[0];
         Transform engine = enemy.sProps.engines[0].transform;
         bool Run(Func<bool> until) => Engine.RunUntil(() => { Place(host, new Vector3(100f, 200f, 100f)); Place(enemy, new Vector3(100f, 200f, 220f)); return until(); }, 500);
