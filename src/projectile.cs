@@ -638,8 +638,9 @@ public class projectile : MonoBehaviour {
     public void Detonate(GameObject onTarget = null) {
         if (!detonated) {
             detonated = true;
-            // Non-client copies skip effects and sound; they only deactivate.
-            if (!c.shipMan.isClient) {
+            // Non-client copies skip effects and sound; they only deactivate. A shell whose cannon
+            // is gone still plays them.
+            if (c != null && !c.shipMan.isClient) {
                 gameObject.SetActive(false);
                 return;
             }
