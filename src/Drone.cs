@@ -529,7 +529,7 @@ public class Drone : MonoBehaviour
         bool hasHit = Physics.Raycast(r, out hit, attackRange, attackLayer, QueryTriggerInteraction.Collide);
         firingPS.transform.rotation = firingPoint.rotation;
         firingPS.transform.position = r.origin;
-        hitPS.position = hit.point;
+        hitPS.position = hasHit ? hit.point : r.origin + r.direction * attackRange;
         beamTransform.localScale = new Vector3(hasHit ? hit.distance : attackRange, 0.15f, 0.15f);
         firingPS.Play();
         if(!ds.targetShip || ds.targetShip.qualityLevel < 1)
