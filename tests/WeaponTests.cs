@@ -287,6 +287,26 @@ public class WeaponTests : EngineTest
         Assert.Empty(Engine.Exceptions);
     }
 
+    // J42 two shells a shot: the port cannon sends the first slot it fired, so a peer, firing its copy from that slot
+    // on, gives each slot the spread the shooter gave it (the same part number seeds both ships' cannons).
+    [Fact]
+    public void CannonFiringTwoShellsAShotSendsItsFirstSlot()
+    {
+        Match();
+        Place(enemy, new Vector3(100f, 200f, 1000f));
+        fixedCannon ours = host.sProps.fixedCannons.First(c => c.sp.partNum == 24), theirs = enemy.sProps.fixedCannons.First(c => c.sp.partNum == 24);
+        Engine.Set(ours, "projectilesPerShot", 2);
+        Engine.Set(theirs, "projectilesPerShot", 2);
+        int sent = m.secondConnection.outbox.Count;
+        host.playerInputFirePort = true;
+        Engine.RunUntil(() => ours.pArray.All(p => p.gameObject.activeSelf), 10);
+        NetworkReader r = new NetworkReader(m.secondConnection.outbox[sent + Array.IndexOf(Rpcs(sent), "RpcFireCannon")].bytes);
+        r.ReadInt16(); r.ReadInt16(); r.ReadPackedUInt32(); r.ReadPackedUInt32(); r.ReadPackedUInt32();
+        theirs.NetFire((ushort)(r.ReadPackedUInt32() >> 11), true);
+        Assert.All(new[] { 0, 1 }, k => Assert.True(Vector3.Angle(ours.pArray[k].transform.forward, theirs.pArray[k].transform.forward) < 0.1f));
+        Assert.Empty(Engine.Exceptions);
+    }
+
     // J42 rail gun: with its group on, an idle gun charges (trigger Fire); its animator plays the charge and its events,
     // and the beam damages the enemy's parts along its line up to the first blocker plus the penetration, never the
     // own ship's. Only the group's owner deals beam damage; the second player's gun charges and fires on its command.
@@ -442,13 +462,14 @@ public class WeaponTests : EngineTest
     }
 
     // J43: a primed missile blows up where it is when its launcher's group is toggled twice within a quarter second,
-    // for both players.
+    // for both players. Its search for a ship, with no ship in the list, finds none and it flies on.
     [Fact]
     public void DoubleToggleDetonatesAMissileInFlight()
     {
         Match(Prefabs.Warship(Prefabs.MissileLauncher));
         Place(enemy, new Vector3(100f, 200f, -900f));
         fixedCannon launcher = host.sProps.fixedCannons.Single(c => c.pArray[0] is Missile);
+        GMData.GMDataScript.allAirships.Clear();
         host.playerInputFireStarboard = true;
         Engine.RunUntil(() => launcher.activeShots > 0, 10);
         host.playerInputFireStarboard = false;
@@ -611,7 +632,8 @@ public class WeaponTests : EngineTest
     // J45, J46 drones: with its group on, the swarm picks the enemy ahead (its engine the subtarget) and launches a
     // drone, which registers in the nine cells around its own; it orbits the enemy and fires its beam (50 into the
     // part it hits). When its own ship leaves it 600 behind the drone self-destructs, its blast taking 50 from every
-    // part of the enemy around it, back in the swarm's pool and out of those cells. A deploy command for a drone the swarm lacks is ignored.
+    // part of the enemy around it, back in the swarm's pool and out of those cells. A spooky teleporter's use launches
+    // one drone at the enemy in range. A deploy command for a drone the swarm lacks is ignored.
     [Fact]
     public void DroneSwarmLaunchesDronesThatOrbitFireAndSelfDestruct()
     {
@@ -643,6 +665,12 @@ public class WeaponTests : EngineTest
         Assert.All(enemy.sProps.parts.Where(p => p.alive && !p.standalone), p => Assert.Equal(before[p.partNum] - 50, p.hp));
         Assert.Equal(0, (int)Engine.Get(swarm, "activeDrones"));
         Assert.All(near, c => Assert.DoesNotContain(drone.GetComponent<DeployableTarget>(), c.deployableTargets));
+
+        Place(host, new Vector3(100f, 200f, 100f));
+        m.host.CallCmdSpookyTeleporterUsed(host.gameObject, swarm.sp.partNum);
+        Engine.RunFrames(2);
+        Assert.Equal(1, (int)Engine.Get(swarm, "activeDrones"));
+        Assert.Single(swarm.drones, d => d.gameObject.activeSelf);
 
         DroneSwarm theirs = enemy.GetComponentInChildren<DroneSwarm>();
         MatchScene.Send(m, "CmdDeployDrone", w => { w.Write(enemy.gameObject); w.WritePackedUInt32(theirs.sp.partNum); w.WritePackedUInt32(5); w.Write(Vector3.up); });
@@ -686,7 +714,8 @@ public class WeaponTests : EngineTest
     // J43, J45 shards: with its group on, the shard swarm's drone charges straight at its subtarget, the enemy's engine,
     // and detonates on it. The shard launcher (in the forward group), fired as the drone nears, picks that drone, its own
     // side's shard, over the enemy ship ahead and follows it onto the engine, where its blast (80) damages the ship on top
-    // of the drone's own death blast (50 to every part within its 30 m attack range).
+    // of the drone's own death blast (50 to every part within its 30 m attack range). Set to lead its target, it leads
+    // a ship only: a drone has no rigidbody.
     [Fact]
     public void ShardMissileFollowsItsSidesChargingDroneOntoTheEnemy()
     {
@@ -695,6 +724,7 @@ public class WeaponTests : EngineTest
         Match(ship);
         DroneSwarm swarm = host.GetComponentInChildren<DroneSwarm>();
         fixedCannon launcher = host.sProps.fixedCannons.Single(c => c.pArray[0] is Missile);
+        foreach (projectile p in launcher.pArray) Engine.Set(p, "predictTargetDestination", true); // it leads ships only
         Drone drone = swarm.drones[0];
         Transform engine = enemy.sProps.engines[0].transform;
         bool Run(Func<bool> until) => Engine.RunUntil(() => { Place(host, new Vector3(100f, 200f, 100f)); Place(enemy, new Vector3(100f, 200f, 220f)); return until(); }, 500);
