@@ -471,6 +471,7 @@ public class controlStation : Activatable
                 }
                 else if (ordersWentDown && !UniversalInput.currentInput.GetButton(UniversalControl.crewOrders))
                 {
+                    ordersWentDown = false;
                     UI_HUDManager.HUDCanvas.IssueOrders();
                 }
                 SetSteeringValues();

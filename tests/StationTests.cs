@@ -97,6 +97,9 @@ public class StationTests : EngineTest
         Engine.RunFrames(1);
         Assert.Equal(2, (int)ship.crewOrders);
         Assert.False(UI_HUDManager.HUDCanvas.OrdersMenuOpen());
+        Engine.RunFrames(5); // given once, not again every frame after the release
+        int syncOrders = (int)typeof(shipManager).GetField("kRpcRpcSyncOrders", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+        Assert.Single(m.secondConnection.outbox, o => { NetworkReader r = new NetworkReader(o.bytes); r.ReadInt16(); return r.ReadInt16() == 2 && (int)r.ReadPackedUInt32() == syncOrders; });
 
         Hold(UniversalControl.activate);
         Assert.Null(helm.user);
