@@ -170,11 +170,23 @@ public class propellor : MonoBehaviour
 	public void disableSpecial()
 	{
 		ship.UnsubscribeDraw(GetPressureDraw);
-		ship.sProps.thrustParts.Remove(this);
-		ship.sProps.thrustPartsCt--;
-		if (sideMode == 2)
+		ship.sProps.propCount--;
+		// Only a part InitProps put in a bucket takes its bucket's share back.
+		if (ship.sProps.thrustParts.Remove(this))
 		{
-			ship.sProps.ballastThrust -= thrustForce;
+			ship.sProps.thrustPartsCt--;
+			if (sideMode == 2)
+			{
+				ship.sProps.ballastThrust -= thrustForce;
+			}
+			else
+			{
+				ship.sProps.PropellorTorque -= (float)thrustForce * Mathf.Abs(localThrustPoint.x);
+				if (sideMode == 0)
+				{
+					ship.sProps.PropellorThrust -= thrustForce;
+				}
+			}
 		}
 	}
 

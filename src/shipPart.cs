@@ -597,7 +597,7 @@ public class shipPart : MonoBehaviour
 
         // Combined meshes are only shown on clients. Zeroing this part's range of vertices
         // collapses them to a point, which hides the part without rebuilding the mesh.
-        if (sm.isClient && !standalone && sm.combinesComplete)
+        if (sm && sm.isClient && !standalone && sm.combinesComplete)
         {
             foreach (var gr in groupableRends)
             {

@@ -530,7 +530,8 @@ public class ShipTests : EngineTest
     }
 
     // J30, J31, J35: a part killed outright by a hit past its hp loses what a hit of the hp it had left
-    // takes: a balloon its lift, a damaged engine the pressure it still gave, a crate a parcel.
+    // takes: a balloon its lift, a damaged engine the pressure it still gave, a crate a parcel, a prop its
+    // thrust and torque. A standalone part with no ship (a barrel) dies too.
     [Fact]
     public void PartKilledOutrightLosesLiftPressureAndParcel()
     {
@@ -541,6 +542,15 @@ public class ShipTests : EngineTest
         Hit(sm.sProps.parts[16], 500);
         Hit(Part(sm, Prefabs.Crate), 1000);
         Assert.Equal((0, 16, 1), (sm.pressureMax, sm.totalLift, GMData.GMDataScript.allParcels.Count(p => p)));
+        Hit(Part(sm, Prefabs.Propellor), 1000);
+        Assert.Equal((1, 1, 5, 5f), (sm.sProps.propCount, sm.sProps.thrustPartsCt, sm.sProps.PropellorThrust, sm.sProps.PropellorTorque));
+
+        shipPart barrel = Make<shipPart>("Barrel");
+        barrel.standalone = true;
+        barrel.props = new partProps { maxHp = 10 };
+        Engine.RunFrames(1);
+        damageManager.instantKillPart(barrel);
+        Assert.False(barrel.alive || barrel.gameObject.activeSelf);
         Assert.Empty(Engine.Exceptions);
     }
 
