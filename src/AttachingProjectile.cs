@@ -52,7 +52,7 @@ public class AttachingProjectile : projectile
         {
             case 0:
                 if (target)
-                    syncMessage.cmds.CallRpcAttachHarpoon2(sp.sm.gameObject, sp.partNum, target.GetComponent<shipPart>().sm.gameObject, target.GetComponent<shipPart>().partNum, transform.localPosition);
+                    syncMessage.cmds.CallRpcAttachHarpoon2(sp.sm.gameObject, sp.partNum, target.GetRootPart().sm.gameObject, target.GetRootPart().partNum, transform.localPosition);
                 break;
             case 1:
                 // Terrain attachments send a world position and no target.
@@ -222,6 +222,9 @@ public class AttachingProjectile : projectile
             //if it hit a player, send infomation to harpooned player
             else if (target.transform.root.GetComponent<playerHP>())
             {
+                // The player's hp and network identity are on its root, whichever of its colliders
+                // was hit.
+                target = target.transform.root.gameObject;
                 // The host applies player damage itself; a client sends it only while the target
                 // still has HP.
                 if (!c.shipMan.isClient)
@@ -251,6 +254,7 @@ public class AttachingProjectile : projectile
                 // as a world point.
                 if (target.GetComponent<pseudoTree>().treeID < 0)
                 {
+                    lastTargetType = 1;
                     target = null;
                     Affix();
                     PropagoateAttachment(null);

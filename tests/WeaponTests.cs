@@ -487,12 +487,13 @@ public class WeaponTests : EngineTest
     }
 
     // J43 harpoons: the harpoon hits the enemy (30 damage, the hit quest), attaches and rides with the ship; a double
-    // toggle of its group detaches it for everyone. Reloaded, it attaches to the island's tree; one through the
-    // second player hurts it and never attaches; one into the island's ground anchors there.
+    // toggle of its group detaches it for everyone. Reloaded, it attaches to the island's tree, and to a tree with no
+    // ID as to ground; one through the second player's body (a child collider) hurts it and never attaches; one into
+    // the island's ground anchors there; one in the enemy's ram spike (a collider of the ram) is in the ship's resync.
     [Fact]
     public void HarpoonAttachesToAShipAndATreeAndDetaches()
     {
-        Match(Prefabs.Warship(Prefabs.Harpoon));
+        Match(Prefabs.Warship(Prefabs.Harpoon, Prefabs.RamBow));
         Place(enemy, new Vector3(100f, 200f, 140f));
         fixedCannon gun = host.sProps.fixedCannons.Single(c => c.pArray[0] is AttachingProjectile);
         AttachingProjectile poon = (AttachingProjectile)gun.pArray[0];
@@ -523,15 +524,32 @@ public class WeaponTests : EngineTest
         Engine.RunUntil(() => poon.pooned, 60);
 
         Assert.Equal(2, poon.lastTargetType);
-        Assert.NotNull(poon.transform.parent.GetComponent<pseudoTree>());
+        pseudoTree tree = poon.transform.parent.GetComponent<pseudoTree>();
+        Assert.NotNull(tree);
         Assert.Contains("RpcAttachToTree2", Rpcs(sent));
+        void Detach()
+        {
+            host.playerInputFireStarboard = false;
+            Engine.RunFrames(3);
+            host.playerInputFireStarboard = true;
+            Engine.RunFrames(3);
+            Engine.RunUntil(() => gun.cloaded, 150);
+        }
 
-        host.playerInputFireStarboard = false;
-        Engine.RunFrames(3);
-        host.playerInputFireStarboard = true;
-        Engine.RunFrames(3);
+        Detach();
+        int id = tree.treeID;
+        tree.treeID = -1;
+        Place(host, new Vector3(0f, 10f, -40f));
+        Engine.RunUntil(() => poon.pooned, 60);
+        Engine.RunFrames(5);
+        Assert.True(poon.pooned && poon.gameObject.activeSelf);
+        Assert.Equal(1, poon.lastTargetType);
+        tree.treeID = id;
+
+        Detach();
         playerHP second = m.second.pc.hpModule;
-        Engine.RunUntil(() => gun.cloaded, 150);
+        second.GetComponent<BoxCollider>().enabled = false;
+        Make<BoxCollider>("Body", second.transform);
         second.transform.position = new Vector3(0f, 10f, -30f);
         Place(host, new Vector3(0f, 10f, -40f));
         Engine.RunUntil(() => second.hp < 100, 60);
@@ -554,6 +572,22 @@ public class WeaponTests : EngineTest
         rpc.args.ReadGameObject();
         rpc.args.ReadPackedUInt32();
         Assert.Null(rpc.args.ReadGameObject());
+
+        Detach();
+        Engine.RunUntil(() =>
+        {
+            Place(host, new Vector3(100f, 200f, 100f));
+            Place(enemy, new Vector3(99f, 200f, 140f), 180f);
+            return poon.pooned;
+        }, 60);
+        attached = MatchScene.Sent(m, "RpcAttachHarpoon2").Count;
+        foreach (shipPart p in host.sProps.parts) // what the server's resync of the ship gathers
+            p.syncState?.Invoke(new shipPart.BuildableSyncMessage(host.gameObject, commands.cmds));
+        rpc = MatchScene.Sent(m, "RpcAttachHarpoon2").Skip(attached).Single();
+        rpc.args.ReadGameObject();
+        rpc.args.ReadPackedUInt32();
+        Assert.Same(enemy.gameObject, rpc.args.ReadGameObject());
+        Assert.Equal(enemy.GetComponentInChildren<Ram>().GetComponent<shipPart>().partNum, rpc.args.ReadPackedUInt32());
         Assert.Empty(Engine.Exceptions);
     }
 
