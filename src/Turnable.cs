@@ -550,8 +550,8 @@ public class Turnable : Activatable
 		}
 		dtr *= oneDegreeTurn;
 		dtr = Mathf.Clamp01(dtr);
-		// The turn transform is moved temporarily so the tilt helper is measured in the turned
-		// frame. It is restored at the end of the method.
+		// The turn transform is moved temporarily to the target turn so the tilt helper is
+		// measured in that frame. It is restored at the end of the method.
 		Quaternion localRotation = turnTransform.localRotation;
 		if (loopInput)
 		{
@@ -559,12 +559,12 @@ public class Turnable : Activatable
 		}
 		else
 		{
-			turnTransform.localRotation = Quaternion.Lerp(turn0, turn1, turn);
+			turnTransform.localRotation = Quaternion.Lerp(turn0, turn1, dtr);
 		}
 		transformHelper.forward = dir;
 		transformHelper.parent = tiltTransform0;
 		transformHelper.localPosition = Vector3.zero;
-		for (int j = 0; j < 2; j++)
+		for (int j = 0; j < 3; j++)
 		{
 			localEulerAngles[j] = ((j != tiltAxis) ? 0f : (transformHelper.localEulerAngles[j] + cameratiltCorrection));
 		}
