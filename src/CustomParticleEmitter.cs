@@ -184,6 +184,7 @@ public class CustomParticleEmitter : MonoBehaviour {
 	/// </summary>
 	float RunEmission(float timeThatHasPassed) {
 		time += timeThatHasPassed;
+		error = 0f;
 		if (trackGameTime) {
 			error = GMData.GMDataScript.matchTime - time;
 			time += error;
@@ -192,7 +193,9 @@ public class CustomParticleEmitter : MonoBehaviour {
 			if (Mathf.Abs(error) > startLifeTimeMax) {
 				//this is probably a fast forward
 				SkipToTime(GMData.GMDataScript.matchTime);
-				return error;
+				// The rebuild emitted as from a longest life ago, so the job advances the whole pool by
+				// that: the stale particles expire and the new ones reach their ages.
+				return startLifeTimeMax;
 			}
 		}
 
@@ -203,16 +206,19 @@ public class CustomParticleEmitter : MonoBehaviour {
 		for (float delta = time - lastEmissionTime; delta > timeBetweenEmissions; delta -= timeBetweenEmissions) {
 			//looping this for job seems unnecesary as it is probably rare having more than 2-3 emitter refills
 			//if the particles are rendered a couple frames after (most common), we don't even have to store this past the jb
-			Emit((int)((time - delta) / timeBetweenEmissions), delta - timeBetweenEmissions);
-			lastEmissionTime = time;
-			job.noobCount++;
+			// Emission n happens at (n + 1) intervals. Its age is taken at the start of the step, since the job then
+			// advances every slot, the new ones too, by the step.
+			Emit(Mathf.RoundToInt(lastEmissionTime / timeBetweenEmissions), delta - timeBetweenEmissions - timeThatHasPassed - error);
+			lastEmissionTime += timeBetweenEmissions;
 		}
 		return timeThatHasPassed + error;
 	}
 
 	public void SkipToTime(float timeInFuture) {
 		//subtract max life 
-		lastEmissionTime = time = (timeInFuture - startLifeTimeMax);
+		// The last emission is put back on the interval grid, where every other client has its emissions.
+		time = (timeInFuture - startLifeTimeMax);
+		lastEmissionTime = (int)(time / timeBetweenEmissions) * timeBetweenEmissions;
 		trackGameTime = false;
 		RunEmission(startLifeTimeMax);
 		trackGameTime = true;
@@ -236,7 +242,7 @@ public class CustomParticleEmitter : MonoBehaviour {
 			return;
 		}
 
-		particles[emitIndex].remainingLifetime = 0.0f;
+		particles[emitIndex].remainingLifetime = ageWhenEmit * 100f / lifetime;
 		particles[emitIndex].startLifetime = 1.0f / lifetime;
 		if (startSpeedMin > 0) {
 			float speed = UnityEngine.Random.value * (startSpeedMax - startSpeedMin) + startSpeedMin;
@@ -262,6 +268,7 @@ public class CustomParticleEmitter : MonoBehaviour {
 		//restore state
 		UnityEngine.Random.state = serverState;
 		emitIndex++;
+		job.noobCount++;
 		// Wraps into the ring; the oldest slot is reused first.
 		emitIndex %= maxWaves;
 	}

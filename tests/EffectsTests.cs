@@ -102,14 +102,14 @@ public class EffectsTests : EngineTest
         Assert.Contains("ran", Engine.Logs);
     }
 
-    static CustomParticleEmitter Emitter(int seed)
+    static CustomParticleEmitter Emitter(int seed, float rate = 4f)
     {
         var go = new GameObject("sparks");
         go.SetActive(false);
         var e = go.AddComponent<CustomParticleEmitter>();
         e.ps = go.AddComponent<ParticleSystem>();
         e.randomSeed = seed;
-        Engine.Set(e, "emissionsPerSecond", 4f);
+        Engine.Set(e, "emissionsPerSecond", rate);
         Engine.Set(e, "startLifeTimeMin", 1f);
         Engine.Set(e, "startLifeTimeMax", 2f);
         Engine.Set(e, "startSpeedMin", 5f);
@@ -125,6 +125,14 @@ public class EffectsTests : EngineTest
         var p = new ParticleSystem.Particle[e.ps.particleCount];
         e.ps.GetParticles(p);
         return p.Select(x => x.position).ToArray();
+    }
+
+    // The particles short of 99% of their life (the dead and the dummies are parked at 99%): place and fraction of life.
+    static (Vector3 at, float age)[] Live(CustomParticleEmitter e)
+    {
+        var p = new ParticleSystem.Particle[e.ps.particleCount];
+        e.ps.GetParticles(p);
+        return p.Where(x => x.remainingLifetime > 0.011f * x.startLifetime).Select(x => (x.position, 1 - x.remainingLifetime / x.startLifetime)).OrderBy(x => x.position.x).ToArray();
     }
 
     // Emitters with the same seed fed the same match time show the same particles (a pool of rate x longest life + 1,
@@ -155,6 +163,27 @@ public class EffectsTests : EngineTest
         Run(1);
         Assert.Equal(match.matchTime, emitters[0].time, 3);
         Assert.Equal(Particles(emitters[0]), Particles(emitters[1]));
+
+        // At 3 a second, one run on uneven frames and one joining late (rebuilt from match time) show the live particles,
+        // places and ages, of one run on every frame.
+        var along = new[] { Emitter(5, 3f), Emitter(5, 3f) };
+        for (int f = 0; f < 300; f++)
+        {
+            match.UpdateMatchTime(match.matchTime + 0.02f);
+            along[1].enabled = f % 3 != 1 && f % 7 != 2;
+            Engine.RunFrames(1);
+            foreach (var e in along.Where(e => e.enabled)) Engine.Call(e, "OnParticleUpdateJobScheduled");
+        }
+        var late = Emitter(5, 3f);
+        Engine.RunFrames(1);
+        Engine.Call(late, "OnParticleUpdateJobScheduled");
+        var want = Live(along[0]);
+        Assert.True(want.Length >= 3);
+        foreach (var got in new[] { Live(along[1]), Live(late) })
+        {
+            Assert.Equal(want.Length, got.Length);
+            Assert.All(want.Zip(got), w => Assert.True(Vector3.Distance(w.First.at, w.Second.at) < 0.01f && Mathf.Abs(w.First.age - w.Second.age) < 0.001f));
+        }
         Assert.Empty(Engine.Exceptions);
     }
 
