@@ -189,10 +189,9 @@ public class CellManager : MonoBehaviour
         {
             for (int j = 0; j < mapSize; j++)
             {
-                // The name says empty, but this keeps cells that have at least one nearby airship.
-                // It returns a random point within that cell relative to the current centre, or
-                // zero if none qualify.
-                if (cellPropsGrid[i, j].GetNearbyAirships() > 0)
+                // Keeps the cells with no airship nearby. It returns a random point within one of
+                // them relative to the current centre, or zero if none qualify.
+                if (cellPropsGrid[i, j].GetNearbyAirships() <= 0)
                 {
                     emptyCells.Add(cellPropsGrid[i, j].location);
                     count++;
