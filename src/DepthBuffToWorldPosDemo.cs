@@ -17,7 +17,8 @@ public class DepthBuffToWorldPosDemo : PostEffectsBase
     Texture2D depthMaskTex;
 
     /// <summary>
-    /// The material is only created when GMData exists, and OnRenderImage uses it without checking.
+    /// The material is only created when GMData exists. Without it the effect switches itself off, so
+    /// OnRenderImage, which uses GMData and the material unchecked, is not called.
     /// </summary>
     protected override void Start()
     {
@@ -25,6 +26,8 @@ public class DepthBuffToWorldPosDemo : PostEffectsBase
         if (GMData.GMDataScript) {
             fogMaterial = CheckShaderAndCreateMaterial(fogShader, fogMaterial);
             fogMaterial.SetTexture("_DepthMask", GMData.GMDataScript.oceanCam.targetTexture);
+        } else {
+            enabled = false;
         }
         
     }

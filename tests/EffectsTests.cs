@@ -218,6 +218,10 @@ public class EffectsTests : EngineTest
     [Fact]
     public void WaterFogGetsTheCameraDepthAndTheDaysColour()
     {
+        // Without match data (a camera outside a match) the effect turns itself off, so no frame is drawn through it.
+        var bare = new GameObject("hangar eye", typeof(Camera)).AddComponent<DepthBuffToWorldPosDemo>();
+        Engine.RunFrames(1);
+        Assert.False(bare.enabled);
         var gm = Make<GMData>();
         gm.oceanCam = Make<Camera>("ocean");
         gm.oceanCam.targetTexture = new RenderTexture(64, 64, 16);
