@@ -8,6 +8,10 @@ public class CellParticleShift : MonoBehaviour {
         CellManager.cellManager.CellShiftEventHandler += Shift;
     }
 
+    void OnDestroy() {
+        CellManager.cellManager.CellShiftEventHandler -= Shift;
+    }
+
     /// <summary>
     /// Moves every live particle by the same shift the grid applied. Nothing moves when the system
     /// has no particles.

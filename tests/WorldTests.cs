@@ -83,6 +83,8 @@ public class WorldTests : EngineTest
         ParticleSystem.Particle[] particles = new ParticleSystem.Particle[2];
         storm.GetParticles(particles);
         Assert.All(particles, p => Assert.Equal(new Vector3(-1024f, 0f, 0f), p.position));
+        CellParticleShift stormShift = storm.GetComponent<CellParticleShift>();
+        Object.Destroy(storm.gameObject); // and no later shift reaches it
         Assert.Equal(new Vector2Int(1, 0), gm.waterBase.cell);
         Assert.Equal(new Vector2Int(1, 0), m.host.cell);
 
@@ -98,6 +100,9 @@ public class WorldTests : EngineTest
         Assert.Equal(new Vector3(-1024f, 0f, 3072f), Cells.WorldPositionOfCell(new Vector2Int(0, 3)));
         Assert.Same(Cell(1, 1).lc, Cells.GetNearestLayerCake(new Vector3(100f, 0f, 900f)));
         Assert.False(CellManager.CellOnMap(new Vector2Int(12, 0)));
+        // A point in an empty cell lies in a cell with no airship near.
+        Assert.Contains(Cells.cellsOnMap, c => c.GetNearbyAirships() > 0);
+        Assert.All(Enumerable.Range(0, 5), _ => Assert.Equal(0, Cells.GetCellData(Cells.GetCellOfPosition(Cells.GetPointInEmptyCell())).GetNearbyAirships()));
 
         // Four cells off an island hides it, three shows it plain (no trees), and close again it is whole. The
         // island (1, 0) loads its extra props while it shows, their high or low detail clouds by its detail.
@@ -105,6 +110,7 @@ public class WorldTests : EngineTest
         Assert.Equal((true, false), Clouds());
         MoveTo(m.host, 2600f, 150f, 1000f);
         Assert.Equal(new Vector2Int(4, 1), Cells.currentCell);
+        Assert.DoesNotContain(Cells.CellShiftEventHandler.GetInvocationList(), d => ReferenceEquals(d.Target, stormShift));
         Assert.False(Cell(0, 0).gameObject.activeSelf);
         Assert.True(Cell(1, 0).gameObject.activeSelf);
         Assert.False(Cell(1, 0).lc.treeContainer.gameObject.activeSelf);
