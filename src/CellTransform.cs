@@ -27,6 +27,7 @@ public class CellTransform : MonoBehaviour {
         // shift with the grid. railGunFix skips this setup.
         if (isParticleSystem) {
             if (!railGunFix) {
+                if (!CellManager.cellManager) return;
                 ParticleSystem ps = GetComponent<ParticleSystem>();
                 var main = ps.main;
                 main.simulationSpace = ParticleSystemSimulationSpace.Custom;
