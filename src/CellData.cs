@@ -1306,7 +1306,7 @@ public class CellData : MonoBehaviour
             return;
         }
 
-        if (!extraPropsLoaded)
+        if (!extraPropsLoaded && !extraPropsLoading)
         {
             return;
         }
