@@ -149,5 +149,7 @@ public class ParticleGenerator : MonoBehaviour
 
         var bytes = output.EncodeToPNG();
         File.WriteAllBytes(Application.dataPath + "/images/Particles/" + SheetName + ".png", bytes);
+        DestroyImmediate(tmpTex);
+        DestroyImmediate(output);
     }
 }
