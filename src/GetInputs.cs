@@ -15,11 +15,8 @@ static class GetInputs
     public static bool GetButtonDown(this InputActionMap m, string inputName) {
         return m.FindAction(inputName).triggered;
     }
-    /// <summary>
-    /// Reads the same triggered flag as GetButtonDown, so the two return the same value.
-    /// </summary>
     public static bool GetButtonUp(this InputActionMap m, string inputName) {
-        return m.FindAction(inputName).triggered;
+        return m.FindAction(inputName).WasReleasedThisFrame();
     }
     public static float GetAxis(this InputActionMap m, string inputName) {
         return m.FindAction(inputName).ReadValue<float>();

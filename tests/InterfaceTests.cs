@@ -108,16 +108,19 @@ public class InterfaceTests : EngineTest
 
         fire.Press();
         look.Set(new Vector2(0.5f, -1));
-        Assert.Equal((true, true, 1f, new Vector2(0.5f, -1)), DuringFrame(() => (map.GetButton("Fire"), map.GetButtonDown("Fire"), map.GetAxis("Fire"), map.GetVector2("Look"))));
-        // Still held a frame later, but no longer pressed; up reads the same pressed flag as down.
+        Assert.Equal((true, true, false, 1f, new Vector2(0.5f, -1)), DuringFrame(() => (map.GetButton("Fire"), map.GetButtonDown("Fire"), map.GetButtonUp("Fire"), map.GetAxis("Fire"), map.GetVector2("Look"))));
+        // Still held a frame later, but no longer pressed; up on the frame of the release only.
         Assert.Equal((true, false, false), DuringFrame(() => (map.GetButton("Fire"), map.GetButtonDown("Fire"), map.GetButtonUp("Fire"))));
+        fire.Release();
+        Assert.Equal((false, false, true), DuringFrame(() => (map.GetButton("Fire"), map.GetButtonDown("Fire"), map.GetButtonUp("Fire"))));
+        Assert.False(DuringFrame(() => map.GetButtonUp("Fire")));
         Assert.Throws<System.NullReferenceException>(() => map.GetButton("Jump"));
     }
 
     [Fact]
     public void UniversalInputFillsTheControlSlotsFromTheSceneActions()
     {
-        MenuScene.AddInput();
+        UniversalInput ui = MenuScene.AddInput();
         var input = UniversalInput.currentInput;
         Assert.Equal("Horizontal Vertical Lmb chat TeamChat Rmb 1 2 3 4 activate spect dismount tab cancel shipf shipr shiptr shiptl shipa shipd shipBrake wheel SwapChan crewOrders MousePosition",
             string.Join(" ", System.Enum.GetValues<UniversalControl>().Select(c => input.inputCallbacks[(int)c].name)));

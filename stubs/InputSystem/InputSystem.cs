@@ -15,7 +15,7 @@ namespace UnityEngine.InputSystem
 	{
 		public string name;
 		[NonSerialized] object value;
-		[NonSerialized] int performedFrame = -1;
+		[NonSerialized] int performedFrame = -1, releasedFrame = -1;
 		[NonSerialized] bool on;
 		public event Action<CallbackContext> performed;
 
@@ -23,16 +23,19 @@ namespace UnityEngine.InputSystem
 		internal static int Frame => Engine.inFrame ? Time.frameCount : Time.frameCount + 1;
 
 		public bool triggered => on && performedFrame == Frame;
+		public bool WasReleasedThisFrame() => on && releasedFrame == Frame;
 		public TValue ReadValue<TValue>() where TValue : struct => on && value is TValue v ? v : default;
 		public void Enable() => on = true;
-		public void Disable() { on = false; value = null; performedFrame = -1; }
+		public void Disable() { on = false; value = null; performedFrame = releasedFrame = -1; }
 
-		/// <summary>Host side: the bound control moves to v; a change to a non-zero value performs the action.</summary>
+		/// <summary>Host side: the bound control moves to v; a change to a non-zero value performs the action, a
+		/// change back to zero releases it.</summary>
 		public void Set<TValue>(TValue v) where TValue : struct
 		{
 			if (!on || v.Equals(value)) return;
+			bool held = value != null;
 			value = v;
-			if (v.Equals(default(TValue))) return;
+			if (v.Equals(default(TValue))) { if (held) releasedFrame = Frame; return; }
 			performedFrame = Frame;
 			performed?.Invoke(new CallbackContext(this));
 		}
