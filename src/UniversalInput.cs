@@ -230,7 +230,7 @@ public class UniversalInput : MonoBehaviour
     public void OnEq2(InputAction.CallbackContext context) { currentInput.inputCallbacks[45] = context.action;}
     
     //Get CallbackContext from NewAction action
-    public void OnNewaction(InputAction.CallbackContext context) { currentInput.inputCallbacks[1] = context.action;}
+    public void OnNewaction(InputAction.CallbackContext context) { currentInput.inputCallbacks[61] = context.action;}
     
     //Get CallbackContext from eq3 action
     public void OnEq3(InputAction.CallbackContext context) { currentInput.inputCallbacks[46] = context.action;}

@@ -128,6 +128,11 @@ public class InterfaceTests : EngineTest
         input.iam.FindAction("shipf").Press();
         input.iam.FindAction("Vertical").Set(0.5f);
         input.iam.FindAction("MousePosition").Set(new Vector2(640, 360));
+        // The asset's "New action", with its callback wired as PlayerInput's events do, takes a slot of its own.
+        InputAction newAction = input.iam.AddAction("New action");
+        newAction.performed += ui.OnNewaction;
+        newAction.Enable();
+        newAction.Press();
         Assert.Equal((true, true, 0.5f, 0.01f, new Vector2(640, 360)), DuringFrame(() => (input.GetButton(UniversalControl.pilotForward),
             input.GetButtonDown(UniversalControl.pilotForward), input.GetAxisRaw(UniversalControl.moveForward), input.GetAxis(UniversalControl.moveForward), input.GetVector2(UniversalControl.mousePosition))));
         // Held a frame later but no longer pressed; a reset lets go of everything.
