@@ -53,6 +53,7 @@ public class PlayerDummy : MonoBehaviour
         public Material material;
         public int palletteX;
         public int palletteY;
+        [System.NonSerialized] public bool copied;
     }
 
     public Material GetGenMaterial(int i)
@@ -95,7 +96,8 @@ public class PlayerDummy : MonoBehaviour
         {
             for (int i = 0; i < generatedMaterials.Length; i++)
             {
-                DestroyImmediate(generatedMaterials[i].material);
+                if (generatedMaterials[i].copied)
+                    DestroyImmediate(generatedMaterials[i].material);
             }
             DestroyImmediate(universalMaterial);
             DestroyImmediate(colorPallete);
@@ -206,6 +208,8 @@ public class PlayerDummy : MonoBehaviour
     {
         foreach (GameObject c in equipedCosmetics)
         {
+            foreach (Renderer rend in c.GetComponent<PlayerCosmeticAnchor>().cosmeticInformation.renderersInCosmetic)
+                rends.Remove(rend);
             if (Application.isPlaying)
             {
                 Destroy(c);
@@ -232,8 +236,8 @@ public class PlayerDummy : MonoBehaviour
             {
                 if (s.requiredCosmetic == cp.id)
                 {
-                    // The palette and materials are copied on the first swap only, so later swaps
-                    // edit those copies instead of shared assets.
+                    // The palette is copied on the first swap only, and each material on the first
+                    // swap that recolours it, so later swaps edit those copies instead of shared assets.
                     if(!generatedMaterial)
                     {
                         colorPallete = Instantiate(QuestManager.qm.shipColorPaletteBase);
@@ -249,9 +253,10 @@ public class PlayerDummy : MonoBehaviour
                         if (s.palleteLocation.x == generatedMaterials[i].palletteX
                             && s.palleteLocation.y == generatedMaterials[i].palletteY)
                         {
-                            if (!generatedMaterial)
+                            if (!generatedMaterials[i].copied)
                             {
                                 generatedMaterials[i].material = new Material(generatedMaterials[i].material);
+                                generatedMaterials[i].copied = true;
                             }
                             generatedMaterials[i].material.color = s.newColor;
                         }

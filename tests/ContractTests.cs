@@ -316,12 +316,19 @@ public class ContractTests : EngineTest
         string Worn() => string.Join(", ", avatar.cosmeticParents.SelectMany(p => p.Cast<Transform>())
             .Select(t => t.name.Replace("(Clone)", "") + (t.GetComponent<TeamColoredRender>() ? " " + (t.GetComponent<Renderer>().sharedMaterial?.name ?? "plain") : "")));
 
-        MatchScene.SendProfile(m, m.secondLobby, "Second", 2, 1, 2, 3, 4, 9);
+        // A second colour swap, 6, recolours palette slot 0, which the first swap leaves alone.
+        var trim = new GameObject("Trim").AddComponent<PlayerCosmeticAnchor>();
+        trim.cosmeticInformation = new PlayerDummy.CosmeticPart { id = (QuestManager.Cosmetic)6, colorSwap = true };
+        avatar.origin.cosmeticAnchors = avatar.origin.cosmeticAnchors.Append(trim).ToArray();
+        QuestManager.qm.colorSwapOptions = QuestManager.qm.colorSwapOptions.Append(new QuestManager.ColorSwap { requiredCosmetic = (QuestManager.Cosmetic)6, newColor = Color.green }).ToArray();
+
+        MatchScene.SendProfile(m, m.secondLobby, "Second", 2, 1, 2, 3, 4, 6, 9);
         Assert.Equal("Hat Team -1, Clasp, Cape, Peg Leg", Worn());
         Assert.False(avatar.rightFoot.activeSelf);
         Assert.Equal(Color.red, avatar.GetGenMaterial(1).color);
         Assert.Equal(Color.red, ((Texture2D)avatar.GetGenMaterial(1).mainTexture).GetPixel(2, 3));
-        Assert.Equal(Color.white, avatar.GetGenMaterial(0).color);
+        Assert.Equal(Color.green, avatar.GetGenMaterial(0).color);
+        Assert.Equal(Color.white, m.hostLobby.GetComponentInChildren<PlayerDummy>().GetGenMaterial(0).color); // the shared material
         m.hostLobby.CallCmdSendChatMessage("/captain Sec 1", m.hostLobby.gameObject);
         Assert.Equal("Hat Team 1, Clasp, Cape, Peg Leg", Worn());
         Assert.Equal("Team 1", avatar.teamColoredRends[0].GetComponent<Renderer>().sharedMaterial.name);
