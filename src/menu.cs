@@ -219,8 +219,9 @@ public class menu : MonoBehaviour
     {
         Shader.SetGlobalFloat("_Wetness", 0);
         Shader.SetGlobalFloat("_Frost", 1);
-        // Start opens whatever mode was left last; the default mode (settings) is replaced by that
-        // value.
+        // Start opens whatever mode was left last in place of the default mode (settings); a saved
+        // settings mode starts from the main menu, so the setter opens its panel too and Back returns there.
+        if (QuestManager.qm.leftFromMenu == menuMode) _menuMode = MenuMode.splashMenu;
         menuMode = QuestManager.qm.leftFromMenu;
         welcomeMessage.gameObject.SetActive(true);
         if (SteamManager.Initialized)
@@ -249,7 +250,7 @@ public class menu : MonoBehaviour
         }
         
         // The options menu is briefly enabled so the key binders are active and can apply saved
-        // rebinds, then hidden again.
+        // rebinds, then hidden again unless the settings are open.
         optionsMenu.SetActive(true);
 
         foreach (GameObject binder in KeyBinders)
@@ -257,7 +258,7 @@ public class menu : MonoBehaviour
             if (binder.activeSelf)
                 binder.SendMessage("CheckToApplySavedRebind");
         }
-        optionsMenu.SetActive(false);
+        optionsMenu.SetActive(menuMode == MenuMode.settings);
 
         claimableQuestPopup.SetActive(QuestManager.qm.AnyClaimableQuests());
 

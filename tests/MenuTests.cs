@@ -86,6 +86,13 @@ public class MenuTests : EngineTest
 		Click("tutorials");
 		Click("Back"); // the tutorials panel, which the modes leave on, goes with its Back
 		Assert.Equal(new[] { "Main menu" }, Screens());
+		Click("settings");
+		Cursor.visible = false;
+		Reload(); // the saved mode is the default one
+		Assert.Equal(new[] { "Settings" }, Screens());
+		Assert.True(Cursor.visible);
+		Click("Back");
+		Assert.Equal(new[] { "Main menu" }, Screens());
 		Assert.Empty(Engine.Exceptions);
 	}
 
@@ -112,6 +119,7 @@ public class MenuTests : EngineTest
 		Reload();
 		Assert.True(Shown("Sandbox map 2") && !Shown("Sandbox map 1"));
 
+		Click("Back"); // the reload reopened the settings
 		Click("Parts");
 		Click("Research");
 		Click("Challenges");
