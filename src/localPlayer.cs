@@ -61,6 +61,7 @@ public class localPlayer : MonoBehaviour {
     }
 
     public void OnDestroy() {
+        SceneManager.activeSceneChanged -= SceneChanged;
         if (localBottle == this) {
             localBottle = null;
         }
