@@ -26,6 +26,7 @@ public class pictureTaker : MonoBehaviour
         RenderTexture.active = null;
 
         var bytes = tex.EncodeToPNG();
+        DestroyImmediate(tex);
         File.WriteAllBytes(Application.dataPath + "/images/parts/" + path + ".png", bytes);
     }
 
