@@ -136,6 +136,7 @@ public class ChatManager : MonoBehaviour {
             if (ipAddress == 0)
             {
                 AddMessage("Player is not in a joinable lobby.");
+                m_LobbyDataUpdate.Unregister();
                 return;
             }
             string ip = ServerBrowser.ipToString(ipAddress);
@@ -784,17 +785,17 @@ public class ChatManager : MonoBehaviour {
                     if (a1 == "2")
                     {
                         DMTeamManager.DMTM.strictness = 2;
-                        lp.CallRpcSendChatMessage("Lobby strictness set to 2", null, -1);
+                        if (lp) lp.CallRpcSendChatMessage("Lobby strictness set to 2", null, -1);
                     }
                     else if (a1 == "1")
                     {
                         DMTeamManager.DMTM.strictness = 1;
-                        lp.CallRpcSendChatMessage("Lobby strictness set to 1", null, -1);
+                        if (lp) lp.CallRpcSendChatMessage("Lobby strictness set to 1", null, -1);
                     }
                     else if (a1 == "0")
                     {
                         DMTeamManager.DMTM.strictness = 0;
-                        lp.CallRpcSendChatMessage("Lobby strictness set to 0", null, -1);
+                        if (lp) lp.CallRpcSendChatMessage("Lobby strictness set to 0", null, -1);
                     }
                     break;
                 case "captain":
@@ -1603,7 +1604,7 @@ public class ChatManager : MonoBehaviour {
                 return true;
             case "roll":
                 int seed = 0;
-                if (int.TryParse(args[1], out seed))
+                if (args.Length > 1 && int.TryParse(args[1], out seed))
                 {
                     System.Random generator = new System.Random(seed);
                     string s = "";
