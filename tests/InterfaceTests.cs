@@ -108,16 +108,19 @@ public class InterfaceTests : EngineTest
 
         fire.Press();
         look.Set(new Vector2(0.5f, -1));
-        Assert.Equal((true, true, 1f, new Vector2(0.5f, -1)), DuringFrame(() => (map.GetButton("Fire"), map.GetButtonDown("Fire"), map.GetAxis("Fire"), map.GetVector2("Look"))));
-        // Still held a frame later, but no longer pressed; up reads the same pressed flag as down.
+        Assert.Equal((true, true, false, 1f, new Vector2(0.5f, -1)), DuringFrame(() => (map.GetButton("Fire"), map.GetButtonDown("Fire"), map.GetButtonUp("Fire"), map.GetAxis("Fire"), map.GetVector2("Look"))));
+        // Still held a frame later, but no longer pressed; up on the frame of the release only.
         Assert.Equal((true, false, false), DuringFrame(() => (map.GetButton("Fire"), map.GetButtonDown("Fire"), map.GetButtonUp("Fire"))));
+        fire.Release();
+        Assert.Equal((false, false, true), DuringFrame(() => (map.GetButton("Fire"), map.GetButtonDown("Fire"), map.GetButtonUp("Fire"))));
+        Assert.False(DuringFrame(() => map.GetButtonUp("Fire")));
         Assert.Throws<System.NullReferenceException>(() => map.GetButton("Jump"));
     }
 
     [Fact]
     public void UniversalInputFillsTheControlSlotsFromTheSceneActions()
     {
-        MenuScene.AddInput();
+        UniversalInput ui = MenuScene.AddInput();
         var input = UniversalInput.currentInput;
         Assert.Equal("Horizontal Vertical Lmb chat TeamChat Rmb 1 2 3 4 activate spect dismount tab cancel shipf shipr shiptr shiptl shipa shipd shipBrake wheel SwapChan crewOrders MousePosition",
             string.Join(" ", System.Enum.GetValues<UniversalControl>().Select(c => input.inputCallbacks[(int)c].name)));
@@ -125,6 +128,11 @@ public class InterfaceTests : EngineTest
         input.iam.FindAction("shipf").Press();
         input.iam.FindAction("Vertical").Set(0.5f);
         input.iam.FindAction("MousePosition").Set(new Vector2(640, 360));
+        // The asset's "New action", with its callback wired as PlayerInput's events do, takes a slot of its own.
+        InputAction newAction = input.iam.AddAction("New action");
+        newAction.performed += ui.OnNewaction;
+        newAction.Enable();
+        newAction.Press();
         Assert.Equal((true, true, 0.5f, 0.01f, new Vector2(640, 360)), DuringFrame(() => (input.GetButton(UniversalControl.pilotForward),
             input.GetButtonDown(UniversalControl.pilotForward), input.GetAxisRaw(UniversalControl.moveForward), input.GetAxis(UniversalControl.moveForward), input.GetVector2(UniversalControl.mousePosition))));
         // Held a frame later but no longer pressed; a reset lets go of everything.
