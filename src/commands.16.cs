@@ -432,7 +432,7 @@ public partial class commands : NetworkBehaviour
                             esg = cell.expeditionSieges[0];
 
                             pc.cmds.positionSync.SnapToPosition(esg.fortressSpawn.position, Quaternion.identity);
-                            if(!isClient)CallRpcSummonPlayer(pc.transform.position);
+                            if(!pc.isLocalPlayer)CallRpcSummonPlayer(pc.transform.position);
 
                             yield return new WaitForSeconds(0.5f);
                             sfsm = cell.SpawnSiegeFort(team, pc);
