@@ -697,6 +697,9 @@ public partial class commands : NetworkBehaviour
     public void CmdRequestShipDestruction(GameObject ship)
     {
         shipManager sm = ship.GetComponent<shipManager>();
+        // As with abandoning: only a captain, and only a ship of their own team.
+        if (sm.team != pc.hpModule.team || !pc.hpModule.isCaptain)
+            return;
         if (sm.IsRecentlyDamaged())
         {
             float elapsed = GMDataScript.matchTime - sm.timeLastDamaged;

@@ -330,8 +330,8 @@ public class PlayerTests : EngineTest
         Assert.Empty(Engine.Exceptions);
     }
 
-    // Abandoning (the HUD's, for the captain's home ship): a command naming another team's ship, or a crew
-    // member's, leaves the ship; the captain's own goes.
+    // Abandoning (the HUD's, for the captain's home ship) or destroying a ship: a command naming another team's
+    // ship, or a crew member's, leaves the ship; the captain's own goes.
     [Fact]
     public void ACaptainAbandonsOnlyTheirOwnTeamsShip()
     {
@@ -340,6 +340,8 @@ public class PlayerTests : EngineTest
         shipManager ship = m.HostShip, other = MatchScene.SpawnShip(Prefabs.SmallShip(), new Vector3(300f, 150f, 300f), 2);
         m.host.CallCmdAbandonShip(other.gameObject);
         MatchScene.Send(m, "CmdAbandonShip", w => w.Write(ship.gameObject));
+        m.host.CallCmdRequestShipDestruction(other.gameObject);
+        MatchScene.Send(m, "CmdRequestShipDestruction", w => w.Write(ship.gameObject));
         Engine.RunFrames(1);
         Assert.True(other && ship);
         m.host.CallCmdAbandonShip(ship.gameObject);
