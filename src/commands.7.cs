@@ -892,11 +892,13 @@ public partial class commands : NetworkBehaviour {
             if (lpm.playerTeamNum < 0) //in case onlyThisUser desync
             {
                 pc.connectionToClient.Disconnect();
+                yield break;
             }
 
             if (pc.hpModule.isCaptain && !GMData.GMDataScript.teamData[pc.hpModule.team].WasOriginalCaptain(pc.hpModule.steamId))
             {
                 pc.connectionToClient.Disconnect(); //boot player if thought to be a captain
+                yield break;
             }
 
             if (GMData.GMDataScript.teamData != null)
