@@ -585,8 +585,8 @@ public partial class commands : NetworkBehaviour {
         }
         else foreach (ContractBoard board in FindObjectsOfType<ContractBoard>())
         {
-            foreach (ContractWorldDisplay d in board.GetComponentsInChildren<ContractWorldDisplay>(true))
-                offered |= board.cell == new Vector2Int(baseContract.givenByX, baseContract.givenByY) && (int)d.contractType == baseContract.contractType && d.difficulty == baseContract.difficulty;
+            if ((ushort)board.cell.x == baseContract.givenByX && (ushort)board.cell.y == baseContract.givenByY) //stamped as ushort by the board
+                offered |= System.Array.Exists(board.GetComponentsInChildren<ContractWorldDisplay>(true), d => (int)d.contractType == baseContract.contractType && d.difficulty == baseContract.difficulty);
         }
         if (!offered)
         {
