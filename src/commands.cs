@@ -236,11 +236,11 @@ public partial class commands : NetworkBehaviour
 				{
 					CargoParcel parcel = cp.GetCargoInSlot(i);
 					int item;//unboxparcel(cargo id, out cargo type)- type being moveable, refined, or raw
-					int amount = buildPrefabs.bpf.UnboxParcel((CargoParcel.CargoItem)parcel.cargoType,out item);
+					int amount = buildPrefabs.bpf.UnboxParcel(parcel.cargoType,out item);
 					cargoData[CargoItemExtensions.CargoToIndex((CargoParcel.CargoItem)item)]+=amount; //Get the cargo amounts
 
 					int val = 0;
-					int valueAmount = buildPrefabs.bpf.UnboxParcel((CargoParcel.CargoItem)parcel.cargoType, out val);
+					int valueAmount = buildPrefabs.bpf.UnboxParcel(parcel.cargoType, out val);
 					valueTotal += valueAmount * buildPrefabs.bpf.GetDeliveryCost(val) / 1000;
 
 					CargoParcel.CargoData data = CargoParcel.allCargoDatas.cargoDatas[(int)parcel.cargoType];
@@ -443,7 +443,7 @@ public partial class commands : NetworkBehaviour
 			if(!auxiliary && pc)
 			{
 				player.lastDamagedBy = pc.hpModule;
-				if(player.hp - (base.isLocalPlayer ? 0 : dif) <= 0)
+				if(player.hp - (isLocalPlayer ? 0 : dif) <= 0)
 				{
 					GMData gmds = GMData.GMDataScript;
 					gmds.AddScoreboardEntry(gameObject,scp, target,2,0); //Do this immideately since we aren't sure if the srever will call the rpc first
