@@ -14,8 +14,8 @@ public partial class commands : NetworkBehaviour
 		}
 		team = GMData.GMDataScript.AlterTeam(team);
 
-		GameObject obj = AirshipGenerator.BuildShipForClient(targ, rot, ApplyCellShift(pos), save, ai, (int)AirshipGenerator.AirshipType.PlayerHome, team);
-		shipManager manager = obj.GetComponent<shipManager>();
+		GameObject ship = AirshipGenerator.BuildShipForClient(targ, rot, ApplyCellShift(pos), save, ai, (int)AirshipGenerator.AirshipType.PlayerHome, team);
+		shipManager manager = ship.GetComponent<shipManager>();
 		return;
 	}
 
@@ -916,7 +916,7 @@ public partial class commands : NetworkBehaviour
 		int[] cargo = new int[1 + CargoItemExtensions.CargoToIndex((CargoParcel.CargoItem)resource)];
 		cargo[0] += goldRefund;
 		cargo[CargoItemExtensions.CargoToIndex((CargoParcel.CargoItem)resource)] += amount;
-		QuestManager.qm.AddToStockpile(cargo, 2);
+		QuestManager.qm.AddToStockpile(cargo, (int)CargoParcel.CargoDestroyType.contractReward);
 	}
 
     [ClientRpc]
@@ -924,7 +924,7 @@ public partial class commands : NetworkBehaviour
     {
         int[] cargo = new int[1 + CargoItemExtensions.CargoToIndex(resource)];
         cargo[CargoItemExtensions.CargoToIndex(resource)] += amount;
-        QuestManager.qm.AddToStockpile(cargo, 6);
+        QuestManager.qm.AddToStockpile(cargo, (int)CargoParcel.CargoDestroyType.siegeReward);
         UI_HUDManager.HUDCanvas.QuestCompletePopup("Siege Wave Complete", amount.ToString() + " " + CargoParcel.GetCargoName(resource), "Added to Stockpile");
         QuestManager.qm.AdvanceChallenge(QuestManager.Challenge.dailyMediumSiegeWavesComplete);
 
