@@ -630,7 +630,7 @@ public partial class commands : NetworkBehaviour {
 
     #endregion
 
-    #region Turnables
+    #region Activatables
 
     [Command]
     public void CmdActivate(GameObject ship, ushort p) {
