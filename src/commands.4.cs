@@ -329,7 +329,7 @@ public partial class commands : NetworkBehaviour
             }
         }
 
-        shipProps shipMan = sm.sProps;
+        shipProps sProps = sm.sProps;
         shipPart[] parts = new shipPart[targets.Length];
         int[] finalDamages = new int[targets.Length];
 
@@ -341,7 +341,7 @@ public partial class commands : NetworkBehaviour
         int radialHealthPool = 0;
         foreach (int t in targets)
         {
-            sp = parts[index] = shipMan.parts[t];
+            sp = parts[index] = sProps.parts[t];
             radialHealthPool += sp.props.blastResist ? 1 : 0;
             index++;
         }
@@ -464,7 +464,7 @@ public partial class commands : NetworkBehaviour
 
     public void DamageManyParts(shipPart[] targets, int[] sentDamages)
     { //sentDamage cannot overheal or overkill otherwise part hardening/time lag causes desyncs
-        bool wasAlive = false;
+        bool anyDestroyed = false;
         List<shipPart> destroyedOriginals = new List<shipPart>();
         int i;
 
@@ -492,7 +492,7 @@ public partial class commands : NetworkBehaviour
                 if (sp.hp < 1)
                 { //this part is destroyed
                     destroyedOriginals.Add(sp);
-                    wasAlive = true;
+                    anyDestroyed = true;
                 }
                 damageManager.damageEffects(sp, dmgValidated);
             }
@@ -503,7 +503,7 @@ public partial class commands : NetworkBehaviour
 
         if (pc && sp && !auxiliary && !allStandalone) sp.sm.DamageByPlayer(pc.hpModule);
 
-        if (wasAlive)
+        if (anyDestroyed)
         {
             shipManager sm = targets[0].sm;
             shipPart[] destroyed = damageManager.reconcileManyOrphans(destroyedOriginals).ToArray();
