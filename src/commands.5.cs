@@ -716,7 +716,7 @@ public partial class commands : NetworkBehaviour {
 	public void CmdKickCrewMember(GameObject player) {
 		playerHP phInfo = player.GetComponent<playerHP>();
 		if (pc.hpModule.isCaptain && pc.hpModule.team == phInfo.team && (pc.hpModule.crew == phInfo.crew || phInfo.pc.cmds.canBeKicked)) {
-			if (lpm.expeditionGameMode == 1 && !phInfo.pc.cmds.canBeKicked) {
+			if (lpm.expeditionGameMode == (int)DMTeamManager.DMGameModes.siege && !phInfo.pc.cmds.canBeKicked) {
 				return;
 			}
 
@@ -740,7 +740,7 @@ public partial class commands : NetworkBehaviour {
 	
 	// Tells a client to kick themselves, must be called by the person to be kicked
 	public void KickFromServer() {
-		CallRpcSelfKick(0);
+		CallRpcSelfKick((int)DMTeamManager.KickReasons.kicked);
 		
 		// Introduce a short delay to make sure the client learns of the disconnection
 		StartCoroutine(delayedKick());
@@ -756,10 +756,10 @@ public partial class commands : NetworkBehaviour {
 		NetworkManager.singleton.GetComponent<lobbyOverrides>().dontRehost = true;
 		DMManager.mainMenu.toHangar();
 		switch (reason) {
-			case 0:
+			case (int)DMTeamManager.KickReasons.kicked:
 				ChatManager.chatManager.AddMessage("You have been kicked from the match.", null, Color.red);
 				break;
-			case 1:
+			case (int)DMTeamManager.KickReasons.captain:
 				ChatManager.chatManager.AddMessage("Your captain has left the lobby.", null, Color.red);
 				break;
 		}
