@@ -8,7 +8,7 @@ using UnityEngine.UI;
 
 public partial class commands : NetworkBehaviour
 {
-    #region Basic Command Black Losange
+    #region Basic Commands
     //Called by individual shipParts
     [ClientRpc]
     public void RpcAttachToTree2(GameObject ship, ushort p, ushort x, ushort y, int treeID, Vector3 localPoint)
@@ -112,7 +112,7 @@ public partial class commands : NetworkBehaviour
     [Command]
     public void CmdDeliverRescueShip(GameObject ship, int contract, int objective)
     {
-        playerInventory.PlayerContract pc = this.pc.inventory.GetContract(contract);
+        playerInventory.PlayerContract playerContract = pc.inventory.GetContract(contract);
     }
     #endregion
 
@@ -216,15 +216,13 @@ public partial class commands : NetworkBehaviour
         for (int i = 0; i < 16; i++) batch[i] = new TreeSyncBatch();
 
         int batchCt = 0;
-        int m = 0;
-        pseudoTree t;
+        int lastIndex = 0;
         foreach (pseudoTree pt in cd.lc.AllTrees)
         {
-            t = pt;
-            if (t.treeHP < t.maxHP || t.doNotDespawn)
+            if (pt.treeHP < pt.maxHP || pt.doNotDespawn)
             {
-                batch[batchCt].hp = (ushort)t.treeHP;
-                batch[batchCt].id = (ushort)t.treeID;
+                batch[batchCt].hp = (ushort)pt.treeHP;
+                batch[batchCt].id = (ushort)pt.treeID;
                 batchCt++;
                 if (batchCt == 16)
                 {
@@ -237,12 +235,12 @@ public partial class commands : NetworkBehaviour
 
         if (batchCt > 0)
         {
-            m = batchCt - 1;
+            lastIndex = batchCt - 1;
             //We need to pad the batch to be full everytime by repeating the last values to be printed
             while (batchCt < 16)
             {
-                batch[batchCt].hp = batch[m].hp;
-                batch[batchCt].id = batch[m].id;
+                batch[batchCt].hp = batch[lastIndex].hp;
+                batch[batchCt].id = batch[lastIndex].id;
                 batchCt++;
             }
 
@@ -615,7 +613,7 @@ public partial class commands : NetworkBehaviour
 
         int[] sharedCargo = new int[CargoParcel.allCargoDatas.acquireableCargoCount];
 
-        int totalAirshipCount = 0;
+        int totalShares = 0;
 
         int captainShares = player.cmds.lpm.captainShares;
         int crewShares = player.cmds.lpm.crewShares;
@@ -623,16 +621,16 @@ public partial class commands : NetworkBehaviour
         foreach (playerHP hp in GMData.GMDataScript.teamData[pc.hpModule.team].livingPlayers)
         {
             if (!hp) continue;
-            totalAirshipCount += (hp.isCaptain) ? captainShares : crewShares;
+            totalShares += (hp.isCaptain) ? captainShares : crewShares;
         }
-        if (totalAirshipCount == 0)
-            totalAirshipCount = 1;
+        if (totalShares == 0)
+            totalShares = 1;
 
         for (int i = 0; i < cargo.Length; i++)
-            sharedCargo[i] = cargo[i] * crewShares / totalAirshipCount;
+            sharedCargo[i] = cargo[i] * crewShares / totalShares;
 
-        sharedCollectedBounty = totalCollectedBounty * crewShares / totalAirshipCount;
-        sharedAcquiredBounty = totalAcquiredBounty * crewShares / totalAirshipCount;
+        sharedCollectedBounty = totalCollectedBounty * crewShares / totalShares;
+        sharedAcquiredBounty = totalAcquiredBounty * crewShares / totalShares;
 
         foreach (playerHP hp in GMData.GMDataScript.teamData[pc.hpModule.team].livingPlayers)
         {
