@@ -881,7 +881,7 @@ public partial class commands : NetworkBehaviour {
     void RpcChargeCaptain(int[] resourceCosts)
     {
         QuestManager.ApplyShipCostMultiplier(resourceCosts);
-        QuestManager.qm.AddToStockpile(resourceCosts, 0);
+        QuestManager.qm.AddToStockpile(resourceCosts, (int)CargoParcel.CargoDestroyType.purchase);
         QuestManager.qm.SaveResources();
     }
 
