@@ -58,20 +58,20 @@ public partial class commands : NetworkBehaviour {
         pc.cmds.reconnectCompleted = true;
         UI_HUDManager.HUDCanvas.ShowReconnectOverlay(false);
         ChatManager.chatManager.AddMessage("Sync complete!");
-        if (lobbyPlayerManager.localLobbyPM.expeditionGameMode == 1) {
+        if (lobbyPlayerManager.localLobbyPM.expeditionGameMode == (int)DMTeamManager.DMGameModes.siege) {
             UI_HUDManager.HUDCanvas.QuestCompletePopup("Siege Joined", "Defend the fort from attacking ships!", string.Empty);
         }
     }
 
     [ClientRpc]
-    void RpcSyncHP(GameObject player, int damage) {
+    void RpcSyncHP(GameObject player, int hp) {
         if (!player) {
             Debug.Log("ERROR: Got null player");
             return;
         }
         playerHP pHP = player.GetComponent<playerHP>();
-        if (pHP.hp != damage) {
-            pHP.hp = damage;
+        if (pHP.hp != hp) {
+            pHP.hp = hp;
         }
         if (pHP.hp > 0 && pHP.team > -1) {
             pHP.dead = false;
@@ -231,26 +231,26 @@ public partial class commands : NetworkBehaviour {
 
     IEnumerator SyncPlayerHitpoints() {
         List<GameObject> list = new List<GameObject>(DMTeamManager.DMTM.readyGamePlayerList);
-        foreach (GameObject gameObject in list) {
-            if (gameObject && gameObject != pc.gameObject) {
-                playerHP playerHP = gameObject.GetComponent<playerHP>();
-                if (playerHP) {
-                    CallRpcSyncHP(gameObject, playerHP.hp);
+        foreach (GameObject player in list) {
+            if (player && player != pc.gameObject) {
+                playerHP pHP = player.GetComponent<playerHP>();
+                if (pHP) {
+                    CallRpcSyncHP(player, pHP.hp);
                     int toolID;
                     int equipment;
-                    if (playerHP.isLocalPlayer) {
-                        toolID = playerHP.pc.activeTool ? playerHP.pc.activeTool.toolID : -1;
-                        equipment = playerHP.pc.inventory.equipedEquipment;
+                    if (pHP.isLocalPlayer) {
+                        toolID = pHP.pc.activeTool ? pHP.pc.activeTool.toolID : -1;
+                        equipment = pHP.pc.inventory.equipedEquipment;
                     } else {
-                        toolID = playerHP.pc.tpam.activeToolID;
-                        equipment = playerHP.pc.tpam.equipedEquipment;
+                        toolID = pHP.pc.tpam.activeToolID;
+                        equipment = pHP.pc.tpam.equipedEquipment;
                     }
-                    CallRpcSyncTool(gameObject, toolID > -1, toolID, equipment);
-                    commands commands = playerHP.pc.cmds;
-                    int x = commands.cell.x;
-                    int y = commands.cell.y;
-                    CallRpcSyncCell(gameObject, x, y);
-                    CallRpcSyncCell(commands.auxiliaryCommands.gameObject, x, y);
+                    CallRpcSyncTool(player, toolID > -1, toolID, equipment);
+                    commands playerCmds = pHP.pc.cmds;
+                    int x = playerCmds.cell.x;
+                    int y = playerCmds.cell.y;
+                    CallRpcSyncCell(player, x, y);
+                    CallRpcSyncCell(playerCmds.auxiliaryCommands.gameObject, x, y);
                     yield return new WaitForFixedUpdate();
                 }
             }
@@ -293,7 +293,7 @@ public partial class commands : NetworkBehaviour {
         if (sm.crewOrders != AICrewOrderType.none) {
             sm.CallRpcSyncOrders((int)sm.crewOrders);
         }
-        if (sm.siegeShip && lpm.expeditionGameMode == 1) {
+        if (sm.siegeShip && lpm.expeditionGameMode == (int)DMTeamManager.DMGameModes.siege) {
             CallRpcSyncSiegeShip(sm.gameObject);
         }
         CallRpcRequestAirshipCompleteConfirmation(sm.gameObject);
@@ -406,11 +406,11 @@ public partial class commands : NetworkBehaviour {
             Vector2Int point = new Vector2Int(x, y);
             Debug.Log("Extraction at: " + point);
             extractionPoint = point;
-            GameObject extractionPoint2 = Instantiate(GMData.GMDataScript.extractionBeaconPrefab);
-            Vector3 vector = new Vector3(1024 * (x - CellManager.cellManager.currentCell.x), 150f, 1024 * (y - CellManager.cellManager.currentCell.y));
-            extractionPoint2.transform.position = vector;
-            GMData.GMDataScript.dangerZoneParameters.x = vector.x;
-            GMData.GMDataScript.dangerZoneParameters.y = vector.z;
+            GameObject beacon = Instantiate(GMData.GMDataScript.extractionBeaconPrefab);
+            Vector3 beaconPosition = new Vector3(1024 * (x - CellManager.cellManager.currentCell.x), 150f, 1024 * (y - CellManager.cellManager.currentCell.y));
+            beacon.transform.position = beaconPosition;
+            GMData.GMDataScript.dangerZoneParameters.x = beaconPosition.x;
+            GMData.GMDataScript.dangerZoneParameters.y = beaconPosition.z;
             UI_HUDManager.HUDCanvas.AddCompassMarker(0, new UI_HUDManager.CompassMarker(new Vector2Int(x, y), Vector3.zero), "", true, true, true);
             return;
         }
@@ -486,7 +486,7 @@ public partial class commands : NetworkBehaviour {
             Destroy(auxiliaryCommands.gameObject);
         }
         if (DMTeamManager.DMTM && NetworkServer.active) {
-            DMTeamManager.DMTM.readyGamePlayerList.Remove(base.gameObject);
+            DMTeamManager.DMTM.readyGamePlayerList.Remove(gameObject);
         }
         if (dontDeleteShip) {
             AirshipGenerator.FindNewAirshipOwner(dontDeleteShip);
