@@ -103,7 +103,7 @@ public partial class commands : NetworkBehaviour
         }
 
         //Set the starting teamData
-        lpm = lobbyPlayer.GetComponent<lobbyPlayerManager>(); ;
+        lpm = lobbyPlayer.GetComponent<lobbyPlayerManager>();
         int diff = lpm.playerSelectedDifficulty;
         pc.cmds.ownerDifficulty = ownerDifficulty = diff;
 
@@ -169,7 +169,6 @@ public partial class commands : NetworkBehaviour
                 var curr = GMData.GMDataScript.teamData[i];
                 if (curr.playersOnTeam > 0) 
                 {
-                    curr = GMData.GMDataScript.teamData[i];
                     CallRpcSyncAllies(i, curr.GetAllies(), curr.HasSkullBounty(), curr.clanID);
 
                     // A captain with a nonzero clanId becomes allied to every other populated team
@@ -263,18 +262,18 @@ public partial class commands : NetworkBehaviour
             }
 
             //Sync island owners
-            List<IslandOwnerSync> linkers = new List<IslandOwnerSync>();
+            List<IslandOwnerSync> islandOwners = new List<IslandOwnerSync>();
             CellData[] allCellsIslandInfo = CellManager.cellManager.cellsOnMap;
             for (int i = 0; i < allCellsIslandInfo.Length; i++)
             {
                 curr = allCellsIslandInfo[i];
                 if (curr.captureable)
                 {
-                    linkers.Add(new IslandOwnerSync(curr.location, curr.islandOwner));
+                    islandOwners.Add(new IslandOwnerSync(curr.location, curr.islandOwner));
                 }
             }
 
-            CallRpcSyncIslandOwners(linkers.ToArray());
+            CallRpcSyncIslandOwners(islandOwners.ToArray());
 
             
         }
