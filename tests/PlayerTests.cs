@@ -16,7 +16,7 @@ public class PlayerTests : EngineTest
 
     // J19: the host's player crossing into another cell swaps the cell on its copies and on the
     // server's commands (both sent to the second's client); the second's client reports its own
-    // cell. A player far from their own ship stays its pilot (commands.2.cs:429).
+    // cell. A player far from their own ship stays its pilot (commands.ShipPartsAndContracts.cs:429).
     [Fact]
     public void CrossingACellMovesEveryCopyOfThePlayerToIt()
     {
@@ -307,7 +307,7 @@ public class PlayerTests : EngineTest
         Assert.Empty(Engine.Exceptions);
     }
 
-    // A ship of the meat kinds sunk by the crew advances its own kind's challenge (commands.4.cs:89,
+    // A ship of the meat kinds sunk by the crew advances its own kind's challenge (commands.DamageAndRepairs.cs:89,
     // :107) on every crew member's copy.
     [Fact]
     public void SinkingAMeatShipAdvancesItsOwnChallenge()
@@ -469,7 +469,7 @@ public class PlayerTests : EngineTest
     }
 
     // J25, J66: only the player who made a fort extracts it; a skull bounty claimed while captain of the
-    // pirate king's ship counts for that challenge (commands.6.cs:741); a cache claimed, for quest 8.
+    // pirate king's ship counts for that challenge (commands.CellsAndExtraction.cs:739); a cache claimed, for quest 8.
     [Fact]
     public void OnlyItsMakerExtractsAFortAndAKingsClaimCounts()
     {
