@@ -35,16 +35,16 @@ public partial class commands : NetworkBehaviour
     }
 
     [ClientRpc]
-    public void RpcShipDestroyedReward(int bounty, GameObject sm, int special)
+    public void RpcShipDestroyedReward(int bounty, GameObject ship, int special)
     {
         QuestManager questManager = QuestManager.qm;
         if (bounty > 0)
         {
             UI_HUDManager.HUDCanvas.QuestCompletePopup("Enemy Ship Defeated", $"{bounty} gold", "Extract to Claim");
 
-            if (sm)
+            if (ship)
             {
-                if (sm.GetComponent<shipManager>().buffEffect == syncEffects.ShipBuffEffects.ghostShipBuff)
+                if (ship.GetComponent<shipManager>().buffEffect == syncEffects.ShipBuffEffects.ghostShipBuff)
                 {
                     questManager.AdvanceChallenge(QuestManager.Challenge.ghostShipHunter, 1);
                     questManager.AdvanceChallenge(QuestManager.Challenge.dailyMediumGhostShipDefeated, 1);
@@ -395,8 +395,8 @@ public partial class commands : NetworkBehaviour
 
             #endregion
 
-            if (auxiliary || !pc || target.standalone || sentDamage <= 0);
-            else target.sm.DamageByPlayer(pc.hpModule);
+            if (!auxiliary && pc && !target.standalone && sentDamage > 0)
+                target.sm.DamageByPlayer(pc.hpModule);
 
             if (target.hp - dmg <= 0)
             { //destroy the part, its parts, and their parts if they have no support
