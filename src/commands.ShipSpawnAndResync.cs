@@ -857,13 +857,13 @@ public partial class commands : NetworkBehaviour {
     void ApplyHPSync(shipManager sm, ushort[] hps)
     {
         shipProps sp = sm.sProps;
-        int incodeHPCheck = 0;
+        int hpIndex = 0;
         int shipPartCount = sm.partCount;
 
         for (int i = 0; i < shipPartCount; i++)
         {
-            sp.parts[i].SyncHP(hps[incodeHPCheck]);
-            incodeHPCheck++;
+            sp.parts[i].SyncHP(hps[hpIndex]);
+            hpIndex++;
         }
 
         int theRest = sp.parts.Length;
@@ -871,8 +871,8 @@ public partial class commands : NetworkBehaviour {
         {
             if (sp.parts[i])
             {
-                sp.parts[i].SyncHP(hps[incodeHPCheck]);
-                incodeHPCheck++;
+                sp.parts[i].SyncHP(hps[hpIndex]);
+                hpIndex++;
             }
         }
     }
