@@ -20,7 +20,7 @@ public partial class commands : NetworkBehaviour
 		}
 		else
 		{
-			((commands)(object)obj).RpcAttachToTree2(reader.ReadGameObject(), (ushort)reader.ReadPackedUInt32(), (ushort)reader.ReadPackedUInt32(), (ushort)reader.ReadPackedUInt32(), (int)reader.ReadPackedUInt32(), reader.ReadVector3());
+			((commands)obj).RpcAttachToTree2(reader.ReadGameObject(), (ushort)reader.ReadPackedUInt32(), (ushort)reader.ReadPackedUInt32(), (ushort)reader.ReadPackedUInt32(), (int)reader.ReadPackedUInt32(), reader.ReadVector3());
 		}
 	}
 
@@ -32,7 +32,7 @@ public partial class commands : NetworkBehaviour
 		}
 		else
 		{
-			((commands)(object)obj).RpcAttachHarpoon2(reader.ReadGameObject(), (ushort)reader.ReadPackedUInt32(), reader.ReadGameObject(), (ushort)reader.ReadPackedUInt32(), reader.ReadVector3());
+			((commands)obj).RpcAttachHarpoon2(reader.ReadGameObject(), (ushort)reader.ReadPackedUInt32(), reader.ReadGameObject(), (ushort)reader.ReadPackedUInt32(), reader.ReadVector3());
 		}
 	}
 
@@ -44,7 +44,7 @@ public partial class commands : NetworkBehaviour
 		}
 		else
 		{
-			((commands)(object)obj).RpcMakeCaptain(reader.ReadBoolean());
+			((commands)obj).RpcMakeCaptain(reader.ReadBoolean());
 		}
 	}
 
@@ -56,7 +56,7 @@ public partial class commands : NetworkBehaviour
 		}
 		else
 		{
-			((commands)(object)obj).RpcShareOwnership(reader.ReadGameObject(), reader.ReadBoolean());
+			((commands)obj).RpcShareOwnership(reader.ReadGameObject(), reader.ReadBoolean());
 		}
 	}
 
@@ -68,7 +68,7 @@ public partial class commands : NetworkBehaviour
 		}
 		else
 		{
-			((commands)(object)obj).RpcSetShipCosmetics(reader.ReadGameObject(), GeneratedNetworkCode._ReadArrayInt32_None(reader));
+			((commands)obj).RpcSetShipCosmetics(reader.ReadGameObject(), GeneratedNetworkCode._ReadArrayInt32_None(reader));
 		}
 	}
 
@@ -80,7 +80,7 @@ public partial class commands : NetworkBehaviour
 		}
 		else
 		{
-			((commands)(object)obj).RpcSetPilot(reader.ReadGameObject(), reader.ReadGameObject());
+			((commands)obj).RpcSetPilot(reader.ReadGameObject(), reader.ReadGameObject());
 		}
 	}
 
@@ -92,7 +92,7 @@ public partial class commands : NetworkBehaviour
 		}
 		else
 		{
-			((commands)(object)obj).RpcRollCellResources((ushort)reader.ReadPackedUInt32(), (ushort)reader.ReadPackedUInt32(), (int)reader.ReadPackedUInt32());
+			((commands)obj).RpcRollCellResources((ushort)reader.ReadPackedUInt32(), (ushort)reader.ReadPackedUInt32(), (int)reader.ReadPackedUInt32());
 		}
 	}
 
@@ -104,7 +104,7 @@ public partial class commands : NetworkBehaviour
 		}
 		else
 		{
-			((commands)(object)obj).RpcTeleport(reader.ReadVector3());
+			((commands)obj).RpcTeleport(reader.ReadVector3());
 		}
 	}
 
@@ -116,7 +116,7 @@ public partial class commands : NetworkBehaviour
 		}
 		else
 		{
-			((commands)(object)obj).RpcSyncMultipleTreeDamage((ushort)reader.ReadPackedUInt32(), (ushort)reader.ReadPackedUInt32(), GeneratedNetworkCode._ReadArrayTreeSyncBatch_None(reader));
+			((commands)obj).RpcSyncMultipleTreeDamage((ushort)reader.ReadPackedUInt32(), (ushort)reader.ReadPackedUInt32(), GeneratedNetworkCode._ReadArrayTreeSyncBatch_None(reader));
 		}
 	}
 
@@ -128,7 +128,7 @@ public partial class commands : NetworkBehaviour
 		}
 		else
 		{
-			((commands)(object)obj).RpcSendRivalLocationPing(reader.ReadVector3());
+			((commands)obj).RpcSendRivalLocationPing(reader.ReadVector3());
 		}
 	}
 
@@ -140,7 +140,7 @@ public partial class commands : NetworkBehaviour
 		}
 		else
 		{
-			((commands)(object)obj).RpcSendSyncBatch(GeneratedNetworkCode._ReadSyncMessage_shipPart(reader));
+			((commands)obj).RpcSendSyncBatch(GeneratedNetworkCode._ReadSyncMessage_shipPart(reader));
 		}
 	}
 
@@ -152,7 +152,7 @@ public partial class commands : NetworkBehaviour
 		}
 		else
 		{
-			((commands)(object)obj).RpcSetSyncProgress(reader.ReadString(), (float)reader.ReadSingle(), (float)reader.ReadSingle());
+			((commands)obj).RpcSetSyncProgress(reader.ReadString(), (float)reader.ReadSingle(), (float)reader.ReadSingle());
 		}
 	}
 
@@ -164,7 +164,7 @@ public partial class commands : NetworkBehaviour
 		}
 		else
 		{
-			((commands)(object)obj).RpcExtractingFortFailed();
+			((commands)obj).RpcExtractingFortFailed();
 		}
 	}
 
@@ -176,7 +176,7 @@ public partial class commands : NetworkBehaviour
 		}
 		else
 		{
-			((commands)(object)obj).RpcAskForPreferedSpawn();
+			((commands)obj).RpcAskForPreferedSpawn();
 		}
 	}
 
@@ -188,7 +188,7 @@ public partial class commands : NetworkBehaviour
 		}
 		else
 		{
-			((commands)(object)obj).RpcRedeployAccepted();
+			((commands)obj).RpcRedeployAccepted();
 		}
 	}
 
@@ -200,7 +200,7 @@ public partial class commands : NetworkBehaviour
 		}
 		else
 		{
-			((commands)(object)obj).RpcServerRequestFailed((int)reader.ReadPackedUInt32(), (float)reader.ReadSingle());
+			((commands)obj).RpcServerRequestFailed((int)reader.ReadPackedUInt32(), (float)reader.ReadSingle());
 		}
 	}
 
@@ -212,7 +212,7 @@ public partial class commands : NetworkBehaviour
 		}
 		else
 		{
-			((commands)(object)obj).RpcPostGameStats((int)reader.ReadPackedUInt32(), reader.ReadGameObject(), (int)reader.ReadPackedUInt32());
+			((commands)obj).RpcPostGameStats((int)reader.ReadPackedUInt32(), reader.ReadGameObject(), (int)reader.ReadPackedUInt32());
 		}
 	}
 
@@ -224,7 +224,7 @@ public partial class commands : NetworkBehaviour
 		}
 		else
 		{
-			((commands)(object)obj).RpcSendCargoHaul(GeneratedNetworkCode._ReadArrayInt32_None(reader), (int)reader.ReadPackedUInt32(), (int)reader.ReadPackedUInt32(), (int)reader.ReadPackedUInt32());
+			((commands)obj).RpcSendCargoHaul(GeneratedNetworkCode._ReadArrayInt32_None(reader), (int)reader.ReadPackedUInt32(), (int)reader.ReadPackedUInt32(), (int)reader.ReadPackedUInt32());
 		}
 	}
 
@@ -236,7 +236,7 @@ public partial class commands : NetworkBehaviour
 		}
 		else
 		{
-			((commands)(object)obj).RpcSyncIslandOwners(GeneratedNetworkCode._ReadArrayIslandOwnerSync_None(reader));
+			((commands)obj).RpcSyncIslandOwners(GeneratedNetworkCode._ReadArrayIslandOwnerSync_None(reader));
 		}
 	}
 
@@ -248,7 +248,7 @@ public partial class commands : NetworkBehaviour
 		}
 		else
 		{
-			((commands)(object)obj).RpcStartResync();
+			((commands)obj).RpcStartResync();
 		}
 	}
 
@@ -260,7 +260,7 @@ public partial class commands : NetworkBehaviour
 		}
 		else
 		{
-			((commands)(object)obj).RpcSyncCellInfluence(GeneratedNetworkCode._ReadArrayInt32_None(reader), GeneratedNetworkCode._ReadArrayInt32_None(reader), GeneratedNetworkCode._ReadArrayClanInfluence_None(reader));
+			((commands)obj).RpcSyncCellInfluence(GeneratedNetworkCode._ReadArrayInt32_None(reader), GeneratedNetworkCode._ReadArrayInt32_None(reader), GeneratedNetworkCode._ReadArrayClanInfluence_None(reader));
 		}
 	}
 
@@ -272,7 +272,7 @@ public partial class commands : NetworkBehaviour
 		}
 		else
 		{
-			((commands)(object)obj).RpcInfluenceBomb((int)reader.ReadPackedUInt32(), (int)reader.ReadPackedUInt32(), GeneratedNetworkCode._ReadArrayInfluenceStack_None(reader));
+			((commands)obj).RpcInfluenceBomb((int)reader.ReadPackedUInt32(), (int)reader.ReadPackedUInt32(), GeneratedNetworkCode._ReadArrayInfluenceStack_None(reader));
 		}
 	}
 
@@ -284,7 +284,7 @@ public partial class commands : NetworkBehaviour
 		}
 		else
 		{
-			((commands)(object)obj).RpcSyncPirateKing(reader.ReadGameObject());
+			((commands)obj).RpcSyncPirateKing(reader.ReadGameObject());
 		}
 	}
 
@@ -296,7 +296,7 @@ public partial class commands : NetworkBehaviour
 		}
 		else
 		{
-			((commands)(object)obj).RpcSaveShipForSolo(reader.ReadGameObject());
+			((commands)obj).RpcSaveShipForSolo(reader.ReadGameObject());
 		}
 	}
 
@@ -308,7 +308,7 @@ public partial class commands : NetworkBehaviour
 		}
 		else
 		{
-			((commands)(object)obj).RpcStopOrbiting();
+			((commands)obj).RpcStopOrbiting();
 		}
 	}
 
@@ -320,7 +320,7 @@ public partial class commands : NetworkBehaviour
 		}
 		else
 		{
-			((commands)(object)obj).RpcSyncInstallationLocation((int)reader.ReadPackedUInt32(), (int)reader.ReadPackedUInt32());
+			((commands)obj).RpcSyncInstallationLocation((int)reader.ReadPackedUInt32(), (int)reader.ReadPackedUInt32());
 		}
 	}
 
@@ -332,7 +332,7 @@ public partial class commands : NetworkBehaviour
 		}
 		else
 		{
-			((commands)(object)obj).RpcSyncShipAttackTarget(reader.ReadGameObject(), reader.ReadGameObject());
+			((commands)obj).RpcSyncShipAttackTarget(reader.ReadGameObject(), reader.ReadGameObject());
 		}
 	}
 
@@ -344,7 +344,7 @@ public partial class commands : NetworkBehaviour
 		}
 		else
 		{
-			((commands)(object)obj).RpcSetTimeOfDay((float)reader.ReadSingle());
+			((commands)obj).RpcSetTimeOfDay((float)reader.ReadSingle());
 		}
 	}
 
@@ -356,7 +356,7 @@ public partial class commands : NetworkBehaviour
 		}
 		else
 		{
-			((commands)(object)obj).RpcRequestProviderContracts(GeneratedNetworkCode._ReadArrayQuickContract_None(reader));
+			((commands)obj).RpcRequestProviderContracts(GeneratedNetworkCode._ReadArrayQuickContract_None(reader));
 		}
 	}
 
@@ -368,7 +368,7 @@ public partial class commands : NetworkBehaviour
 		}
 		else
 		{
-			((commands)(object)obj).RpcAssignContract(GeneratedNetworkCode._ReadQuickContract_Contracts(reader), reader.ReadGameObject(), (int)reader.ReadPackedUInt32());
+			((commands)obj).RpcAssignContract(GeneratedNetworkCode._ReadQuickContract_Contracts(reader), reader.ReadGameObject(), (int)reader.ReadPackedUInt32());
 		}
 	}
 
@@ -383,7 +383,7 @@ public partial class commands : NetworkBehaviour
 		}
 		else
 		{
-			((commands)(object)obj).RpcSyncBonusInfluenceActivity((int)reader.ReadPackedUInt32());
+			((commands)obj).RpcSyncBonusInfluenceActivity((int)reader.ReadPackedUInt32());
 		}
 	}
 
@@ -395,7 +395,7 @@ public partial class commands : NetworkBehaviour
 		}
 		else
 		{
-			((commands)(object)obj).RpcDoYouHaveThisShip(reader.ReadGameObject(), (int)reader.ReadPackedUInt32());
+			((commands)obj).RpcDoYouHaveThisShip(reader.ReadGameObject(), (int)reader.ReadPackedUInt32());
 		}
 	}
 
@@ -407,7 +407,7 @@ public partial class commands : NetworkBehaviour
 		}
 		else
 		{
-			((commands)(object)obj).RpcSyncJourneyTarget(reader.ReadGameObject(), (int)reader.ReadPackedUInt32(), (int)reader.ReadPackedUInt32());
+			((commands)obj).RpcSyncJourneyTarget(reader.ReadGameObject(), (int)reader.ReadPackedUInt32(), (int)reader.ReadPackedUInt32());
 		}
 	}
 
@@ -419,7 +419,7 @@ public partial class commands : NetworkBehaviour
 		}
 		else
 		{
-			((commands)(object)obj).RpcSyncAllAirshipHPs(reader.ReadGameObject(), GeneratedNetworkCode._ReadArrayUInt16_None(reader));
+			((commands)obj).RpcSyncAllAirshipHPs(reader.ReadGameObject(), GeneratedNetworkCode._ReadArrayUInt16_None(reader));
 		}
 	}
 
@@ -431,7 +431,7 @@ public partial class commands : NetworkBehaviour
 		}
 		else
 		{
-			((commands)(object)obj).RpcChargeCaptain(GeneratedNetworkCode._ReadArrayInt32_None(reader));
+			((commands)obj).RpcChargeCaptain(GeneratedNetworkCode._ReadArrayInt32_None(reader));
 		}
 	}
 
@@ -443,7 +443,7 @@ public partial class commands : NetworkBehaviour
 		}
 		else
 		{
-			((commands)(object)obj).RpcLinkPlayers(reader.ReadGameObject(), reader.ReadGameObject());
+			((commands)obj).RpcLinkPlayers(reader.ReadGameObject(), reader.ReadGameObject());
 		}
 	}
 
@@ -455,7 +455,7 @@ public partial class commands : NetworkBehaviour
 		}
 		else
 		{
-			((commands)(object)obj).RpcFinishResync(reader.ReadGameObject());
+			((commands)obj).RpcFinishResync(reader.ReadGameObject());
 		}
 	}
 
@@ -467,7 +467,7 @@ public partial class commands : NetworkBehaviour
 		}
 		else
 		{
-			((commands)(object)obj).RpcSyncHP(reader.ReadGameObject(), (int)reader.ReadPackedUInt32());
+			((commands)obj).RpcSyncHP(reader.ReadGameObject(), (int)reader.ReadPackedUInt32());
 		}
 	}
 
@@ -479,7 +479,7 @@ public partial class commands : NetworkBehaviour
 		}
 		else
 		{
-			((commands)(object)obj).RpcSyncCell(reader.ReadGameObject(), (int)reader.ReadPackedUInt32(), (int)reader.ReadPackedUInt32());
+			((commands)obj).RpcSyncCell(reader.ReadGameObject(), (int)reader.ReadPackedUInt32(), (int)reader.ReadPackedUInt32());
 		}
 	}
 
@@ -491,7 +491,7 @@ public partial class commands : NetworkBehaviour
 		}
 		else
 		{
-			((commands)(object)obj).RpcSyncDroneSwarmTarget(reader.ReadGameObject(), (ushort)reader.ReadPackedUInt32(), reader.ReadGameObject(), (ushort)reader.ReadPackedUInt32());
+			((commands)obj).RpcSyncDroneSwarmTarget(reader.ReadGameObject(), (ushort)reader.ReadPackedUInt32(), reader.ReadGameObject(), (ushort)reader.ReadPackedUInt32());
 		}
 	}
 
@@ -503,7 +503,7 @@ public partial class commands : NetworkBehaviour
 		}
 		else
 		{
-			((commands)(object)obj).RpcDeployDrone(reader.ReadGameObject(), (ushort)reader.ReadPackedUInt32(), (byte)reader.ReadPackedUInt32(), reader.ReadVector3());
+			((commands)obj).RpcDeployDrone(reader.ReadGameObject(), (ushort)reader.ReadPackedUInt32(), (byte)reader.ReadPackedUInt32(), reader.ReadVector3());
 		}
 	}
 
@@ -515,7 +515,7 @@ public partial class commands : NetworkBehaviour
 		}
 		else
 		{
-			((commands)(object)obj).RpcReverseDrone(reader.ReadGameObject(), (ushort)reader.ReadPackedUInt32());
+			((commands)obj).RpcReverseDrone(reader.ReadGameObject(), (ushort)reader.ReadPackedUInt32());
 		}
 	}
 
@@ -527,7 +527,7 @@ public partial class commands : NetworkBehaviour
 		}
 		else
 		{
-			((commands)(object)obj).RpcFireDrone(reader.ReadGameObject(), (ushort)reader.ReadPackedUInt32(), (int)reader.ReadPackedUInt32(), reader.ReadVector3());
+			((commands)obj).RpcFireDrone(reader.ReadGameObject(), (ushort)reader.ReadPackedUInt32(), (int)reader.ReadPackedUInt32(), reader.ReadVector3());
 		}
 	}
 
@@ -539,7 +539,7 @@ public partial class commands : NetworkBehaviour
 		}
 		else
 		{
-			((commands)(object)obj).RpcSyncBounty(reader.ReadGameObject(), (int)reader.ReadPackedUInt32());
+			((commands)obj).RpcSyncBounty(reader.ReadGameObject(), (int)reader.ReadPackedUInt32());
 		}
 	}
 
@@ -551,7 +551,7 @@ public partial class commands : NetworkBehaviour
 		}
 		else
 		{
-			((commands)(object)obj).RpcSyncInstallationShip(reader.ReadGameObject());
+			((commands)obj).RpcSyncInstallationShip(reader.ReadGameObject());
 		}
 	}
 
@@ -563,7 +563,7 @@ public partial class commands : NetworkBehaviour
 		}
 		else
 		{
-			((commands)(object)obj).RpcIslandDefenderShip(reader.ReadGameObject(), (int)reader.ReadPackedUInt32(), (int)reader.ReadPackedUInt32());
+			((commands)obj).RpcIslandDefenderShip(reader.ReadGameObject(), (int)reader.ReadPackedUInt32(), (int)reader.ReadPackedUInt32());
 		}
 	}
 
@@ -575,7 +575,7 @@ public partial class commands : NetworkBehaviour
 		}
 		else
 		{
-			((commands)(object)obj).RpcSyncCellDefense(reader.ReadGameObject(), (int)reader.ReadPackedUInt32(), (int)reader.ReadPackedUInt32());
+			((commands)obj).RpcSyncCellDefense(reader.ReadGameObject(), (int)reader.ReadPackedUInt32(), (int)reader.ReadPackedUInt32());
 		}
 	}
 
@@ -587,7 +587,7 @@ public partial class commands : NetworkBehaviour
 		}
 		else
 		{
-			((commands)(object)obj).RpcSyncBuff(reader.ReadGameObject(), (float)reader.ReadSingle(), (int)reader.ReadPackedUInt32(), (float)reader.ReadSingle());
+			((commands)obj).RpcSyncBuff(reader.ReadGameObject(), (float)reader.ReadSingle(), (int)reader.ReadPackedUInt32(), (float)reader.ReadSingle());
 		}
 	}
 
@@ -599,7 +599,7 @@ public partial class commands : NetworkBehaviour
 		}
 		else
 		{
-			((commands)(object)obj).RpcGenericConfirmation();
+			((commands)obj).RpcGenericConfirmation();
 		}
 	}
 
@@ -611,7 +611,7 @@ public partial class commands : NetworkBehaviour
 		}
 		else
 		{
-			((commands)(object)obj).RpcRequestAirshipCompleteConfirmation(reader.ReadGameObject());
+			((commands)obj).RpcRequestAirshipCompleteConfirmation(reader.ReadGameObject());
 		}
 	}
 
@@ -623,7 +623,7 @@ public partial class commands : NetworkBehaviour
 		}
 		else
 		{
-			((commands)(object)obj).RpcSetPlayerTeam(reader.ReadGameObject(), reader.ReadGameObject(), (int)reader.ReadPackedUInt32(), (int)reader.ReadPackedUInt32(), reader.ReadBoolean(), reader.ReadBoolean(), GeneratedNetworkCode._ReadArrayInt32_None(reader), reader.ReadString(), reader.ReadPackedUInt64());
+			((commands)obj).RpcSetPlayerTeam(reader.ReadGameObject(), reader.ReadGameObject(), (int)reader.ReadPackedUInt32(), (int)reader.ReadPackedUInt32(), reader.ReadBoolean(), reader.ReadBoolean(), GeneratedNetworkCode._ReadArrayInt32_None(reader), reader.ReadString(), reader.ReadPackedUInt64());
 		}
 	}
 
@@ -635,7 +635,7 @@ public partial class commands : NetworkBehaviour
 		}
 		else
 		{
-			((commands)(object)obj).RpcSendExtractionPoint((int)reader.ReadPackedUInt32(), (int)reader.ReadPackedUInt32());
+			((commands)obj).RpcSendExtractionPoint((int)reader.ReadPackedUInt32(), (int)reader.ReadPackedUInt32());
 		}
 	}
 
@@ -647,7 +647,7 @@ public partial class commands : NetworkBehaviour
 		}
 		else
 		{
-			((commands)(object)obj).RpcReleaseAllPlayers((float)reader.ReadSingle());
+			((commands)obj).RpcReleaseAllPlayers((float)reader.ReadSingle());
 		}
 	}
 
@@ -659,7 +659,7 @@ public partial class commands : NetworkBehaviour
 		}
 		else
 		{
-			((commands)(object)obj).RpcSyncStormState(reader.ReadPackedUInt64());
+			((commands)obj).RpcSyncStormState(reader.ReadPackedUInt64());
 		}
 	}
 
@@ -685,7 +685,7 @@ public partial class commands : NetworkBehaviour
 		networkWriter.WritePackedUInt32((uint)kRpcRpcAttachAux);
 		// The receiver uses this netId to find the target object, so the component must sit on an
 		// object with a NetworkIdentity or GetComponent returns null here.
-		networkWriter.Write(((Component)this).GetComponent<NetworkIdentity>().netId);
+		networkWriter.Write(GetComponent<NetworkIdentity>().netId);
 		networkWriter.Write(player);
 		// Channel 0 is used for every send in this file.
 		SendRPCInternal(networkWriter, 0, "RpcAttachAux");
@@ -702,7 +702,7 @@ public partial class commands : NetworkBehaviour
 		networkWriter.Write((short)0);
 		networkWriter.Write((short)2);
 		networkWriter.WritePackedUInt32((uint)kRpcRpcRewardReputation);
-		networkWriter.Write(((Component)this).GetComponent<NetworkIdentity>().netId);
+		networkWriter.Write(GetComponent<NetworkIdentity>().netId);
 		// A negative rep is cast to uint and survives the trip only because the receiver casts
 		// back to int; for example -5 goes out as 4294967291 and returns as -5.
 		networkWriter.WritePackedUInt32((uint)rep);
@@ -720,7 +720,7 @@ public partial class commands : NetworkBehaviour
 		networkWriter.Write((short)0);
 		networkWriter.Write((short)2);
 		networkWriter.WritePackedUInt32((uint)kRpcRpcStartConfirmation);
-		networkWriter.Write(((Component)this).GetComponent<NetworkIdentity>().netId);
+		networkWriter.Write(GetComponent<NetworkIdentity>().netId);
 		// No arguments follow the netId, so the receiver reads nothing further.
 		SendRPCInternal(networkWriter, 0, "RpcStartConfirmation");
 	}
@@ -736,7 +736,7 @@ public partial class commands : NetworkBehaviour
 		networkWriter.Write((short)0);
 		networkWriter.Write((short)2);
 		networkWriter.WritePackedUInt32((uint)kRpcRpcBounceTest);
-		networkWriter.Write(((Component)this).GetComponent<NetworkIdentity>().netId);
+		networkWriter.Write(GetComponent<NetworkIdentity>().netId);
 		SendRPCInternal(networkWriter, 0, "RpcBounceTest");
 	}
 
@@ -751,7 +751,7 @@ public partial class commands : NetworkBehaviour
 		networkWriter.Write((short)0);
 		networkWriter.Write((short)2);
 		networkWriter.WritePackedUInt32((uint)kRpcRpcSoloTest);
-		networkWriter.Write(((Component)this).GetComponent<NetworkIdentity>().netId);
+		networkWriter.Write(GetComponent<NetworkIdentity>().netId);
 		SendRPCInternal(networkWriter, 0, "RpcSoloTest");
 	}
 
@@ -770,7 +770,7 @@ public partial class commands : NetworkBehaviour
 		networkWriter.Write((short)0);
 		networkWriter.Write((short)2);
 		networkWriter.WritePackedUInt32((uint)kRpcRpcSyncAllies);
-		networkWriter.Write(((Component)this).GetComponent<NetworkIdentity>().netId);
+		networkWriter.Write(GetComponent<NetworkIdentity>().netId);
 		networkWriter.WritePackedUInt32((uint)forTeam);
 		// The generated helper writes the array together with its length so the receiver can size
 		// it.
@@ -792,7 +792,7 @@ public partial class commands : NetworkBehaviour
 		networkWriter.Write((short)0);
 		networkWriter.Write((short)2);
 		networkWriter.WritePackedUInt32((uint)kRpcRpcAddAlly);
-		networkWriter.Write(((Component)this).GetComponent<NetworkIdentity>().netId);
+		networkWriter.Write(GetComponent<NetworkIdentity>().netId);
 		// A GameObject is written as its network id; the receiver resolves it locally, so the
 		// player must already exist on clients when this is sent.
 		networkWriter.Write(player);
