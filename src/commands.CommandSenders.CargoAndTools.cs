@@ -21,7 +21,7 @@ public partial class commands : NetworkBehaviour
 		}
 		// On the host, client and server share one process, so the command runs in place without
 		// serializing anything or making a network round trip.
-		if (base.isServer)
+		if (isServer)
 		{
 			CmdSpookyTeleporterUsed(ship, p);
 			return;
@@ -59,7 +59,7 @@ public partial class commands : NetworkBehaviour
 			Debug.LogError((object)"Command function CmdEarlyReloadOne called on server.");
 			return;
 		}
-		if (base.isServer)
+		if (isServer)
 		{
 			CmdEarlyReloadOne(ship, p);
 			return;
@@ -85,7 +85,7 @@ public partial class commands : NetworkBehaviour
             return;
         }
 
-        if (base.isServer)
+        if (isServer)
         {
             CmdEquipEquipment(tool, equip);
             return;
@@ -117,7 +117,7 @@ public partial class commands : NetworkBehaviour
             return;
         }
 
-        if (base.isServer)
+        if (isServer)
         {
             CmdFireGrappling();
             return;
@@ -143,7 +143,7 @@ public partial class commands : NetworkBehaviour
             return;
         }
 
-        if (base.isServer)
+        if (isServer)
         {
             CmdSetCell(x, y);
             return;
@@ -173,7 +173,7 @@ public partial class commands : NetworkBehaviour
             return;
         }
 
-        if (base.isServer)
+        if (isServer)
         {
             CmdLaunchHookGrappling(pos, dir);
             return;
@@ -203,7 +203,7 @@ public partial class commands : NetworkBehaviour
             return;
         }
 
-        if (base.isServer)
+        if (isServer)
         {
             CmdGrapplingHit();
             return;
@@ -229,7 +229,7 @@ public partial class commands : NetworkBehaviour
             return;
         }
 
-        if (base.isServer)
+        if (isServer)
         {
             CmdFinishSmelt(ship, p);
             return;
@@ -257,7 +257,7 @@ public partial class commands : NetworkBehaviour
             return;
         }
 
-        if (base.isServer)
+        if (isServer)
         {
             CmdRequestRefineryParcel(ship, p);
             return;
@@ -286,7 +286,7 @@ public partial class commands : NetworkBehaviour
             return;
         }
 
-        if (base.isServer)
+        if (isServer)
         {
             CmdRequestAddRefineryParcel(ship, p);
             return;
@@ -314,7 +314,7 @@ public partial class commands : NetworkBehaviour
             return;
         }
 
-        if (base.isServer)
+        if (isServer)
         {
             CmdPing(t);
             return;
@@ -344,7 +344,7 @@ public partial class commands : NetworkBehaviour
             return;
         }
 
-        if (base.isServer)
+        if (isServer)
         {
             CmdDecrementToolCount(ship, p);
             return;
@@ -372,7 +372,7 @@ public partial class commands : NetworkBehaviour
             return;
         }
 
-        if (base.isServer)
+        if (isServer)
         {
             CmdIncrementToolCount(ship, p);
             return;
@@ -400,7 +400,7 @@ public partial class commands : NetworkBehaviour
             return;
         }
 
-        if (base.isServer)
+        if (isServer)
         {
             CmdDecrementScrap(ship, p, scrapAmt);
             return;
@@ -430,7 +430,7 @@ public partial class commands : NetworkBehaviour
             return;
         }
 
-        if (base.isServer)
+        if (isServer)
         {
             CmdSendDoorState(ship, p, s);
             return;
@@ -459,7 +459,7 @@ public partial class commands : NetworkBehaviour
             return;
         }
 
-        if (base.isServer)
+        if (isServer)
         {
             CmdSendLightState(ship, p, s);
             return;
@@ -488,7 +488,7 @@ public partial class commands : NetworkBehaviour
             return;
         }
 
-        if (base.isServer)
+        if (isServer)
         {
             CmdDamageTree(t, x, y);
             return;
@@ -519,7 +519,7 @@ public partial class commands : NetworkBehaviour
             return;
         }
 
-        if (base.isServer)
+        if (isServer)
         {
             CmdMoveParcel(parcelId, position);
             return;
@@ -547,7 +547,7 @@ public partial class commands : NetworkBehaviour
             return;
         }
 
-        if (base.isServer)
+        if (isServer)
         {
             CmdMissingCargoMove(parcelId);
             return;
@@ -575,7 +575,7 @@ public partial class commands : NetworkBehaviour
             return;
         }
 
-        if (base.isServer)
+        if (isServer)
         {
             CmdIncreaseContractProgress(objective, progress, contractSlot, ship);
             return;
@@ -608,7 +608,7 @@ public partial class commands : NetworkBehaviour
             return;
         }
 
-        if (base.isServer)
+        if (isServer)
         {
             CmdSetContractProgress(objective, progress, contractSlot, ship);
             return;
@@ -638,7 +638,7 @@ public partial class commands : NetworkBehaviour
             return;
         }
 
-        if (base.isServer)
+        if (isServer)
         {
             CmdHuntShipDefeated(slot, objective, ship);
             return;
@@ -667,7 +667,7 @@ public partial class commands : NetworkBehaviour
             return;
         }
 
-        if (base.isServer)
+        if (isServer)
         {
             CmdRequestHuntSpawn(slot, objective);
             return;
@@ -695,7 +695,7 @@ public partial class commands : NetworkBehaviour
             return;
         }
 
-        if (base.isServer)
+        if (isServer)
         {
             CmdAddCargoToPad(ship, p, parcelId);
             return;
@@ -724,7 +724,7 @@ public partial class commands : NetworkBehaviour
             return;
         }
 
-        if (base.isServer)
+        if (isServer)
         {
             CmdMissingCargoAddCargoToPad(ship, p, parcelId);
             return;
@@ -753,7 +753,7 @@ public partial class commands : NetworkBehaviour
             return;
         }
 
-        if (base.isServer)
+        if (isServer)
         {
             CmdDestroyParcelOnPad(ship, p, parcelId);
             return;
@@ -782,7 +782,7 @@ public partial class commands : NetworkBehaviour
             return;
         }
 
-        if (base.isServer)
+        if (isServer)
         {
             CmdDestroyParcel(parcelId);
             return;
@@ -809,7 +809,7 @@ public partial class commands : NetworkBehaviour
             return;
         }
 
-        if (base.isServer)
+        if (isServer)
         {
             CmdTakeCargoFromPad(ship, p, parcelId);
             return;
@@ -839,7 +839,7 @@ public partial class commands : NetworkBehaviour
             return;
         }
 
-        if (base.isServer)
+        if (isServer)
         {
             CmdMissingCargoTakenFromPad(parcelId, ship, p);
             return;
@@ -868,7 +868,7 @@ public partial class commands : NetworkBehaviour
             return;
         }
 
-        if (base.isServer)
+        if (isServer)
         {
             CmdRequestParcel(position, cargoType);
             return;
@@ -896,7 +896,7 @@ public partial class commands : NetworkBehaviour
             return;
         }
 
-        if (base.isServer)
+        if (isServer)
         {
             CmdRequestParcelToInventory(cargoType);
             return;
@@ -923,7 +923,7 @@ public partial class commands : NetworkBehaviour
             return;
         }
 
-        if (base.isServer)
+        if (isServer)
         {
             CmdRequestParcelPickup(parcelId);
             return;
@@ -950,7 +950,7 @@ public partial class commands : NetworkBehaviour
             return;
         }
 
-        if (base.isServer)
+        if (isServer)
         {
             CmdMissingCargoPickedup(parcelId);
             return;
@@ -977,7 +977,7 @@ public partial class commands : NetworkBehaviour
             return;
         }
 
-        if (base.isServer)
+        if (isServer)
         {
             CmdSendActiveState(ship, p, state);
             return;
@@ -1006,7 +1006,7 @@ public partial class commands : NetworkBehaviour
             return;
         }
 
-        if (base.isServer)
+        if (isServer)
         {
             CmdSpoolLeft(ship, p, state);
             return;
@@ -1035,7 +1035,7 @@ public partial class commands : NetworkBehaviour
             return;
         }
 
-        if (base.isServer)
+        if (isServer)
         {
             CmdSpoolRight(ship, p, state);
             return;

@@ -30,7 +30,7 @@ public partial class commands : NetworkBehaviour
         networkWriter.WritePackedUInt32((uint)kRpcRpcSendPlayerDamage);
         // The netId tells each receiver which instance of this behaviour should run the RPC. This
         // object must therefore be spawned on the network.
-        networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
+        networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         // A negative HP survives the uint cast as its two's-complement bits, but the packed
         // encoding then takes the full five bytes. The reader must cast back to int to recover the
         // sign. For example, -1 goes out as 0xFFFFFFFF.
@@ -38,7 +38,7 @@ public partial class commands : NetworkBehaviour
         // The GameObject is sent as a network identity reference. Clients can only resolve it if
         // the object is spawned on their side.
         networkWriter.Write(target);
-        base.SendRPCInternal(networkWriter, 0, "RpcSendPlayerDamage");
+        SendRPCInternal(networkWriter, 0, "RpcSendPlayerDamage");
     }
 
     public void CallRpcOrbitYourShip()
@@ -52,8 +52,8 @@ public partial class commands : NetworkBehaviour
         networkWriter.Write((short)0);
         networkWriter.Write((short)2);
         networkWriter.WritePackedUInt32((uint)kRpcRpcOrbitYourShip);
-        networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
-        base.SendRPCInternal(networkWriter, 0, "RpcOrbitYourShip");
+        networkWriter.Write(GetComponent<NetworkIdentity>().netId);
+        SendRPCInternal(networkWriter, 0, "RpcOrbitYourShip");
     }
 
     /// <summary>
@@ -71,7 +71,7 @@ public partial class commands : NetworkBehaviour
         networkWriter.Write((short)0);
         networkWriter.Write((short)2);
         networkWriter.WritePackedUInt32((uint)kRpcRpcBuildAirship);
-        networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
+        networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         // This is the target object that receivers resolve before the transform and save data are
         // applied.
         networkWriter.Write(targ);
@@ -82,7 +82,7 @@ public partial class commands : NetworkBehaviour
         GeneratedNetworkCode._WriteSaveData3_None(networkWriter, save);
         networkWriter.Write(ai);
         networkWriter.WritePackedUInt32((uint)team);
-        base.SendRPCInternal(networkWriter, 0, "RpcBuildAirship");
+        SendRPCInternal(networkWriter, 0, "RpcBuildAirship");
     }
 
     /// <summary>
@@ -99,10 +99,10 @@ public partial class commands : NetworkBehaviour
         networkWriter.Write((short)0);
         networkWriter.Write((short)2);
         networkWriter.WritePackedUInt32((uint)kRpcRpcFirstSetShipTeam);
-        networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
+        networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         networkWriter.Write(targ);
         networkWriter.WritePackedUInt32((uint)team);
-        base.SendRPCInternal(networkWriter, 0, "RpcFirstSetShipTeam");
+        SendRPCInternal(networkWriter, 0, "RpcFirstSetShipTeam");
     }
 
     /// <summary>
@@ -120,7 +120,7 @@ public partial class commands : NetworkBehaviour
         networkWriter.Write((short)0);
         networkWriter.Write((short)2);
         networkWriter.WritePackedUInt32((uint)kRpcRpcSendChatMessage);
-        networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
+        networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         // UNET's string writer refuses very long strings, so callers must keep chat messages
         // short.
         networkWriter.Write(m);
@@ -129,7 +129,7 @@ public partial class commands : NetworkBehaviour
         // Chat goes out on channel 1 while most calls here use channel 0. What each index
         // guarantees for delivery and ordering comes from the network channel configuration, so
         // moving a call between channels can change those guarantees.
-        base.SendRPCInternal(networkWriter, 1, "RpcSendChatMessage");
+        SendRPCInternal(networkWriter, 1, "RpcSendChatMessage");
     }
 
     /// <summary>
@@ -147,9 +147,9 @@ public partial class commands : NetworkBehaviour
         networkWriter.Write((short)0);
         networkWriter.Write((short)2);
         networkWriter.WritePackedUInt32((uint)kRpcRpcStartEarlyEnd);
-        networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
+        networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         networkWriter.WritePackedUInt32((uint)w);
-        base.SendRPCInternal(networkWriter, 0, "RpcStartEarlyEnd");
+        SendRPCInternal(networkWriter, 0, "RpcStartEarlyEnd");
     }
 
     public void CallRpcEndEarlyEnd()
@@ -163,8 +163,8 @@ public partial class commands : NetworkBehaviour
         networkWriter.Write((short)0);
         networkWriter.Write((short)2);
         networkWriter.WritePackedUInt32((uint)kRpcRpcEndEarlyEnd);
-        networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
-        base.SendRPCInternal(networkWriter, 0, "RpcEndEarlyEnd");
+        networkWriter.Write(GetComponent<NetworkIdentity>().netId);
+        SendRPCInternal(networkWriter, 0, "RpcEndEarlyEnd");
     }
 
     /// <summary>
@@ -182,9 +182,9 @@ public partial class commands : NetworkBehaviour
         networkWriter.Write((short)0);
         networkWriter.Write((short)2);
         networkWriter.WritePackedUInt32((uint)kRpcRpcSyncVictoryPoints);
-        networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
+        networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         networkWriter.WritePackedUInt32((uint)vp);
-        base.SendRPCInternal(networkWriter, 0, "RpcSyncVictoryPoints");
+        SendRPCInternal(networkWriter, 0, "RpcSyncVictoryPoints");
     }
 
     /// <summary>
@@ -202,7 +202,7 @@ public partial class commands : NetworkBehaviour
         networkWriter.Write((short)0);
         networkWriter.Write((short)2);
         networkWriter.WritePackedUInt32((uint)kRpcRpcSendDropable);
-        networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
+        networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         networkWriter.Write(dropable);
         networkWriter.Write(ship);
         // The ushort part index always fits in uint without loss. Small indices pack into one or
@@ -210,7 +210,7 @@ public partial class commands : NetworkBehaviour
         networkWriter.WritePackedUInt32((uint)p);
         networkWriter.Write(lPos);
         networkWriter.Write(lRot);
-        base.SendRPCInternal(networkWriter, 0, "RpcSendDropable");
+        SendRPCInternal(networkWriter, 0, "RpcSendDropable");
     }
 
     public void CallRpcMeleeHitEffect()
@@ -224,8 +224,8 @@ public partial class commands : NetworkBehaviour
         networkWriter.Write((short)0);
         networkWriter.Write((short)2);
         networkWriter.WritePackedUInt32((uint)kRpcRpcMeleeHitEffect);
-        networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
-        base.SendRPCInternal(networkWriter, 0, "RpcMeleeHitEffect");
+        networkWriter.Write(GetComponent<NetworkIdentity>().netId);
+        SendRPCInternal(networkWriter, 0, "RpcMeleeHitEffect");
     }
 
     public void CallRpcSecMeleeHitEffect()
@@ -239,8 +239,8 @@ public partial class commands : NetworkBehaviour
         networkWriter.Write((short)0);
         networkWriter.Write((short)2);
         networkWriter.WritePackedUInt32((uint)kRpcRpcSecMeleeHitEffect);
-        networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
-        base.SendRPCInternal(networkWriter, 0, "RpcSecMeleeHitEffect");
+        networkWriter.Write(GetComponent<NetworkIdentity>().netId);
+        SendRPCInternal(networkWriter, 0, "RpcSecMeleeHitEffect");
     }
 
     public void CallRpcEarlyReload(GameObject ship, ushort p)
@@ -254,10 +254,10 @@ public partial class commands : NetworkBehaviour
         networkWriter.Write((short)0);
         networkWriter.Write((short)2);
         networkWriter.WritePackedUInt32((uint)kRpcRpcEarlyReload);
-        networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
+        networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         networkWriter.Write(ship);
         networkWriter.WritePackedUInt32((uint)p);
-        base.SendRPCInternal(networkWriter, 0, "RpcEarlyReload");
+        SendRPCInternal(networkWriter, 0, "RpcEarlyReload");
     }
 
     /// <summary>
@@ -274,12 +274,12 @@ public partial class commands : NetworkBehaviour
         networkWriter.Write((short)0);
         networkWriter.Write((short)2);
         networkWriter.WritePackedUInt32((uint)kRpcRpcSetSailTrim);
-        networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
+        networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         networkWriter.Write(ship);
         networkWriter.WritePackedUInt32((uint)p);
         networkWriter.Write(angle);
         networkWriter.Write(fold);
-        base.SendRPCInternal(networkWriter, 0, "RpcSetSailTrim");
+        SendRPCInternal(networkWriter, 0, "RpcSetSailTrim");
     }
 
     public void CallRpcSetTurnable(GameObject ship, ushort p, Turnable.TurnablePosition tp)
@@ -293,13 +293,13 @@ public partial class commands : NetworkBehaviour
         networkWriter.Write((short)0);
         networkWriter.Write((short)2);
         networkWriter.WritePackedUInt32((uint)kRpcRpcSetTurnable);
-        networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
+        networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         networkWriter.Write(ship);
         networkWriter.WritePackedUInt32((uint)p);
         // The TurnablePosition struct is written by the generated serializer, so its field layout
         // must match the reader on the client.
         GeneratedNetworkCode._WriteTurnablePosition_Turnable(networkWriter, tp);
-        base.SendRPCInternal(networkWriter, 0, "RpcSetTurnable");
+        SendRPCInternal(networkWriter, 0, "RpcSetTurnable");
     }
 
     /// <summary>
@@ -317,13 +317,13 @@ public partial class commands : NetworkBehaviour
         networkWriter.Write((short)0);
         networkWriter.Write((short)2);
         networkWriter.WritePackedUInt32((uint)kRpcRpcSetTurnableBatch);
-        networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
+        networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         networkWriter.Write(ship);
         networkWriter.WritePackedUInt32((uint)p);
         // The array writer takes care of the element count. The receiver gets the array as
         // written, and the generated reader determines what an empty or null array turns into.
         GeneratedNetworkCode.WriteTurnablePositionArray(networkWriter, tp);
-        base.SendRPCInternal(networkWriter, 0, "RpcSetTurnableBatch");
+        SendRPCInternal(networkWriter, 0, "RpcSetTurnableBatch");
     }
 
     public void CallRpcSpookyTeleporterUsed(GameObject ship, ushort p)
@@ -337,10 +337,10 @@ public partial class commands : NetworkBehaviour
         networkWriter.Write((short)0);
         networkWriter.Write((short)2);
         networkWriter.WritePackedUInt32((uint)kRpcRpcSpookyTeleporterUsed);
-        networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
+        networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         networkWriter.Write(ship);
         networkWriter.WritePackedUInt32((uint)p);
-        base.SendRPCInternal(networkWriter, 0, "RpcSpookyTeleporterUsed");
+        SendRPCInternal(networkWriter, 0, "RpcSpookyTeleporterUsed");
     }
 
     public void CallRpcEarlyReloadOne(GameObject ship, ushort p)
@@ -354,10 +354,10 @@ public partial class commands : NetworkBehaviour
         networkWriter.Write((short)0);
         networkWriter.Write((short)2);
         networkWriter.WritePackedUInt32((uint)kRpcRpcEarlyReloadOne);
-        networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
+        networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         networkWriter.Write(ship);
         networkWriter.WritePackedUInt32((uint)p);
-        base.SendRPCInternal(networkWriter, 0, "RpcEarlyReloadOne");
+        SendRPCInternal(networkWriter, 0, "RpcEarlyReloadOne");
     }
 
     public void CallRpcEquipEquipment(int tool, bool equip)
@@ -371,10 +371,10 @@ public partial class commands : NetworkBehaviour
         networkWriter.Write((short)0);
         networkWriter.Write((short)2);
         networkWriter.WritePackedUInt32((uint)kRpcRpcEquipEquipment);
-        networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
+        networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         networkWriter.WritePackedUInt32((uint)tool);
         networkWriter.Write(equip);
-        base.SendRPCInternal(networkWriter, 0, "RpcEquipEquipment");
+        SendRPCInternal(networkWriter, 0, "RpcEquipEquipment");
     }
 
     public void CallRpcFireGrappling()
@@ -388,8 +388,8 @@ public partial class commands : NetworkBehaviour
         networkWriter.Write((short)0);
         networkWriter.Write((short)2);
         networkWriter.WritePackedUInt32((uint)kRpcRpcFireGrappling);
-        networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
-        base.SendRPCInternal(networkWriter, 0, "RpcFireGrappling");
+        networkWriter.Write(GetComponent<NetworkIdentity>().netId);
+        SendRPCInternal(networkWriter, 0, "RpcFireGrappling");
     }
 
     /// <summary>
@@ -406,9 +406,9 @@ public partial class commands : NetworkBehaviour
         networkWriter.Write((short)0);
         networkWriter.Write((short)2);
         networkWriter.WritePackedUInt32((uint)kRpcRpcSyncWeather);
-        networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
+        networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         networkWriter.WritePackedUInt32((uint)w);
-        base.SendRPCInternal(networkWriter, 0, "RpcSyncWeather");
+        SendRPCInternal(networkWriter, 0, "RpcSyncWeather");
     }
 
     /// <summary>
@@ -425,10 +425,10 @@ public partial class commands : NetworkBehaviour
         networkWriter.Write((short)0);
         networkWriter.Write((short)2);
         networkWriter.WritePackedUInt32((uint)kRpcRpcSetCell);
-        networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
+        networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         networkWriter.WritePackedUInt32((uint)x);
         networkWriter.WritePackedUInt32((uint)y);
-        base.SendRPCInternal(networkWriter, 0, "RpcSetCell");
+        SendRPCInternal(networkWriter, 0, "RpcSetCell");
     }
 
     /// <summary>
@@ -445,10 +445,10 @@ public partial class commands : NetworkBehaviour
         networkWriter.Write((short)0);
         networkWriter.Write((short)2);
         networkWriter.WritePackedUInt32((uint)kRpcRpcLaunchHookGrappling);
-        networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
+        networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         networkWriter.Write(pos);
         networkWriter.Write(dir);
-        base.SendRPCInternal(networkWriter, 0, "RpcLaunchHookGrappling");
+        SendRPCInternal(networkWriter, 0, "RpcLaunchHookGrappling");
     }
 
     public void CallRpcFinishSmelt(GameObject ship, ushort p)
@@ -462,10 +462,10 @@ public partial class commands : NetworkBehaviour
         networkWriter.Write((short)0);
         networkWriter.Write((short)2);
         networkWriter.WritePackedUInt32((uint)kRpcRpcFinishSmelt);
-        networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
+        networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         networkWriter.Write(ship);
         networkWriter.WritePackedUInt32((uint)p);
-        base.SendRPCInternal(networkWriter, 0, "RpcFinishSmelt");
+        SendRPCInternal(networkWriter, 0, "RpcFinishSmelt");
     }
 
     public void CallRpcGiveRefineryParcel(GameObject ship, ushort p)
@@ -479,10 +479,10 @@ public partial class commands : NetworkBehaviour
         networkWriter.Write((short)0);
         networkWriter.Write((short)2);
         networkWriter.WritePackedUInt32((uint)kRpcRpcGiveRefineryParcel);
-        networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
+        networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         networkWriter.Write(ship);
         networkWriter.WritePackedUInt32((uint)p);
-        base.SendRPCInternal(networkWriter, 0, "RpcGiveRefineryParcel");
+        SendRPCInternal(networkWriter, 0, "RpcGiveRefineryParcel");
     }
 
     public void CallRpcAddRefineryParcel(GameObject ship, ushort p)
@@ -496,10 +496,10 @@ public partial class commands : NetworkBehaviour
         networkWriter.Write((short)0);
         networkWriter.Write((short)2);
         networkWriter.WritePackedUInt32((uint)kRpcRpcAddRefineryParcel);
-        networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
+        networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         networkWriter.Write(ship);
         networkWriter.WritePackedUInt32((uint)p);
-        base.SendRPCInternal(networkWriter, 0, "RpcAddRefineryParcel");
+        SendRPCInternal(networkWriter, 0, "RpcAddRefineryParcel");
     }
 
     public void CallRpcPing(float t)
@@ -513,11 +513,11 @@ public partial class commands : NetworkBehaviour
         networkWriter.Write((short)0);
         networkWriter.Write((short)2);
         networkWriter.WritePackedUInt32((uint)kRpcRpcPing);
-        networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
+        networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         networkWriter.Write(t);
         // RpcPing also uses channel 1. The float is written raw, so all four bytes go out
         // unchanged.
-        base.SendRPCInternal(networkWriter, 1, "RpcPing");
+        SendRPCInternal(networkWriter, 1, "RpcPing");
     }
 
     /// <summary>
@@ -535,11 +535,11 @@ public partial class commands : NetworkBehaviour
         networkWriter.Write((short)0);
         networkWriter.Write((short)2);
         networkWriter.WritePackedUInt32((uint)kRpcRpcSetToolCount);
-        networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
+        networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         networkWriter.Write(ship);
         networkWriter.WritePackedUInt32((uint)p);
         networkWriter.WritePackedUInt32((uint)c);
-        base.SendRPCInternal(networkWriter, 0, "RpcSetToolCount");
+        SendRPCInternal(networkWriter, 0, "RpcSetToolCount");
     }
 
     /// <summary>
@@ -556,10 +556,10 @@ public partial class commands : NetworkBehaviour
         networkWriter.Write((short)0);
         networkWriter.Write((short)2);
         networkWriter.WritePackedUInt32((uint)kRpcRpcDecrementToolCount);
-        networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
+        networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         networkWriter.Write(ship);
         networkWriter.WritePackedUInt32((uint)p);
-        base.SendRPCInternal(networkWriter, 0, "RpcDecrementToolCount");
+        SendRPCInternal(networkWriter, 0, "RpcDecrementToolCount");
     }
 
     public void CallRpcIncrementToolCount(GameObject ship, ushort p)
@@ -573,10 +573,10 @@ public partial class commands : NetworkBehaviour
         networkWriter.Write((short)0);
         networkWriter.Write((short)2);
         networkWriter.WritePackedUInt32((uint)kRpcRpcIncrementToolCount);
-        networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
+        networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         networkWriter.Write(ship);
         networkWriter.WritePackedUInt32((uint)p);
-        base.SendRPCInternal(networkWriter, 0, "RpcIncrementToolCount");
+        SendRPCInternal(networkWriter, 0, "RpcIncrementToolCount");
     }
 
     /// <summary>
@@ -593,11 +593,11 @@ public partial class commands : NetworkBehaviour
         networkWriter.Write((short)0);
         networkWriter.Write((short)2);
         networkWriter.WritePackedUInt32((uint)kRpcRpcDecrementScrap);
-        networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
+        networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         networkWriter.Write(ship);
         networkWriter.WritePackedUInt32((uint)p);
         networkWriter.Write(scrapAmt);
-        base.SendRPCInternal(networkWriter, 0, "RpcDecrementScrap");
+        SendRPCInternal(networkWriter, 0, "RpcDecrementScrap");
     }
 
     public void CallRpcSendDoorState(GameObject ship, ushort p, bool s)
@@ -611,11 +611,11 @@ public partial class commands : NetworkBehaviour
         networkWriter.Write((short)0);
         networkWriter.Write((short)2);
         networkWriter.WritePackedUInt32((uint)kRpcRpcSendDoorState);
-        networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
+        networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         networkWriter.Write(ship);
         networkWriter.WritePackedUInt32((uint)p);
         networkWriter.Write(s);
-        base.SendRPCInternal(networkWriter, 0, "RpcSendDoorState");
+        SendRPCInternal(networkWriter, 0, "RpcSendDoorState");
     }
 
     public void CallRpcSendLightState(GameObject ship, ushort p, bool s)
@@ -629,11 +629,11 @@ public partial class commands : NetworkBehaviour
         networkWriter.Write((short)0);
         networkWriter.Write((short)2);
         networkWriter.WritePackedUInt32((uint)kRpcRpcSendLightState);
-        networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
+        networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         networkWriter.Write(ship);
         networkWriter.WritePackedUInt32((uint)p);
         networkWriter.Write(s);
-        base.SendRPCInternal(networkWriter, 0, "RpcSendLightState");
+        SendRPCInternal(networkWriter, 0, "RpcSendLightState");
     }
 
     public void CallRpcShareZoneSequence(int[] x, int[] y)
@@ -647,12 +647,12 @@ public partial class commands : NetworkBehaviour
         networkWriter.Write((short)0);
         networkWriter.Write((short)2);
         networkWriter.WritePackedUInt32((uint)kRpcRpcShareZoneSequence);
-        networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
+        networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         // X and Y are written as two separate arrays. The receiver pairs them by index, so callers
         // must pass arrays of equal length for every zone to have both coordinates.
         GeneratedNetworkCode.WriteZoneSequenceX(networkWriter, x);
         GeneratedNetworkCode.WriteZoneSequenceY(networkWriter, y);
-        base.SendRPCInternal(networkWriter, 0, "RpcShareZoneSequence");
+        SendRPCInternal(networkWriter, 0, "RpcShareZoneSequence");
     }
 
     /// <summary>
@@ -670,10 +670,10 @@ public partial class commands : NetworkBehaviour
         networkWriter.Write((short)0);
         networkWriter.Write((short)2);
         networkWriter.WritePackedUInt32((uint)kRpcRpcMoveParcel);
-        networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
+        networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         networkWriter.WritePackedUInt32((uint)parcelId);
         networkWriter.Write(position);
-        base.SendRPCInternal(networkWriter, 0, "RpcMoveParcel");
+        SendRPCInternal(networkWriter, 0, "RpcMoveParcel");
     }
 
     public void CallRpcDamageTree(int t, short x, short y)
@@ -687,14 +687,14 @@ public partial class commands : NetworkBehaviour
         networkWriter.Write((short)0);
         networkWriter.Write((short)2);
         networkWriter.WritePackedUInt32((uint)kRpcRpcDamageTree);
-        networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
+        networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         networkWriter.WritePackedUInt32((uint)t);
         // The short coordinates are widened to int and then cast to uint, so a negative short
         // sign-extends. For example, -1 becomes 0xFFFFFFFF and costs five packed bytes. The reader
         // has to narrow back to short to get -1 again.
         networkWriter.WritePackedUInt32((uint)x);
         networkWriter.WritePackedUInt32((uint)y);
-        base.SendRPCInternal(networkWriter, 0, "RpcDamageTree");
+        SendRPCInternal(networkWriter, 0, "RpcDamageTree");
     }
 
     public void CallRpcSyncTree(int t, short x, short y, int hp)
@@ -708,14 +708,14 @@ public partial class commands : NetworkBehaviour
         networkWriter.Write((short)0);
         networkWriter.Write((short)2);
         networkWriter.WritePackedUInt32((uint)kRpcRpcSyncTree);
-        networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
+        networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         networkWriter.WritePackedUInt32((uint)t);
         // These coordinates follow the same sign-extension rule as RpcDamageTree. The hp that
         // follows is packed as uint, so a negative value costs five bytes.
         networkWriter.WritePackedUInt32((uint)x);
         networkWriter.WritePackedUInt32((uint)y);
         networkWriter.WritePackedUInt32((uint)hp);
-        base.SendRPCInternal(networkWriter, 0, "RpcSyncTree");
+        SendRPCInternal(networkWriter, 0, "RpcSyncTree");
     }
 
     /// <summary>
@@ -733,12 +733,12 @@ public partial class commands : NetworkBehaviour
         networkWriter.Write((short)0);
         networkWriter.Write((short)2);
         networkWriter.WritePackedUInt32((uint)kRpcRpcSetContractProgress);
-        networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
+        networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         networkWriter.WritePackedUInt32((uint)objective);
         networkWriter.WritePackedUInt32((uint)progress);
         networkWriter.WritePackedUInt32((uint)contractSlot);
         networkWriter.Write(ship);
-        base.SendRPCInternal(networkWriter, 0, "RpcSetContractProgress");
+        SendRPCInternal(networkWriter, 0, "RpcSetContractProgress");
     }
 
     /// <summary>
@@ -755,12 +755,12 @@ public partial class commands : NetworkBehaviour
         networkWriter.Write((short)0);
         networkWriter.Write((short)2);
         networkWriter.WritePackedUInt32((uint)kRpcRpcWarnOfContract);
-        networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
+        networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         networkWriter.WritePackedUInt32((uint)sx);
         networkWriter.WritePackedUInt32((uint)sy);
         networkWriter.WritePackedUInt32((uint)tx);
         networkWriter.WritePackedUInt32((uint)ty);
-        base.SendRPCInternal(networkWriter, 0, "RpcWarnOfContract");
+        SendRPCInternal(networkWriter, 0, "RpcWarnOfContract");
     }
 
     /// <summary>
@@ -777,11 +777,11 @@ public partial class commands : NetworkBehaviour
         networkWriter.Write((short)0);
         networkWriter.Write((short)2);
         networkWriter.WritePackedUInt32((uint)kRpcRpcSendContractReward);
-        networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
+        networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         networkWriter.WritePackedUInt32((uint)resource);
         networkWriter.WritePackedUInt32((uint)amount);
         networkWriter.WritePackedUInt32((uint)goldRefund);
-        base.SendRPCInternal(networkWriter, 0, "RpcSendContractReward");
+        SendRPCInternal(networkWriter, 0, "RpcSendContractReward");
     }
 
     /// <summary>
@@ -798,11 +798,11 @@ public partial class commands : NetworkBehaviour
         networkWriter.Write((short)0);
         networkWriter.Write((short)2);
         networkWriter.WritePackedUInt32((uint)kRpcRpcSendSiegeReward);
-        networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
+        networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         networkWriter.WritePackedUInt32((uint)resource);
         networkWriter.WritePackedUInt32((uint)amount);
         networkWriter.WritePackedUInt32((uint)wave);
-        base.SendRPCInternal(networkWriter, 0, "RpcSendSiegeReward");
+        SendRPCInternal(networkWriter, 0, "RpcSendSiegeReward");
     }
 
     /// <summary>
@@ -819,10 +819,10 @@ public partial class commands : NetworkBehaviour
         networkWriter.Write((short)0);
         networkWriter.Write((short)2);
         networkWriter.WritePackedUInt32((uint)kRpcRpcAddCargoToPad);
-        networkWriter.Write(base.GetComponent<NetworkIdentity>().netId);
+        networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         networkWriter.Write(ship);
         networkWriter.WritePackedUInt32((uint)p);
         networkWriter.WritePackedUInt32((uint)parcelId);
-        base.SendRPCInternal(networkWriter, 0, "RpcAddCargoToPad");
+        SendRPCInternal(networkWriter, 0, "RpcAddCargoToPad");
     }
 }
