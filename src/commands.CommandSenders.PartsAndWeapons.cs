@@ -8,13 +8,13 @@ public partial class commands : NetworkBehaviour {
     /// This sends a turret mount request for part p on ship to the server. It writes the same
     /// header layout as every other sender in this class.
     /// </summary>
-    public void CallCmdTurretMountRequest(UnityEngine.GameObject ship, ushort p)
+    public void CallCmdTurretMountRequest(GameObject ship, ushort p)
     {
         // A dedicated server has no active client, so calling a command from it is an error. The
         // call is logged and dropped instead of sent.
         if (!NetworkClient.active)
         {
-            UnityEngine.Debug.LogError((object) "Command function CmdTurretMountRequest called on server.");
+            Debug.LogError("Command function CmdTurretMountRequest called on server.");
             return;
         }
         // On a host the command runs at once with the original arguments and skips serialization.
@@ -54,11 +54,11 @@ public partial class commands : NetworkBehaviour {
     /// The player is written last, after the part index. The server-side read order must match
     /// this.
     /// </summary>
-    public void CallCmdTurretDismount(UnityEngine.GameObject ship, ushort p, UnityEngine.GameObject player)
+    public void CallCmdTurretDismount(GameObject ship, ushort p, GameObject player)
     {
         if (!NetworkClient.active)
         {
-            UnityEngine.Debug.LogError((object) "Command function CmdTurretDismount called on server.");
+            Debug.LogError("Command function CmdTurretDismount called on server.");
             return;
         }
         if (isServer)
@@ -78,11 +78,11 @@ public partial class commands : NetworkBehaviour {
         SendCommandInternal(writer, 0, "CmdTurretDismount");
     }
 
-    public void CallCmdMountRideable(UnityEngine.GameObject ship, ushort p)
+    public void CallCmdMountRideable(GameObject ship, ushort p)
     {
         if (!NetworkClient.active)
         {
-            UnityEngine.Debug.LogError((object) "Command function CmdMountRideable called on server.");
+            Debug.LogError("Command function CmdMountRideable called on server.");
             return;
         }
         if (isServer)
@@ -103,11 +103,11 @@ public partial class commands : NetworkBehaviour {
     /// <summary>
     /// handsFree is written as a single bool after the part index.
     /// </summary>
-    public void CallCmdToggleHandsFreeRideable(UnityEngine.GameObject ship, ushort p, bool handsFree)
+    public void CallCmdToggleHandsFreeRideable(GameObject ship, ushort p, bool handsFree)
     {
         if (!NetworkClient.active)
         {
-            UnityEngine.Debug.LogError((object) "Command function CmdToggleHandsFreeRideable called on server.");
+            Debug.LogError("Command function CmdToggleHandsFreeRideable called on server.");
             return;
         }
         if (isServer)
@@ -126,11 +126,11 @@ public partial class commands : NetworkBehaviour {
         SendCommandInternal(writer, 0, "CmdToggleHandsFreeRideable");
     }
 
-    public void CallCmdDismountRideable(UnityEngine.GameObject ship, ushort p)
+    public void CallCmdDismountRideable(GameObject ship, ushort p)
     {
         if (!NetworkClient.active)
         {
-            UnityEngine.Debug.LogError((object) "Command function CmdDismountRideable called on server.");
+            Debug.LogError("Command function CmdDismountRideable called on server.");
             return;
         }
         if (isServer)
@@ -152,11 +152,11 @@ public partial class commands : NetworkBehaviour {
     /// Both vehicles travel as (ship, part index) pairs: the dock pair first, then the vehicle
     /// pair. Swapping them would swap the roles on the server.
     /// </summary>
-    public void CallCmdDockSubVehicle(UnityEngine.GameObject dockShip, ushort pd, UnityEngine.GameObject vehicleShip, ushort pv)
+    public void CallCmdDockSubVehicle(GameObject dockShip, ushort pd, GameObject vehicleShip, ushort pv)
     {
         if (!NetworkClient.active)
         {
-            UnityEngine.Debug.LogError((object) "Command function CmdDockSubVehicle called on server.");
+            Debug.LogError("Command function CmdDockSubVehicle called on server.");
             return;
         }
         if (isServer)
@@ -184,7 +184,7 @@ public partial class commands : NetworkBehaviour {
     {
         if (!NetworkClient.active)
         {
-            UnityEngine.Debug.LogError((object) "Command function CmdSendSubVehiclePosition called on server.");
+            Debug.LogError("Command function CmdSendSubVehiclePosition called on server.");
             return;
         }
         if (isServer)
@@ -205,11 +205,11 @@ public partial class commands : NetworkBehaviour {
         SendCommandInternal(writer, 2, "CmdSendSubVehiclePosition");
     }
 
-    public void CallCmdMountTurnable(UnityEngine.GameObject ship, ushort p)
+    public void CallCmdMountTurnable(GameObject ship, ushort p)
     {
         if (!NetworkClient.active)
         {
-            UnityEngine.Debug.LogError((object) "Command function CmdMountTurnable called on server.");
+            Debug.LogError("Command function CmdMountTurnable called on server.");
             return;
         }
         if (isServer)
@@ -227,11 +227,11 @@ public partial class commands : NetworkBehaviour {
         SendCommandInternal(writer, 0, "CmdMountTurnable");
     }
 
-    public void CallCmdDismountTurnable(UnityEngine.GameObject ship, ushort p)
+    public void CallCmdDismountTurnable(GameObject ship, ushort p)
     {
         if (!NetworkClient.active)
         {
-            UnityEngine.Debug.LogError((object) "Command function CmdDismountTurnable called on server.");
+            Debug.LogError("Command function CmdDismountTurnable called on server.");
             return;
         }
         if (isServer)
@@ -249,11 +249,11 @@ public partial class commands : NetworkBehaviour {
         SendCommandInternal(writer, 0, "CmdDismountTurnable");
     }
 
-    public void CallCmdActivateNetworkPart(UnityEngine.GameObject part)
+    public void CallCmdActivateNetworkPart(GameObject part)
     {
         if (!NetworkClient.active)
         {
-            UnityEngine.Debug.LogError((object) "Command function CmdActivateNetworkPart called on server.");
+            Debug.LogError("Command function CmdActivateNetworkPart called on server.");
             return;
         }
         if (isServer)
@@ -273,11 +273,11 @@ public partial class commands : NetworkBehaviour {
     /// <summary>
     /// CmdActivate and CmdActivateFromClient send identical bytes. Only the command hash differs.
     /// </summary>
-    public void CallCmdActivate(UnityEngine.GameObject ship, ushort p)
+    public void CallCmdActivate(GameObject ship, ushort p)
     {
         if (!NetworkClient.active)
         {
-            UnityEngine.Debug.LogError((object) "Command function CmdActivate called on server.");
+            Debug.LogError("Command function CmdActivate called on server.");
             return;
         }
         if (isServer)
@@ -295,11 +295,11 @@ public partial class commands : NetworkBehaviour {
         SendCommandInternal(writer, 0, "CmdActivate");
     }
 
-    public void CallCmdActivateFromClient(UnityEngine.GameObject ship, ushort p)
+    public void CallCmdActivateFromClient(GameObject ship, ushort p)
     {
         if (!NetworkClient.active)
         {
-            UnityEngine.Debug.LogError((object) "Command function CmdActivateFromClient called on server.");
+            Debug.LogError("Command function CmdActivateFromClient called on server.");
             return;
         }
         if (isServer)
@@ -317,11 +317,11 @@ public partial class commands : NetworkBehaviour {
         SendCommandInternal(writer, 0, "CmdActivateFromClient");
     }
 
-    public void CallCmdActivateGyro(UnityEngine.GameObject ship, ushort p)
+    public void CallCmdActivateGyro(GameObject ship, ushort p)
     {
         if (!NetworkClient.active)
         {
-            UnityEngine.Debug.LogError((object) "Command function CmdActivateGyro called on server.");
+            Debug.LogError("Command function CmdActivateGyro called on server.");
             return;
         }
         if (isServer)
@@ -339,11 +339,11 @@ public partial class commands : NetworkBehaviour {
         SendCommandInternal(writer, 0, "CmdActivateGyro");
     }
 
-    public void CallCmdWheelMountRequest(UnityEngine.GameObject ship, ushort p)
+    public void CallCmdWheelMountRequest(GameObject ship, ushort p)
     {
         if (!NetworkClient.active)
         {
-            UnityEngine.Debug.LogError((object) "Command function CmdWheelMountRequest called on server.");
+            Debug.LogError("Command function CmdWheelMountRequest called on server.");
             return;
         }
         if (isServer)
@@ -361,11 +361,11 @@ public partial class commands : NetworkBehaviour {
         SendCommandInternal(writer, 0, "CmdWheelMountRequest");
     }
 
-    public void CallCmdWheelDismount(UnityEngine.GameObject ship, ushort p, UnityEngine.GameObject player)
+    public void CallCmdWheelDismount(GameObject ship, ushort p, GameObject player)
     {
         if (!NetworkClient.active)
         {
-            UnityEngine.Debug.LogError((object) "Command function CmdWheelDismount called on server.");
+            Debug.LogError("Command function CmdWheelDismount called on server.");
             return;
         }
         if (isServer)
@@ -387,11 +387,11 @@ public partial class commands : NetworkBehaviour {
     /// <summary>
     /// pnum is the part index, packed like p in the other senders.
     /// </summary>
-    public void CallCmdEndMagDriveCharge(UnityEngine.GameObject ship, ushort pnum)
+    public void CallCmdEndMagDriveCharge(GameObject ship, ushort pnum)
     {
         if (!NetworkClient.active)
         {
-            UnityEngine.Debug.LogError((object) "Command function CmdEndMagDriveCharge called on server.");
+            Debug.LogError("Command function CmdEndMagDriveCharge called on server.");
             return;
         }
         if (isServer)
@@ -416,7 +416,7 @@ public partial class commands : NetworkBehaviour {
     {
         if (!NetworkClient.active)
         {
-            UnityEngine.Debug.LogError((object) "Command function CmdRequestMatchTimeUpdate called on server.");
+            Debug.LogError("Command function CmdRequestMatchTimeUpdate called on server.");
             return;
         }
         if (isServer)
@@ -440,7 +440,7 @@ public partial class commands : NetworkBehaviour {
     {
         if (!NetworkClient.active)
         {
-            UnityEngine.Debug.LogError((object) "Command function CmdDamageStandalonePart called on server.");
+            Debug.LogError("Command function CmdDamageStandalonePart called on server.");
             return;
         }
         if (isServer)
@@ -465,7 +465,7 @@ public partial class commands : NetworkBehaviour {
     {
         if (!NetworkClient.active)
         {
-            UnityEngine.Debug.LogError((object) "Command function CmdDamageStandalonePartNoGrief called on server.");
+            Debug.LogError("Command function CmdDamageStandalonePartNoGrief called on server.");
             return;
         }
         if (isServer)
@@ -486,11 +486,11 @@ public partial class commands : NetworkBehaviour {
     /// targets is written by its own array writer. damage and pen are signed ints sent as packed
     /// uints.
     /// </summary>
-    public void CallCmdDamageManyParts(UnityEngine.GameObject ship, int[] targets, int damage, int pen)
+    public void CallCmdDamageManyParts(GameObject ship, int[] targets, int damage, int pen)
     {
         if (!NetworkClient.active)
         {
-            UnityEngine.Debug.LogError((object) "Command function CmdDamageManyParts called on server.");
+            Debug.LogError("Command function CmdDamageManyParts called on server.");
             return;
         }
         if (isServer)
@@ -517,11 +517,11 @@ public partial class commands : NetworkBehaviour {
     /// <summary>
     /// The projectile source is sent as pShip plus part index p, after the target list.
     /// </summary>
-    public void CallCmdDamageManyPartsWithProjectile(UnityEngine.GameObject ship, int[] targets, UnityEngine.GameObject pShip, ushort p)
+    public void CallCmdDamageManyPartsWithProjectile(GameObject ship, int[] targets, GameObject pShip, ushort p)
     {
         if (!NetworkClient.active)
         {
-            UnityEngine.Debug.LogError((object) "Command function CmdDamageManyPartsWithProjectile called on server.");
+            Debug.LogError("Command function CmdDamageManyPartsWithProjectile called on server.");
             return;
         }
         if (isServer)
@@ -545,11 +545,11 @@ public partial class commands : NetworkBehaviour {
     /// The request only names the ship. Any checks on whether repairs are allowed happen on the
     /// server.
     /// </summary>
-    public void CallCmdRequestShipRepairs(UnityEngine.GameObject ship)
+    public void CallCmdRequestShipRepairs(GameObject ship)
     {
         if (!NetworkClient.active)
         {
-            UnityEngine.Debug.LogError((object) "Command function CmdRequestShipRepairs called on server.");
+            Debug.LogError("Command function CmdRequestShipRepairs called on server.");
             return;
         }
         if (isServer)
@@ -569,11 +569,11 @@ public partial class commands : NetworkBehaviour {
     /// <summary>
     /// Destruction is requested the same way as repairs, with only the ship reference.
     /// </summary>
-    public void CallCmdRequestShipDestruction(UnityEngine.GameObject ship)
+    public void CallCmdRequestShipDestruction(GameObject ship)
     {
         if (!NetworkClient.active)
         {
-            UnityEngine.Debug.LogError((object) "Command function CmdRequestShipDestruction called on server.");
+            Debug.LogError("Command function CmdRequestShipDestruction called on server.");
             return;
         }
         if (isServer)
@@ -590,11 +590,11 @@ public partial class commands : NetworkBehaviour {
         SendCommandInternal(writer, 0, "CmdRequestShipDestruction");
     }
 
-    public void CallCmdRequestToolRefill(UnityEngine.GameObject ship)
+    public void CallCmdRequestToolRefill(GameObject ship)
     {
         if (!NetworkClient.active)
         {
-            UnityEngine.Debug.LogError((object) "Command function CmdRequestToolRefill called on server.");
+            Debug.LogError("Command function CmdRequestToolRefill called on server.");
             return;
         }
         if (isServer)
@@ -611,11 +611,11 @@ public partial class commands : NetworkBehaviour {
         SendCommandInternal(writer, 0, "CmdRequestToolRefill");
     }
 
-    public void CallCmdRequestScrapRefill(UnityEngine.GameObject ship)
+    public void CallCmdRequestScrapRefill(GameObject ship)
     {
         if (!NetworkClient.active)
         {
-            UnityEngine.Debug.LogError((object) "Command function CmdRequestScrapRefill called on server.");
+            Debug.LogError("Command function CmdRequestScrapRefill called on server.");
             return;
         }
         if (isServer)
@@ -635,11 +635,11 @@ public partial class commands : NetworkBehaviour {
     /// <summary>
     /// subTarget is a ushort index that goes with target, the same way p goes with ship.
     /// </summary>
-    public void CallCmdSyncTurretPartTarget(UnityEngine.GameObject ship, ushort p, UnityEngine.GameObject target, ushort subTarget)
+    public void CallCmdSyncTurretPartTarget(GameObject ship, ushort p, GameObject target, ushort subTarget)
     {
         if (!NetworkClient.active)
         {
-            UnityEngine.Debug.LogError((object) "Command function CmdSyncTurretPartTarget called on server.");
+            Debug.LogError("Command function CmdSyncTurretPartTarget called on server.");
             return;
         }
         if (isServer)
@@ -660,11 +660,11 @@ public partial class commands : NetworkBehaviour {
         SendCommandInternal(writer, 1, "CmdSyncTurretPartTarget");
     }
 
-    public void CallCmdSyncTurretPlayerTarget(UnityEngine.GameObject ship, ushort p, UnityEngine.GameObject target)
+    public void CallCmdSyncTurretPlayerTarget(GameObject ship, ushort p, GameObject target)
     {
         if (!NetworkClient.active)
         {
-            UnityEngine.Debug.LogError((object) "Command function CmdSyncTurretPlayerTarget called on server.");
+            Debug.LogError("Command function CmdSyncTurretPlayerTarget called on server.");
             return;
         }
         if (isServer)
@@ -683,11 +683,11 @@ public partial class commands : NetworkBehaviour {
         SendCommandInternal(writer, 1, "CmdSyncTurretPlayerTarget");
     }
 
-    public void CallCmdRotateTurret(UnityEngine.GameObject ship, ushort p, UnityEngine.Quaternion desiredRot)
+    public void CallCmdRotateTurret(GameObject ship, ushort p, Quaternion desiredRot)
     {
         if (!NetworkClient.active)
         {
-            UnityEngine.Debug.LogError((object) "Command function CmdRotateTurret called on server.");
+            Debug.LogError("Command function CmdRotateTurret called on server.");
             return;
         }
         if (isServer)
@@ -713,11 +713,11 @@ public partial class commands : NetworkBehaviour {
     /// pingType is a signed int. A negative value takes five packed bytes, as with the damage
     /// values.
     /// </summary>
-    public void CallCmdIssuePing(UnityEngine.Vector3 globalLocation, int pingType)
+    public void CallCmdIssuePing(Vector3 globalLocation, int pingType)
     {
         if (!NetworkClient.active)
         {
-            UnityEngine.Debug.LogError((object) "Command function CmdIssuePing called on server.");
+            Debug.LogError("Command function CmdIssuePing called on server.");
             return;
         }
         if (isServer)
@@ -736,11 +736,11 @@ public partial class commands : NetworkBehaviour {
         SendCommandInternal(writer, 0, "CmdIssuePing");
     }
 
-    public void CallCmdFireCannon(UnityEngine.GameObject ship, ushort p)
+    public void CallCmdFireCannon(GameObject ship, ushort p)
     {
         if (!NetworkClient.active)
         {
-            UnityEngine.Debug.LogError((object) "Command function CmdFireCannon called on server.");
+            Debug.LogError("Command function CmdFireCannon called on server.");
             return;
         }
         if (isServer)
@@ -762,11 +762,11 @@ public partial class commands : NetworkBehaviour {
     /// In this method p is a Vector3 position, not a part index. The part index is pnum and the hit
     /// number is i.
     /// </summary>
-    public void CallCmdDetonateCannonShot(UnityEngine.GameObject ship, ushort pnum, UnityEngine.Vector3 p, ushort i, UnityEngine.GameObject onTarget)
+    public void CallCmdDetonateCannonShot(GameObject ship, ushort pnum, Vector3 p, ushort i, GameObject onTarget)
     {
         if (!NetworkClient.active)
         {
-            UnityEngine.Debug.LogError((object) "Command function CmdDetonateCannonShot called on server.");
+            Debug.LogError("Command function CmdDetonateCannonShot called on server.");
             return;
         }
         if (isServer)
@@ -792,11 +792,11 @@ public partial class commands : NetworkBehaviour {
     /// <summary>
     /// Only the gun object is sent, so the server has to resolve the ship and part from it.
     /// </summary>
-    public void CallCmdFireRailGun(UnityEngine.GameObject gun)
+    public void CallCmdFireRailGun(GameObject gun)
     {
         if (!NetworkClient.active)
         {
-            UnityEngine.Debug.LogError((object) "Command function CmdFireRailGun called on server.");
+            Debug.LogError("Command function CmdFireRailGun called on server.");
             return;
         }
         if (isServer)
@@ -816,11 +816,11 @@ public partial class commands : NetworkBehaviour {
     /// <summary>
     /// The checkpoint id is a signed int and is packed like the other ints.
     /// </summary>
-    public void CallCmdShipEnteredRaceCheckpoint(UnityEngine.GameObject ship, int checkpointID)
+    public void CallCmdShipEnteredRaceCheckpoint(GameObject ship, int checkpointID)
     {
         if (!NetworkClient.active)
         {
-            UnityEngine.Debug.LogError((object) "Command function CmdShipEnteredRaceCheckpoint called on server.");
+            Debug.LogError("Command function CmdShipEnteredRaceCheckpoint called on server.");
             return;
         }
         if (isServer)
@@ -846,7 +846,7 @@ public partial class commands : NetworkBehaviour {
     {
         if (!NetworkClient.active)
         {
-            UnityEngine.Debug.LogError((object) "Command function CmdRequestDumpContents called on server.");
+            Debug.LogError("Command function CmdRequestDumpContents called on server.");
             return;
         }
         if (isServer)
@@ -873,7 +873,7 @@ public partial class commands : NetworkBehaviour {
     {
         if (!NetworkClient.active)
         {
-            UnityEngine.Debug.LogError((object) "Command function CmdRequestParcelFromDump called on server.");
+            Debug.LogError("Command function CmdRequestParcelFromDump called on server.");
             return;
         }
         if (isServer)
