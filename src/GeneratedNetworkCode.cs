@@ -31,11 +31,6 @@ namespace Unity
 
         public static int[] _ReadArrayInt32_None(NetworkReader reader) => ReadArray(reader, r => (int)r.ReadPackedUInt32());
         public static void _WriteArrayInt32_None(NetworkWriter writer, int[] value) => WriteArray(writer, value, (w, v) => w.WritePackedUInt32((uint)v));
-        // Some senders name the int[] writer after the parameter it writes.
-        public static void _WriteTargets_DamageManyParts(NetworkWriter writer, int[] value) => _WriteArrayInt32_None(writer, value);
-        public static void _WriteTargets_DamageManyPartsWithProjectile(NetworkWriter writer, int[] value) => _WriteArrayInt32_None(writer, value);
-        public static void WriteZoneSequenceX(NetworkWriter writer, int[] value) => _WriteArrayInt32_None(writer, value);
-        public static void WriteZoneSequenceY(NetworkWriter writer, int[] value) => _WriteArrayInt32_None(writer, value);
 
         public static ushort[] _ReadArrayUInt16_None(NetworkReader reader) => ReadArray(reader, r => (ushort)r.ReadPackedUInt32());
         public static void _WriteArrayUInt16_None(NetworkWriter writer, ushort[] value) => WriteArray(writer, value, (w, v) => w.WritePackedUInt32(v));
@@ -56,7 +51,6 @@ namespace Unity
 
         public static Turnable.TurnablePosition[] _ReadArrayTurnablePosition_None(NetworkReader reader) => ReadArray(reader, _ReadTurnablePosition_Turnable);
         public static void _WriteArrayTurnablePosition_None(NetworkWriter writer, Turnable.TurnablePosition[] value) => WriteArray(writer, value, _WriteTurnablePosition_Turnable);
-        public static void WriteTurnablePositionArray(NetworkWriter writer, Turnable.TurnablePosition[] value) => _WriteArrayTurnablePosition_None(writer, value);
 
         public static shipPart.DamageMessage _ReadDamageMessage_shipPart(NetworkReader reader)
         {

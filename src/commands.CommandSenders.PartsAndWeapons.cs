@@ -506,7 +506,7 @@ public partial class commands : NetworkBehaviour {
         writer.Write(ship);
         // The targets array is written between the ship and the damage values. Its length comes
         // from the array writer.
-        Unity.GeneratedNetworkCode._WriteTargets_DamageManyParts(writer, targets);
+        Unity.GeneratedNetworkCode._WriteArrayInt32_None(writer, targets);
         // A negative int becomes a large uint when cast. For example, -1 becomes 0xFFFFFFFF and
         // takes five packed bytes. The server has to cast it back to int to recover the sign.
         writer.WritePackedUInt32((uint) damage);
@@ -535,7 +535,7 @@ public partial class commands : NetworkBehaviour {
         writer.WritePackedUInt32((uint) kCmdCmdDamageManyPartsWithProjectile);
         writer.Write(GetComponent<NetworkIdentity>().netId);
         writer.Write(ship);
-        Unity.GeneratedNetworkCode._WriteTargets_DamageManyPartsWithProjectile(writer, targets);
+        Unity.GeneratedNetworkCode._WriteArrayInt32_None(writer, targets);
         writer.Write(pShip);
         writer.WritePackedUInt32((uint) p);
         SendCommandInternal(writer, 0, "CmdDamageManyPartsWithProjectile");

@@ -322,7 +322,7 @@ public partial class commands : NetworkBehaviour
         networkWriter.WritePackedUInt32((uint)p);
         // The array writer takes care of the element count. The receiver gets the array as
         // written, and the generated reader determines what an empty or null array turns into.
-        GeneratedNetworkCode.WriteTurnablePositionArray(networkWriter, tp);
+        GeneratedNetworkCode._WriteArrayTurnablePosition_None(networkWriter, tp);
         SendRPCInternal(networkWriter, 0, "RpcSetTurnableBatch");
     }
 
@@ -650,8 +650,8 @@ public partial class commands : NetworkBehaviour
         networkWriter.Write(GetComponent<NetworkIdentity>().netId);
         // X and Y are written as two separate arrays. The receiver pairs them by index, so callers
         // must pass arrays of equal length for every zone to have both coordinates.
-        GeneratedNetworkCode.WriteZoneSequenceX(networkWriter, x);
-        GeneratedNetworkCode.WriteZoneSequenceY(networkWriter, y);
+        GeneratedNetworkCode._WriteArrayInt32_None(networkWriter, x);
+        GeneratedNetworkCode._WriteArrayInt32_None(networkWriter, y);
         SendRPCInternal(networkWriter, 0, "RpcShareZoneSequence");
     }
 
