@@ -16,7 +16,7 @@ public partial class commands : NetworkBehaviour
         // is left unread and the handler is never called.
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"RPC RpcToggleHandsFreeRideable called on server.");
+            Debug.LogError("RPC RpcToggleHandsFreeRideable called on server.");
         }
         else
         {
@@ -28,7 +28,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"RPC RpcDismountRideable called on server.");
+            Debug.LogError("RPC RpcDismountRideable called on server.");
         }
         else
         {
@@ -40,7 +40,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"RPC RpcDockSubVehicle called on server.");
+            Debug.LogError("RPC RpcDockSubVehicle called on server.");
         }
         else
         {
@@ -52,7 +52,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"RPC RpcSendSubVehiclePostion called on server.");
+            Debug.LogError("RPC RpcSendSubVehiclePostion called on server.");
         }
         else
         {
@@ -64,7 +64,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"RPC RpcSyncGun called on server.");
+            Debug.LogError("RPC RpcSyncGun called on server.");
         }
         else
         {
@@ -76,7 +76,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"RPC RpcDismountTurnable called on server.");
+            Debug.LogError("RPC RpcDismountTurnable called on server.");
         }
         else
         {
@@ -88,7 +88,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"RPC RpcActivateNetworkPart called on server.");
+            Debug.LogError("RPC RpcActivateNetworkPart called on server.");
         }
         else
         {
@@ -100,7 +100,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"RPC RpcStartStorm called on server.");
+            Debug.LogError("RPC RpcStartStorm called on server.");
         }
         else
         {
@@ -112,7 +112,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"RPC RpcStartSiege called on server.");
+            Debug.LogError("RPC RpcStartSiege called on server.");
         }
         else
         {
@@ -124,7 +124,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"RPC RpcFinishSiegeWave called on server.");
+            Debug.LogError("RPC RpcFinishSiegeWave called on server.");
         }
         else
         {
@@ -136,7 +136,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"RPC RpcJoinSiegeWaveSuccess called on server.");
+            Debug.LogError("RPC RpcJoinSiegeWaveSuccess called on server.");
         }
         else
         {
@@ -148,7 +148,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"RPC RpcSyncSiegeShip called on server.");
+            Debug.LogError("RPC RpcSyncSiegeShip called on server.");
         }
         else
         {
@@ -160,7 +160,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"RPC RpcActivate called on server.");
+            Debug.LogError("RPC RpcActivate called on server.");
         }
         else
         {
@@ -172,7 +172,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"RPC RpcActivateFromClient called on server.");
+            Debug.LogError("RPC RpcActivateFromClient called on server.");
         }
         else
         {
@@ -184,7 +184,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"RPC RpcActivateGyro called on server.");
+            Debug.LogError("RPC RpcActivateGyro called on server.");
         }
         else
         {
@@ -196,7 +196,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"RPC RpcForceDismountWheel called on server.");
+            Debug.LogError("RPC RpcForceDismountWheel called on server.");
         }
         else
         {
@@ -208,7 +208,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"RPC RpcDismountWheel called on server.");
+            Debug.LogError("RPC RpcDismountWheel called on server.");
         }
         else
         {
@@ -220,7 +220,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"RPC RpcMountWheel called on server.");
+            Debug.LogError("RPC RpcMountWheel called on server.");
         }
         else
         {
@@ -232,7 +232,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"RPC RpcSyncWellPressure called on server.");
+            Debug.LogError("RPC RpcSyncWellPressure called on server.");
         }
         else
         {
@@ -244,7 +244,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"RPC RpcEndMagDriveCharge called on server.");
+            Debug.LogError("RPC RpcEndMagDriveCharge called on server.");
         }
         else
         {
@@ -256,7 +256,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"RPC RpcRequestMatchTimeUpdate called on server.");
+            Debug.LogError("RPC RpcRequestMatchTimeUpdate called on server.");
         }
         else
         {
@@ -268,7 +268,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"RPC RpcShipDestroyedReward called on server.");
+            Debug.LogError("RPC RpcShipDestroyedReward called on server.");
         }
         else
         {
@@ -280,7 +280,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"RPC RpcCallLightning called on server.");
+            Debug.LogError("RPC RpcCallLightning called on server.");
         }
         else
         {
@@ -292,7 +292,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"RPC RpcServerDamagePlayer called on server.");
+            Debug.LogError("RPC RpcServerDamagePlayer called on server.");
         }
         else
         {
@@ -304,7 +304,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"RPC RpcDamageManyParts called on server.");
+            Debug.LogError("RPC RpcDamageManyParts called on server.");
         }
         else
         {
@@ -316,7 +316,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"RPC RpcDamagePart called on server.");
+            Debug.LogError("RPC RpcDamagePart called on server.");
         }
         else
         {
@@ -328,7 +328,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"RPC RpcPropagateDamage called on server.");
+            Debug.LogError("RPC RpcPropagateDamage called on server.");
         }
         else
         {
@@ -340,7 +340,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"RPC RpcAcceptRepairs called on server.");
+            Debug.LogError("RPC RpcAcceptRepairs called on server.");
         }
         else
         {
@@ -352,7 +352,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"RPC RpcRefuseRepairs called on server.");
+            Debug.LogError("RPC RpcRefuseRepairs called on server.");
         }
         else
         {
@@ -364,7 +364,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"RPC RpcSyncTurretPartTarget called on server.");
+            Debug.LogError("RPC RpcSyncTurretPartTarget called on server.");
         }
         else
         {
@@ -376,7 +376,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"RPC RpcSyncTurretPlayerTarget called on server.");
+            Debug.LogError("RPC RpcSyncTurretPlayerTarget called on server.");
         }
         else
         {
@@ -388,7 +388,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"RPC RpcRotateTurret called on server.");
+            Debug.LogError("RPC RpcRotateTurret called on server.");
         }
         else
         {
@@ -400,7 +400,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"RPC RpcSyncIssuedPing called on server.");
+            Debug.LogError("RPC RpcSyncIssuedPing called on server.");
         }
         else
         {
@@ -412,7 +412,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"RPC RpcIssuePing called on server.");
+            Debug.LogError("RPC RpcIssuePing called on server.");
         }
         else
         {
@@ -424,7 +424,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"RPC RpcSendNotification called on server.");
+            Debug.LogError("RPC RpcSendNotification called on server.");
         }
         else
         {
@@ -436,7 +436,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"RPC RpcSummonPlayer called on server.");
+            Debug.LogError("RPC RpcSummonPlayer called on server.");
         }
         else
         {
@@ -448,7 +448,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"RPC RpcDetonateCannonShot called on server.");
+            Debug.LogError("RPC RpcDetonateCannonShot called on server.");
         }
         else
         {
@@ -460,7 +460,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"RPC RpcFireCannon called on server.");
+            Debug.LogError("RPC RpcFireCannon called on server.");
         }
         else
         {
@@ -472,7 +472,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"RPC RpcFireRailGun called on server.");
+            Debug.LogError("RPC RpcFireRailGun called on server.");
         }
         else
         {
@@ -484,7 +484,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"RPC RpcSyncRaceCheckpoint called on server.");
+            Debug.LogError("RPC RpcSyncRaceCheckpoint called on server.");
         }
         else
         {
@@ -496,7 +496,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"RPC RpcSyncRaceRoute called on server.");
+            Debug.LogError("RPC RpcSyncRaceRoute called on server.");
         }
         else
         {
@@ -508,7 +508,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"RPC RpcEndRace called on server.");
+            Debug.LogError("RPC RpcEndRace called on server.");
         }
         else
         {
@@ -520,7 +520,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"RPC RpcSendDumpConents called on server.");
+            Debug.LogError("RPC RpcSendDumpConents called on server.");
         }
         else
         {
@@ -532,7 +532,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"RPC RpcAddDump called on server.");
+            Debug.LogError("RPC RpcAddDump called on server.");
         }
         else
         {
@@ -544,7 +544,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"RPC RpcSyncDump called on server.");
+            Debug.LogError("RPC RpcSyncDump called on server.");
         }
         else
         {
@@ -556,7 +556,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"RPC RpcSecondaryAttack called on server.");
+            Debug.LogError("RPC RpcSecondaryAttack called on server.");
         }
         else
         {
@@ -568,7 +568,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"RPC RpcAdjustGrip called on server.");
+            Debug.LogError("RPC RpcAdjustGrip called on server.");
         }
         else
         {
@@ -580,7 +580,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"RPC RpcSyncTool called on server.");
+            Debug.LogError("RPC RpcSyncTool called on server.");
         }
         else
         {
@@ -592,7 +592,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"RPC RpcPrimaryAttack called on server.");
+            Debug.LogError("RPC RpcPrimaryAttack called on server.");
         }
         else
         {
@@ -604,7 +604,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"RPC RpcFireRevolver called on server.");
+            Debug.LogError("RPC RpcFireRevolver called on server.");
         }
         else
         {
@@ -616,7 +616,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"RPC RpcSetEscortTargetPosition called on server.");
+            Debug.LogError("RPC RpcSetEscortTargetPosition called on server.");
         }
         else
         {
@@ -628,7 +628,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"RPC RpcSetEscortPosition called on server.");
+            Debug.LogError("RPC RpcSetEscortPosition called on server.");
         }
         else
         {
@@ -640,7 +640,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"RPC RpcDeliverEscort called on server.");
+            Debug.LogError("RPC RpcDeliverEscort called on server.");
         }
         else
         {
@@ -652,7 +652,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"RPC RpcUpdateEscortProgress called on server.");
+            Debug.LogError("RPC RpcUpdateEscortProgress called on server.");
         }
         else
         {
@@ -664,7 +664,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"RPC RpcToggleVisibility called on server.");
+            Debug.LogError("RPC RpcToggleVisibility called on server.");
         }
         else
         {
@@ -676,7 +676,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"RPC RpcLinkJoints called on server.");
+            Debug.LogError("RPC RpcLinkJoints called on server.");
         }
         else
         {
@@ -688,7 +688,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"RPC RpcSyncSlave called on server.");
+            Debug.LogError("RPC RpcSyncSlave called on server.");
         }
         else
         {
@@ -700,7 +700,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"RPC RpcEjectJoints called on server.");
+            Debug.LogError("RPC RpcEjectJoints called on server.");
         }
         else
         {
@@ -712,7 +712,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"RPC RpcEjectJoint called on server.");
+            Debug.LogError("RPC RpcEjectJoint called on server.");
         }
         else
         {
@@ -724,7 +724,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"RPC RpcSetActiveSynthesizer called on server.");
+            Debug.LogError("RPC RpcSetActiveSynthesizer called on server.");
         }
         else
         {
@@ -736,7 +736,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"RPC RpcDeactivateSynthesizer called on server.");
+            Debug.LogError("RPC RpcDeactivateSynthesizer called on server.");
         }
         else
         {
@@ -748,7 +748,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"RPC RpcSetSynthesizerController called on server.");
+            Debug.LogError("RPC RpcSetSynthesizerController called on server.");
         }
         else
         {
@@ -760,7 +760,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"RPC RpcSetShipTeam called on server.");
+            Debug.LogError("RPC RpcSetShipTeam called on server.");
         }
         else
         {
@@ -772,7 +772,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"RPC RpcSelfKick called on server.");
+            Debug.LogError("RPC RpcSelfKick called on server.");
         }
         else
         {
@@ -784,7 +784,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"RPC RpcCanBeKicked called on server.");
+            Debug.LogError("RPC RpcCanBeKicked called on server.");
         }
         else
         {
@@ -796,7 +796,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"RPC RpcDestroyPoon2 called on server.");
+            Debug.LogError("RPC RpcDestroyPoon2 called on server.");
         }
         else
         {

@@ -16,7 +16,7 @@ public partial class commands : NetworkBehaviour
 		// drops the call.
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcAttachToTree2 called on server.");
+			Debug.LogError("RPC RpcAttachToTree2 called on server.");
 		}
 		else
 		{
@@ -28,7 +28,7 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcAttachHarpoon2 called on server.");
+			Debug.LogError("RPC RpcAttachHarpoon2 called on server.");
 		}
 		else
 		{
@@ -40,7 +40,7 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcMakeCaptain called on server.");
+			Debug.LogError("RPC RpcMakeCaptain called on server.");
 		}
 		else
 		{
@@ -52,7 +52,7 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcShareOwnership called on server.");
+			Debug.LogError("RPC RpcShareOwnership called on server.");
 		}
 		else
 		{
@@ -64,7 +64,7 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcSetShipCosmetics called on server.");
+			Debug.LogError("RPC RpcSetShipCosmetics called on server.");
 		}
 		else
 		{
@@ -76,7 +76,7 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcSetPilot called on server.");
+			Debug.LogError("RPC RpcSetPilot called on server.");
 		}
 		else
 		{
@@ -88,7 +88,7 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcRollCellResources called on server.");
+			Debug.LogError("RPC RpcRollCellResources called on server.");
 		}
 		else
 		{
@@ -100,7 +100,7 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcTeleport called on server.");
+			Debug.LogError("RPC RpcTeleport called on server.");
 		}
 		else
 		{
@@ -112,7 +112,7 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcSyncMultipleTreeDamage called on server.");
+			Debug.LogError("RPC RpcSyncMultipleTreeDamage called on server.");
 		}
 		else
 		{
@@ -124,7 +124,7 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcSendRivalLocationPing called on server.");
+			Debug.LogError("RPC RpcSendRivalLocationPing called on server.");
 		}
 		else
 		{
@@ -136,7 +136,7 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcSendSyncBatch called on server.");
+			Debug.LogError("RPC RpcSendSyncBatch called on server.");
 		}
 		else
 		{
@@ -148,7 +148,7 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcSetSyncProgress called on server.");
+			Debug.LogError("RPC RpcSetSyncProgress called on server.");
 		}
 		else
 		{
@@ -160,7 +160,7 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcExtractingFortFailed called on server.");
+			Debug.LogError("RPC RpcExtractingFortFailed called on server.");
 		}
 		else
 		{
@@ -172,7 +172,7 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcAskForPreferedSpawn called on server.");
+			Debug.LogError("RPC RpcAskForPreferedSpawn called on server.");
 		}
 		else
 		{
@@ -184,7 +184,7 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcRedeployAccepted called on server.");
+			Debug.LogError("RPC RpcRedeployAccepted called on server.");
 		}
 		else
 		{
@@ -196,7 +196,7 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcServerRequestFailed called on server.");
+			Debug.LogError("RPC RpcServerRequestFailed called on server.");
 		}
 		else
 		{
@@ -208,7 +208,7 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcPostGameStats called on server.");
+			Debug.LogError("RPC RpcPostGameStats called on server.");
 		}
 		else
 		{
@@ -220,7 +220,7 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcSendCargoHaul called on server.");
+			Debug.LogError("RPC RpcSendCargoHaul called on server.");
 		}
 		else
 		{
@@ -232,7 +232,7 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcSyncIslandOwners called on server.");
+			Debug.LogError("RPC RpcSyncIslandOwners called on server.");
 		}
 		else
 		{
@@ -244,7 +244,7 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcStartResync called on server.");
+			Debug.LogError("RPC RpcStartResync called on server.");
 		}
 		else
 		{
@@ -256,7 +256,7 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcSyncCellInfluence called on server.");
+			Debug.LogError("RPC RpcSyncCellInfluence called on server.");
 		}
 		else
 		{
@@ -268,7 +268,7 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcInfluenceBomb called on server.");
+			Debug.LogError("RPC RpcInfluenceBomb called on server.");
 		}
 		else
 		{
@@ -280,7 +280,7 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcSyncPirateKing called on server.");
+			Debug.LogError("RPC RpcSyncPirateKing called on server.");
 		}
 		else
 		{
@@ -292,7 +292,7 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcSaveShipForSolo called on server.");
+			Debug.LogError("RPC RpcSaveShipForSolo called on server.");
 		}
 		else
 		{
@@ -304,7 +304,7 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcStopOrbiting called on server.");
+			Debug.LogError("RPC RpcStopOrbiting called on server.");
 		}
 		else
 		{
@@ -316,7 +316,7 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcSyncInstallationLocation called on server.");
+			Debug.LogError("RPC RpcSyncInstallationLocation called on server.");
 		}
 		else
 		{
@@ -328,7 +328,7 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcSyncShipAttackTarget called on server.");
+			Debug.LogError("RPC RpcSyncShipAttackTarget called on server.");
 		}
 		else
 		{
@@ -340,7 +340,7 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcSetTimeOfDay called on server.");
+			Debug.LogError("RPC RpcSetTimeOfDay called on server.");
 		}
 		else
 		{
@@ -352,7 +352,7 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcRequestProviderContracts called on server.");
+			Debug.LogError("RPC RpcRequestProviderContracts called on server.");
 		}
 		else
 		{
@@ -364,7 +364,7 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcAssignContract called on server.");
+			Debug.LogError("RPC RpcAssignContract called on server.");
 		}
 		else
 		{
@@ -379,7 +379,7 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcSyncBonusInfluenceActivity called on server.");
+			Debug.LogError("RPC RpcSyncBonusInfluenceActivity called on server.");
 		}
 		else
 		{
@@ -391,7 +391,7 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcDoYouHaveThisShip called on server.");
+			Debug.LogError("RPC RpcDoYouHaveThisShip called on server.");
 		}
 		else
 		{
@@ -403,7 +403,7 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcSyncJourneyTarget called on server.");
+			Debug.LogError("RPC RpcSyncJourneyTarget called on server.");
 		}
 		else
 		{
@@ -415,7 +415,7 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcSyncAllAirshipHPs called on server.");
+			Debug.LogError("RPC RpcSyncAllAirshipHPs called on server.");
 		}
 		else
 		{
@@ -427,7 +427,7 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcChargeCaptain called on server.");
+			Debug.LogError("RPC RpcChargeCaptain called on server.");
 		}
 		else
 		{
@@ -439,7 +439,7 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcLinkPlayers called on server.");
+			Debug.LogError("RPC RpcLinkPlayers called on server.");
 		}
 		else
 		{
@@ -451,7 +451,7 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcFinishResync called on server.");
+			Debug.LogError("RPC RpcFinishResync called on server.");
 		}
 		else
 		{
@@ -463,7 +463,7 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcSyncHP called on server.");
+			Debug.LogError("RPC RpcSyncHP called on server.");
 		}
 		else
 		{
@@ -475,7 +475,7 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcSyncCell called on server.");
+			Debug.LogError("RPC RpcSyncCell called on server.");
 		}
 		else
 		{
@@ -487,7 +487,7 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcSyncDroneSwarmTarget called on server.");
+			Debug.LogError("RPC RpcSyncDroneSwarmTarget called on server.");
 		}
 		else
 		{
@@ -499,7 +499,7 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcDeployDrone called on server.");
+			Debug.LogError("RPC RpcDeployDrone called on server.");
 		}
 		else
 		{
@@ -511,7 +511,7 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcReverseDrone called on server.");
+			Debug.LogError("RPC RpcReverseDrone called on server.");
 		}
 		else
 		{
@@ -523,7 +523,7 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcFireDrone called on server.");
+			Debug.LogError("RPC RpcFireDrone called on server.");
 		}
 		else
 		{
@@ -535,7 +535,7 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcSyncBounty called on server.");
+			Debug.LogError("RPC RpcSyncBounty called on server.");
 		}
 		else
 		{
@@ -547,7 +547,7 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcSyncInstallationShip called on server.");
+			Debug.LogError("RPC RpcSyncInstallationShip called on server.");
 		}
 		else
 		{
@@ -559,7 +559,7 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcIslandDefenderShip called on server.");
+			Debug.LogError("RPC RpcIslandDefenderShip called on server.");
 		}
 		else
 		{
@@ -571,7 +571,7 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcSyncCellDefense called on server.");
+			Debug.LogError("RPC RpcSyncCellDefense called on server.");
 		}
 		else
 		{
@@ -583,7 +583,7 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcSyncBuff called on server.");
+			Debug.LogError("RPC RpcSyncBuff called on server.");
 		}
 		else
 		{
@@ -595,7 +595,7 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcGenericConfirmation called on server.");
+			Debug.LogError("RPC RpcGenericConfirmation called on server.");
 		}
 		else
 		{
@@ -607,7 +607,7 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcRequestAirshipCompleteConfirmation called on server.");
+			Debug.LogError("RPC RpcRequestAirshipCompleteConfirmation called on server.");
 		}
 		else
 		{
@@ -619,7 +619,7 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcSetPlayerTeam called on server.");
+			Debug.LogError("RPC RpcSetPlayerTeam called on server.");
 		}
 		else
 		{
@@ -631,7 +631,7 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcSendExtractionPoint called on server.");
+			Debug.LogError("RPC RpcSendExtractionPoint called on server.");
 		}
 		else
 		{
@@ -643,7 +643,7 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcReleaseAllPlayers called on server.");
+			Debug.LogError("RPC RpcReleaseAllPlayers called on server.");
 		}
 		else
 		{
@@ -655,7 +655,7 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcSyncStormState called on server.");
+			Debug.LogError("RPC RpcSyncStormState called on server.");
 		}
 		else
 		{
@@ -671,7 +671,7 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkServer.active)
 		{
-			Debug.LogError((object)"RPC Function RpcAttachAux called on client.");
+			Debug.LogError("RPC Function RpcAttachAux called on client.");
 			return;
 		}
 		// Message layout: a short placeholder, the short message type 2, the packed RPC hash, then
@@ -695,7 +695,7 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkServer.active)
 		{
-			Debug.LogError((object)"RPC Function RpcRewardReputation called on client.");
+			Debug.LogError("RPC Function RpcRewardReputation called on client.");
 			return;
 		}
 		NetworkWriter networkWriter = new NetworkWriter();
@@ -713,7 +713,7 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkServer.active)
 		{
-			Debug.LogError((object)"RPC Function RpcStartConfirmation called on client.");
+			Debug.LogError("RPC Function RpcStartConfirmation called on client.");
 			return;
 		}
 		NetworkWriter networkWriter = new NetworkWriter();
@@ -729,7 +729,7 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkServer.active)
 		{
-			Debug.LogError((object)"RPC Function RpcBounceTest called on client.");
+			Debug.LogError("RPC Function RpcBounceTest called on client.");
 			return;
 		}
 		NetworkWriter networkWriter = new NetworkWriter();
@@ -744,7 +744,7 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkServer.active)
 		{
-			Debug.LogError((object)"RPC Function RpcSoloTest called on client.");
+			Debug.LogError("RPC Function RpcSoloTest called on client.");
 			return;
 		}
 		NetworkWriter networkWriter = new NetworkWriter();
@@ -763,7 +763,7 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkServer.active)
 		{
-			Debug.LogError((object)"RPC Function RpcSyncAllies called on client.");
+			Debug.LogError("RPC Function RpcSyncAllies called on client.");
 			return;
 		}
 		NetworkWriter networkWriter = new NetworkWriter();
@@ -785,7 +785,7 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkServer.active)
 		{
-			Debug.LogError((object)"RPC Function RpcAddAlly called on client.");
+			Debug.LogError("RPC Function RpcAddAlly called on client.");
 			return;
 		}
 		NetworkWriter networkWriter = new NetworkWriter();
