@@ -16,11 +16,11 @@ public partial class commands : NetworkBehaviour
 		// drops the call.
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcAttachToTree2 called on server.");
+			Debug.LogError("RPC RpcAttachToTree2 called on server.");
 		}
 		else
 		{
-			((commands)(object)obj).RpcAttachToTree2(reader.ReadGameObject(), (ushort)reader.ReadPackedUInt32(), (ushort)reader.ReadPackedUInt32(), (ushort)reader.ReadPackedUInt32(), (int)reader.ReadPackedUInt32(), reader.ReadVector3());
+			((commands)obj).RpcAttachToTree2(reader.ReadGameObject(), (ushort)reader.ReadPackedUInt32(), (ushort)reader.ReadPackedUInt32(), (ushort)reader.ReadPackedUInt32(), (int)reader.ReadPackedUInt32(), reader.ReadVector3());
 		}
 	}
 
@@ -28,11 +28,11 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcAttachHarpoon2 called on server.");
+			Debug.LogError("RPC RpcAttachHarpoon2 called on server.");
 		}
 		else
 		{
-			((commands)(object)obj).RpcAttachHarpoon2(reader.ReadGameObject(), (ushort)reader.ReadPackedUInt32(), reader.ReadGameObject(), (ushort)reader.ReadPackedUInt32(), reader.ReadVector3());
+			((commands)obj).RpcAttachHarpoon2(reader.ReadGameObject(), (ushort)reader.ReadPackedUInt32(), reader.ReadGameObject(), (ushort)reader.ReadPackedUInt32(), reader.ReadVector3());
 		}
 	}
 
@@ -40,11 +40,11 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcMakeCaptain called on server.");
+			Debug.LogError("RPC RpcMakeCaptain called on server.");
 		}
 		else
 		{
-			((commands)(object)obj).RpcMakeCaptain(reader.ReadBoolean());
+			((commands)obj).RpcMakeCaptain(reader.ReadBoolean());
 		}
 	}
 
@@ -52,11 +52,11 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcShareOwnership called on server.");
+			Debug.LogError("RPC RpcShareOwnership called on server.");
 		}
 		else
 		{
-			((commands)(object)obj).RpcShareOwnership(reader.ReadGameObject(), reader.ReadBoolean());
+			((commands)obj).RpcShareOwnership(reader.ReadGameObject(), reader.ReadBoolean());
 		}
 	}
 
@@ -64,11 +64,11 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcSetShipCosmetics called on server.");
+			Debug.LogError("RPC RpcSetShipCosmetics called on server.");
 		}
 		else
 		{
-			((commands)(object)obj).RpcSetShipCosmetics(reader.ReadGameObject(), GeneratedNetworkCode._ReadArrayInt32_None(reader));
+			((commands)obj).RpcSetShipCosmetics(reader.ReadGameObject(), GeneratedNetworkCode._ReadArrayInt32_None(reader));
 		}
 	}
 
@@ -76,11 +76,11 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcSetPilot called on server.");
+			Debug.LogError("RPC RpcSetPilot called on server.");
 		}
 		else
 		{
-			((commands)(object)obj).RpcSetPilot(reader.ReadGameObject(), reader.ReadGameObject());
+			((commands)obj).RpcSetPilot(reader.ReadGameObject(), reader.ReadGameObject());
 		}
 	}
 
@@ -88,11 +88,11 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcRollCellResources called on server.");
+			Debug.LogError("RPC RpcRollCellResources called on server.");
 		}
 		else
 		{
-			((commands)(object)obj).RpcRollCellResources((ushort)reader.ReadPackedUInt32(), (ushort)reader.ReadPackedUInt32(), (int)reader.ReadPackedUInt32());
+			((commands)obj).RpcRollCellResources((ushort)reader.ReadPackedUInt32(), (ushort)reader.ReadPackedUInt32(), (int)reader.ReadPackedUInt32());
 		}
 	}
 
@@ -100,11 +100,11 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcTeleport called on server.");
+			Debug.LogError("RPC RpcTeleport called on server.");
 		}
 		else
 		{
-			((commands)(object)obj).RpcTeleport(reader.ReadVector3());
+			((commands)obj).RpcTeleport(reader.ReadVector3());
 		}
 	}
 
@@ -112,11 +112,11 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcSyncMultipleTreeDamage called on server.");
+			Debug.LogError("RPC RpcSyncMultipleTreeDamage called on server.");
 		}
 		else
 		{
-			((commands)(object)obj).RpcSyncMultipleTreeDamage((ushort)reader.ReadPackedUInt32(), (ushort)reader.ReadPackedUInt32(), GeneratedNetworkCode._ReadArrayTreeSyncBatch_None(reader));
+			((commands)obj).RpcSyncMultipleTreeDamage((ushort)reader.ReadPackedUInt32(), (ushort)reader.ReadPackedUInt32(), GeneratedNetworkCode._ReadArrayTreeSyncBatch_None(reader));
 		}
 	}
 
@@ -124,11 +124,11 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcSendRivalLocationPing called on server.");
+			Debug.LogError("RPC RpcSendRivalLocationPing called on server.");
 		}
 		else
 		{
-			((commands)(object)obj).RpcSendRivalLocationPing(reader.ReadVector3());
+			((commands)obj).RpcSendRivalLocationPing(reader.ReadVector3());
 		}
 	}
 
@@ -136,11 +136,11 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcSendSyncBatch called on server.");
+			Debug.LogError("RPC RpcSendSyncBatch called on server.");
 		}
 		else
 		{
-			((commands)(object)obj).RpcSendSyncBatch(GeneratedNetworkCode._ReadSyncMessage_shipPart(reader));
+			((commands)obj).RpcSendSyncBatch(GeneratedNetworkCode._ReadSyncMessage_shipPart(reader));
 		}
 	}
 
@@ -148,11 +148,11 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcSetSyncProgress called on server.");
+			Debug.LogError("RPC RpcSetSyncProgress called on server.");
 		}
 		else
 		{
-			((commands)(object)obj).RpcSetSyncProgress(reader.ReadString(), (float)reader.ReadSingle(), (float)reader.ReadSingle());
+			((commands)obj).RpcSetSyncProgress(reader.ReadString(), (float)reader.ReadSingle(), (float)reader.ReadSingle());
 		}
 	}
 
@@ -160,11 +160,11 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcExtractingFortFailed called on server.");
+			Debug.LogError("RPC RpcExtractingFortFailed called on server.");
 		}
 		else
 		{
-			((commands)(object)obj).RpcExtractingFortFailed();
+			((commands)obj).RpcExtractingFortFailed();
 		}
 	}
 
@@ -172,11 +172,11 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcAskForPreferedSpawn called on server.");
+			Debug.LogError("RPC RpcAskForPreferedSpawn called on server.");
 		}
 		else
 		{
-			((commands)(object)obj).RpcAskForPreferedSpawn();
+			((commands)obj).RpcAskForPreferedSpawn();
 		}
 	}
 
@@ -184,11 +184,11 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcRedeployAccepted called on server.");
+			Debug.LogError("RPC RpcRedeployAccepted called on server.");
 		}
 		else
 		{
-			((commands)(object)obj).RpcRedeployAccepted();
+			((commands)obj).RpcRedeployAccepted();
 		}
 	}
 
@@ -196,11 +196,11 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcServerRequestFailed called on server.");
+			Debug.LogError("RPC RpcServerRequestFailed called on server.");
 		}
 		else
 		{
-			((commands)(object)obj).RpcServerRequestFailed((int)reader.ReadPackedUInt32(), (float)reader.ReadSingle());
+			((commands)obj).RpcServerRequestFailed((int)reader.ReadPackedUInt32(), (float)reader.ReadSingle());
 		}
 	}
 
@@ -208,11 +208,11 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcPostGameStats called on server.");
+			Debug.LogError("RPC RpcPostGameStats called on server.");
 		}
 		else
 		{
-			((commands)(object)obj).RpcPostGameStats((int)reader.ReadPackedUInt32(), reader.ReadGameObject(), (int)reader.ReadPackedUInt32());
+			((commands)obj).RpcPostGameStats((int)reader.ReadPackedUInt32(), reader.ReadGameObject(), (int)reader.ReadPackedUInt32());
 		}
 	}
 
@@ -220,11 +220,11 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcSendCargoHaul called on server.");
+			Debug.LogError("RPC RpcSendCargoHaul called on server.");
 		}
 		else
 		{
-			((commands)(object)obj).RpcSendCargoHaul(GeneratedNetworkCode._ReadArrayInt32_None(reader), (int)reader.ReadPackedUInt32(), (int)reader.ReadPackedUInt32(), (int)reader.ReadPackedUInt32());
+			((commands)obj).RpcSendCargoHaul(GeneratedNetworkCode._ReadArrayInt32_None(reader), (int)reader.ReadPackedUInt32(), (int)reader.ReadPackedUInt32(), (int)reader.ReadPackedUInt32());
 		}
 	}
 
@@ -232,11 +232,11 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcSyncIslandOwners called on server.");
+			Debug.LogError("RPC RpcSyncIslandOwners called on server.");
 		}
 		else
 		{
-			((commands)(object)obj).RpcSyncIslandOwners(GeneratedNetworkCode._ReadArrayIslandOwnerSync_None(reader));
+			((commands)obj).RpcSyncIslandOwners(GeneratedNetworkCode._ReadArrayIslandOwnerSync_None(reader));
 		}
 	}
 
@@ -244,11 +244,11 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcStartResync called on server.");
+			Debug.LogError("RPC RpcStartResync called on server.");
 		}
 		else
 		{
-			((commands)(object)obj).RpcStartResync();
+			((commands)obj).RpcStartResync();
 		}
 	}
 
@@ -256,11 +256,11 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcSyncCellInfluence called on server.");
+			Debug.LogError("RPC RpcSyncCellInfluence called on server.");
 		}
 		else
 		{
-			((commands)(object)obj).RpcSyncCellInfluence(GeneratedNetworkCode._ReadArrayInt32_None(reader), GeneratedNetworkCode._ReadArrayInt32_None(reader), GeneratedNetworkCode._ReadArrayClanInfluence_None(reader));
+			((commands)obj).RpcSyncCellInfluence(GeneratedNetworkCode._ReadArrayInt32_None(reader), GeneratedNetworkCode._ReadArrayInt32_None(reader), GeneratedNetworkCode._ReadArrayClanInfluence_None(reader));
 		}
 	}
 
@@ -268,11 +268,11 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcInfluenceBomb called on server.");
+			Debug.LogError("RPC RpcInfluenceBomb called on server.");
 		}
 		else
 		{
-			((commands)(object)obj).RpcInfluenceBomb((int)reader.ReadPackedUInt32(), (int)reader.ReadPackedUInt32(), GeneratedNetworkCode._ReadArrayInfluenceStack_None(reader));
+			((commands)obj).RpcInfluenceBomb((int)reader.ReadPackedUInt32(), (int)reader.ReadPackedUInt32(), GeneratedNetworkCode._ReadArrayInfluenceStack_None(reader));
 		}
 	}
 
@@ -280,11 +280,11 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcSyncPirateKing called on server.");
+			Debug.LogError("RPC RpcSyncPirateKing called on server.");
 		}
 		else
 		{
-			((commands)(object)obj).RpcSyncPirateKing(reader.ReadGameObject());
+			((commands)obj).RpcSyncPirateKing(reader.ReadGameObject());
 		}
 	}
 
@@ -292,11 +292,11 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcSaveShipForSolo called on server.");
+			Debug.LogError("RPC RpcSaveShipForSolo called on server.");
 		}
 		else
 		{
-			((commands)(object)obj).RpcSaveShipForSolo(reader.ReadGameObject());
+			((commands)obj).RpcSaveShipForSolo(reader.ReadGameObject());
 		}
 	}
 
@@ -304,11 +304,11 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcStopOrbiting called on server.");
+			Debug.LogError("RPC RpcStopOrbiting called on server.");
 		}
 		else
 		{
-			((commands)(object)obj).RpcStopOrbiting();
+			((commands)obj).RpcStopOrbiting();
 		}
 	}
 
@@ -316,11 +316,11 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcSyncInstallationLocation called on server.");
+			Debug.LogError("RPC RpcSyncInstallationLocation called on server.");
 		}
 		else
 		{
-			((commands)(object)obj).RpcSyncInstallationLocation((int)reader.ReadPackedUInt32(), (int)reader.ReadPackedUInt32());
+			((commands)obj).RpcSyncInstallationLocation((int)reader.ReadPackedUInt32(), (int)reader.ReadPackedUInt32());
 		}
 	}
 
@@ -328,11 +328,11 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcSyncShipAttackTarget called on server.");
+			Debug.LogError("RPC RpcSyncShipAttackTarget called on server.");
 		}
 		else
 		{
-			((commands)(object)obj).RpcSyncShipAttackTarget(reader.ReadGameObject(), reader.ReadGameObject());
+			((commands)obj).RpcSyncShipAttackTarget(reader.ReadGameObject(), reader.ReadGameObject());
 		}
 	}
 
@@ -340,11 +340,11 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcSetTimeOfDay called on server.");
+			Debug.LogError("RPC RpcSetTimeOfDay called on server.");
 		}
 		else
 		{
-			((commands)(object)obj).RpcSetTimeOfDay((float)reader.ReadSingle());
+			((commands)obj).RpcSetTimeOfDay((float)reader.ReadSingle());
 		}
 	}
 
@@ -352,11 +352,11 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcRequestProviderContracts called on server.");
+			Debug.LogError("RPC RpcRequestProviderContracts called on server.");
 		}
 		else
 		{
-			((commands)(object)obj).RpcRequestProviderContracts(GeneratedNetworkCode._ReadArrayQuickContract_None(reader));
+			((commands)obj).RpcRequestProviderContracts(GeneratedNetworkCode._ReadArrayQuickContract_None(reader));
 		}
 	}
 
@@ -364,11 +364,11 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcAssignContract called on server.");
+			Debug.LogError("RPC RpcAssignContract called on server.");
 		}
 		else
 		{
-			((commands)(object)obj).RpcAssignContract(GeneratedNetworkCode._ReadQuickContract_Contracts(reader), reader.ReadGameObject(), (int)reader.ReadPackedUInt32());
+			((commands)obj).RpcAssignContract(GeneratedNetworkCode._ReadQuickContract_Contracts(reader), reader.ReadGameObject(), (int)reader.ReadPackedUInt32());
 		}
 	}
 
@@ -379,11 +379,11 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcSyncBonusInfluenceActivity called on server.");
+			Debug.LogError("RPC RpcSyncBonusInfluenceActivity called on server.");
 		}
 		else
 		{
-			((commands)(object)obj).RpcSyncBonusInfluenceActivity((int)reader.ReadPackedUInt32());
+			((commands)obj).RpcSyncBonusInfluenceActivity((int)reader.ReadPackedUInt32());
 		}
 	}
 
@@ -391,11 +391,11 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcDoYouHaveThisShip called on server.");
+			Debug.LogError("RPC RpcDoYouHaveThisShip called on server.");
 		}
 		else
 		{
-			((commands)(object)obj).RpcDoYouHaveThisShip(reader.ReadGameObject(), (int)reader.ReadPackedUInt32());
+			((commands)obj).RpcDoYouHaveThisShip(reader.ReadGameObject(), (int)reader.ReadPackedUInt32());
 		}
 	}
 
@@ -403,11 +403,11 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcSyncJourneyTarget called on server.");
+			Debug.LogError("RPC RpcSyncJourneyTarget called on server.");
 		}
 		else
 		{
-			((commands)(object)obj).RpcSyncJourneyTarget(reader.ReadGameObject(), (int)reader.ReadPackedUInt32(), (int)reader.ReadPackedUInt32());
+			((commands)obj).RpcSyncJourneyTarget(reader.ReadGameObject(), (int)reader.ReadPackedUInt32(), (int)reader.ReadPackedUInt32());
 		}
 	}
 
@@ -415,11 +415,11 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcSyncAllAirshipHPs called on server.");
+			Debug.LogError("RPC RpcSyncAllAirshipHPs called on server.");
 		}
 		else
 		{
-			((commands)(object)obj).RpcSyncAllAirshipHPs(reader.ReadGameObject(), GeneratedNetworkCode._ReadArrayUInt16_None(reader));
+			((commands)obj).RpcSyncAllAirshipHPs(reader.ReadGameObject(), GeneratedNetworkCode._ReadArrayUInt16_None(reader));
 		}
 	}
 
@@ -427,11 +427,11 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcChargeCaptain called on server.");
+			Debug.LogError("RPC RpcChargeCaptain called on server.");
 		}
 		else
 		{
-			((commands)(object)obj).RpcChargeCaptain(GeneratedNetworkCode._ReadArrayInt32_None(reader));
+			((commands)obj).RpcChargeCaptain(GeneratedNetworkCode._ReadArrayInt32_None(reader));
 		}
 	}
 
@@ -439,11 +439,11 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcLinkPlayers called on server.");
+			Debug.LogError("RPC RpcLinkPlayers called on server.");
 		}
 		else
 		{
-			((commands)(object)obj).RpcLinkPlayers(reader.ReadGameObject(), reader.ReadGameObject());
+			((commands)obj).RpcLinkPlayers(reader.ReadGameObject(), reader.ReadGameObject());
 		}
 	}
 
@@ -451,11 +451,11 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcFinishResync called on server.");
+			Debug.LogError("RPC RpcFinishResync called on server.");
 		}
 		else
 		{
-			((commands)(object)obj).RpcFinishResync(reader.ReadGameObject());
+			((commands)obj).RpcFinishResync(reader.ReadGameObject());
 		}
 	}
 
@@ -463,11 +463,11 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcSyncHP called on server.");
+			Debug.LogError("RPC RpcSyncHP called on server.");
 		}
 		else
 		{
-			((commands)(object)obj).RpcSyncHP(reader.ReadGameObject(), (int)reader.ReadPackedUInt32());
+			((commands)obj).RpcSyncHP(reader.ReadGameObject(), (int)reader.ReadPackedUInt32());
 		}
 	}
 
@@ -475,11 +475,11 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcSyncCell called on server.");
+			Debug.LogError("RPC RpcSyncCell called on server.");
 		}
 		else
 		{
-			((commands)(object)obj).RpcSyncCell(reader.ReadGameObject(), (int)reader.ReadPackedUInt32(), (int)reader.ReadPackedUInt32());
+			((commands)obj).RpcSyncCell(reader.ReadGameObject(), (int)reader.ReadPackedUInt32(), (int)reader.ReadPackedUInt32());
 		}
 	}
 
@@ -487,11 +487,11 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcSyncDroneSwarmTarget called on server.");
+			Debug.LogError("RPC RpcSyncDroneSwarmTarget called on server.");
 		}
 		else
 		{
-			((commands)(object)obj).RpcSyncDroneSwarmTarget(reader.ReadGameObject(), (ushort)reader.ReadPackedUInt32(), reader.ReadGameObject(), (ushort)reader.ReadPackedUInt32());
+			((commands)obj).RpcSyncDroneSwarmTarget(reader.ReadGameObject(), (ushort)reader.ReadPackedUInt32(), reader.ReadGameObject(), (ushort)reader.ReadPackedUInt32());
 		}
 	}
 
@@ -499,11 +499,11 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcDeployDrone called on server.");
+			Debug.LogError("RPC RpcDeployDrone called on server.");
 		}
 		else
 		{
-			((commands)(object)obj).RpcDeployDrone(reader.ReadGameObject(), (ushort)reader.ReadPackedUInt32(), (byte)reader.ReadPackedUInt32(), reader.ReadVector3());
+			((commands)obj).RpcDeployDrone(reader.ReadGameObject(), (ushort)reader.ReadPackedUInt32(), (byte)reader.ReadPackedUInt32(), reader.ReadVector3());
 		}
 	}
 
@@ -511,11 +511,11 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcReverseDrone called on server.");
+			Debug.LogError("RPC RpcReverseDrone called on server.");
 		}
 		else
 		{
-			((commands)(object)obj).RpcReverseDrone(reader.ReadGameObject(), (ushort)reader.ReadPackedUInt32());
+			((commands)obj).RpcReverseDrone(reader.ReadGameObject(), (ushort)reader.ReadPackedUInt32());
 		}
 	}
 
@@ -523,11 +523,11 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcFireDrone called on server.");
+			Debug.LogError("RPC RpcFireDrone called on server.");
 		}
 		else
 		{
-			((commands)(object)obj).RpcFireDrone(reader.ReadGameObject(), (ushort)reader.ReadPackedUInt32(), (int)reader.ReadPackedUInt32(), reader.ReadVector3());
+			((commands)obj).RpcFireDrone(reader.ReadGameObject(), (ushort)reader.ReadPackedUInt32(), (int)reader.ReadPackedUInt32(), reader.ReadVector3());
 		}
 	}
 
@@ -535,11 +535,11 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcSyncBounty called on server.");
+			Debug.LogError("RPC RpcSyncBounty called on server.");
 		}
 		else
 		{
-			((commands)(object)obj).RpcSyncBounty(reader.ReadGameObject(), (int)reader.ReadPackedUInt32());
+			((commands)obj).RpcSyncBounty(reader.ReadGameObject(), (int)reader.ReadPackedUInt32());
 		}
 	}
 
@@ -547,11 +547,11 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcSyncInstallationShip called on server.");
+			Debug.LogError("RPC RpcSyncInstallationShip called on server.");
 		}
 		else
 		{
-			((commands)(object)obj).RpcSyncInstallationShip(reader.ReadGameObject());
+			((commands)obj).RpcSyncInstallationShip(reader.ReadGameObject());
 		}
 	}
 
@@ -559,11 +559,11 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcIslandDefenderShip called on server.");
+			Debug.LogError("RPC RpcIslandDefenderShip called on server.");
 		}
 		else
 		{
-			((commands)(object)obj).RpcIslandDefenderShip(reader.ReadGameObject(), (int)reader.ReadPackedUInt32(), (int)reader.ReadPackedUInt32());
+			((commands)obj).RpcIslandDefenderShip(reader.ReadGameObject(), (int)reader.ReadPackedUInt32(), (int)reader.ReadPackedUInt32());
 		}
 	}
 
@@ -571,11 +571,11 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcSyncCellDefense called on server.");
+			Debug.LogError("RPC RpcSyncCellDefense called on server.");
 		}
 		else
 		{
-			((commands)(object)obj).RpcSyncCellDefense(reader.ReadGameObject(), (int)reader.ReadPackedUInt32(), (int)reader.ReadPackedUInt32());
+			((commands)obj).RpcSyncCellDefense(reader.ReadGameObject(), (int)reader.ReadPackedUInt32(), (int)reader.ReadPackedUInt32());
 		}
 	}
 
@@ -583,11 +583,11 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcSyncBuff called on server.");
+			Debug.LogError("RPC RpcSyncBuff called on server.");
 		}
 		else
 		{
-			((commands)(object)obj).RpcSyncBuff(reader.ReadGameObject(), (float)reader.ReadSingle(), (int)reader.ReadPackedUInt32(), (float)reader.ReadSingle());
+			((commands)obj).RpcSyncBuff(reader.ReadGameObject(), (float)reader.ReadSingle(), (int)reader.ReadPackedUInt32(), (float)reader.ReadSingle());
 		}
 	}
 
@@ -595,11 +595,11 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcGenericConfirmation called on server.");
+			Debug.LogError("RPC RpcGenericConfirmation called on server.");
 		}
 		else
 		{
-			((commands)(object)obj).RpcGenericConfirmation();
+			((commands)obj).RpcGenericConfirmation();
 		}
 	}
 
@@ -607,11 +607,11 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcRequestAirshipCompleteConfirmation called on server.");
+			Debug.LogError("RPC RpcRequestAirshipCompleteConfirmation called on server.");
 		}
 		else
 		{
-			((commands)(object)obj).RpcRequestAirshipCompleteConfirmation(reader.ReadGameObject());
+			((commands)obj).RpcRequestAirshipCompleteConfirmation(reader.ReadGameObject());
 		}
 	}
 
@@ -619,11 +619,11 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcSetPlayerTeam called on server.");
+			Debug.LogError("RPC RpcSetPlayerTeam called on server.");
 		}
 		else
 		{
-			((commands)(object)obj).RpcSetPlayerTeam(reader.ReadGameObject(), reader.ReadGameObject(), (int)reader.ReadPackedUInt32(), (int)reader.ReadPackedUInt32(), reader.ReadBoolean(), reader.ReadBoolean(), GeneratedNetworkCode._ReadArrayInt32_None(reader), reader.ReadString(), reader.ReadPackedUInt64());
+			((commands)obj).RpcSetPlayerTeam(reader.ReadGameObject(), reader.ReadGameObject(), (int)reader.ReadPackedUInt32(), (int)reader.ReadPackedUInt32(), reader.ReadBoolean(), reader.ReadBoolean(), GeneratedNetworkCode._ReadArrayInt32_None(reader), reader.ReadString(), reader.ReadPackedUInt64());
 		}
 	}
 
@@ -631,11 +631,11 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcSendExtractionPoint called on server.");
+			Debug.LogError("RPC RpcSendExtractionPoint called on server.");
 		}
 		else
 		{
-			((commands)(object)obj).RpcSendExtractionPoint((int)reader.ReadPackedUInt32(), (int)reader.ReadPackedUInt32());
+			((commands)obj).RpcSendExtractionPoint((int)reader.ReadPackedUInt32(), (int)reader.ReadPackedUInt32());
 		}
 	}
 
@@ -643,11 +643,11 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcReleaseAllPlayers called on server.");
+			Debug.LogError("RPC RpcReleaseAllPlayers called on server.");
 		}
 		else
 		{
-			((commands)(object)obj).RpcReleaseAllPlayers((float)reader.ReadSingle());
+			((commands)obj).RpcReleaseAllPlayers((float)reader.ReadSingle());
 		}
 	}
 
@@ -655,11 +655,11 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"RPC RpcSyncStormState called on server.");
+			Debug.LogError("RPC RpcSyncStormState called on server.");
 		}
 		else
 		{
-			((commands)(object)obj).RpcSyncStormState(reader.ReadPackedUInt64());
+			((commands)obj).RpcSyncStormState(reader.ReadPackedUInt64());
 		}
 	}
 
@@ -671,7 +671,7 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkServer.active)
 		{
-			Debug.LogError((object)"RPC Function RpcAttachAux called on client.");
+			Debug.LogError("RPC Function RpcAttachAux called on client.");
 			return;
 		}
 		// Message layout: a short placeholder, the short message type 2, the packed RPC hash, then
@@ -685,7 +685,7 @@ public partial class commands : NetworkBehaviour
 		networkWriter.WritePackedUInt32((uint)kRpcRpcAttachAux);
 		// The receiver uses this netId to find the target object, so the component must sit on an
 		// object with a NetworkIdentity or GetComponent returns null here.
-		networkWriter.Write(((Component)this).GetComponent<NetworkIdentity>().netId);
+		networkWriter.Write(GetComponent<NetworkIdentity>().netId);
 		networkWriter.Write(player);
 		// Channel 0 is used for every send in this file.
 		SendRPCInternal(networkWriter, 0, "RpcAttachAux");
@@ -695,14 +695,14 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkServer.active)
 		{
-			Debug.LogError((object)"RPC Function RpcRewardReputation called on client.");
+			Debug.LogError("RPC Function RpcRewardReputation called on client.");
 			return;
 		}
 		NetworkWriter networkWriter = new NetworkWriter();
 		networkWriter.Write((short)0);
 		networkWriter.Write((short)2);
 		networkWriter.WritePackedUInt32((uint)kRpcRpcRewardReputation);
-		networkWriter.Write(((Component)this).GetComponent<NetworkIdentity>().netId);
+		networkWriter.Write(GetComponent<NetworkIdentity>().netId);
 		// A negative rep is cast to uint and survives the trip only because the receiver casts
 		// back to int; for example -5 goes out as 4294967291 and returns as -5.
 		networkWriter.WritePackedUInt32((uint)rep);
@@ -713,14 +713,14 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkServer.active)
 		{
-			Debug.LogError((object)"RPC Function RpcStartConfirmation called on client.");
+			Debug.LogError("RPC Function RpcStartConfirmation called on client.");
 			return;
 		}
 		NetworkWriter networkWriter = new NetworkWriter();
 		networkWriter.Write((short)0);
 		networkWriter.Write((short)2);
 		networkWriter.WritePackedUInt32((uint)kRpcRpcStartConfirmation);
-		networkWriter.Write(((Component)this).GetComponent<NetworkIdentity>().netId);
+		networkWriter.Write(GetComponent<NetworkIdentity>().netId);
 		// No arguments follow the netId, so the receiver reads nothing further.
 		SendRPCInternal(networkWriter, 0, "RpcStartConfirmation");
 	}
@@ -729,14 +729,14 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkServer.active)
 		{
-			Debug.LogError((object)"RPC Function RpcBounceTest called on client.");
+			Debug.LogError("RPC Function RpcBounceTest called on client.");
 			return;
 		}
 		NetworkWriter networkWriter = new NetworkWriter();
 		networkWriter.Write((short)0);
 		networkWriter.Write((short)2);
 		networkWriter.WritePackedUInt32((uint)kRpcRpcBounceTest);
-		networkWriter.Write(((Component)this).GetComponent<NetworkIdentity>().netId);
+		networkWriter.Write(GetComponent<NetworkIdentity>().netId);
 		SendRPCInternal(networkWriter, 0, "RpcBounceTest");
 	}
 
@@ -744,14 +744,14 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkServer.active)
 		{
-			Debug.LogError((object)"RPC Function RpcSoloTest called on client.");
+			Debug.LogError("RPC Function RpcSoloTest called on client.");
 			return;
 		}
 		NetworkWriter networkWriter = new NetworkWriter();
 		networkWriter.Write((short)0);
 		networkWriter.Write((short)2);
 		networkWriter.WritePackedUInt32((uint)kRpcRpcSoloTest);
-		networkWriter.Write(((Component)this).GetComponent<NetworkIdentity>().netId);
+		networkWriter.Write(GetComponent<NetworkIdentity>().netId);
 		SendRPCInternal(networkWriter, 0, "RpcSoloTest");
 	}
 
@@ -763,14 +763,14 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkServer.active)
 		{
-			Debug.LogError((object)"RPC Function RpcSyncAllies called on client.");
+			Debug.LogError("RPC Function RpcSyncAllies called on client.");
 			return;
 		}
 		NetworkWriter networkWriter = new NetworkWriter();
 		networkWriter.Write((short)0);
 		networkWriter.Write((short)2);
 		networkWriter.WritePackedUInt32((uint)kRpcRpcSyncAllies);
-		networkWriter.Write(((Component)this).GetComponent<NetworkIdentity>().netId);
+		networkWriter.Write(GetComponent<NetworkIdentity>().netId);
 		networkWriter.WritePackedUInt32((uint)forTeam);
 		// The generated helper writes the array together with its length so the receiver can size
 		// it.
@@ -785,14 +785,14 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkServer.active)
 		{
-			Debug.LogError((object)"RPC Function RpcAddAlly called on client.");
+			Debug.LogError("RPC Function RpcAddAlly called on client.");
 			return;
 		}
 		NetworkWriter networkWriter = new NetworkWriter();
 		networkWriter.Write((short)0);
 		networkWriter.Write((short)2);
 		networkWriter.WritePackedUInt32((uint)kRpcRpcAddAlly);
-		networkWriter.Write(((Component)this).GetComponent<NetworkIdentity>().netId);
+		networkWriter.Write(GetComponent<NetworkIdentity>().netId);
 		// A GameObject is written as its network id; the receiver resolves it locally, so the
 		// player must already exist on clients when this is sent.
 		networkWriter.Write(player);
