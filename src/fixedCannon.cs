@@ -255,7 +255,7 @@ public class fixedCannon : MonoBehaviour
         {
             Component component = projectile;
             component.transform.parent = null;
-            component.gameObject.SetActive(value: false);
+            component.gameObject.SetActive(false);
         }
         // Seeded with the part number so every peer draws the same spread sequence. numbersRolled
         // counts the draws so a late joiner can replay them through StartScroll.
@@ -319,7 +319,7 @@ public class fixedCannon : MonoBehaviour
 
     public void StartScroll(uint target)
     {
-        if (base.gameObject.activeInHierarchy)
+        if (gameObject.activeInHierarchy)
         {
             StartCoroutine(ScrollRng(target));
         }
@@ -344,7 +344,7 @@ public class fixedCannon : MonoBehaviour
     {
         if (!slaveMode)
         {
-            sp = base.gameObject.GetComponent<shipPart>();
+            sp = gameObject.GetComponent<shipPart>();
         }
         doShells = GMData.GMDataScript.weaponsEmitShells;
         if (!doShells && shells)
@@ -354,19 +354,19 @@ public class fixedCannon : MonoBehaviour
         }
         if (!slaveMode)
         {
-            audSrc = base.gameObject.GetComponent<AudioSource>();
-            if ((bool)reloadAudioGO)
+            audSrc = gameObject.GetComponent<AudioSource>();
+            if (reloadAudioGO)
             {
                 reloadedSound = reloadAudioGO.GetComponent<AudioSource>();
             }
         }
         else
         {
-            if ((bool)reloadAudioGO)
+            if (reloadAudioGO)
             {
                 reloadedSound = reloadAudioGO.GetComponent<AudioSource>();
             }
-            audSrc = base.gameObject.GetComponent<AudioSource>();
+            audSrc = gameObject.GetComponent<AudioSource>();
         }
         StateMachineBehaviour[] behaviours = a.GetBehaviours<SMReload>();
         for (int i = 0; i < behaviours.Length; i++)
@@ -430,7 +430,7 @@ public class fixedCannon : MonoBehaviour
         }
         if (explodeOnDeath && shipMan.HasAuthority())
         {
-            damageManager.Explosion(base.transform.TransformPoint(sp.props.COMOff), deathExplosionRadius, deathExplosionDamage, deathExplosionPen, deathExplosionHitPlayers);
+            damageManager.Explosion(transform.TransformPoint(sp.props.COMOff), deathExplosionRadius, deathExplosionDamage, deathExplosionPen, deathExplosionHitPlayers);
         }
         if (lastShot != null && lastShot.GetComponent<AttachingProjectile>() != null)
         {
@@ -441,7 +441,7 @@ public class fixedCannon : MonoBehaviour
     private void ManageReloadSpeed()
     {
         // Reloading pauses while an earlier shot still exists or too many shots are active.
-        if ((bool)lastShot || activeShots >= maxActiveShots)
+        if (lastShot || activeShots >= maxActiveShots)
         {
             a.SetFloat(reloadSpeedHash, 0f);
         }
@@ -465,7 +465,7 @@ public class fixedCannon : MonoBehaviour
 
     public void longReloadStart()
     {
-        if ((bool)longReloadPS)
+        if (longReloadPS)
         {
             longReloadPS.Play();
         }
@@ -503,11 +503,11 @@ public class fixedCannon : MonoBehaviour
 
     public virtual void Update()
     {
-        if ((bool)shipMan)
+        if (shipMan)
         {
             if (sp.standalone)
             {
-                if ((bool)lastShot)
+                if (lastShot)
                 {
                     a.SetFloat(reloadSpeedHash, 0f);
                 }
@@ -582,7 +582,7 @@ public class fixedCannon : MonoBehaviour
             if (a != null)
             {
                 ushort first = 0;
-                if ((bool)firer)
+                if (firer)
                 {
                     for (int i = 0; i < projectilesPerShot; i++)
                     {
@@ -658,7 +658,7 @@ public class fixedCannon : MonoBehaviour
         RaycastHit hitInfo;
         // The ray is cast backward from the muzzle over 10 units. Any hit on the cannon's own root
         // counts as blocked.
-        return !Physics.Raycast(new Ray(projSpawnPosition.position, -barrel.transform.forward), out hitInfo, 10f, 655617) || hitInfo.transform.root != base.transform.root;
+        return !Physics.Raycast(new Ray(projSpawnPosition.position, -barrel.transform.forward), out hitInfo, 10f, 655617) || hitInfo.transform.root != transform.root;
     }
 
     private projectile GetProjectile()
@@ -692,7 +692,7 @@ public class fixedCannon : MonoBehaviour
 
     public void ForceFire()
     {
-        if ((bool)sp && !slaveMode)
+        if (sp && !slaveMode)
         {
             sp.active = false;
         }
@@ -754,7 +754,7 @@ public class fixedCannon : MonoBehaviour
         }
         if (((playEffectsInForcedFire && shipMan.qualityLevel < 3) || sp.standalone) && shipMan.isClient)
         {
-            Destroy(UnityEngine.Object.Instantiate(smokePuff, particleSpawnPosition), smokePuffAliveTime);
+            Destroy(Instantiate(smokePuff, particleSpawnPosition), smokePuffAliveTime);
         }
     }
 
@@ -762,7 +762,7 @@ public class fixedCannon : MonoBehaviour
     {
         // Only the local pilot, or the server when an AI ship has no pilot, watches for the double
         // toggle that triggers an early reload.
-        if (!slaveMode && reloadable && ((shipMan.pilot == ((bool)playercontrol.localPC ? playercontrol.localPC.gameObject : null)) || ((bool)!shipMan.pilot && shipMan.isServer && shipMan.isAI)))
+        if (!slaveMode && reloadable && ((shipMan.pilot == (playercontrol.localPC ? playercontrol.localPC.gameObject : null)) || (!shipMan.pilot && shipMan.isServer && shipMan.isAI)))
         {
             if (sp.active != lastFlag && shipMan.isClient)
             {
@@ -842,19 +842,19 @@ public class fixedCannon : MonoBehaviour
     {
         if (projectilesPerShot > 0)
         {
-            if ((bool)turnable)
+            if (turnable)
             {
                 turnable.ApplyFiringSlow();
             }
-            if ((bool)smokePuff && (shipMan.qualityLevel < 3 || sp.standalone) && shipMan.isClient)
+            if (smokePuff && (shipMan.qualityLevel < 3 || sp.standalone) && shipMan.isClient)
             {
-                if ((bool)smokePuffSubmerged && !GMData.GMDataScript.GetAboveSeaLevel(projSpawnPosition.position))
+                if (smokePuffSubmerged && !GMData.GMDataScript.GetAboveSeaLevel(projSpawnPosition.position))
                 {
-                    Destroy(UnityEngine.Object.Instantiate(smokePuffSubmerged, particleSpawnPosition), smokePuffAliveTime);
+                    Destroy(Instantiate(smokePuffSubmerged, particleSpawnPosition), smokePuffAliveTime);
                 }
                 else
                 {
-                    Destroy(UnityEngine.Object.Instantiate(smokePuff, particleSpawnPosition), smokePuffAliveTime);
+                    Destroy(Instantiate(smokePuff, particleSpawnPosition), smokePuffAliveTime);
                 }
             }
             if (shipMan.qualityLevel < 2 || sp.standalone)
@@ -887,7 +887,7 @@ public class fixedCannon : MonoBehaviour
             }
         }
         cloaded = false;
-        if ((bool)a)
+        if (a)
         {
             a.SetTrigger(fireHash);
         }
@@ -897,7 +897,7 @@ public class fixedCannon : MonoBehaviour
     {
         if (shells != null && doShells)
         {
-            Vector3 vector = -base.transform.rotation.eulerAngles;
+            Vector3 vector = -transform.rotation.eulerAngles;
             if ((sp != null && !shipMan.isServer) || (slaveMode && !master.sm.isServer))
             {
                 // The rotation is converted from degrees to radians, because the particle start
@@ -916,7 +916,7 @@ public class fixedCannon : MonoBehaviour
         {
             if (playSelfAudio)
             {
-                if ((bool)reloadedSound)
+                if (reloadedSound)
                 {
                     reloadedSound.Play();
                 }
@@ -946,7 +946,7 @@ public class fixedCannon : MonoBehaviour
     {
         for (int i = 0; i < pCount; i++)
         {
-            if ((bool)pArray[i])
+            if (pArray[i])
             {
                 Destroy(pArray[i].gameObject);
             }
