@@ -250,12 +250,10 @@ public class fixedCannon : MonoBehaviour
                 Destroy(shells.gameObject);
             }
         }
-        projectile[] array = pArray;
-        foreach (projectile projectile in array)
+        foreach (projectile shot in pArray)
         {
-            Component component = projectile;
-            component.transform.parent = null;
-            component.gameObject.SetActive(false);
+            shot.transform.parent = null;
+            shot.gameObject.SetActive(false);
         }
         // Seeded with the part number so every peer draws the same spread sequence. numbersRolled
         // counts the draws so a late joiner can replay them through StartScroll.
@@ -285,11 +283,11 @@ public class fixedCannon : MonoBehaviour
     public void PreventProjectileGriefing()
     {
         preventGriefing = true;
-        for (ushort num = 0; num < pArray.Length; num++)
+        for (ushort i = 0; i < pArray.Length; i++)
         {
-            if (pArray[num] != null)
+            if (pArray[i] != null)
             {
-                pArray[num].canIncreaseGriefScore = false;
+                pArray[i].canIncreaseGriefScore = false;
             }
         }
     }
@@ -382,13 +380,12 @@ public class fixedCannon : MonoBehaviour
         {
             shellsM = shells.main;
         }
-        projectile[] array = pArray;
-        foreach (projectile obj in array)
+        foreach (projectile shot in pArray)
         {
             // The low 11 bits hold the part number and the bits above hold the pool index. The
             // same packing is used for the fire commands below, so part numbers must stay under
             // 2048.
-            obj.shipWideId = (ushort)(sp.partNum + (obj.index << MaskPart));
+            shot.shipWideId = (ushort)(sp.partNum + (shot.index << MaskPart));
         }
     }
 
@@ -450,7 +447,7 @@ public class fixedCannon : MonoBehaviour
             // Reload speed is shipMan.efficiency times BaseReloadSpeedMult, is zero at 30% HP or
             // below, and is further multiplied by the penalty when efficiency is below 0.999. For
             // example, efficiency 0.9 with the default 0.6 gives 0.54.
-            a.SetFloat(reloadSpeedHash, shipMan.efficiency * BaseReloadSpeedMult * (float)((!(GetHPPercent() > 0.3f)) ? 0u : 1u) * ((!(shipMan.efficiency >= 0.999f)) ? insufficientPressurePenalty : 1f));
+            a.SetFloat(reloadSpeedHash, shipMan.efficiency * BaseReloadSpeedMult * (GetHPPercent() > 0.3f ? 1f : 0f) * (shipMan.efficiency >= 0.999f ? 1f : insufficientPressurePenalty));
         }
     }
 
@@ -525,7 +522,7 @@ public class fixedCannon : MonoBehaviour
                         // Decay is proportional to temp but never below minTempDecay per second.
                         // It is three times faster when the muzzle is under the sea surface, which
                         // is checked only at quality levels below 2.
-                        temp -= Mathf.Clamp(Time.deltaTime * Mathf.Max(((!GMData.GMDataScript.GetAboveSeaLevel(projSpawnPosition.position)) ? 3f : 1f) * temp * tempDecaySpeed, minTempDecay), 0f, float.PositiveInfinity);
+                        temp -= Mathf.Clamp(Time.deltaTime * Mathf.Max((GMData.GMDataScript.GetAboveSeaLevel(projSpawnPosition.position) ? 1f : 3f) * temp * tempDecaySpeed, minTempDecay), 0f, float.PositiveInfinity);
                     }
                 }
                 else if (temp > 0f)
@@ -682,10 +679,9 @@ public class fixedCannon : MonoBehaviour
         }
         // damageDealt is reset across a whole burst, which can span more slots than were just
         // fired.
-        for (uint num = pIndexToFire; num < pIndexToFire + projectilesPerBurst; num++)
+        for (uint slot = pIndexToFire; slot < pIndexToFire + projectilesPerBurst; slot++)
         {
-            uint num2 = num % pCount;
-            pArray[num2].damageDealt = 0;
+            pArray[slot % pCount].damageDealt = 0;
         }
         StartRecoil();
     }
@@ -816,14 +812,14 @@ public class fixedCannon : MonoBehaviour
     {
         // Counts two draws to keep numbersRolled in step with the generator across peers.
         numbersRolled += 2u;
-        Vector2 zero = Vector2.zero;
+        Vector2 point = Vector2.zero;
         // The angle is uniform over a full turn, and the radius is uniform over 0..1, so points
         // gather toward the centre.
-        float num = (float)(r.NextDouble() * 2.0 * 3.1415927410125732);
-        zero.x = Mathf.Cos(num);
-        zero.y = Mathf.Sin(num);
-        zero *= (float)r.NextDouble();
-        return zero;
+        float angle = (float)(r.NextDouble() * 2.0 * Mathf.PI);
+        point.x = Mathf.Cos(angle);
+        point.y = Mathf.Sin(angle);
+        point *= (float)r.NextDouble();
+        return point;
     }
 
     public float RandomFloat()
@@ -897,14 +893,14 @@ public class fixedCannon : MonoBehaviour
     {
         if (shells != null && doShells)
         {
-            Vector3 vector = -transform.rotation.eulerAngles;
+            Vector3 shellRotation = -transform.rotation.eulerAngles;
             if ((sp != null && !shipMan.isServer) || (slaveMode && !master.sm.isServer))
             {
                 // The rotation is converted from degrees to radians, because the particle start
                 // rotation is set in radians.
-                shellsM.startRotationX = 0.017453292f * vector.x;
-                shellsM.startRotationY = 0.017453292f * vector.y;
-                shellsM.startRotationZ = 0.017453292f * vector.z;
+                shellsM.startRotationX = Mathf.Deg2Rad * shellRotation.x;
+                shellsM.startRotationY = Mathf.Deg2Rad * shellRotation.y;
+                shellsM.startRotationZ = Mathf.Deg2Rad * shellRotation.z;
                 shells.Play();
             }
         }
