@@ -60,7 +60,7 @@ public class railGun : fixedCannon
 		trailPSEM = trailPS.emission;
 		trailPSSM = trailPS.shape;
 		// Exhaust particles exist only for clients; a server without a client removes them.
-		if (!NetworkClient.active && (bool)lExhaustEmitter)
+		if (!NetworkClient.active && lExhaustEmitter)
 		{
 			Object.Destroy(lExhaustEmitter.gameObject);
 		}
@@ -95,21 +95,21 @@ public class railGun : fixedCannon
 		if (shipMan.isClient && shipMan.qualityLevel < 3 && trailPS.IsAlive())
 		{
 			// With nothing hit, the beam draws at full range plus penetration.
-			float num = range + penetration;
-			if (Physics.Raycast(projSpawnPosition.position, base.transform.forward, out hitInfo, range, beamBlockLayer, QueryTriggerInteraction.Ignore))
+			float beamLength = range + penetration;
+			if (Physics.Raycast(projSpawnPosition.position, transform.forward, out hitInfo, range, beamBlockLayer, QueryTriggerInteraction.Ignore))
 			{
-				num = hitInfo.distance + penetration;
+				beamLength = hitInfo.distance + penetration;
 			}
 			// Trail scale is relative to range, e.g. a hit at 20 with penetration 5 and range 50
 			// gives z scale 0.5.
-			trailPS.transform.localScale = new Vector3(1f, 1f, num / range);
+			trailPS.transform.localScale = new Vector3(1f, 1f, beamLength / range);
 			// The fire sound is placed at the point on the beam nearest the local camera, clamped
 			// between muzzle and beam end.
 			Vector3 position = playercontrol.localPC.camCon.transform.position;
 			position = trailPS.transform.InverseTransformPoint(position);
 			position.x = 0f;
 			position.y = 0f;
-			position.z = Mathf.Clamp(position.z, 0f, num);
+			position.z = Mathf.Clamp(position.z, 0f, beamLength);
 			position = trailPS.transform.TransformPoint(position);
 			audioTransform.position = position;
 		}
@@ -134,7 +134,7 @@ public class railGun : fixedCannon
 		{
 			shipMan.WeaponAudios[sp.groupNum].audios[fireAudioType].Play();
 		}
-		if ((bool)trailPS)
+		if (trailPS)
 		{
 			trailPS.Play();
 		}
@@ -142,7 +142,7 @@ public class railGun : fixedCannon
 
 	public void FinishRecoil()
 	{
-		if ((bool)lExhaustEmitter)
+		if (lExhaustEmitter)
 		{
 			lExhaustEmitter.Play();
 		}
@@ -157,94 +157,93 @@ public class railGun : fixedCannon
 		{
 			return;
 		}
-		float num = range;
-		if (Physics.Raycast(projSpawnPosition.position, base.transform.forward, out hitInfo, range, beamBlockLayer))
+		float beamLength = range;
+		if (Physics.Raycast(projSpawnPosition.position, transform.forward, out hitInfo, range, beamBlockLayer))
 		{
-			num = hitInfo.distance;
+			beamLength = hitInfo.distance;
 		}
 		// Penetration lets the beam reach a short way past the first blocking surface.
-		num += penetration;
-		Vector3 position = projSpawnPosition.position + base.transform.forward * (num / 2f);
-		HashSet<shipPart> hashSet = new HashSet<shipPart>();
-		HashSet<GameObject> hashSet2 = new HashSet<GameObject>();
-		HashSet<GameObject> hashSet3 = new HashSet<GameObject>();
-		// The box is centred halfway along the beam, so its half-length of num/2 spans muzzle to
-		// beam end.
-		Collider[] array = Physics.OverlapBox(position, new Vector3(blastRadius, blastRadius, num / 2f), base.transform.rotation, 1074399489);
-		foreach (Collider collider in array)
+		beamLength += penetration;
+		Vector3 beamCentre = projSpawnPosition.position + transform.forward * (beamLength / 2f);
+		HashSet<shipPart> hitParts = new HashSet<shipPart>();
+		HashSet<GameObject> hitPlayers = new HashSet<GameObject>();
+		HashSet<GameObject> hitShips = new HashSet<GameObject>();
+		// The box is centred halfway along the beam, so its half-length of beamLength/2 spans
+		// muzzle to beam end.
+		Collider[] hits = Physics.OverlapBox(beamCentre, new Vector3(blastRadius, blastRadius, beamLength / 2f), transform.rotation, beamBlockLayer);
+		foreach (Collider collider in hits)
 		{
-			GameObject gameObject = collider.gameObject;
-			shipPart rootPart = damageManager.GetRootPart(gameObject);
+			GameObject hitObject = collider.gameObject;
+			shipPart rootPart = damageManager.GetRootPart(hitObject);
 			// Colliders are reduced to root parts and player roots; the sets keep each part, ship
 			// and player from being hit twice by one tick.
-			if ((bool)rootPart)
+			if (rootPart)
 			{
-				hashSet3.Add(rootPart.sm.gameObject);
-				hashSet.Add(rootPart);
+				hitShips.Add(rootPart.sm.gameObject);
+				hitParts.Add(rootPart);
 			}
-			else if (gameObject.transform.root.GetComponent<playerHP>() != null)
+			else if (hitObject.transform.root.GetComponent<playerHP>() != null)
 			{
-				hashSet2.Add(gameObject.transform.root.gameObject);
+				hitPlayers.Add(hitObject.transform.root.gameObject);
 			}
 		}
-		int num2 = (int)((float)damagePerTick * shipMan.damageMultiplier);
-		int num3 = 10;
-		foreach (GameObject item in hashSet3)
+		int damage = (int)((float)damagePerTick * shipMan.damageMultiplier);
+		int playerDamage = 10;
+		foreach (GameObject ship in hitShips)
 		{
 			// Parts are grouped per ship so each ship receives a single damage command.
-			HashSet<shipPart> hashSet4 = new HashSet<shipPart>();
-			hashSet4.UnionWith(hashSet);
-			hashSet4.RemoveWhere((shipPart part) => part.sm.gameObject != item);
-			shipPart[] array2 = new shipPart[hashSet4.Count];
-			hashSet4.CopyTo(array2);
-			int[] array3 = new int[array2.Length];
-			int num4 = 0;
-			shipPart[] array4 = array2;
-			foreach (shipPart shipPart in array4)
+			HashSet<shipPart> shipParts = new HashSet<shipPart>();
+			shipParts.UnionWith(hitParts);
+			shipParts.RemoveWhere(part => part.sm.gameObject != ship);
+			shipPart[] shipPartArray = new shipPart[shipParts.Count];
+			shipParts.CopyTo(shipPartArray);
+			int[] partNums = new int[shipPartArray.Length];
+			int i = 0;
+			foreach (shipPart shipPart in shipPartArray)
 			{
-				array3[num4] = shipPart.partNum;
-				num4++;
+				partNums[i] = shipPart.partNum;
+				i++;
 			}
 			// Piloted ships send damage through the local player's commands; AI ships use the
 			// auxiliary commands and show no hit marker; unpiloted ships go through the shared
 			// commands.
-			if ((bool)shipMan.pilot)
+			if (shipMan.pilot)
 			{
 				if (shipMan.isAI)
 				{
-					playercontrol.localPC.cmds.auxiliaryCommands.DamagePartsWithProjectile(item, array3, num2, armorPenetration, p);
+					playercontrol.localPC.cmds.auxiliaryCommands.DamagePartsWithProjectile(ship, partNums, damage, armorPenetration, p);
 				}
 				else
 				{
-					playercontrol.localPC.cmds.DamagePartsWithProjectile(item, array3, num2, armorPenetration, p);
+					playercontrol.localPC.cmds.DamagePartsWithProjectile(ship, partNums, damage, armorPenetration, p);
 					CrosshairManager.crosshair.HitMarker();
 				}
 			}
 			else
 			{
-				commands.cmds.DamageManyParts(item, array3, num2, armorPenetration, shipMan.team);
+				commands.cmds.DamageManyParts(ship, partNums, damage, armorPenetration, shipMan.team);
 			}
 		}
-		foreach (GameObject item2 in hashSet2)
+		foreach (GameObject player in hitPlayers)
 		{
-			if ((bool)shipMan.pilot)
+			if (shipMan.pilot)
 			{
 				// HP is reduced locally at once as well as being sent on.
-				item2.GetComponent<playerHP>().hp -= num3;
+				player.GetComponent<playerHP>().hp -= playerDamage;
 				if (shipMan.isAI)
 				{
-					playercontrol.localPC.cmds.auxiliaryCommands.CallCmdSendPlayerDamage(num3, item2);
+					playercontrol.localPC.cmds.auxiliaryCommands.CallCmdSendPlayerDamage(playerDamage, player);
 				}
 				else
 				{
-					playercontrol.localPC.cmds.CallCmdSendPlayerDamage(num3, item2);
+					playercontrol.localPC.cmds.CallCmdSendPlayerDamage(playerDamage, player);
 					CrosshairManager.crosshair.HitMarker();
 				}
 			}
 			else
 			{
-				item2.GetComponent<playerHP>().hp -= num3;
-				commands.cmds.CallRpcServerDamagePlayer(num3, item2);
+				player.GetComponent<playerHP>().hp -= playerDamage;
+				commands.cmds.CallRpcServerDamagePlayer(playerDamage, player);
 			}
 		}
 	}
@@ -265,13 +264,13 @@ public class railGun : fixedCannon
 
 	public void EndChargeEffects()
 	{
-		chargingPS.Stop(withChildren: true, ParticleSystemStopBehavior.StopEmitting);
+		chargingPS.Stop(true, ParticleSystemStopBehavior.StopEmitting);
 	}
 
 	protected override void OnDestroy()
 	{
 		base.OnDestroy();
-		if ((bool)trailPS)
+		if (trailPS)
 		{
 			Object.Destroy(trailPS.gameObject);
 		}
