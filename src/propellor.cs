@@ -68,10 +68,10 @@ public class propellor : MonoBehaviour
 
 	private void Start()
 	{
-		if (!playercontrol.localPC && (bool)CellManager.cellManager && (bool)a)
+		if (!playercontrol.localPC && CellManager.cellManager && a)
 		{
 			Object.Destroy(a);
-			base.enabled = false;
+			enabled = false;
 		}
 	}
 
@@ -87,11 +87,11 @@ public class propellor : MonoBehaviour
 		ship = partData.sm;
 		ship.SubscribeDraw(GetPressureDraw);
 		ship.sProps.propCount++;
-		Quaternion localRotation = base.transform.localRotation;
+		Quaternion localRotation = transform.localRotation;
 		// The thrust direction is rotated into ship space before classification, so a prefab
 		// authored facing forward but mounted sideways counts as side thrust.
 		thrustDirection = localRotation * thrustDirection;
-		localThrustPoint = base.transform.localPosition + localRotation * thrustOff;
+		localThrustPoint = transform.localPosition + localRotation * thrustOff;
 		// Blades on the left side are mirrored and spin the opposite way so both sides look
 		// symmetric; animator-driven props skip this.
 		if (localThrustPoint.x < 0f && !usesAnimator)
@@ -132,9 +132,9 @@ public class propellor : MonoBehaviour
 			{
 				// A prop facing negative x has forward and reverse limits swapped, so "forward"
 				// power still means full strength in its pushing direction.
-				int num = maxForwardSpeed;
+				int oldForwardSpeed = maxForwardSpeed;
 				maxForwardSpeed = maxReverseSpeed;
-				maxReverseSpeed = num;
+				maxReverseSpeed = oldForwardSpeed;
 			}
 		}
 		else if (Mathf.Abs(thrustDirection.y) > 0.9f)
@@ -146,9 +146,9 @@ public class propellor : MonoBehaviour
 			ship.sProps.ballastThrust += thrustForce;
 			if (thrustDirection.y < 0f)
 			{
-				int num2 = maxForwardSpeed;
+				int oldForwardSpeed = maxForwardSpeed;
 				maxForwardSpeed = maxReverseSpeed;
-				maxReverseSpeed = num2;
+				maxReverseSpeed = oldForwardSpeed;
 			}
 		}
 		// Absolute values only after classification; the sign was already used for spin and limit
