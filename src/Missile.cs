@@ -67,7 +67,7 @@ public class Missile : projectile
     private bool destructable;
 
     /// <summary>
-    /// Layer mask for visibility line casts; the number is used as it stands.
+    /// Layer mask for visibility line casts.
     /// </summary>
     int visibilityLayerMask = 8388609;
 

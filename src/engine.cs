@@ -62,7 +62,7 @@ public class engine : MonoBehaviour
         if (ps)
         {
             ps.transform.parent = null;
-            ps.gameObject.SetActive(value: true);
+            ps.gameObject.SetActive(true);
             ps.Stop();
         }
         ship.CheckIfDisabled();
