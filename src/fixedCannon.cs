@@ -250,12 +250,10 @@ public class fixedCannon : MonoBehaviour
                 Destroy(shells.gameObject);
             }
         }
-        projectile[] array = pArray;
-        foreach (projectile projectile in array)
+        foreach (projectile shot in pArray)
         {
-            Component component = projectile;
-            component.transform.parent = null;
-            component.gameObject.SetActive(value: false);
+            shot.transform.parent = null;
+            shot.gameObject.SetActive(false);
         }
         // Seeded with the part number so every peer draws the same spread sequence. numbersRolled
         // counts the draws so a late joiner can replay them through StartScroll.
@@ -285,11 +283,11 @@ public class fixedCannon : MonoBehaviour
     public void PreventProjectileGriefing()
     {
         preventGriefing = true;
-        for (ushort num = 0; num < pArray.Length; num++)
+        for (ushort i = 0; i < pArray.Length; i++)
         {
-            if (pArray[num] != null)
+            if (pArray[i] != null)
             {
-                pArray[num].canIncreaseGriefScore = false;
+                pArray[i].canIncreaseGriefScore = false;
             }
         }
     }
@@ -319,7 +317,7 @@ public class fixedCannon : MonoBehaviour
 
     public void StartScroll(uint target)
     {
-        if (base.gameObject.activeInHierarchy)
+        if (gameObject.activeInHierarchy)
         {
             StartCoroutine(ScrollRng(target));
         }
@@ -344,7 +342,7 @@ public class fixedCannon : MonoBehaviour
     {
         if (!slaveMode)
         {
-            sp = base.gameObject.GetComponent<shipPart>();
+            sp = gameObject.GetComponent<shipPart>();
         }
         doShells = GMData.GMDataScript.weaponsEmitShells;
         if (!doShells && shells)
@@ -354,19 +352,19 @@ public class fixedCannon : MonoBehaviour
         }
         if (!slaveMode)
         {
-            audSrc = base.gameObject.GetComponent<AudioSource>();
-            if ((bool)reloadAudioGO)
+            audSrc = gameObject.GetComponent<AudioSource>();
+            if (reloadAudioGO)
             {
                 reloadedSound = reloadAudioGO.GetComponent<AudioSource>();
             }
         }
         else
         {
-            if ((bool)reloadAudioGO)
+            if (reloadAudioGO)
             {
                 reloadedSound = reloadAudioGO.GetComponent<AudioSource>();
             }
-            audSrc = base.gameObject.GetComponent<AudioSource>();
+            audSrc = gameObject.GetComponent<AudioSource>();
         }
         StateMachineBehaviour[] behaviours = a.GetBehaviours<SMReload>();
         for (int i = 0; i < behaviours.Length; i++)
@@ -382,13 +380,12 @@ public class fixedCannon : MonoBehaviour
         {
             shellsM = shells.main;
         }
-        projectile[] array = pArray;
-        foreach (projectile obj in array)
+        foreach (projectile shot in pArray)
         {
             // The low 11 bits hold the part number and the bits above hold the pool index. The
             // same packing is used for the fire commands below, so part numbers must stay under
             // 2048.
-            obj.shipWideId = (ushort)(sp.partNum + (obj.index << MaskPart));
+            shot.shipWideId = (ushort)(sp.partNum + (shot.index << MaskPart));
         }
     }
 
@@ -430,7 +427,7 @@ public class fixedCannon : MonoBehaviour
         }
         if (explodeOnDeath && shipMan.HasAuthority())
         {
-            damageManager.Explosion(base.transform.TransformPoint(sp.props.COMOff), deathExplosionRadius, deathExplosionDamage, deathExplosionPen, deathExplosionHitPlayers);
+            damageManager.Explosion(transform.TransformPoint(sp.props.COMOff), deathExplosionRadius, deathExplosionDamage, deathExplosionPen, deathExplosionHitPlayers);
         }
         if (lastShot != null && lastShot.GetComponent<AttachingProjectile>() != null)
         {
@@ -441,7 +438,7 @@ public class fixedCannon : MonoBehaviour
     private void ManageReloadSpeed()
     {
         // Reloading pauses while an earlier shot still exists or too many shots are active.
-        if ((bool)lastShot || activeShots >= maxActiveShots)
+        if (lastShot || activeShots >= maxActiveShots)
         {
             a.SetFloat(reloadSpeedHash, 0f);
         }
@@ -450,7 +447,7 @@ public class fixedCannon : MonoBehaviour
             // Reload speed is shipMan.efficiency times BaseReloadSpeedMult, is zero at 30% HP or
             // below, and is further multiplied by the penalty when efficiency is below 0.999. For
             // example, efficiency 0.9 with the default 0.6 gives 0.54.
-            a.SetFloat(reloadSpeedHash, shipMan.efficiency * BaseReloadSpeedMult * (float)((!(GetHPPercent() > 0.3f)) ? 0u : 1u) * ((!(shipMan.efficiency >= 0.999f)) ? insufficientPressurePenalty : 1f));
+            a.SetFloat(reloadSpeedHash, shipMan.efficiency * BaseReloadSpeedMult * (GetHPPercent() > 0.3f ? 1f : 0f) * (shipMan.efficiency >= 0.999f ? 1f : insufficientPressurePenalty));
         }
     }
 
@@ -465,7 +462,7 @@ public class fixedCannon : MonoBehaviour
 
     public void longReloadStart()
     {
-        if ((bool)longReloadPS)
+        if (longReloadPS)
         {
             longReloadPS.Play();
         }
@@ -503,11 +500,11 @@ public class fixedCannon : MonoBehaviour
 
     public virtual void Update()
     {
-        if ((bool)shipMan)
+        if (shipMan)
         {
             if (sp.standalone)
             {
-                if ((bool)lastShot)
+                if (lastShot)
                 {
                     a.SetFloat(reloadSpeedHash, 0f);
                 }
@@ -525,7 +522,7 @@ public class fixedCannon : MonoBehaviour
                         // Decay is proportional to temp but never below minTempDecay per second.
                         // It is three times faster when the muzzle is under the sea surface, which
                         // is checked only at quality levels below 2.
-                        temp -= Mathf.Clamp(Time.deltaTime * Mathf.Max(((!GMData.GMDataScript.GetAboveSeaLevel(projSpawnPosition.position)) ? 3f : 1f) * temp * tempDecaySpeed, minTempDecay), 0f, float.PositiveInfinity);
+                        temp -= Mathf.Clamp(Time.deltaTime * Mathf.Max((GMData.GMDataScript.GetAboveSeaLevel(projSpawnPosition.position) ? 1f : 3f) * temp * tempDecaySpeed, minTempDecay), 0f, float.PositiveInfinity);
                     }
                 }
                 else if (temp > 0f)
@@ -582,7 +579,7 @@ public class fixedCannon : MonoBehaviour
             if (a != null)
             {
                 ushort first = 0;
-                if ((bool)firer)
+                if (firer)
                 {
                     for (int i = 0; i < projectilesPerShot; i++)
                     {
@@ -658,7 +655,7 @@ public class fixedCannon : MonoBehaviour
         RaycastHit hitInfo;
         // The ray is cast backward from the muzzle over 10 units. Any hit on the cannon's own root
         // counts as blocked.
-        return !Physics.Raycast(new Ray(projSpawnPosition.position, -barrel.transform.forward), out hitInfo, 10f, 655617) || hitInfo.transform.root != base.transform.root;
+        return !Physics.Raycast(new Ray(projSpawnPosition.position, -barrel.transform.forward), out hitInfo, 10f, 655617) || hitInfo.transform.root != transform.root;
     }
 
     private projectile GetProjectile()
@@ -682,17 +679,16 @@ public class fixedCannon : MonoBehaviour
         }
         // damageDealt is reset across a whole burst, which can span more slots than were just
         // fired.
-        for (uint num = pIndexToFire; num < pIndexToFire + projectilesPerBurst; num++)
+        for (uint slot = pIndexToFire; slot < pIndexToFire + projectilesPerBurst; slot++)
         {
-            uint num2 = num % pCount;
-            pArray[num2].damageDealt = 0;
+            pArray[slot % pCount].damageDealt = 0;
         }
         StartRecoil();
     }
 
     public void ForceFire()
     {
-        if ((bool)sp && !slaveMode)
+        if (sp && !slaveMode)
         {
             sp.active = false;
         }
@@ -754,7 +750,7 @@ public class fixedCannon : MonoBehaviour
         }
         if (((playEffectsInForcedFire && shipMan.qualityLevel < 3) || sp.standalone) && shipMan.isClient)
         {
-            Destroy(UnityEngine.Object.Instantiate(smokePuff, particleSpawnPosition), smokePuffAliveTime);
+            Destroy(Instantiate(smokePuff, particleSpawnPosition), smokePuffAliveTime);
         }
     }
 
@@ -762,7 +758,7 @@ public class fixedCannon : MonoBehaviour
     {
         // Only the local pilot, or the server when an AI ship has no pilot, watches for the double
         // toggle that triggers an early reload.
-        if (!slaveMode && reloadable && ((shipMan.pilot == ((bool)playercontrol.localPC ? playercontrol.localPC.gameObject : null)) || ((bool)!shipMan.pilot && shipMan.isServer && shipMan.isAI)))
+        if (!slaveMode && reloadable && ((shipMan.pilot == (playercontrol.localPC ? playercontrol.localPC.gameObject : null)) || (!shipMan.pilot && shipMan.isServer && shipMan.isAI)))
         {
             if (sp.active != lastFlag && shipMan.isClient)
             {
@@ -816,14 +812,14 @@ public class fixedCannon : MonoBehaviour
     {
         // Counts two draws to keep numbersRolled in step with the generator across peers.
         numbersRolled += 2u;
-        Vector2 zero = Vector2.zero;
+        Vector2 point = Vector2.zero;
         // The angle is uniform over a full turn, and the radius is uniform over 0..1, so points
         // gather toward the centre.
-        float num = (float)(r.NextDouble() * 2.0 * 3.1415927410125732);
-        zero.x = Mathf.Cos(num);
-        zero.y = Mathf.Sin(num);
-        zero *= (float)r.NextDouble();
-        return zero;
+        float angle = (float)(r.NextDouble() * 2.0 * Mathf.PI);
+        point.x = Mathf.Cos(angle);
+        point.y = Mathf.Sin(angle);
+        point *= (float)r.NextDouble();
+        return point;
     }
 
     public float RandomFloat()
@@ -842,19 +838,19 @@ public class fixedCannon : MonoBehaviour
     {
         if (projectilesPerShot > 0)
         {
-            if ((bool)turnable)
+            if (turnable)
             {
                 turnable.ApplyFiringSlow();
             }
-            if ((bool)smokePuff && (shipMan.qualityLevel < 3 || sp.standalone) && shipMan.isClient)
+            if (smokePuff && (shipMan.qualityLevel < 3 || sp.standalone) && shipMan.isClient)
             {
-                if ((bool)smokePuffSubmerged && !GMData.GMDataScript.GetAboveSeaLevel(projSpawnPosition.position))
+                if (smokePuffSubmerged && !GMData.GMDataScript.GetAboveSeaLevel(projSpawnPosition.position))
                 {
-                    Destroy(UnityEngine.Object.Instantiate(smokePuffSubmerged, particleSpawnPosition), smokePuffAliveTime);
+                    Destroy(Instantiate(smokePuffSubmerged, particleSpawnPosition), smokePuffAliveTime);
                 }
                 else
                 {
-                    Destroy(UnityEngine.Object.Instantiate(smokePuff, particleSpawnPosition), smokePuffAliveTime);
+                    Destroy(Instantiate(smokePuff, particleSpawnPosition), smokePuffAliveTime);
                 }
             }
             if (shipMan.qualityLevel < 2 || sp.standalone)
@@ -887,7 +883,7 @@ public class fixedCannon : MonoBehaviour
             }
         }
         cloaded = false;
-        if ((bool)a)
+        if (a)
         {
             a.SetTrigger(fireHash);
         }
@@ -897,14 +893,14 @@ public class fixedCannon : MonoBehaviour
     {
         if (shells != null && doShells)
         {
-            Vector3 vector = -base.transform.rotation.eulerAngles;
+            Vector3 shellRotation = -transform.rotation.eulerAngles;
             if ((sp != null && !shipMan.isServer) || (slaveMode && !master.sm.isServer))
             {
                 // The rotation is converted from degrees to radians, because the particle start
                 // rotation is set in radians.
-                shellsM.startRotationX = 0.017453292f * vector.x;
-                shellsM.startRotationY = 0.017453292f * vector.y;
-                shellsM.startRotationZ = 0.017453292f * vector.z;
+                shellsM.startRotationX = Mathf.Deg2Rad * shellRotation.x;
+                shellsM.startRotationY = Mathf.Deg2Rad * shellRotation.y;
+                shellsM.startRotationZ = Mathf.Deg2Rad * shellRotation.z;
                 shells.Play();
             }
         }
@@ -916,7 +912,7 @@ public class fixedCannon : MonoBehaviour
         {
             if (playSelfAudio)
             {
-                if ((bool)reloadedSound)
+                if (reloadedSound)
                 {
                     reloadedSound.Play();
                 }
@@ -946,7 +942,7 @@ public class fixedCannon : MonoBehaviour
     {
         for (int i = 0; i < pCount; i++)
         {
-            if ((bool)pArray[i])
+            if (pArray[i])
             {
                 Destroy(pArray[i].gameObject);
             }
