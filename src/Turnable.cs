@@ -275,13 +275,13 @@ public class Turnable : Activatable
 			{
 				continue;
 			}
-			Turnable component = sm.sProps.parts[neighbor].GetComponent<Turnable>();
-			if ((bool)component && component.connect)
+			Turnable neighborTurnable = sm.sProps.parts[neighbor].GetComponent<Turnable>();
+			if (neighborTurnable && neighborTurnable.connect)
 			{
-				if (!connectedTurnables.Contains(component) && (!requireAlignment || !(Vector3.Dot(sm.sProps.parts[neighbor].transform.forward, base.transform.forward) < 0.9f)) && (!requireSameGroup || component.sp.groupNum == sp.groupNum))
+				if (!connectedTurnables.Contains(neighborTurnable) && (!requireAlignment || !(Vector3.Dot(sm.sProps.parts[neighbor].transform.forward, transform.forward) < 0.9f)) && (!requireSameGroup || neighborTurnable.sp.groupNum == sp.groupNum))
 				{
-					connectedTurnables.Add(component);
-					CheckForConnectedTurnablesDepth(sm.sProps.parts[neighbor], 0, component.maxDepth, new HashSet<int>());
+					connectedTurnables.Add(neighborTurnable);
+					CheckForConnectedTurnablesDepth(sm.sProps.parts[neighbor], 0, neighborTurnable.maxDepth, new HashSet<int>());
 				}
 			}
 			else
@@ -297,80 +297,78 @@ public class Turnable : Activatable
 	/// </summary>
 	private void CheckForConnectedTurnablesBreadth(shipPart startPart, int depthMax)
 	{
-		HashSet<int> hashSet = new HashSet<int>();
-		int num = 0;
-		int num2 = 1;
-		HashSet<int> hashSet2 = new HashSet<int>();
-		hashSet2.Add(startPart.partNum);
-		HashSet<int> hashSet3 = hashSet2;
+		HashSet<int> visitedParts = new HashSet<int>();
+		int depth = 0;
+		int newNeighbors = 1;
+		HashSet<int> ring = new HashSet<int> { startPart.partNum };
 		// Stops when a ring adds no new neighbours or the depth limit is reached.
-		while (num2 != 0 & (num < depthMax))
+		while (newNeighbors != 0 & depth < depthMax)
 		{
-			HashSet<int> hashSet4 = new HashSet<int>();
-			num2 = 0;
-			foreach (int item in hashSet3)
+			HashSet<int> nextRing = new HashSet<int>();
+			newNeighbors = 0;
+			foreach (int partNum in ring)
 			{
-				hashSet.Add(item);
-				foreach (int neighbor in sm.sProps.parts[item].props.neighbors)
+				visitedParts.Add(partNum);
+				foreach (int neighbor in sm.sProps.parts[partNum].props.neighbors)
 				{
-					if (hashSet.Contains(neighbor))
+					if (visitedParts.Contains(neighbor))
 					{
 						continue;
 					}
-					hashSet4.Add(neighbor);
-					num2++;
-					Turnable component = sm.sProps.parts[neighbor].GetComponent<Turnable>();
-					if ((bool)component && component.connect && component.turnGroup != turnGroup)
+					nextRing.Add(neighbor);
+					newNeighbors++;
+					Turnable neighborTurnable = sm.sProps.parts[neighbor].GetComponent<Turnable>();
+					if (neighborTurnable && neighborTurnable.connect && neighborTurnable.turnGroup != turnGroup)
 					{
-						if (requireAlignment && Vector3.Dot(component.transform.forward, base.transform.forward) < 0.9f)
+						if (requireAlignment && Vector3.Dot(neighborTurnable.transform.forward, transform.forward) < 0.9f)
 						{
 							continue;
 						}
-						if (requireSameGroup && component.sp.groupNum != sp.groupNum)
+						if (requireSameGroup && neighborTurnable.sp.groupNum != sp.groupNum)
 						{
 							continue;
 						}
 						// The groups merge unless the types conflict, both sides are type -1, or a
 						// type -1 side would join a group that already has more than three control
 						// stations.
-						if (!(component.turnableType != turnableType && turnableType != -1 && component.turnableType != -1) && !(turnableType == -1 && component.turnableType == -1) && !(component.turnGroup.controlStations > 3 && turnableType == -1) && !(turnGroup.controlStations > 3 && component.turnableType == -1))
+						if (!(neighborTurnable.turnableType != turnableType && turnableType != -1 && neighborTurnable.turnableType != -1) && !(turnableType == -1 && neighborTurnable.turnableType == -1) && !(neighborTurnable.turnGroup.controlStations > 3 && turnableType == -1) && !(turnGroup.controlStations > 3 && neighborTurnable.turnableType == -1))
 						{
 							// A type -1 mount takes on its partner's type and pose, so the group
 							// starts aligned.
 							if (turnableType == -1)
 							{
-								turnableType = component.turnableType;
-								dfTurn = (turn = (desiredTurn = component.turn));
-								dfTilt = (tilt = (desiredTilt = component.tilt));
-								cameraRefrence = component.cameraRefrence;
-								loopInput |= component.loopInput;
+								turnableType = neighborTurnable.turnableType;
+								dfTurn = turn = desiredTurn = neighborTurnable.turn;
+								dfTilt = tilt = desiredTilt = neighborTurnable.tilt;
+								cameraRefrence = neighborTurnable.cameraRefrence;
+								loopInput |= neighborTurnable.loopInput;
 							}
-							else if (component.turnableType == -1)
+							else if (neighborTurnable.turnableType == -1)
 							{
-								component.turnableType = turnableType;
-								component.dfTurn = (component.turn = (component.desiredTurn = turn));
-								component.dfTilt = (component.tilt = (component.desiredTilt = tilt));
-								component.cameraRefrence = cameraRefrence;
-								component.loopInput |= loopInput;
+								neighborTurnable.turnableType = turnableType;
+								neighborTurnable.dfTurn = neighborTurnable.turn = neighborTurnable.desiredTurn = turn;
+								neighborTurnable.dfTilt = neighborTurnable.tilt = neighborTurnable.desiredTilt = tilt;
+								neighborTurnable.cameraRefrence = cameraRefrence;
+								neighborTurnable.loopInput |= loopInput;
 							}
 							// A new set is built rather than one being mutated, so neither old
 							// group's set changes while it is being iterated. Every member is then
 							// pointed at the surviving group.
-							HashSet<Turnable> hashSet5 = new HashSet<Turnable>(connectedTurnables);
-							hashSet5.UnionWith(component.connectedTurnables);
-							turnGroup.connectedTurnables = hashSet5;
-							turnGroup.checksCollisions |= component.turnGroup.checksCollisions;
-							turnGroup.controlStations += component.turnGroup.controlStations;
-							foreach (Turnable item2 in hashSet5)
+							HashSet<Turnable> mergedTurnables = new HashSet<Turnable>(connectedTurnables);
+							mergedTurnables.UnionWith(neighborTurnable.connectedTurnables);
+							turnGroup.connectedTurnables = mergedTurnables;
+							turnGroup.checksCollisions |= neighborTurnable.turnGroup.checksCollisions;
+							turnGroup.controlStations += neighborTurnable.turnGroup.controlStations;
+							foreach (Turnable member in mergedTurnables)
 							{
-								item2.turnGroup = turnGroup;
+								member.turnGroup = turnGroup;
 							}
 						}
 					}
 				}
 			}
-			hashSet3 = hashSet4;
-			num++;
+			ring = nextRing;
+			depth++;
 		}
 	}
 
