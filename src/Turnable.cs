@@ -216,8 +216,8 @@ public class Turnable : Activatable
 		{
 			// A non-default start converts the configured degrees to normalised values and uses
 			// them as the current, desired and recenter pose.
-			dfTurn = (desiredTurn = (turn = startTurnAngle * oneDegreeTurn));
-			dfTilt = (desiredTilt = (tilt = startTiltAngle * oneDegreeTilt));
+			dfTurn = desiredTurn = turn = startTurnAngle * oneDegreeTurn;
+			dfTilt = desiredTilt = tilt = startTiltAngle * oneDegreeTilt;
 		}
 		if (cameraControlled)
 		{
@@ -236,7 +236,7 @@ public class Turnable : Activatable
 
 	public void InitializeTurnable()
 	{
-		sm = base.transform.root.GetComponent<shipManager>();
+		sm = transform.root.GetComponent<shipManager>();
 		if (sm.isAI)
 		{
 			// AI ships search one connection ring further per added depth, here four more.
@@ -248,7 +248,7 @@ public class Turnable : Activatable
 		}
 		// A mount whose up vector opposes the ship's is marked inverted, so group commands are
 		// mirrored for it.
-		if (Vector3.Dot(sm.transform.up, base.transform.up) < -0.25f)
+		if (Vector3.Dot(sm.transform.up, transform.up) < -0.25f)
 		{
 			inversion = -1f;
 		}
@@ -380,7 +380,7 @@ public class Turnable : Activatable
 	{
 		foreach (Turnable connectedTurnable in connectedTurnables)
 		{
-			if (!(connectedTurnable.originalTurnableType == -1) & connectedTurnable.sp.alive)
+			if (connectedTurnable.originalTurnableType != -1 & connectedTurnable.sp.alive)
 			{
 				cameraRefrence = connectedTurnable;
 				return;
@@ -394,8 +394,8 @@ public class Turnable : Activatable
 	/// </summary>
 	private void MinimizeSpeeds(Turnable t)
 	{
-		t.turnSpeed = (turnSpeed = Mathf.Min(turnSpeed, t.turnSpeed));
-		t.tiltSpeed = (tiltSpeed = Mathf.Min(tiltSpeed, t.tiltSpeed));
+		t.turnSpeed = turnSpeed = Mathf.Min(turnSpeed, t.turnSpeed);
+		t.tiltSpeed = tiltSpeed = Mathf.Min(tiltSpeed, t.tiltSpeed);
 	}
 
 	private void SyncState(shipPart.BuildableSyncMessage syncMessage)
@@ -424,7 +424,7 @@ public class Turnable : Activatable
 	/// </summary>
 	public bool SetUser(playerHP php)
 	{
-		if ((bool)user)
+		if (user)
 		{
 			return false;
 		}
@@ -1094,9 +1094,9 @@ public class Turnable : Activatable
 
 	private void OnDestroy()
 	{
-		if ((bool)transformHelper)
+		if (transformHelper)
 		{
-			UnityEngine.Object.Destroy(transformHelper.gameObject);
+			Destroy(transformHelper.gameObject);
 		}
 	}
 
