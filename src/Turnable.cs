@@ -460,12 +460,12 @@ public class Turnable : Activatable
 		// motion, or to the middle once settled; the actual values still advance each frame.
 		if (animateInput)
 		{
-			float num = desiredTurn - turn;
-			num = ((num != 0f) ? Mathf.Clamp01(Mathf.Sign(num)) : 0.5f);
-			float num2 = desiredTilt - tilt;
-			num2 = ((num2 != 0f) ? Mathf.Clamp01(Mathf.Sign(num2)) : 0.5f);
-			turnTransform.localRotation = Quaternion.RotateTowards(turnTransform.localRotation, Quaternion.Lerp(turn0, turn1, num), Time.deltaTime * 50f);
-			tiltTransform.localRotation = Quaternion.RotateTowards(tiltTransform.localRotation, Quaternion.Lerp(tilt0, tilt1, num2), Time.deltaTime * 50f);
+			float turnHandle = desiredTurn - turn;
+			turnHandle = (turnHandle != 0f) ? Mathf.Clamp01(Mathf.Sign(turnHandle)) : 0.5f;
+			float tiltHandle = desiredTilt - tilt;
+			tiltHandle = (tiltHandle != 0f) ? Mathf.Clamp01(Mathf.Sign(tiltHandle)) : 0.5f;
+			turnTransform.localRotation = Quaternion.RotateTowards(turnTransform.localRotation, Quaternion.Lerp(turn0, turn1, turnHandle), Time.deltaTime * 50f);
+			tiltTransform.localRotation = Quaternion.RotateTowards(tiltTransform.localRotation, Quaternion.Lerp(tilt0, tilt1, tiltHandle), Time.deltaTime * 50f);
 			SeekDesiredValues();
 		}
 		else
@@ -617,9 +617,9 @@ public class Turnable : Activatable
 		{
 			FindNewCameraRefrence();
 		}
-		float num = cameraRefrence.inversion;
-		float a = turn;
-		float b = tilt;
+		float referenceInversion = cameraRefrence.inversion;
+		float targetTurn = turn;
+		float targetTilt = tilt;
 		if (liteCrosshairControl)
 		{
 			CrosshairManager.crosshair.baseBloomMult = 1f;
@@ -633,24 +633,24 @@ public class Turnable : Activatable
 				{
 					continue;
 				}
-				Vector3 vector = nearestTargetUnderCrosshair - connectedTurnable.tiltTransform.position;
+				Vector3 aimDirection = nearestTargetUnderCrosshair - connectedTurnable.tiltTransform.position;
 				if (connectedTurnable.dropRate > 0f)
 				{
-					vector.y = GetDropAdjustment(connectedTurnable.dropRate, connectedTurnable.projectileSpeed, vector);
+					aimDirection.y = GetDropAdjustment(connectedTurnable.dropRate, connectedTurnable.projectileSpeed, aimDirection);
 				}
-				vector.Normalize();
+				aimDirection.Normalize();
 				if (connectedTurnable.checkCollisions)
 				{
-					connectedTurnable.GetCameraTurn(out var dtr, out var dtl, vector);
+					connectedTurnable.GetCameraTurn(out var dtr, out var dtl, aimDirection);
 					connectedTurnable.SpeedClampAdjustments(dtr, dtl, out dtr, out dtl);
 					connectedTurnable.TryToMoveCollisions(dtr, dtl, connectedTurnable.inversion);
 				}
 				else
 				{
-					connectedTurnable.GetCameraTurn(out var dtr2, out var dtl2, vector);
-					connectedTurnable.SpeedClampAdjustments(dtr2, dtl2, out dtr2, out dtl2);
-					connectedTurnable.desiredTurn = dtr2;
-					connectedTurnable.desiredTilt = dtl2;
+					connectedTurnable.GetCameraTurn(out var dtr, out var dtl, aimDirection);
+					connectedTurnable.SpeedClampAdjustments(dtr, dtl, out dtr, out dtl);
+					connectedTurnable.desiredTurn = dtr;
+					connectedTurnable.desiredTilt = dtl;
 				}
 			}
 			CrosshairManager.crosshair.baseBloomMult = 1.5f;
@@ -658,40 +658,40 @@ public class Turnable : Activatable
 		}
 		else if (keyboardControlled)
 		{
-			bool flag = false;
+			bool keyPressed = false;
 			if (UniversalInput.currentInput.GetAxis(UniversalControl.moveForward) > 0f)
 			{
 				// Keyboard input is scaled by the reference's inversion and the tilt direction, so
 				// controls feel the same on mounts fitted upside down.
-				b = Mathf.Clamp01(b + Time.deltaTime * tiltSpeed * num * tiltDirection * GetFiringSlow());
-				flag = true;
+				targetTilt = Mathf.Clamp01(targetTilt + Time.deltaTime * tiltSpeed * referenceInversion * tiltDirection * GetFiringSlow());
+				keyPressed = true;
 			}
 			else if (UniversalInput.currentInput.GetAxis(UniversalControl.moveForward) < 0f)
 			{
-				b = Mathf.Clamp01(b - Time.deltaTime * tiltSpeed * num * tiltDirection * GetFiringSlow());
-				flag = true;
+				targetTilt = Mathf.Clamp01(targetTilt - Time.deltaTime * tiltSpeed * referenceInversion * tiltDirection * GetFiringSlow());
+				keyPressed = true;
 			}
 			else if (UniversalInput.currentInput.GetButton(UniversalControl.pilotBrake))
 			{
-				b = Mathf.MoveTowards(b, dfTilt, Time.deltaTime * tiltSpeed * GetFiringSlow());
-				flag = true;
+				targetTilt = Mathf.MoveTowards(targetTilt, dfTilt, Time.deltaTime * tiltSpeed * GetFiringSlow());
+				keyPressed = true;
 			}
 			if (UniversalInput.currentInput.GetAxis(UniversalControl.moveHorizontal) > 0f)
 			{
-				a = (loopInput ? Mathf.Repeat(a + Time.deltaTime * turnSpeed * num * GetFiringSlow(), 1f) : Mathf.Clamp01(a + Time.deltaTime * turnSpeed * num * GetFiringSlow()));
-				flag = true;
+				targetTurn = loopInput ? Mathf.Repeat(targetTurn + Time.deltaTime * turnSpeed * referenceInversion * GetFiringSlow(), 1f) : Mathf.Clamp01(targetTurn + Time.deltaTime * turnSpeed * referenceInversion * GetFiringSlow());
+				keyPressed = true;
 			}
 			else if (UniversalInput.currentInput.GetAxis(UniversalControl.moveHorizontal) < 0f)
 			{
-				a = (loopInput ? Mathf.Repeat(a - Time.deltaTime * turnSpeed * num * GetFiringSlow(), 1f) : Mathf.Clamp01(a - Time.deltaTime * turnSpeed * num * GetFiringSlow()));
-				flag = true;
+				targetTurn = loopInput ? Mathf.Repeat(targetTurn - Time.deltaTime * turnSpeed * referenceInversion * GetFiringSlow(), 1f) : Mathf.Clamp01(targetTurn - Time.deltaTime * turnSpeed * referenceInversion * GetFiringSlow());
+				keyPressed = true;
 			}
 			else if (UniversalInput.currentInput.GetButton(UniversalControl.pilotBrake))
 			{
-				a = Mathf.MoveTowards(a, dfTurn, Time.deltaTime * turnSpeed * GetFiringSlow());
-				flag = true;
+				targetTurn = Mathf.MoveTowards(targetTurn, dfTurn, Time.deltaTime * turnSpeed * GetFiringSlow());
+				keyPressed = true;
 			}
-			if (flag)
+			if (keyPressed)
 			{
 				lastControlWasCamera = false;
 			}
@@ -699,20 +699,20 @@ public class Turnable : Activatable
 			// group holds its pose until a key is pressed.
 			if (!lastControlWasCamera)
 			{
-				foreach (Turnable connectedTurnable2 in connectedTurnables)
+				foreach (Turnable connectedTurnable in connectedTurnables)
 				{
-					if (connectedTurnable2.checkCollisions && connectedTurnable2.sp.alive)
+					if (connectedTurnable.checkCollisions && connectedTurnable.sp.alive)
 					{
-						connectedTurnable2.SpeedClampAdjustments(a, b, out var dtrClamped, out var dtlClamped);
-						connectedTurnable2.TryToMoveCollisions(dtrClamped, dtlClamped, inversion);
+						connectedTurnable.SpeedClampAdjustments(targetTurn, targetTilt, out var dtrClamped, out var dtlClamped);
+						connectedTurnable.TryToMoveCollisions(dtrClamped, dtlClamped, inversion);
 					}
 				}
-				foreach (Turnable connectedTurnable3 in connectedTurnables)
+				foreach (Turnable connectedTurnable in connectedTurnables)
 				{
-					if (!connectedTurnable3.checkCollisions && connectedTurnable3.sp.alive)
+					if (!connectedTurnable.checkCollisions && connectedTurnable.sp.alive)
 					{
-						connectedTurnable3.desiredTurn = a;
-						connectedTurnable3.desiredTilt = b;
+						connectedTurnable.desiredTurn = targetTurn;
+						connectedTurnable.desiredTilt = targetTilt;
 					}
 				}
 			}
