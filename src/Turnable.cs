@@ -598,12 +598,11 @@ public class Turnable : Activatable
 	{
 		if (canFireGroup && !Cursor.visible && sm.GetWeaponGroupOwner(sp.groupNum) == playercontrol.localPC.gameObject && UniversalInput.currentInput.GetButton(UniversalControl.leftClick))
 		{
-			List<fixedCannon> fixedCannons = sm.sProps.fixedCannons;
-			foreach (fixedCannon fixedCannon in fixedCannons)
+			foreach (fixedCannon cannon in sm.sProps.fixedCannons)
 			{
-				if (fixedCannon.sp.groupNum == sp.groupNum)
+				if (cannon.sp.groupNum == sp.groupNum)
 				{
-					fixedCannon.AttemptDirectFire(playercontrol.localPC);
+					cannon.AttemptDirectFire(playercontrol.localPC);
 				}
 			}
 		}
@@ -736,30 +735,30 @@ public class Turnable : Activatable
 		{
 			return;
 		}
-		int num = 0;
+		int index = 0;
 		foreach (Turnable connectedTurnable in connectedTurnables)
 		{
-			if (num >= tps.Length)
+			if (index >= tps.Length)
 			{
 				break;
 			}
-			connectedTurnable.desiredTurn = tps[num].turn;
-			connectedTurnable.desiredTilt = tps[num].tilt;
-			num++;
+			connectedTurnable.desiredTurn = tps[index].turn;
+			connectedTurnable.desiredTilt = tps[index].tilt;
+			index++;
 		}
 	}
 
 	private TurnablePosition[] BuildTurnablePositions()
 	{
-		TurnablePosition[] array = new TurnablePosition[connectedTurnables.Count];
-		int num = 0;
+		TurnablePosition[] positions = new TurnablePosition[connectedTurnables.Count];
+		int index = 0;
 		foreach (Turnable connectedTurnable in connectedTurnables)
 		{
-			array[num].turn = connectedTurnable.desiredTurn;
-			array[num].tilt = connectedTurnable.desiredTilt;
-			num++;
+			positions[index].turn = connectedTurnable.desiredTurn;
+			positions[index].tilt = connectedTurnable.desiredTilt;
+			index++;
 		}
-		return array;
+		return positions;
 	}
 
 	/// <summary>
@@ -827,10 +826,10 @@ public class Turnable : Activatable
 		{
 			if (MovementWouldCollide(dtr, desiredTilt))
 			{
-				float num = Mathf.Clamp01(desiredTilt - Time.deltaTime * tiltSpeed * GetFiringSlow());
-				if (!MovementWouldCollide(desiredTurn, num))
+				float loweredTilt = Mathf.Clamp01(desiredTilt - Time.deltaTime * tiltSpeed * GetFiringSlow());
+				if (!MovementWouldCollide(desiredTurn, loweredTilt))
 				{
-					desiredTilt = num;
+					desiredTilt = loweredTilt;
 				}
 			}
 			else
@@ -947,27 +946,26 @@ public class Turnable : Activatable
 		}
 		// These colliders are turned off during the probe so the mount's own geometry does not
 		// register as a hit; they are always re-enabled before returning.
-		Collider[] array = collidersToHide;
-		foreach (Collider collider in array)
+		foreach (Collider collider in collidersToHide)
 		{
 			collider.enabled = false;
 		}
-		Quaternion localRotation = turnTransform.localRotation;
-		Quaternion localRotation2 = tiltTransform.localRotation;
+		Quaternion turnRotation = turnTransform.localRotation;
+		Quaternion tiltRotation = tiltTransform.localRotation;
 		if (dtr != turn)
 		{
 			if (loopInput)
 			{
-				float num = dtr - turn;
+				float step = dtr - turn;
 				// On a looping axis a gap over half a turn is shorter the other way round, so the
 				// step direction flips. Example: turn 0.9 to 0.1 gives -0.8, which is treated as a
 				// positive step through 1.0.
-				if (Mathf.Abs(num) > 0.5f)
+				if (Mathf.Abs(step) > 0.5f)
 				{
-					num = 0f - num;
+					step = -step;
 				}
-				num = Mathf.Sign(num);
-				turnTransform.localRotation = Quaternion.Euler(0f, (num * oneDegreeTurn * 3f + turn) * 360f, 0f) * turn0;
+				step = Mathf.Sign(step);
+				turnTransform.localRotation = Quaternion.Euler(0f, (step * oneDegreeTurn * 3f + turn) * 360f, 0f) * turn0;
 			}
 			else
 			{
@@ -978,26 +976,24 @@ public class Turnable : Activatable
 		{
 			tiltTransform.localRotation = Quaternion.Slerp(tilt0, tilt1, Mathf.Sign(dtl - tilt) * oneDegreeTilt * 3f + tilt);
 		}
-		bool flag = false;
-		BoxCollider[] array2 = collidersToCheck;
-		foreach (BoxCollider boxCollider in array2)
+		bool collides = false;
+		foreach (BoxCollider boxCollider in collidersToCheck)
 		{
 			Vector3 center = boxCollider.transform.position + boxCollider.transform.TransformVector(boxCollider.center);
 			// Half-extents are scaled only by the x component of lossyScale, so this assumes
 			// uniform scale on the collider's transform.
 			Vector3 halfExtents = boxCollider.size * (boxCollider.transform.lossyScale.x / 2f);
-			flag |= Physics.CheckBox(center, halfExtents, boxCollider.transform.rotation, collisionLayer);
+			collides |= Physics.CheckBox(center, halfExtents, boxCollider.transform.rotation, collisionLayer);
 		}
 		// Both rotations are restored before anything else reads them, because the probe moves the
 		// real transforms.
-		turnTransform.localRotation = localRotation;
-		tiltTransform.localRotation = localRotation2;
-		Collider[] array3 = collidersToHide;
-		foreach (Collider collider2 in array3)
+		turnTransform.localRotation = turnRotation;
+		tiltTransform.localRotation = tiltRotation;
+		foreach (Collider collider in collidersToHide)
 		{
-			collider2.enabled = true;
+			collider.enabled = true;
 		}
-		return flag;
+		return collides;
 	}
 
 	public void SetTurn(TurnablePosition tp)
@@ -1017,8 +1013,8 @@ public class Turnable : Activatable
 			}
 			else
 			{
-				connectedTurnable.desiredTurn = 0f - (desiredTurn - 0.5f) + 0.5f;
-				connectedTurnable.desiredTilt = 0f - (desiredTilt - 0.5f) + 0.5f;
+				connectedTurnable.desiredTurn = -(desiredTurn - 0.5f) + 0.5f;
+				connectedTurnable.desiredTilt = -(desiredTilt - 0.5f) + 0.5f;
 			}
 		}
 	}
@@ -1029,16 +1025,16 @@ public class Turnable : Activatable
 		{
 			return;
 		}
-		int num = 0;
+		int index = 0;
 		foreach (Turnable connectedTurnable in connectedTurnables)
 		{
-			if (num >= tp.Length)
+			if (index >= tp.Length)
 			{
 				break;
 			}
-			connectedTurnable.desiredTurn = tp[num].turn;
-			connectedTurnable.desiredTilt = tp[num].tilt;
-			num++;
+			connectedTurnable.desiredTurn = tp[index].turn;
+			connectedTurnable.desiredTilt = tp[index].tilt;
+			index++;
 		}
 	}
 
@@ -1074,12 +1070,12 @@ public class Turnable : Activatable
 	{
 		if (!liteCrosshairControl)
 		{
-			string text = (cameraControlled ? channelingToolTipCameraControl : channelingToolTip);
+			string toolTip = cameraControlled ? channelingToolTipCameraControl : channelingToolTip;
 			if (canFireGroup)
 			{
-				text += "\nLMB: Fire";
+				toolTip += "\nLMB: Fire";
 			}
-			CrosshairManager.crosshair.SetToolTip(text, 5f, persistent: false);
+			CrosshairManager.crosshair.SetToolTip(toolTip, 5f, persistent: false);
 			CrosshairManager.crosshair.actText.text = channelingNote;
 		}
 		else
@@ -1108,15 +1104,15 @@ public class Turnable : Activatable
 	/// </summary>
 	private static float GetDropAdjustment(float dropRate, float speed, Vector3 worldSpaceTargetDirection)
 	{
-		float num = speed * speed;
-		float num2 = num * num;
+		float speedSquared = speed * speed;
+		float speedToTheFourth = speedSquared * speedSquared;
 		float y = worldSpaceTargetDirection.y;
 		// Only horizontal distance feeds the formula; the original height difference is kept in y.
 		worldSpaceTargetDirection.y = 0f;
 		float magnitude = worldSpaceTargetDirection.magnitude;
 		// Example: speed 10, dropRate 10, target 5 ahead and level gives (100 - sqrt(10000 -
 		// 2500)) / 50, about 0.268, so the aim point is raised by about 1.34.
-		float num3 = (num - Mathf.Sqrt(num2 - dropRate * (dropRate * magnitude * magnitude + 2f * y * num))) / (dropRate * magnitude);
-		return magnitude * num3;
+		float launchSlope = (speedSquared - Mathf.Sqrt(speedToTheFourth - dropRate * (dropRate * magnitude * magnitude + 2f * y * speedSquared))) / (dropRate * magnitude);
+		return magnitude * launchSlope;
 	}
 }
