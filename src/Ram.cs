@@ -48,7 +48,7 @@ public class Ram : MonoBehaviour
 
 	private void Start()
 	{
-		sm = base.transform.root.GetComponent<shipManager>();
+		sm = transform.root.GetComponent<shipManager>();
 		rb = sm.rb;
 		sm.sProps.rams.Add(this);
 	}
@@ -61,7 +61,7 @@ public class Ram : MonoBehaviour
 	private void DealDamage(shipPart target)
 	{
 		int damage = damageManager.ApplyDamageReduction((int)speedInDamage, armorPenetration, target.props.damageReductionPercent);
-		if ((bool)playercontrol.localPC)
+		if (playercontrol.localPC)
 		{
 			if (sm.isAI)
 			{
@@ -85,18 +85,18 @@ public class Ram : MonoBehaviour
 		{
 			return;
 		}
-		Vector3 vector = base.transform.InverseTransformDirection(rb.GetPointVelocity(base.transform.position));
+		Vector3 relativeVelocity = transform.InverseTransformDirection(rb.GetPointVelocity(transform.position));
 		Rigidbody attachedRigidbody = col.attachedRigidbody;
-		shipPart shipPart;
-		if ((bool)attachedRigidbody)
+		shipPart struckPart;
+		if (attachedRigidbody)
 		{
 			// Velocity is relative to the struck body at this ram's position, so a head-on hit
 			// counts both ships' speeds.
-			vector -= base.transform.InverseTransformDirection(attachedRigidbody.GetPointVelocity(base.transform.position));
-			shipPart = col.GetComponent<shipPart>();
-			if ((bool)col.GetComponent<subPart>())
+			relativeVelocity -= transform.InverseTransformDirection(attachedRigidbody.GetPointVelocity(transform.position));
+			struckPart = col.GetComponent<shipPart>();
+			if (col.GetComponent<subPart>())
 			{
-				shipPart = col.GetComponent<subPart>().rootPart.GetComponent<shipPart>();
+				struckPart = col.GetComponent<subPart>().rootPart.GetComponent<shipPart>();
 			}
 		}
 		else
@@ -105,40 +105,39 @@ public class Ram : MonoBehaviour
 		}
 		// HashSet.Add returns false for a part already struck, preventing repeat damage from one
 		// contact.
-		if (!shipPart || !hitParts.Add(shipPart))
+		if (!struckPart || !hitParts.Add(struckPart))
 		{
 			return;
 		}
-		float num = 0f;
-		float num2 = 0f;
-		RamDamageProfile ramDamageProfile = null;
-		RamDamageProfile[] array = damageProfiles;
-		foreach (RamDamageProfile ramDamageProfile2 in array)
+		float speed = 0f;
+		float bestSpeed = 0f;
+		RamDamageProfile bestProfile = null;
+		foreach (RamDamageProfile profile in damageProfiles)
 		{
-			num = Vector3.Dot(vector, ramDamageProfile2.ramDirection);
+			speed = Vector3.Dot(relativeVelocity, profile.ramDirection);
 			// Sideways speed along noDamageDirection is subtracted, so glancing contact deals less
 			// or nothing.
-			num -= Mathf.Abs(Vector3.Dot(vector, noDamageDirection));
-			if (!(num > ramDamageProfile2.velocityThreshhold))
+			speed -= Mathf.Abs(Vector3.Dot(relativeVelocity, noDamageDirection));
+			if (!(speed > profile.velocityThreshhold))
 			{
 				continue;
 			}
 			// Only speed above the threshold counts; the profile with the largest scaled value
 			// wins.
-			num -= ramDamageProfile2.velocityThreshhold;
-			num *= ramDamageProfile2.momentumMultiplier;
-			if (num > num2)
+			speed -= profile.velocityThreshhold;
+			speed *= profile.momentumMultiplier;
+			if (speed > bestSpeed)
 			{
-				num2 = num;
-				ramDamageProfile = ramDamageProfile2;
+				bestSpeed = speed;
+				bestProfile = profile;
 			}
 		}
-		if (ramDamageProfile != null)
+		if (bestProfile != null)
 		{
 			// E.g. excess 2 × multiplier 3 × mass 100 + freeDamage 50 = 650 before the ship's
 			// clamp.
-			speedInDamage = num2 * rb.mass;
-			speedInDamage += ramDamageProfile.freeDamage;
+			speedInDamage = bestSpeed * rb.mass;
+			speedInDamage += bestProfile.freeDamage;
 			speedInDamage = sm.ClampRamDamage(speedInDamage);
 			if (!(speedInDamage > 1f))
 			{
@@ -148,15 +147,15 @@ public class Ram : MonoBehaviour
 			{
 				aud.Play();
 			}
-			if ((bool)ramDamageProfile.ps && !ramDamageProfile.ps.isPlaying)
+			if (bestProfile.ps && !bestProfile.ps.isPlaying)
 			{
-				ramDamageProfile.ps.Play();
+				bestProfile.ps.Play();
 			}
 			sm.rammingCD = 10f;
 			// Only the side with authority deals damage; effects play everywhere.
 			if (sm.HasAuthority())
 			{
-				DealDamage(shipPart);
+				DealDamage(struckPart);
 			}
 		}
 	}
