@@ -62,10 +62,10 @@ public class reconPod : Activatable
 		partData = GetComponent<shipPart>();
 		partData.initialize += initProps;
 		partData.disablePart += disableSpecial;
-		fb.gameObject.SetActive(value: false);
-		if (!NetworkClient.active && (bool)particleEmit)
+		fb.gameObject.SetActive(false);
+		if (!NetworkClient.active && particleEmit)
 		{
-			Object.Destroy(particleEmit);
+			Destroy(particleEmit);
 		}
 	}
 
@@ -83,7 +83,7 @@ public class reconPod : Activatable
 		{
 			return "Enemy Ship";
 		}
-		if (!(playercontrol.localPC.homeShip == null) && !(base.transform.root != playercontrol.localPC.homeShip.transform))
+		if (playercontrol.localPC.homeShip != null && transform.root == playercontrol.localPC.homeShip.transform)
 		{
 			return "Current Homeship";
 		}
@@ -97,14 +97,14 @@ public class reconPod : Activatable
 
 	public void initProps()
 	{
-		sm = base.transform.root.GetComponent<shipManager>();
+		sm = transform.root.GetComponent<shipManager>();
 		sm.SubscribeDraw(GetPressureDraw);
 		sm.sProps.reconPods.Add(this);
 	}
 
 	public void disableSpecial()
 	{
-		fb.gameObject.SetActive(value: false);
+		fb.gameObject.SetActive(false);
 		sm.UnsubscribeDraw(GetPressureDraw);
 		sm.sProps.reconPods.Remove(this);
 	}
@@ -115,7 +115,7 @@ public class reconPod : Activatable
 	private IEnumerator openClose()
 	{
 		float timer = 0f;
-		if ((bool)particleEmit)
+		if (particleEmit)
 		{
 			particleEmit.GetComponent<ParticleSystem>().Play();
 		}
@@ -133,7 +133,7 @@ public class reconPod : Activatable
 			podDoor.transform.localRotation = Quaternion.Euler(new Vector3(-90f, 0f, 90f * Mathf.Clamp01(timer / 0.5f)));
 			yield return new WaitForEndOfFrame();
 		}
-		if ((bool)particleEmit)
+		if (particleEmit)
 		{
 			particleEmit.GetComponent<ParticleSystem>().Stop();
 		}
