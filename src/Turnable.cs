@@ -216,8 +216,8 @@ public class Turnable : Activatable
 		{
 			// A non-default start converts the configured degrees to normalised values and uses
 			// them as the current, desired and recenter pose.
-			dfTurn = (desiredTurn = (turn = startTurnAngle * oneDegreeTurn));
-			dfTilt = (desiredTilt = (tilt = startTiltAngle * oneDegreeTilt));
+			dfTurn = desiredTurn = turn = startTurnAngle * oneDegreeTurn;
+			dfTilt = desiredTilt = tilt = startTiltAngle * oneDegreeTilt;
 		}
 		if (cameraControlled)
 		{
@@ -236,7 +236,7 @@ public class Turnable : Activatable
 
 	public void InitializeTurnable()
 	{
-		sm = base.transform.root.GetComponent<shipManager>();
+		sm = transform.root.GetComponent<shipManager>();
 		if (sm.isAI)
 		{
 			// AI ships search one connection ring further per added depth, here four more.
@@ -248,7 +248,7 @@ public class Turnable : Activatable
 		}
 		// A mount whose up vector opposes the ship's is marked inverted, so group commands are
 		// mirrored for it.
-		if (Vector3.Dot(sm.transform.up, base.transform.up) < -0.25f)
+		if (Vector3.Dot(sm.transform.up, transform.up) < -0.25f)
 		{
 			inversion = -1f;
 		}
@@ -275,13 +275,13 @@ public class Turnable : Activatable
 			{
 				continue;
 			}
-			Turnable component = sm.sProps.parts[neighbor].GetComponent<Turnable>();
-			if ((bool)component && component.connect)
+			Turnable neighborTurnable = sm.sProps.parts[neighbor].GetComponent<Turnable>();
+			if (neighborTurnable && neighborTurnable.connect)
 			{
-				if (!connectedTurnables.Contains(component) && (!requireAlignment || !(Vector3.Dot(sm.sProps.parts[neighbor].transform.forward, base.transform.forward) < 0.9f)) && (!requireSameGroup || component.sp.groupNum == sp.groupNum))
+				if (!connectedTurnables.Contains(neighborTurnable) && (!requireAlignment || !(Vector3.Dot(sm.sProps.parts[neighbor].transform.forward, transform.forward) < 0.9f)) && (!requireSameGroup || neighborTurnable.sp.groupNum == sp.groupNum))
 				{
-					connectedTurnables.Add(component);
-					CheckForConnectedTurnablesDepth(sm.sProps.parts[neighbor], 0, component.maxDepth, new HashSet<int>());
+					connectedTurnables.Add(neighborTurnable);
+					CheckForConnectedTurnablesDepth(sm.sProps.parts[neighbor], 0, neighborTurnable.maxDepth, new HashSet<int>());
 				}
 			}
 			else
@@ -297,80 +297,78 @@ public class Turnable : Activatable
 	/// </summary>
 	private void CheckForConnectedTurnablesBreadth(shipPart startPart, int depthMax)
 	{
-		HashSet<int> hashSet = new HashSet<int>();
-		int num = 0;
-		int num2 = 1;
-		HashSet<int> hashSet2 = new HashSet<int>();
-		hashSet2.Add(startPart.partNum);
-		HashSet<int> hashSet3 = hashSet2;
+		HashSet<int> visitedParts = new HashSet<int>();
+		int depth = 0;
+		int newNeighbors = 1;
+		HashSet<int> ring = new HashSet<int> { startPart.partNum };
 		// Stops when a ring adds no new neighbours or the depth limit is reached.
-		while (num2 != 0 & (num < depthMax))
+		while (newNeighbors != 0 & depth < depthMax)
 		{
-			HashSet<int> hashSet4 = new HashSet<int>();
-			num2 = 0;
-			foreach (int item in hashSet3)
+			HashSet<int> nextRing = new HashSet<int>();
+			newNeighbors = 0;
+			foreach (int partNum in ring)
 			{
-				hashSet.Add(item);
-				foreach (int neighbor in sm.sProps.parts[item].props.neighbors)
+				visitedParts.Add(partNum);
+				foreach (int neighbor in sm.sProps.parts[partNum].props.neighbors)
 				{
-					if (hashSet.Contains(neighbor))
+					if (visitedParts.Contains(neighbor))
 					{
 						continue;
 					}
-					hashSet4.Add(neighbor);
-					num2++;
-					Turnable component = sm.sProps.parts[neighbor].GetComponent<Turnable>();
-					if ((bool)component && component.connect && component.turnGroup != turnGroup)
+					nextRing.Add(neighbor);
+					newNeighbors++;
+					Turnable neighborTurnable = sm.sProps.parts[neighbor].GetComponent<Turnable>();
+					if (neighborTurnable && neighborTurnable.connect && neighborTurnable.turnGroup != turnGroup)
 					{
-						if (requireAlignment && Vector3.Dot(component.transform.forward, base.transform.forward) < 0.9f)
+						if (requireAlignment && Vector3.Dot(neighborTurnable.transform.forward, transform.forward) < 0.9f)
 						{
 							continue;
 						}
-						if (requireSameGroup && component.sp.groupNum != sp.groupNum)
+						if (requireSameGroup && neighborTurnable.sp.groupNum != sp.groupNum)
 						{
 							continue;
 						}
 						// The groups merge unless the types conflict, both sides are type -1, or a
 						// type -1 side would join a group that already has more than three control
 						// stations.
-						if (!(component.turnableType != turnableType && turnableType != -1 && component.turnableType != -1) && !(turnableType == -1 && component.turnableType == -1) && !(component.turnGroup.controlStations > 3 && turnableType == -1) && !(turnGroup.controlStations > 3 && component.turnableType == -1))
+						if (!(neighborTurnable.turnableType != turnableType && turnableType != -1 && neighborTurnable.turnableType != -1) && !(turnableType == -1 && neighborTurnable.turnableType == -1) && !(neighborTurnable.turnGroup.controlStations > 3 && turnableType == -1) && !(turnGroup.controlStations > 3 && neighborTurnable.turnableType == -1))
 						{
 							// A type -1 mount takes on its partner's type and pose, so the group
 							// starts aligned.
 							if (turnableType == -1)
 							{
-								turnableType = component.turnableType;
-								dfTurn = (turn = (desiredTurn = component.turn));
-								dfTilt = (tilt = (desiredTilt = component.tilt));
-								cameraRefrence = component.cameraRefrence;
-								loopInput |= component.loopInput;
+								turnableType = neighborTurnable.turnableType;
+								dfTurn = turn = desiredTurn = neighborTurnable.turn;
+								dfTilt = tilt = desiredTilt = neighborTurnable.tilt;
+								cameraRefrence = neighborTurnable.cameraRefrence;
+								loopInput |= neighborTurnable.loopInput;
 							}
-							else if (component.turnableType == -1)
+							else if (neighborTurnable.turnableType == -1)
 							{
-								component.turnableType = turnableType;
-								component.dfTurn = (component.turn = (component.desiredTurn = turn));
-								component.dfTilt = (component.tilt = (component.desiredTilt = tilt));
-								component.cameraRefrence = cameraRefrence;
-								component.loopInput |= loopInput;
+								neighborTurnable.turnableType = turnableType;
+								neighborTurnable.dfTurn = neighborTurnable.turn = neighborTurnable.desiredTurn = turn;
+								neighborTurnable.dfTilt = neighborTurnable.tilt = neighborTurnable.desiredTilt = tilt;
+								neighborTurnable.cameraRefrence = cameraRefrence;
+								neighborTurnable.loopInput |= loopInput;
 							}
 							// A new set is built rather than one being mutated, so neither old
 							// group's set changes while it is being iterated. Every member is then
 							// pointed at the surviving group.
-							HashSet<Turnable> hashSet5 = new HashSet<Turnable>(connectedTurnables);
-							hashSet5.UnionWith(component.connectedTurnables);
-							turnGroup.connectedTurnables = hashSet5;
-							turnGroup.checksCollisions |= component.turnGroup.checksCollisions;
-							turnGroup.controlStations += component.turnGroup.controlStations;
-							foreach (Turnable item2 in hashSet5)
+							HashSet<Turnable> mergedTurnables = new HashSet<Turnable>(connectedTurnables);
+							mergedTurnables.UnionWith(neighborTurnable.connectedTurnables);
+							turnGroup.connectedTurnables = mergedTurnables;
+							turnGroup.checksCollisions |= neighborTurnable.turnGroup.checksCollisions;
+							turnGroup.controlStations += neighborTurnable.turnGroup.controlStations;
+							foreach (Turnable member in mergedTurnables)
 							{
-								item2.turnGroup = turnGroup;
+								member.turnGroup = turnGroup;
 							}
 						}
 					}
 				}
 			}
-			hashSet3 = hashSet4;
-			num++;
+			ring = nextRing;
+			depth++;
 		}
 	}
 
@@ -382,7 +380,7 @@ public class Turnable : Activatable
 	{
 		foreach (Turnable connectedTurnable in connectedTurnables)
 		{
-			if (!(connectedTurnable.originalTurnableType == -1) & connectedTurnable.sp.alive)
+			if (connectedTurnable.originalTurnableType != -1 & connectedTurnable.sp.alive)
 			{
 				cameraRefrence = connectedTurnable;
 				return;
@@ -396,8 +394,8 @@ public class Turnable : Activatable
 	/// </summary>
 	private void MinimizeSpeeds(Turnable t)
 	{
-		t.turnSpeed = (turnSpeed = Mathf.Min(turnSpeed, t.turnSpeed));
-		t.tiltSpeed = (tiltSpeed = Mathf.Min(tiltSpeed, t.tiltSpeed));
+		t.turnSpeed = turnSpeed = Mathf.Min(turnSpeed, t.turnSpeed);
+		t.tiltSpeed = tiltSpeed = Mathf.Min(tiltSpeed, t.tiltSpeed);
 	}
 
 	private void SyncState(shipPart.BuildableSyncMessage syncMessage)
@@ -426,7 +424,7 @@ public class Turnable : Activatable
 	/// </summary>
 	public bool SetUser(playerHP php)
 	{
-		if ((bool)user)
+		if (user)
 		{
 			return false;
 		}
@@ -462,12 +460,12 @@ public class Turnable : Activatable
 		// motion, or to the middle once settled; the actual values still advance each frame.
 		if (animateInput)
 		{
-			float num = desiredTurn - turn;
-			num = ((num != 0f) ? Mathf.Clamp01(Mathf.Sign(num)) : 0.5f);
-			float num2 = desiredTilt - tilt;
-			num2 = ((num2 != 0f) ? Mathf.Clamp01(Mathf.Sign(num2)) : 0.5f);
-			turnTransform.localRotation = Quaternion.RotateTowards(turnTransform.localRotation, Quaternion.Lerp(turn0, turn1, num), Time.deltaTime * 50f);
-			tiltTransform.localRotation = Quaternion.RotateTowards(tiltTransform.localRotation, Quaternion.Lerp(tilt0, tilt1, num2), Time.deltaTime * 50f);
+			float turnHandle = desiredTurn - turn;
+			turnHandle = (turnHandle != 0f) ? Mathf.Clamp01(Mathf.Sign(turnHandle)) : 0.5f;
+			float tiltHandle = desiredTilt - tilt;
+			tiltHandle = (tiltHandle != 0f) ? Mathf.Clamp01(Mathf.Sign(tiltHandle)) : 0.5f;
+			turnTransform.localRotation = Quaternion.RotateTowards(turnTransform.localRotation, Quaternion.Lerp(turn0, turn1, turnHandle), Time.deltaTime * 50f);
+			tiltTransform.localRotation = Quaternion.RotateTowards(tiltTransform.localRotation, Quaternion.Lerp(tilt0, tilt1, tiltHandle), Time.deltaTime * 50f);
 			SeekDesiredValues();
 		}
 		else
@@ -600,12 +598,11 @@ public class Turnable : Activatable
 	{
 		if (canFireGroup && !Cursor.visible && sm.GetWeaponGroupOwner(sp.groupNum) == playercontrol.localPC.gameObject && UniversalInput.currentInput.GetButton(UniversalControl.leftClick))
 		{
-			List<fixedCannon> fixedCannons = sm.sProps.fixedCannons;
-			foreach (fixedCannon fixedCannon in fixedCannons)
+			foreach (fixedCannon cannon in sm.sProps.fixedCannons)
 			{
-				if (fixedCannon.sp.groupNum == sp.groupNum)
+				if (cannon.sp.groupNum == sp.groupNum)
 				{
-					fixedCannon.AttemptDirectFire(playercontrol.localPC);
+					cannon.AttemptDirectFire(playercontrol.localPC);
 				}
 			}
 		}
@@ -619,9 +616,9 @@ public class Turnable : Activatable
 		{
 			FindNewCameraRefrence();
 		}
-		float num = cameraRefrence.inversion;
-		float a = turn;
-		float b = tilt;
+		float referenceInversion = cameraRefrence.inversion;
+		float targetTurn = turn;
+		float targetTilt = tilt;
 		if (liteCrosshairControl)
 		{
 			CrosshairManager.crosshair.baseBloomMult = 1f;
@@ -635,24 +632,24 @@ public class Turnable : Activatable
 				{
 					continue;
 				}
-				Vector3 vector = nearestTargetUnderCrosshair - connectedTurnable.tiltTransform.position;
+				Vector3 aimDirection = nearestTargetUnderCrosshair - connectedTurnable.tiltTransform.position;
 				if (connectedTurnable.dropRate > 0f)
 				{
-					vector.y = GetDropAdjustment(connectedTurnable.dropRate, connectedTurnable.projectileSpeed, vector);
+					aimDirection.y = GetDropAdjustment(connectedTurnable.dropRate, connectedTurnable.projectileSpeed, aimDirection);
 				}
-				vector.Normalize();
+				aimDirection.Normalize();
 				if (connectedTurnable.checkCollisions)
 				{
-					connectedTurnable.GetCameraTurn(out var dtr, out var dtl, vector);
+					connectedTurnable.GetCameraTurn(out var dtr, out var dtl, aimDirection);
 					connectedTurnable.SpeedClampAdjustments(dtr, dtl, out dtr, out dtl);
 					connectedTurnable.TryToMoveCollisions(dtr, dtl, connectedTurnable.inversion);
 				}
 				else
 				{
-					connectedTurnable.GetCameraTurn(out var dtr2, out var dtl2, vector);
-					connectedTurnable.SpeedClampAdjustments(dtr2, dtl2, out dtr2, out dtl2);
-					connectedTurnable.desiredTurn = dtr2;
-					connectedTurnable.desiredTilt = dtl2;
+					connectedTurnable.GetCameraTurn(out var dtr, out var dtl, aimDirection);
+					connectedTurnable.SpeedClampAdjustments(dtr, dtl, out dtr, out dtl);
+					connectedTurnable.desiredTurn = dtr;
+					connectedTurnable.desiredTilt = dtl;
 				}
 			}
 			CrosshairManager.crosshair.baseBloomMult = 1.5f;
@@ -660,40 +657,40 @@ public class Turnable : Activatable
 		}
 		else if (keyboardControlled)
 		{
-			bool flag = false;
+			bool keyPressed = false;
 			if (UniversalInput.currentInput.GetAxis(UniversalControl.moveForward) > 0f)
 			{
 				// Keyboard input is scaled by the reference's inversion and the tilt direction, so
 				// controls feel the same on mounts fitted upside down.
-				b = Mathf.Clamp01(b + Time.deltaTime * tiltSpeed * num * tiltDirection * GetFiringSlow());
-				flag = true;
+				targetTilt = Mathf.Clamp01(targetTilt + Time.deltaTime * tiltSpeed * referenceInversion * tiltDirection * GetFiringSlow());
+				keyPressed = true;
 			}
 			else if (UniversalInput.currentInput.GetAxis(UniversalControl.moveForward) < 0f)
 			{
-				b = Mathf.Clamp01(b - Time.deltaTime * tiltSpeed * num * tiltDirection * GetFiringSlow());
-				flag = true;
+				targetTilt = Mathf.Clamp01(targetTilt - Time.deltaTime * tiltSpeed * referenceInversion * tiltDirection * GetFiringSlow());
+				keyPressed = true;
 			}
 			else if (UniversalInput.currentInput.GetButton(UniversalControl.pilotBrake))
 			{
-				b = Mathf.MoveTowards(b, dfTilt, Time.deltaTime * tiltSpeed * GetFiringSlow());
-				flag = true;
+				targetTilt = Mathf.MoveTowards(targetTilt, dfTilt, Time.deltaTime * tiltSpeed * GetFiringSlow());
+				keyPressed = true;
 			}
 			if (UniversalInput.currentInput.GetAxis(UniversalControl.moveHorizontal) > 0f)
 			{
-				a = (loopInput ? Mathf.Repeat(a + Time.deltaTime * turnSpeed * num * GetFiringSlow(), 1f) : Mathf.Clamp01(a + Time.deltaTime * turnSpeed * num * GetFiringSlow()));
-				flag = true;
+				targetTurn = loopInput ? Mathf.Repeat(targetTurn + Time.deltaTime * turnSpeed * referenceInversion * GetFiringSlow(), 1f) : Mathf.Clamp01(targetTurn + Time.deltaTime * turnSpeed * referenceInversion * GetFiringSlow());
+				keyPressed = true;
 			}
 			else if (UniversalInput.currentInput.GetAxis(UniversalControl.moveHorizontal) < 0f)
 			{
-				a = (loopInput ? Mathf.Repeat(a - Time.deltaTime * turnSpeed * num * GetFiringSlow(), 1f) : Mathf.Clamp01(a - Time.deltaTime * turnSpeed * num * GetFiringSlow()));
-				flag = true;
+				targetTurn = loopInput ? Mathf.Repeat(targetTurn - Time.deltaTime * turnSpeed * referenceInversion * GetFiringSlow(), 1f) : Mathf.Clamp01(targetTurn - Time.deltaTime * turnSpeed * referenceInversion * GetFiringSlow());
+				keyPressed = true;
 			}
 			else if (UniversalInput.currentInput.GetButton(UniversalControl.pilotBrake))
 			{
-				a = Mathf.MoveTowards(a, dfTurn, Time.deltaTime * turnSpeed * GetFiringSlow());
-				flag = true;
+				targetTurn = Mathf.MoveTowards(targetTurn, dfTurn, Time.deltaTime * turnSpeed * GetFiringSlow());
+				keyPressed = true;
 			}
-			if (flag)
+			if (keyPressed)
 			{
 				lastControlWasCamera = false;
 			}
@@ -701,20 +698,20 @@ public class Turnable : Activatable
 			// group holds its pose until a key is pressed.
 			if (!lastControlWasCamera)
 			{
-				foreach (Turnable connectedTurnable2 in connectedTurnables)
+				foreach (Turnable connectedTurnable in connectedTurnables)
 				{
-					if (connectedTurnable2.checkCollisions && connectedTurnable2.sp.alive)
+					if (connectedTurnable.checkCollisions && connectedTurnable.sp.alive)
 					{
-						connectedTurnable2.SpeedClampAdjustments(a, b, out var dtrClamped, out var dtlClamped);
-						connectedTurnable2.TryToMoveCollisions(dtrClamped, dtlClamped, inversion);
+						connectedTurnable.SpeedClampAdjustments(targetTurn, targetTilt, out var dtrClamped, out var dtlClamped);
+						connectedTurnable.TryToMoveCollisions(dtrClamped, dtlClamped, inversion);
 					}
 				}
-				foreach (Turnable connectedTurnable3 in connectedTurnables)
+				foreach (Turnable connectedTurnable in connectedTurnables)
 				{
-					if (!connectedTurnable3.checkCollisions && connectedTurnable3.sp.alive)
+					if (!connectedTurnable.checkCollisions && connectedTurnable.sp.alive)
 					{
-						connectedTurnable3.desiredTurn = a;
-						connectedTurnable3.desiredTilt = b;
+						connectedTurnable.desiredTurn = targetTurn;
+						connectedTurnable.desiredTilt = targetTilt;
 					}
 				}
 			}
@@ -738,30 +735,30 @@ public class Turnable : Activatable
 		{
 			return;
 		}
-		int num = 0;
+		int index = 0;
 		foreach (Turnable connectedTurnable in connectedTurnables)
 		{
-			if (num >= tps.Length)
+			if (index >= tps.Length)
 			{
 				break;
 			}
-			connectedTurnable.desiredTurn = tps[num].turn;
-			connectedTurnable.desiredTilt = tps[num].tilt;
-			num++;
+			connectedTurnable.desiredTurn = tps[index].turn;
+			connectedTurnable.desiredTilt = tps[index].tilt;
+			index++;
 		}
 	}
 
 	private TurnablePosition[] BuildTurnablePositions()
 	{
-		TurnablePosition[] array = new TurnablePosition[connectedTurnables.Count];
-		int num = 0;
+		TurnablePosition[] positions = new TurnablePosition[connectedTurnables.Count];
+		int index = 0;
 		foreach (Turnable connectedTurnable in connectedTurnables)
 		{
-			array[num].turn = connectedTurnable.desiredTurn;
-			array[num].tilt = connectedTurnable.desiredTilt;
-			num++;
+			positions[index].turn = connectedTurnable.desiredTurn;
+			positions[index].tilt = connectedTurnable.desiredTilt;
+			index++;
 		}
-		return array;
+		return positions;
 	}
 
 	/// <summary>
@@ -829,10 +826,10 @@ public class Turnable : Activatable
 		{
 			if (MovementWouldCollide(dtr, desiredTilt))
 			{
-				float num = Mathf.Clamp01(desiredTilt - Time.deltaTime * tiltSpeed * GetFiringSlow());
-				if (!MovementWouldCollide(desiredTurn, num))
+				float loweredTilt = Mathf.Clamp01(desiredTilt - Time.deltaTime * tiltSpeed * GetFiringSlow());
+				if (!MovementWouldCollide(desiredTurn, loweredTilt))
 				{
-					desiredTilt = num;
+					desiredTilt = loweredTilt;
 				}
 			}
 			else
@@ -949,27 +946,26 @@ public class Turnable : Activatable
 		}
 		// These colliders are turned off during the probe so the mount's own geometry does not
 		// register as a hit; they are always re-enabled before returning.
-		Collider[] array = collidersToHide;
-		foreach (Collider collider in array)
+		foreach (Collider collider in collidersToHide)
 		{
 			collider.enabled = false;
 		}
-		Quaternion localRotation = turnTransform.localRotation;
-		Quaternion localRotation2 = tiltTransform.localRotation;
+		Quaternion turnRotation = turnTransform.localRotation;
+		Quaternion tiltRotation = tiltTransform.localRotation;
 		if (dtr != turn)
 		{
 			if (loopInput)
 			{
-				float num = dtr - turn;
+				float step = dtr - turn;
 				// On a looping axis a gap over half a turn is shorter the other way round, so the
 				// step direction flips. Example: turn 0.9 to 0.1 gives -0.8, which is treated as a
 				// positive step through 1.0.
-				if (Mathf.Abs(num) > 0.5f)
+				if (Mathf.Abs(step) > 0.5f)
 				{
-					num = 0f - num;
+					step = -step;
 				}
-				num = Mathf.Sign(num);
-				turnTransform.localRotation = Quaternion.Euler(0f, (num * oneDegreeTurn * 3f + turn) * 360f, 0f) * turn0;
+				step = Mathf.Sign(step);
+				turnTransform.localRotation = Quaternion.Euler(0f, (step * oneDegreeTurn * 3f + turn) * 360f, 0f) * turn0;
 			}
 			else
 			{
@@ -980,26 +976,24 @@ public class Turnable : Activatable
 		{
 			tiltTransform.localRotation = Quaternion.Slerp(tilt0, tilt1, Mathf.Sign(dtl - tilt) * oneDegreeTilt * 3f + tilt);
 		}
-		bool flag = false;
-		BoxCollider[] array2 = collidersToCheck;
-		foreach (BoxCollider boxCollider in array2)
+		bool collides = false;
+		foreach (BoxCollider boxCollider in collidersToCheck)
 		{
 			Vector3 center = boxCollider.transform.position + boxCollider.transform.TransformVector(boxCollider.center);
 			// Half-extents are scaled only by the x component of lossyScale, so this assumes
 			// uniform scale on the collider's transform.
 			Vector3 halfExtents = boxCollider.size * (boxCollider.transform.lossyScale.x / 2f);
-			flag |= Physics.CheckBox(center, halfExtents, boxCollider.transform.rotation, collisionLayer);
+			collides |= Physics.CheckBox(center, halfExtents, boxCollider.transform.rotation, collisionLayer);
 		}
 		// Both rotations are restored before anything else reads them, because the probe moves the
 		// real transforms.
-		turnTransform.localRotation = localRotation;
-		tiltTransform.localRotation = localRotation2;
-		Collider[] array3 = collidersToHide;
-		foreach (Collider collider2 in array3)
+		turnTransform.localRotation = turnRotation;
+		tiltTransform.localRotation = tiltRotation;
+		foreach (Collider collider in collidersToHide)
 		{
-			collider2.enabled = true;
+			collider.enabled = true;
 		}
-		return flag;
+		return collides;
 	}
 
 	public void SetTurn(TurnablePosition tp)
@@ -1019,8 +1013,8 @@ public class Turnable : Activatable
 			}
 			else
 			{
-				connectedTurnable.desiredTurn = 0f - (desiredTurn - 0.5f) + 0.5f;
-				connectedTurnable.desiredTilt = 0f - (desiredTilt - 0.5f) + 0.5f;
+				connectedTurnable.desiredTurn = -(desiredTurn - 0.5f) + 0.5f;
+				connectedTurnable.desiredTilt = -(desiredTilt - 0.5f) + 0.5f;
 			}
 		}
 	}
@@ -1031,16 +1025,16 @@ public class Turnable : Activatable
 		{
 			return;
 		}
-		int num = 0;
+		int index = 0;
 		foreach (Turnable connectedTurnable in connectedTurnables)
 		{
-			if (num >= tp.Length)
+			if (index >= tp.Length)
 			{
 				break;
 			}
-			connectedTurnable.desiredTurn = tp[num].turn;
-			connectedTurnable.desiredTilt = tp[num].tilt;
-			num++;
+			connectedTurnable.desiredTurn = tp[index].turn;
+			connectedTurnable.desiredTilt = tp[index].tilt;
+			index++;
 		}
 	}
 
@@ -1076,12 +1070,12 @@ public class Turnable : Activatable
 	{
 		if (!liteCrosshairControl)
 		{
-			string text = (cameraControlled ? channelingToolTipCameraControl : channelingToolTip);
+			string toolTip = cameraControlled ? channelingToolTipCameraControl : channelingToolTip;
 			if (canFireGroup)
 			{
-				text += "\nLMB: Fire";
+				toolTip += "\nLMB: Fire";
 			}
-			CrosshairManager.crosshair.SetToolTip(text, 5f, persistent: false);
+			CrosshairManager.crosshair.SetToolTip(toolTip, 5f, persistent: false);
 			CrosshairManager.crosshair.actText.text = channelingNote;
 		}
 		else
@@ -1096,9 +1090,9 @@ public class Turnable : Activatable
 
 	private void OnDestroy()
 	{
-		if ((bool)transformHelper)
+		if (transformHelper)
 		{
-			UnityEngine.Object.Destroy(transformHelper.gameObject);
+			Destroy(transformHelper.gameObject);
 		}
 	}
 
@@ -1110,15 +1104,15 @@ public class Turnable : Activatable
 	/// </summary>
 	private static float GetDropAdjustment(float dropRate, float speed, Vector3 worldSpaceTargetDirection)
 	{
-		float num = speed * speed;
-		float num2 = num * num;
+		float speedSquared = speed * speed;
+		float speedToTheFourth = speedSquared * speedSquared;
 		float y = worldSpaceTargetDirection.y;
 		// Only horizontal distance feeds the formula; the original height difference is kept in y.
 		worldSpaceTargetDirection.y = 0f;
 		float magnitude = worldSpaceTargetDirection.magnitude;
 		// Example: speed 10, dropRate 10, target 5 ahead and level gives (100 - sqrt(10000 -
 		// 2500)) / 50, about 0.268, so the aim point is raised by about 1.34.
-		float num3 = (num - Mathf.Sqrt(num2 - dropRate * (dropRate * magnitude * magnitude + 2f * y * num))) / (dropRate * magnitude);
-		return magnitude * num3;
+		float launchSlope = (speedSquared - Mathf.Sqrt(speedToTheFourth - dropRate * (dropRate * magnitude * magnitude + 2f * y * speedSquared))) / (dropRate * magnitude);
+		return magnitude * launchSlope;
 	}
 }
