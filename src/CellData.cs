@@ -442,23 +442,23 @@ public class CellData : MonoBehaviour
         int mark = -1;
         if (playercontrol.localPC)
         {
-            int b = -1;
+            int markerType = -1;
             switch (sm.team)
             {
                 case 0:
-                    b = 1;
+                    markerType = 1;
                     break;
                 case 1:
-                    b = 2;
+                    markerType = 2;
                     break;
                 case 2:
-                    b = 8;
+                    markerType = 8;
                     break;
             }
 
-            if (b > -1)
+            if (markerType > -1)
             {
-                mark = UI_HUDManager.HUDCanvas.AddCompassMarker(b, 
+                mark = UI_HUDManager.HUDCanvas.AddCompassMarker(markerType, 
                     new UI_HUDManager.CompassMarker(sm.transform, 600, true));
             }
         }
@@ -1399,9 +1399,9 @@ public class CellData : MonoBehaviour
             }
         }
 
-        foreach (var cellStrayInWind in cellsToUpdate)
+        foreach (var cellLocation in cellsToUpdate)
         {
-            cell = CellManager.cellManager.GetCellData(cellStrayInWind);
+            cell = CellManager.cellManager.GetCellData(cellLocation);
             if (cell)
             {
                 if (cell.influenceMapDisplay)
