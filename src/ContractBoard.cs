@@ -53,21 +53,21 @@ public class ContractBoard : MonoBehaviour
             return;
 
         int c = 0;
-        foreach (ContractWorldDisplay c2 in contractDisplays)
+        foreach (ContractWorldDisplay display in contractDisplays)
         {
             Contracts.QuickContract rolledContract = new Contracts.QuickContract();
             // The upper bound is exclusive, so int.MaxValue is never rolled.
             rolledContract.seed = Random.Range(int.MinValue, int.MaxValue);
 
-            rolledContract.difficulty = c2.difficulty;
-            rolledContract.contractType = (int)c2.contractType;
+            rolledContract.difficulty = display.difficulty;
+            rolledContract.contractType = (int)display.contractType;
             
             // The cell is cast to ushort, so a negative coordinate wraps, for example -1 becomes
             // 65535.
             rolledContract.givenByX = (ushort)cell.x;
             rolledContract.givenByY = (ushort)cell.y;
             
-            c2.SetContract(rolledContract);
+            display.SetContract(rolledContract);
 
             c++;
         }
