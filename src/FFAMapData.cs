@@ -12,7 +12,7 @@ public class FFAMapData : MapData
     public override void BuildMap() {
 
         GMData.GMDataScript.waterBase.transform.position = Vector3.up * layercakeData.seaLevel;
-        GameObject unused = Instantiate(cellManager, Vector3.zero, Quaternion.identity);
+        Instantiate(cellManager, Vector3.zero, Quaternion.identity);
 
         Vector3 eulerA = GMData.GMDataScript.mainLight.transform.eulerAngles;
         // Only pitch is taken from the data; the light keeps its current yaw and roll.
