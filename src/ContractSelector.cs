@@ -60,10 +60,10 @@ public class ContractSelector : MonoBehaviour {
 				ulong clanID = playercontrol.localPC.hpModule.clanId;
 				if (clanID > 0)
 				{
-					CellData c2 = CellManager.cellManager.GetCellData(delivery.baseContract.givenByX, delivery.baseContract.givenByY);
+					CellData giverCell = CellManager.cellManager.GetCellData(delivery.baseContract.givenByX, delivery.baseContract.givenByY);
 					// The bonus applies only when the faction that mainly influences the giving
 					// cell is the player's clan.
-					if (c2 && c2.mainInfluencer != null && c2.mainInfluencer.factionID == clanID)
+					if (giverCell && giverCell.mainInfluencer != null && giverCell.mainInfluencer.factionID == clanID)
 					{
 						isClanMember = true;
 					}
@@ -170,8 +170,8 @@ public class ContractSelector : MonoBehaviour {
 				ulong clanID2 = playercontrol.localPC.hpModule.clanId;
 				if (clanID2 > 0)
 				{
-					CellData c2 = CellManager.cellManager.GetCellData(hd.baseContract.givenByX, hd.baseContract.givenByY);
-					if (c2 && c2.mainInfluencer != null && c2.mainInfluencer.factionID == clanID2)
+					CellData giverCell = CellManager.cellManager.GetCellData(hd.baseContract.givenByX, hd.baseContract.givenByY);
+					if (giverCell && giverCell.mainInfluencer != null && giverCell.mainInfluencer.factionID == clanID2)
 					{
 						isClanMember2 = true;
 					}
@@ -234,8 +234,8 @@ public class ContractSelector : MonoBehaviour {
 				ulong clanID3 = playercontrol.localPC.hpModule.clanId;
 				if (clanID3 > 0)
 				{
-					CellData c2 = CellManager.cellManager.GetCellData(captureData.baseContract.givenByX, captureData.baseContract.givenByY);
-					if (c2 && c2.mainInfluencer != null && c2.mainInfluencer.factionID == clanID3)
+					CellData giverCell = CellManager.cellManager.GetCellData(captureData.baseContract.givenByX, captureData.baseContract.givenByY);
+					if (giverCell && giverCell.mainInfluencer != null && giverCell.mainInfluencer.factionID == clanID3)
 					{
 						isClanMember3 = true;
 					}
@@ -293,8 +293,8 @@ public class ContractSelector : MonoBehaviour {
 				ulong clanID4 = playercontrol.localPC.hpModule.clanId;
 				if (clanID4 > 0)
 				{
-					CellData c2 = CellManager.cellManager.GetCellData(rescueData.baseContract.givenByX, rescueData.baseContract.givenByY);
-					if (c2 && c2.mainInfluencer != null && c2.mainInfluencer.factionID == clanID4)
+					CellData giverCell = CellManager.cellManager.GetCellData(rescueData.baseContract.givenByX, rescueData.baseContract.givenByY);
+					if (giverCell && giverCell.mainInfluencer != null && giverCell.mainInfluencer.factionID == clanID4)
 					{
 						isClanMember4 = true;
 					}
@@ -359,8 +359,8 @@ public class ContractSelector : MonoBehaviour {
 				ulong clanID5 = playercontrol.localPC.hpModule.clanId;
 				if (clanID5 > 0)
 				{
-					CellData c2 = CellManager.cellManager.GetCellData(hunt.baseContract.givenByX, hunt.baseContract.givenByY);
-					if (c2 && c2.mainInfluencer != null && c2.mainInfluencer.factionID == clanID5)
+					CellData giverCell = CellManager.cellManager.GetCellData(hunt.baseContract.givenByX, hunt.baseContract.givenByY);
+					if (giverCell && giverCell.mainInfluencer != null && giverCell.mainInfluencer.factionID == clanID5)
 					{
 						isClanMember5 = true;
 					}
@@ -414,8 +414,8 @@ public class ContractSelector : MonoBehaviour {
 				ulong clanID6 = playercontrol.localPC.hpModule.clanId;
 				if (clanID6 > 0)
 				{
-					CellData c2 = CellManager.cellManager.GetCellData(smug.baseContract.givenByX, smug.baseContract.givenByY);
-					if (c2 && c2.mainInfluencer != null && c2.mainInfluencer.factionID == clanID6)
+					CellData giverCell = CellManager.cellManager.GetCellData(smug.baseContract.givenByX, smug.baseContract.givenByY);
+					if (giverCell && giverCell.mainInfluencer != null && giverCell.mainInfluencer.factionID == clanID6)
 					{
 						isClanMember6 = true;
 					}
