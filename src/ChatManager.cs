@@ -1332,14 +1332,14 @@ public class ChatManager : MonoBehaviour {
                     StartCoroutine(AirshipGenerator.HangarVerification(garage.garageObj, null, string.Empty));
                     return true;
                 case "getstatint":
-                    long val1 = 0;
-                    SteamUserStats.GetGlobalStat(args[1], out val1);
-                    print(val1);
+                    long intStat = 0;
+                    SteamUserStats.GetGlobalStat(args[1], out intStat);
+                    print(intStat);
                     return true;
                 case "getstatfloat":
-                    double val2 = 0;
-                    SteamUserStats.GetGlobalStat(args[1], out val2);
-                    print(val2);
+                    double floatStat = 0;
+                    SteamUserStats.GetGlobalStat(args[1], out floatStat);
+                    print(floatStat);
                     return true;
                 case "hideui":
                      garage.garageObj.menus.SetMenuMode(11);
