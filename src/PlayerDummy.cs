@@ -149,7 +149,7 @@ public class PlayerDummy : MonoBehaviour
         // Anchors are read from origin, so origin must be assigned before configuring.
         foreach (PlayerCosmeticAnchor pca in origin.cosmeticAnchors)
         {
-            PlayerDummy.CosmeticPart cp = pca.cosmeticInformation;
+            CosmeticPart cp = pca.cosmeticInformation;
             if (loadout.Contains(cp.id))
             {
                 EquipCosmetic(pca.cosmeticInformation, t, pca.parentIndex);

@@ -6,8 +6,8 @@ using UnityEngine.UI;
 
 public class menu : MonoBehaviour
 {
-    private menu.MenuMode lastMenuMode;
-    private menu.MenuMode _menuMode = menu.MenuMode.settings;
+    private MenuMode lastMenuMode;
+    private MenuMode _menuMode = MenuMode.settings;
 
     [SerializeField]
     private GameObject splashMenus;
