@@ -197,10 +197,10 @@ public class playercontrol : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"Command function CmdGiveOwnership called on server.");
+            Debug.LogError("Command function CmdGiveOwnership called on server.");
             return;
         }
-        if (base.isServer)
+        if (isServer)
         {
             CmdGiveOwnership(ship);
             return;
@@ -217,7 +217,7 @@ public class playercontrol : NetworkBehaviour
     protected static void InvokeCmdCmdGiveOwnership(NetworkBehaviour obj, NetworkReader reader)
     {
         if (!NetworkServer.active)
-            Debug.LogError((object)"Command CmdGiveOwnership called on client.");
+            Debug.LogError("Command CmdGiveOwnership called on client.");
         else
             ((playercontrol)obj).CmdGiveOwnership(reader.ReadGameObject());
     }
