@@ -150,7 +150,7 @@ public class lobbyPlayerManager : NetworkBehaviour
         DMTeamManager.DMTM.SetSlot(this, team, crew, isCaptain, privateCrew);
     }
 
-    #region Network plumbing (in the form UNet's weaver generates)
+    #region Network plumbing
     static readonly int kCmdCmdSetProfile = -537895238, kCmdCmdSendChatMessage = -1772506470, kCmdCmdSendCrewRequest = -1877060111;
     static readonly int kRpcRpcSendChatMessage = 1072489475, kRpcRpcSendCrewInvite = 1386330962, kRpcRpcSetLaunched = -57165850, kRpcRpcSetCrew = 1850939021;
 
