@@ -15,7 +15,7 @@ public partial class commands : NetworkBehaviour
         // and the already-received payload is discarded unread.
         if (!NetworkServer.active)
         {
-            Debug.LogError((object) "Command CmdRequestDumpContents called on client.");
+            Debug.LogError("Command CmdRequestDumpContents called on client.");
         }
         else
             ((commands) obj).CmdRequestDumpContents((int) reader.ReadPackedUInt32(), (int) reader.ReadPackedUInt32(), (int) reader.ReadPackedUInt32());
@@ -25,7 +25,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkServer.active)
         {
-            Debug.LogError((object) "Command CmdRequestParcelFromDump called on client.");
+            Debug.LogError("Command CmdRequestParcelFromDump called on client.");
         }
         else
             ((commands) obj).CmdRequestParcelFromDump((int) reader.ReadPackedUInt32(), (int) reader.ReadPackedUInt32(), (int) reader.ReadPackedUInt32(), (int) reader.ReadPackedUInt32(), (int) reader.ReadPackedUInt32());
@@ -35,7 +35,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkServer.active)
         {
-            Debug.LogError((object) "Command CmdSecondaryAttack called on client.");
+            Debug.LogError("Command CmdSecondaryAttack called on client.");
         }
         else
             ((commands) obj).CmdSecondaryAttack();
@@ -45,7 +45,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkServer.active)
         {
-            Debug.LogError((object) "Command CmdAdjustGrip called on client.");
+            Debug.LogError("Command CmdAdjustGrip called on client.");
         }
         else
             ((commands) obj).CmdAdjustGrip(reader.ReadBoolean(), (int) reader.ReadPackedUInt32());
@@ -55,7 +55,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkServer.active)
         {
-            Debug.LogError((object) "Command CmdPrimaryAttack called on client.");
+            Debug.LogError("Command CmdPrimaryAttack called on client.");
         }
         else
             ((commands) obj).CmdPrimaryAttack();
@@ -65,7 +65,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkServer.active)
         {
-            Debug.LogError((object) "Command CmdFireRevolver called on client.");
+            Debug.LogError("Command CmdFireRevolver called on client.");
         }
         else
             ((commands) obj).CmdFireRevolver(reader.ReadVector3());
@@ -75,7 +75,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkServer.active)
         {
-            Debug.LogError((object) "Command CmdToggleVisibility called on client.");
+            Debug.LogError("Command CmdToggleVisibility called on client.");
         }
         else
             ((commands) obj).CmdToggleVisibility(reader.ReadBoolean());
@@ -85,7 +85,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkServer.active)
         {
-            Debug.LogError((object) "Command CmdLinkJoints called on client.");
+            Debug.LogError("Command CmdLinkJoints called on client.");
         }
         else
             ((commands) obj).CmdLinkJoints(reader.ReadGameObject(), (ushort) reader.ReadPackedUInt32(), reader.ReadGameObject(), (ushort) reader.ReadPackedUInt32());
@@ -95,7 +95,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkServer.active)
         {
-            Debug.LogError((object) "Command CmdEjectJoints called on client.");
+            Debug.LogError("Command CmdEjectJoints called on client.");
         }
         else
             ((commands) obj).CmdEjectJoints(reader.ReadGameObject());
@@ -105,7 +105,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkServer.active)
         {
-            Debug.LogError((object) "Command CmdEjectJoint called on client.");
+            Debug.LogError("Command CmdEjectJoint called on client.");
         }
         else
             ((commands) obj).CmdEjectJoint(reader.ReadGameObject(), (ushort) reader.ReadPackedUInt32());
@@ -115,7 +115,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkServer.active)
         {
-            Debug.LogError((object) "Command CmdSetShipTeam called on client.");
+            Debug.LogError("Command CmdSetShipTeam called on client.");
         }
         else
             ((commands) obj).CmdSetShipTeam(reader.ReadGameObject());
@@ -125,7 +125,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkServer.active)
         {
-            Debug.LogError((object) "Command CmdKickCrewMember called on client.");
+            Debug.LogError("Command CmdKickCrewMember called on client.");
         }
         else
             ((commands) obj).CmdKickCrewMember(reader.ReadGameObject());
@@ -135,7 +135,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkServer.active)
         {
-            Debug.LogError((object) "Command CmdKickLobbyCrew called on client.");
+            Debug.LogError("Command CmdKickLobbyCrew called on client.");
         }
         else
             ((commands) obj).CmdKickLobbyCrew(reader.ReadGameObject());
@@ -145,7 +145,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkServer.active)
         {
-            Debug.LogError((object) "Command CmdDestroyPoon2 called on client.");
+            Debug.LogError("Command CmdDestroyPoon2 called on client.");
         }
         else
             ((commands) obj).CmdDestroyPoon2(reader.ReadGameObject(), (ushort) reader.ReadPackedUInt32());
@@ -155,7 +155,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkServer.active)
         {
-            Debug.LogError((object) "Command CmdAttachToTree2 called on client.");
+            Debug.LogError("Command CmdAttachToTree2 called on client.");
         }
         else
             ((commands) obj).CmdAttachToTree2(reader.ReadGameObject(), (ushort) reader.ReadPackedUInt32(), (ushort) reader.ReadPackedUInt32(), (ushort) reader.ReadPackedUInt32(), (int) reader.ReadPackedUInt32(), reader.ReadVector3());
@@ -165,7 +165,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkServer.active)
         {
-            Debug.LogError((object) "Command CmdAttachHarpoon2 called on client.");
+            Debug.LogError("Command CmdAttachHarpoon2 called on client.");
         }
         else
             ((commands) obj).CmdAttachHarpoon2(reader.ReadGameObject(), (ushort) reader.ReadPackedUInt32(), reader.ReadGameObject(), (ushort) reader.ReadPackedUInt32(), reader.ReadVector3());
@@ -175,7 +175,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkServer.active)
         {
-            Debug.LogError((object) "Command CmdSendCrewInvite called on client.");
+            Debug.LogError("Command CmdSendCrewInvite called on client.");
         }
         else
             ((commands) obj).CmdSendCrewInvite(reader.ReadGameObject());
@@ -185,7 +185,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkServer.active)
         {
-            Debug.LogError((object) "Command CmdDeliverRescueShip called on client.");
+            Debug.LogError("Command CmdDeliverRescueShip called on client.");
         }
         else
             ((commands) obj).CmdDeliverRescueShip(reader.ReadGameObject(), (int) reader.ReadPackedUInt32(), (int) reader.ReadPackedUInt32());
@@ -195,7 +195,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkServer.active)
         {
-            Debug.LogError((object) "Command CmdRequestCellSync called on client.");
+            Debug.LogError("Command CmdRequestCellSync called on client.");
         }
         else
             ((commands) obj).CmdRequestCellSync((int) reader.ReadPackedUInt32(), (int) reader.ReadPackedUInt32());
@@ -207,7 +207,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkServer.active)
         {
-            Debug.LogError((object) "Command CmdRequestFactionRivalLocation called on client.");
+            Debug.LogError("Command CmdRequestFactionRivalLocation called on client.");
         }
         else
             ((commands) obj).CmdRequestFactionRivalLocation();
@@ -217,7 +217,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkServer.active)
         {
-            Debug.LogError((object) "Command CmdRequestFortExtract called on client.");
+            Debug.LogError("Command CmdRequestFortExtract called on client.");
         }
         else
             ((commands) obj).CmdRequestFortExtract(reader.ReadGameObject());
@@ -227,7 +227,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkServer.active)
         {
-            Debug.LogError((object) "Command CmdExtractFromFort called on client.");
+            Debug.LogError("Command CmdExtractFromFort called on client.");
         }
         else
             ((commands) obj).CmdExtractFromFort(reader.ReadGameObject());
@@ -237,7 +237,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkServer.active)
         {
-            Debug.LogError((object) "Command CmdAbandonShip called on client.");
+            Debug.LogError("Command CmdAbandonShip called on client.");
         }
         else
             ((commands) obj).CmdAbandonShip(reader.ReadGameObject());
@@ -247,7 +247,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkServer.active)
         {
-            Debug.LogError((object) "Command CmdRequestRedeploy called on client.");
+            Debug.LogError("Command CmdRequestRedeploy called on client.");
         }
         else
             ((commands) obj).CmdRequestRedeploy((int) reader.ReadPackedUInt32());
@@ -257,7 +257,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkServer.active)
         {
-            Debug.LogError((object) "Command CmdRequestInitialSpawn called on client.");
+            Debug.LogError("Command CmdRequestInitialSpawn called on client.");
         }
         else
             ((commands) obj).CmdRequestInitialSpawn((int) reader.ReadPackedUInt32());
@@ -269,7 +269,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkServer.active)
         {
-            Debug.LogError((object) "Command CmdThinkingAboutInitialSpawn called on client.");
+            Debug.LogError("Command CmdThinkingAboutInitialSpawn called on client.");
         }
         else
             ((commands) obj).CmdThinkingAboutInitialSpawn();
@@ -279,7 +279,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkServer.active)
         {
-            Debug.LogError((object) "Command CmdExtractWithShip called on client.");
+            Debug.LogError("Command CmdExtractWithShip called on client.");
         }
         else
             ((commands) obj).CmdExtractWithShip(reader.ReadGameObject());
@@ -289,7 +289,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkServer.active)
         {
-            Debug.LogError((object) "Command CmdSendShip called on client.");
+            Debug.LogError("Command CmdSendShip called on client.");
         }
         else
             ((commands) obj).CmdSendShip(GeneratedNetworkCode._ReadSaveData3_None(reader));
@@ -299,7 +299,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkServer.active)
         {
-            Debug.LogError((object) "Command CmdSendLockRequest called on client.");
+            Debug.LogError("Command CmdSendLockRequest called on client.");
         }
         else
             ((commands) obj).CmdSendLockRequest(reader.ReadBoolean());
@@ -309,7 +309,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkServer.active)
         {
-            Debug.LogError((object) "Command CmdSetTimeOfDay called on client.");
+            Debug.LogError("Command CmdSetTimeOfDay called on client.");
         }
         else
             ((commands) obj).CmdSetTimeOfDay(reader.ReadSingle());
@@ -321,7 +321,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkServer.active)
         {
-            Debug.LogError((object) "Command CmdRequestProviderContracts called on client.");
+            Debug.LogError("Command CmdRequestProviderContracts called on client.");
         }
         else
             ((commands) obj).CmdRequestProviderContracts((int) reader.ReadPackedUInt32(), (int) reader.ReadPackedUInt32(), (int) reader.ReadPackedUInt32());
@@ -331,7 +331,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkServer.active)
         {
-            Debug.LogError((object) "Command CmdAbandonContracts called on client.");
+            Debug.LogError("Command CmdAbandonContracts called on client.");
         }
         else
             ((commands) obj).CmdAbandonContracts();
@@ -341,7 +341,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkServer.active)
         {
-            Debug.LogError((object) "Command CmdRequestContract called on client.");
+            Debug.LogError("Command CmdRequestContract called on client.");
         }
         else
             ((commands) obj).CmdRequestContract(GeneratedNetworkCode._ReadQuickContract_Contracts(reader), reader.ReadGameObject());
@@ -351,7 +351,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkServer.active)
         {
-            Debug.LogError((object) "Command CmdRequestShipUpdate called on client.");
+            Debug.LogError("Command CmdRequestShipUpdate called on client.");
         }
         else
             ((commands) obj).CmdRequestShipUpdate(reader.ReadNetworkId());
@@ -361,7 +361,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkServer.active)
         {
-            Debug.LogError((object) "Command CmdShipCheckIn called on client.");
+            Debug.LogError("Command CmdShipCheckIn called on client.");
         }
         else
             ((commands) obj).CmdShipCheckIn(reader.ReadBoolean(), (int) reader.ReadPackedUInt32());
@@ -374,7 +374,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkServer.active)
         {
-            Debug.LogError((object) "Command CmdGotNoHomeShip called on client.");
+            Debug.LogError("Command CmdGotNoHomeShip called on client.");
         }
         else
             ((commands) obj).CmdGotNoHomeShip();
@@ -384,7 +384,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkServer.active)
         {
-            Debug.LogError((object) "Command CmdSyncDroneSwarmTarget called on client.");
+            Debug.LogError("Command CmdSyncDroneSwarmTarget called on client.");
         }
         else
             ((commands) obj).CmdSyncDroneSwarmTarget(reader.ReadGameObject(), (ushort) reader.ReadPackedUInt32(), reader.ReadGameObject(), (ushort) reader.ReadPackedUInt32());
@@ -394,7 +394,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkServer.active)
         {
-            Debug.LogError((object) "Command CmdDeployDrone called on client.");
+            Debug.LogError("Command CmdDeployDrone called on client.");
         }
         else
             ((commands) obj).CmdDeployDrone(reader.ReadGameObject(), (ushort) reader.ReadPackedUInt32(), (byte) reader.ReadPackedUInt32(), reader.ReadVector3());
@@ -404,7 +404,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkServer.active)
         {
-            Debug.LogError((object) "Command CmdRequestTarget called on client.");
+            Debug.LogError("Command CmdRequestTarget called on client.");
         }
         else
             ((commands) obj).CmdRequestTarget(reader.ReadGameObject(), (ushort) reader.ReadPackedUInt32(), (byte) reader.ReadPackedUInt32());
@@ -414,7 +414,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkServer.active)
         {
-            Debug.LogError((object) "Command CmdReverseDrone called on client.");
+            Debug.LogError("Command CmdReverseDrone called on client.");
         }
         else
             ((commands) obj).CmdReverseDrone(reader.ReadGameObject(), (ushort) reader.ReadPackedUInt32());
@@ -424,7 +424,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkServer.active)
         {
-            Debug.LogError((object) "Command CmdFireDrone called on client.");
+            Debug.LogError("Command CmdFireDrone called on client.");
         }
         else
             ((commands) obj).CmdFireDrone(reader.ReadGameObject(), (ushort) reader.ReadPackedUInt32(), (int) reader.ReadPackedUInt32(), reader.ReadVector3());
@@ -438,7 +438,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkServer.active)
         {
-            Debug.LogError((object) "Command CmdReconnectCheckIn called on client.");
+            Debug.LogError("Command CmdReconnectCheckIn called on client.");
         }
         else
             ((commands) obj).CmdReconnectCheckIn();
@@ -454,7 +454,7 @@ public partial class commands : NetworkBehaviour
         // can only log here, and the command does not run.
         if (!NetworkClient.active)
         {
-            Debug.LogError((object) "Command function CmdRequestCargoExtraction called on server.");
+            Debug.LogError("Command function CmdRequestCargoExtraction called on server.");
         }
         else if (isServer)
         {
@@ -485,7 +485,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object) "Command function CmdStartConfirmation called on server.");
+            Debug.LogError("Command function CmdStartConfirmation called on server.");
         }
         else if (isServer)
         {
@@ -508,7 +508,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object) "Command function CmdBounceTest called on server.");
+            Debug.LogError("Command function CmdBounceTest called on server.");
         }
         else if (isServer)
         {
@@ -529,7 +529,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object) "Command function CmdAddAlly called on server.");
+            Debug.LogError("Command function CmdAddAlly called on server.");
         }
         else if (isServer)
         {
@@ -556,7 +556,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object) "Command function CmdSendPlayerDamage called on server.");
+            Debug.LogError("Command function CmdSendPlayerDamage called on server.");
         }
         else if (isServer)
         {
@@ -586,7 +586,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object) "Command function CmdSendChatMessage called on server.");
+            Debug.LogError("Command function CmdSendChatMessage called on server.");
         }
         else if (isServer)
         {
@@ -612,7 +612,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object) "Command function CmdCleanUpDropable called on server.");
+            Debug.LogError("Command function CmdCleanUpDropable called on server.");
         }
         else if (isServer)
         {
@@ -634,7 +634,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object) "Command function CmdSendDropable called on server.");
+            Debug.LogError("Command function CmdSendDropable called on server.");
         }
         else if (isServer)
         {
@@ -665,7 +665,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object) "Command function CmdMeleeHitEffect called on server.");
+            Debug.LogError("Command function CmdMeleeHitEffect called on server.");
         }
         else if (isServer)
         {
@@ -686,7 +686,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object) "Command function CmdSecMeleeHitEffect called on server.");
+            Debug.LogError("Command function CmdSecMeleeHitEffect called on server.");
         }
         else if (isServer)
         {
@@ -707,7 +707,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object) "Command function CmdEarlyReload called on server.");
+            Debug.LogError("Command function CmdEarlyReload called on server.");
         }
         else if (isServer)
         {
@@ -730,7 +730,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object) "Command function CmdSetSailTrim called on server.");
+            Debug.LogError("Command function CmdSetSailTrim called on server.");
         }
         else if (isServer)
         {
@@ -757,7 +757,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object) "Command function CmdSetTurnable called on server.");
+            Debug.LogError("Command function CmdSetTurnable called on server.");
         }
         else if (isServer)
         {
@@ -787,7 +787,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object) "Command function CmdSetTurnableBatch called on server.");
+            Debug.LogError("Command function CmdSetTurnableBatch called on server.");
         }
         else if (isServer)
         {

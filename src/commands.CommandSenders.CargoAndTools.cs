@@ -16,7 +16,7 @@ public partial class commands : NetworkBehaviour
 		// connection to send on; the call is logged and dropped.
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"Command function CmdSpookyTeleporterUsed called on server.");
+			Debug.LogError("Command function CmdSpookyTeleporterUsed called on server.");
 			return;
 		}
 		// On the host, client and server share one process, so the command runs in place without
@@ -56,7 +56,7 @@ public partial class commands : NetworkBehaviour
 	{
 		if (!NetworkClient.active)
 		{
-			Debug.LogError((object)"Command function CmdEarlyReloadOne called on server.");
+			Debug.LogError("Command function CmdEarlyReloadOne called on server.");
 			return;
 		}
 		if (isServer)
@@ -81,7 +81,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"Command function CmdEquipEquipment called on server.");
+            Debug.LogError("Command function CmdEquipEquipment called on server.");
             return;
         }
 
@@ -113,7 +113,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"Command function CmdFireGrappling called on server.");
+            Debug.LogError("Command function CmdFireGrappling called on server.");
             return;
         }
 
@@ -139,7 +139,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"Command function CmdSetCell called on server.");
+            Debug.LogError("Command function CmdSetCell called on server.");
             return;
         }
 
@@ -169,7 +169,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"Command function CmdLaunchHookGrappling called on server.");
+            Debug.LogError("Command function CmdLaunchHookGrappling called on server.");
             return;
         }
 
@@ -199,7 +199,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"Command function CmdGrapplingHit called on server.");
+            Debug.LogError("Command function CmdGrapplingHit called on server.");
             return;
         }
 
@@ -225,7 +225,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"Command function CmdFinishSmelt called on server.");
+            Debug.LogError("Command function CmdFinishSmelt called on server.");
             return;
         }
 
@@ -253,7 +253,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"Command function CmdRequestRefineryParcel called on server.");
+            Debug.LogError("Command function CmdRequestRefineryParcel called on server.");
             return;
         }
 
@@ -282,7 +282,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"Command function CmdRequestAddRefineryParcel called on server.");
+            Debug.LogError("Command function CmdRequestAddRefineryParcel called on server.");
             return;
         }
 
@@ -310,7 +310,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"Command function CmdPing called on server.");
+            Debug.LogError("Command function CmdPing called on server.");
             return;
         }
 
@@ -340,7 +340,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"Command function CmdDecrementToolCount called on server.");
+            Debug.LogError("Command function CmdDecrementToolCount called on server.");
             return;
         }
 
@@ -368,7 +368,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"Command function CmdIncrementToolCount called on server.");
+            Debug.LogError("Command function CmdIncrementToolCount called on server.");
             return;
         }
 
@@ -396,7 +396,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"Command function CmdDecrementScrap called on server.");
+            Debug.LogError("Command function CmdDecrementScrap called on server.");
             return;
         }
 
@@ -426,7 +426,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"Command function CmdSendDoorState called on server.");
+            Debug.LogError("Command function CmdSendDoorState called on server.");
             return;
         }
 
@@ -455,7 +455,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"Command function CmdSendLightState called on server.");
+            Debug.LogError("Command function CmdSendLightState called on server.");
             return;
         }
 
@@ -484,7 +484,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"Command function CmdDamageTree called on server.");
+            Debug.LogError("Command function CmdDamageTree called on server.");
             return;
         }
 
@@ -515,7 +515,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"Command function CmdMoveParcel called on server.");
+            Debug.LogError("Command function CmdMoveParcel called on server.");
             return;
         }
 
@@ -543,7 +543,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"Command function CmdMissingCargoMove called on server.");
+            Debug.LogError("Command function CmdMissingCargoMove called on server.");
             return;
         }
 
@@ -571,7 +571,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"Command function CmdIncreaseContractProgress called on server.");
+            Debug.LogError("Command function CmdIncreaseContractProgress called on server.");
             return;
         }
 
@@ -604,7 +604,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"Command function CmdSetContractProgress called on server.");
+            Debug.LogError("Command function CmdSetContractProgress called on server.");
             return;
         }
 
@@ -634,7 +634,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"Command function CmdHuntShipDefeated called on server.");
+            Debug.LogError("Command function CmdHuntShipDefeated called on server.");
             return;
         }
 
@@ -663,7 +663,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"Command function CmdRequestHuntSpawn called on server.");
+            Debug.LogError("Command function CmdRequestHuntSpawn called on server.");
             return;
         }
 
@@ -691,7 +691,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"Command function CmdAddCargoToPad called on server.");
+            Debug.LogError("Command function CmdAddCargoToPad called on server.");
             return;
         }
 
@@ -720,7 +720,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"Command function CmdMissingCargoAddCargoToPad called on server.");
+            Debug.LogError("Command function CmdMissingCargoAddCargoToPad called on server.");
             return;
         }
 
@@ -749,7 +749,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"Command function CmdDestroyParcelOnPad called on server.");
+            Debug.LogError("Command function CmdDestroyParcelOnPad called on server.");
             return;
         }
 
@@ -778,7 +778,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"Command function CmdDestroyParcel called on server.");
+            Debug.LogError("Command function CmdDestroyParcel called on server.");
             return;
         }
 
@@ -805,7 +805,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"Command function CmdTakeCargoFromPad called on server.");
+            Debug.LogError("Command function CmdTakeCargoFromPad called on server.");
             return;
         }
 
@@ -835,7 +835,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"Command function CmdMissingCargoTakenFromPad called on server.");
+            Debug.LogError("Command function CmdMissingCargoTakenFromPad called on server.");
             return;
         }
 
@@ -864,7 +864,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"Command function CmdRequestParcel called on server.");
+            Debug.LogError("Command function CmdRequestParcel called on server.");
             return;
         }
 
@@ -892,7 +892,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"Command function CmdRequestParcelToInventory called on server.");
+            Debug.LogError("Command function CmdRequestParcelToInventory called on server.");
             return;
         }
 
@@ -919,7 +919,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"Command function CmdRequestParcelPickup called on server.");
+            Debug.LogError("Command function CmdRequestParcelPickup called on server.");
             return;
         }
 
@@ -946,7 +946,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"Command function CmdMissingCargoPickedup called on server.");
+            Debug.LogError("Command function CmdMissingCargoPickedup called on server.");
             return;
         }
 
@@ -973,7 +973,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"Command function CmdSendActiveState called on server.");
+            Debug.LogError("Command function CmdSendActiveState called on server.");
             return;
         }
 
@@ -1002,7 +1002,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"Command function CmdSpoolLeft called on server.");
+            Debug.LogError("Command function CmdSpoolLeft called on server.");
             return;
         }
 
@@ -1031,7 +1031,7 @@ public partial class commands : NetworkBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"Command function CmdSpoolRight called on server.");
+            Debug.LogError("Command function CmdSpoolRight called on server.");
             return;
         }
 
